@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps this object alive across scene loads; the last Awake wins the static instance.
+/// </summary>
+public class UniStormEffectsParent : MonoBehaviour
+{
+	static UniStormEffectsParent instance;
+	public UniStormEffectsParent Instance
+	{
+		get
+		{ return instance; }
+	}
+	protected void Awake ()
+	{
+		instance = this;
+		transform.SetParent (null);
+		DontDestroyOnLoad (gameObject);
+	}
+}

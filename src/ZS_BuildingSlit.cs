@@ -1,0 +1,4 @@
+public class ZS_BuildingSlit : ZS_BuildingBase
+{
+
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public class ZS_CarnivalHelperRotatingThing : ZS_CarnivalHelper
+{
+	[SerializeField]
+	private Transform parent;
+
+	[SerializeField]
+	private float maxAngle;
+
+	[SerializeField]
+	private AnimationCurve angleCurve;
+
+	[SerializeField]
+	private float travelTime;
+
+	[SerializeField]
+	private Transform rotateParent;
+
+	[SerializeField]
+	private float rotateSpeed;
+
+	[SerializeField]
+	private AudioSource audioSource;
+
+	private float lastT = float.MaxValue;
+
+	protected override void OnValidate()
+	{
+		base.OnValidate();
+		EnsureNotStatic(parent);
+		EnsureNotStatic(rotateParent);
+	}
+
+	protected override void OnUpdate()
+	{
+		base.OnUpdate();
+		// The swing cycle is four travel units long; crossing 1 and 3 plays the sound once per
+		// half swing.
+		float num = Time.time / travelTime % 4f;
+		if ((lastT < 1f && num > 1f) || (lastT < 3f && num > 3f))
+		{
+			audioSource.Play();
+		}
+		lastT = num;
+		float num2 = angleCurve.Evaluate(num);
+		// Second half of the cycle mirrors the curve to swing the other way.
+		float x = ((!(num < 2f)) ? ((0f - num2) * maxAngle) : (num2 * maxAngle));
+		Vector3 localEulerAngles = parent.localEulerAngles;
+		localEulerAngles.x = x;
+		parent.localEulerAngles = localEulerAngles;
+		Vector3 localEulerAngles2 = rotateParent.localEulerAngles;
+		localEulerAngles2.y += rotateSpeed * Time.deltaTime;
+		rotateParent.localEulerAngles = localEulerAngles2;
+	}
+}

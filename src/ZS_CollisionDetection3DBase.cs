@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ZS_CollisionDetection3DBase : MonoBehaviour
+{
+    protected void TestColliders(bool trigger)
+    {
+    }
+}

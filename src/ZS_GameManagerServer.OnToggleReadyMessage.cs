@@ -1,0 +1,26 @@
+public partial class ZS_GameManagerServer
+{
+    public class OnToggleReadyMessage : InstancedGameMessage
+    {
+        public PlayerIdentity Player;
+        public bool IsReady;
+
+        public OnToggleReadyMessage() : base(EInstancedGameMessages.GameManager_OnToggleRead)
+        {
+        }
+
+        public void Set(PlayerIdentity player, bool isReady)
+        {
+            Player = player;
+            IsReady = isReady;
+        }
+
+        protected override void OnParse(IMessageInterface parser)
+        {
+            base.OnParse(parser);
+
+            Player.Parse(parser);
+            parser.Serialize(ref IsReady, nameof(IsReady));
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Both methods are empty, so this component does nothing at run time.
+/// </summary>
+public class ZS_MouseClickOnUI : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ZS_OnCollisionEnter : MonoBehaviour
+{
+    private void OnCollisionEnter(Collision collision)
+    {
+    }
+}

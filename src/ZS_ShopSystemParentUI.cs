@@ -1,0 +1,6 @@
+/// <summary>
+/// Parent container type for the shop screens; adds no behaviour.
+/// </summary>
+public class ZS_ShopSystemParentUI : ZS_UIElement
+{
+}

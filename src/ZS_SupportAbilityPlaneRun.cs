@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class ZS_SupportAbilityPlaneRun : ZS_SupportAbility
+{
+	[SerializeField]
+	private ZS_PlaneRun planeRunPrefab;
+
+	public ZS_PlaneRun PlaneRunPrefab => planeRunPrefab;
+
+	protected void Awake()
+	{
+	}
+
+	protected override void OnActivate()
+	{
+		base.OnActivate();
+
+		// The plane run is not spawned here; listeners on the player receive this ability and can
+		// read PlaneRunPrefab to do so.
+		player.OnPlayerActivateSupportAbilityPlaneRun.Call((callback) =>
+		{
+			callback.OnPlayerActivateSupportAbilityPlaneRun(this);
+		});
+	}
+}
