@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Timeline;
 using UnityEngine.Rendering;
-using PlatformIntegration_Networking;
+using static PlatformIntegration_Networking;
 
 /// <summary>
 /// Only the host decides when to charge and whom to strike; clients replay the sound and lightning

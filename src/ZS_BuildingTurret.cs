@@ -1,5 +1,5 @@
 using UnityEngine;
-using PlatformIntegration_Networking;
+using static PlatformIntegration_Networking;
 
 // A turret consists of: 
 // Horizontal transform (moves left and right)

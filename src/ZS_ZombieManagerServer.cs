@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using PlatformIntegration_Networking;
+using static PlatformIntegration_Networking;
 using UnityEngine.Events;
 
 
