@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     // Field mRC is row R, column C; points are column vectors (M * p).
     [Serializable]
-    public partial struct Matrix4x4 : IEquatable<Matrix4x4>
+    public partial struct Matrix4x4
     {
         public float m00, m10, m20, m30;
         public float m01, m11, m21, m31;
@@ -21,12 +21,6 @@ namespace UnityEngine
                 m.m00 = m.m11 = m.m22 = m.m33 = 1f;
                 return m;
             }
-        }
-
-        public float this[int row, int column]
-        {
-            get { return this[row + column * 4]; }
-            set { this[row + column * 4] = value; }
         }
 
         // Column-major index, as in the engine.
@@ -103,14 +97,6 @@ namespace UnityEngine
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         // General inverse by cofactors; a singular matrix gives all zeros, as in the engine.
         public Matrix4x4 inverse
         {
@@ -150,46 +136,6 @@ namespace UnityEngine
                 }
                 return m;
             }
-        }
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 m = default;
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                {
-                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-                }
-            }
-            return m;
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !lhs.Equals(rhs); }
-
-        public bool Equals(Matrix4x4 other)
-        {
-            for (int i = 0; i < 16; i++)
-            {
-                if (!this[i].Equals(other[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        public override bool Equals(object other) { return other is Matrix4x4 m && Equals(m); }
-
-        public override int GetHashCode()
-        {
-            int hash = 0;
-            for (int i = 0; i < 16; i++)
-            {
-                hash = hash * 31 + this[i].GetHashCode();
-            }
-            return hash;
         }
 
         public override string ToString()

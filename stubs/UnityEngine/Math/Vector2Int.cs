@@ -16,6 +16,10 @@ namespace UnityEngine
             this.y = y;
         }
 
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+
+        public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
+
         public static bool operator ==(Vector2Int lhs, Vector2Int rhs) { return lhs.x == rhs.x && lhs.y == rhs.y; }
         public static bool operator !=(Vector2Int lhs, Vector2Int rhs) { return !(lhs == rhs); }
 
