@@ -62,7 +62,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
-            if (this is Transform && !m_GameObject.m_Destroyed) { m_GameObject.DestroyNow(); return; }
+            if (this is Transform && !m_GameObject.m_BeingDestroyed) { m_GameObject.DestroyNow(); return; }
             if (this is MonoBehaviour mb) mb.OnBeingDestroyed();
             m_GameObject.m_Components.Remove(this);
             base.DestroyNow();

@@ -16,6 +16,7 @@ namespace UnityEngine
         internal Transform m_Transform;
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
+        internal bool m_BeingDestroyed;
 
         public GameObject() : this("New Game Object") { }
 
@@ -275,7 +276,8 @@ namespace UnityEngine
 
         internal override void DestroyNow()
         {
-            if (m_Destroyed) return;
+            if (m_Destroyed || m_BeingDestroyed) return;
+            m_BeingDestroyed = true;
             if (activeInHierarchy) PropagateActivation(false);
             foreach (Transform child in m_Transform.m_Children.ToList()) child.gameObject.DestroyNow();
             foreach (Component c in m_Components.ToList()) c.DestroyNow();
