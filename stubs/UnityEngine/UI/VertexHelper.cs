@@ -93,7 +93,7 @@ namespace UnityEngine.UI
             AddCopy(stream, result, d);
             AddCopy(stream, result, new Vector2(d.x, -d.y));
             AddCopy(stream, result, new Vector2(-d.x, d.y));
-            AddCopy(stream, result, -d);
+            AddCopy(stream, result, new Vector2(-d.x, -d.y));
             result.AddRange(stream);
             vh.Clear();
             vh.AddUIVertexTriangleStream(result);
