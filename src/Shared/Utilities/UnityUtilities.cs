@@ -1,0 +1,96 @@
+using UnityEngine;
+
+/// <summary>
+/// Shared helpers: percentages between two values, build type, object names and light checks.
+/// Not static, so a game can extend it with its own helpers.
+/// </summary>
+public class UnityUtilities
+{
+	/// <summary>
+	/// How a value is worked out from a percentage between two ends.
+	/// </summary>
+	public enum EApplyAlgorithm
+	{
+		Linear,
+	}
+
+	/// <summary>
+	/// Where value sits from min (0) to max (1), e.g. 15 between 10 and 20 gives 0.5. Unclamped
+	/// results run past 0 and 1; equal ends give 0 below them and 1 from them on.
+	/// </summary>
+	public static float CalculatePercentage(float value, float min, float max, bool clamp = false)
+	{
+		if (max == min)
+		{
+			return value < min ? 0f : 1f;
+		}
+		float percentage = (value - min) / (max - min);
+		return clamp ? Mathf.Clamp01(percentage) : percentage;
+	}
+
+	/// <summary>
+	/// The value at percentage between min and max, unclamped, e.g. 0.25 from 0 to 8 gives 2.
+	/// </summary>
+	public static float ApplyPercentage(float percentage, float min, float max)
+	{
+		return min + (max - min) * percentage;
+	}
+
+	/// <summary>
+	/// Development builds define BUILD_DEVELOPMENT; every other build is a release.
+	/// </summary>
+	public static EBuildType BuildType()
+	{
+#if BUILD_DEVELOPMENT
+		return EBuildType.Developer;
+#else
+		return EBuildType.Release;
+#endif
+	}
+
+	public static string GetFullName(Object obj)
+	{
+		return DebugUtilities.ObjectNames.GetFullName(obj);
+	}
+
+	/// <summary>
+	/// A cheap assertion: a failed condition is logged, and the caller carries on.
+	/// </summary>
+	public static void LightAssert(bool condition, string message)
+	{
+		if (!condition)
+		{
+			Debug.LogAssertion("Assertion failed: " + message);
+		}
+	}
+
+	public static T GetOrAddComponent<T>(GameObject gameObject) where T : Component
+	{
+		T component = gameObject.GetComponent<T>();
+		return component != null ? component : gameObject.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Logs an error naming the field when obj is not assigned; true when it is.
+	/// </summary>
+	public static bool ObjectAssigned(Object obj, string fieldName, Object context)
+	{
+		if (obj == null)
+		{
+			Debug.LogError(fieldName + " is not assigned on " + GetFullName(context), context);
+			return false;
+		}
+		return true;
+	}
+}
+
+/// <summary>
+/// GetFullName read as a member of the object it names.
+/// </summary>
+public static class UnityUtilitiesExtensions
+{
+	public static string GetFullName<T>(this T obj) where T : Object
+	{
+		return DebugUtilities.ObjectNames.GetFullName(obj);
+	}
+}
