@@ -48,7 +48,10 @@ public class UnityUtilities
 #endif
 	}
 
-	public static string GetFullName(Object obj)
+	/// <summary>
+	/// The object's hierarchy path, e.g. "Level/Zombies/Grunt (ZS_ZombieController)".
+	/// </summary>
+	public static string GetFullName<T>(T obj) where T : Object
 	{
 		return DebugUtilities.ObjectNames.GetFullName(obj);
 	}
