@@ -1,14 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The keyboard, mouse and cursor calls the game makes, in one place. Input codes are matched to
-/// the engine's key codes by name; a code without a key of the same name is never pressed.
+/// The keyboard, mouse and cursor calls the game makes, in one place. An input code has the
+/// number of the engine's key code of the same name.
 /// </summary>
 public static class InputWrapper
 {
-	private static readonly Dictionary<InputCode, KeyCode> sKeyCodes = BuildKeyCodes();
-
 	public static bool anyKeyDown { get { return Input.anyKeyDown; } }
 
 	public static bool CursorVisible
@@ -25,33 +22,16 @@ public static class InputWrapper
 
 	public static bool GetKey(InputCode code)
 	{
-		KeyCode key;
-		return sKeyCodes.TryGetValue(code, out key) && Input.GetKey(key);
+		return Input.GetKey((KeyCode)code);
 	}
 
 	public static bool GetKeyDown(InputCode code)
 	{
-		KeyCode key;
-		return sKeyCodes.TryGetValue(code, out key) && Input.GetKeyDown(key);
+		return Input.GetKeyDown((KeyCode)code);
 	}
 
 	public static bool GetKeyUp(InputCode code)
 	{
-		KeyCode key;
-		return sKeyCodes.TryGetValue(code, out key) && Input.GetKeyUp(key);
-	}
-
-	private static Dictionary<InputCode, KeyCode> BuildKeyCodes()
-	{
-		var keyCodes = new Dictionary<InputCode, KeyCode>();
-		foreach (InputCode code in EnumHelper<InputCode>.GetValues())
-		{
-			KeyCode key;
-			if (EnumHelper<KeyCode>.Parse(out key, EnumHelper<InputCode>.GetName(code)))
-			{
-				keyCodes[code] = key;
-			}
-		}
-		return keyCodes;
+		return Input.GetKeyUp((KeyCode)code);
 	}
 }

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Random numbers and picks for the game, all drawn from the engine's generator.
 /// </summary>
-public static class RandWrapper
+public static partial class RandWrapper
 {
 	/// <summary>
 	/// A float from min to max, both included.
@@ -36,14 +35,6 @@ public static class RandWrapper
 	public static T Random<T>(IList<T> list)
 	{
 		return list[RandomExclusive(0, list.Count)];
-	}
-
-	/// <summary>
-	/// One clip of a non-empty audio collection.
-	/// </summary>
-	public static AudioClip Random(AudioCollection collection)
-	{
-		return collection[RandomExclusive(0, collection.Length)];
 	}
 
 	public static T RandomEnum<T>() where T : struct

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Shared helpers: percentages between two values, build type, object names and light checks.
 /// Not static, so a game can extend it with its own helpers.
 /// </summary>
-public class UnityUtilities
+public partial class UnityUtilities
 {
 	/// <summary>
 	/// How a value is worked out from a percentage between two ends.
@@ -34,18 +34,6 @@ public class UnityUtilities
 	public static float ApplyPercentage(float percentage, float min, float max)
 	{
 		return min + (max - min) * percentage;
-	}
-
-	/// <summary>
-	/// Development builds define BUILD_DEVELOPMENT; every other build is a release.
-	/// </summary>
-	public static EBuildType BuildType()
-	{
-#if BUILD_DEVELOPMENT
-		return EBuildType.Developer;
-#else
-		return EBuildType.Release;
-#endif
 	}
 
 	/// <summary>
