@@ -1,12 +1,12 @@
 namespace Serialization
 {
 	/// <summary>
-	/// How a message field is written: Default at its full width, SmallInt in as few bytes as its
-	/// value needs.
+	/// How a message's integer is packed: SmallInt in fewer bytes when the value is small, Full
+	/// at its whole width.
 	/// </summary>
 	public enum SerializationType
 	{
-		Default,
 		SmallInt,
+		Full,
 	}
 }
