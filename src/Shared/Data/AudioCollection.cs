@@ -1,5 +1,3 @@
-using System.Collections;
-using System.Collections.Generic;
 using Gameplay.Sound;
 using UnityEngine;
 
@@ -7,14 +5,12 @@ using UnityEngine;
 /// A set of clips for one sound, each with its own volume; playing it picks one at random.
 /// </summary>
 [CreateAssetMenu(fileName = "AudioCollection.asset", menuName = "Audio/AudioCollection")]
-public class AudioCollection : ScriptableObject, IReadOnlyList<AudioClip>
+public class AudioCollection : ScriptableObject
 {
     [SerializeField]
     private AudioCollectionEntry[] clips = new AudioCollectionEntry[0];
 
     public int Length { get { return clips.Length; } }
-
-    public int Count { get { return clips.Length; } }
 
     public AudioClip this[int index] { get { return clips[index].clip; } }
 
@@ -46,18 +42,5 @@ public class AudioCollection : ScriptableObject, IReadOnlyList<AudioClip>
         }
         int index = Random.Range(0, Length);
         source.PlayOneShot(clips[index].clip, clips[index].volume);
-    }
-
-    public IEnumerator<AudioClip> GetEnumerator()
-    {
-        foreach (AudioCollectionEntry entry in clips)
-        {
-            yield return entry.clip;
-        }
-    }
-
-    IEnumerator IEnumerable.GetEnumerator()
-    {
-        return GetEnumerator();
     }
 }
