@@ -115,7 +115,10 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (!componentType.IsInstanceOfType(m_Transform)) ReplaceTransform(componentType);
                 return m_Transform;
+            }
             Component c = Component.Create(componentType, this);
             m_Components.Add(c);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -123,6 +126,24 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             if (c is MonoBehaviour mb && activeInHierarchy) mb.OnHierarchyActivated();
             return c;
+        }
+
+        /// <summary>Swaps the plain Transform for a kind of it (a RectTransform), keeping hierarchy and local values.</summary>
+        void ReplaceTransform(Type transformType)
+        {
+            Transform old = m_Transform;
+            var t = (Transform)Component.Create(transformType, this);
+            t.m_Parent = old.m_Parent;
+            if (old.m_Parent != null) old.m_Parent.m_Children[old.m_Parent.m_Children.IndexOf(old)] = t;
+            t.m_Children.AddRange(old.m_Children);
+            foreach (Transform child in old.m_Children) child.m_Parent = t;
+            t.localPosition = old.localPosition;
+            t.localRotation = old.localRotation;
+            t.localScale = old.localScale;
+            m_Components[m_Components.IndexOf(old)] = t;
+            m_Transform = t;
+            old.m_Destroyed = true;
+            s_Live.Remove(old);
         }
 
         internal IEnumerable<Component> LiveComponents() { return m_Components.Where(c => !c.m_Destroyed); }
