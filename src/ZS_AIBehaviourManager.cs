@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface ZS_IOnBehaviourChanged : GlobalCallbackSystem.IBase
-{
-    void BehaviourChanged(ZS_AIBehaviour oldBehaviour, ZS_AIBehaviour newBehaviour);
-}
-
 /// <summary>
 /// Runs one behaviour at a time and keeps the ones it switched through as a stack, so finishing a
 /// behaviour returns to the one before it.

@@ -64,16 +64,3 @@ public interface ZS_IItem
     Sprite ItemPreviewSolid();
     bool IsAvailable(ZS_PlayerControl activePlayer);
 }
-
-public interface ZS_INewInputSystemRequester
-{
-    bool AreAnyDependenciesActive { get; }
-    string RequesterName { get; }
-    bool IsRequesterActive { get; }
-    /// <summary>
-    /// Returns a long result for the container passed in.
-    /// </summary>
-    long UpdateRequester(ZS_NewInputSystemContainer container);
-    void OnEnter();
-    void OnExit();
-}
