@@ -1,4 +1,3 @@
-using ZS_Extentions;
 using UnityEngine;
 
 public class ZS_BloodAndMeatCollider : ZS_PoolObject

@@ -1,4 +1,3 @@
-using _UTILITIES;
 using System;
 using UnityEngine;
 

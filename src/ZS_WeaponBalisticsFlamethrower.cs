@@ -1,4 +1,3 @@
-using PlayerInventory;
 using System.Collections.Generic;
 using UnityEngine;
 

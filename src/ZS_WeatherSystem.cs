@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Zombies;
 using EnableFeature = UniStormSystem.EnableFeature;
 using CurrentTimeOfDayEnum = UniStormSystem.CurrentTimeOfDayEnum;
 
