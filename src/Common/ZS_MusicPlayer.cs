@@ -11,7 +11,7 @@ public class ZS_MusicPlayer : ZS_MonoBehaviour
 	private static readonly List<ZS_MusicPlayer> sPlayers = new List<ZS_MusicPlayer>();
 
 	[SerializeField]
-	private AudioSource audioSource;
+	protected AudioSource audioSource;
 
 	public static float CurrentVolume => sCurrentVolume;
 
