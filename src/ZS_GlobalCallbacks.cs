@@ -1,4 +1,4 @@
-using GlobalCallbackSystem;
+using static GlobalCallbackSystem;
 
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GlobalCallbackSystem;
+using static GlobalCallbackSystem;
 using PlatformIntegration_Stats;
 using UnityEngine;
 using UnityEngine.Events;

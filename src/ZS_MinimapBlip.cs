@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GlobalCallbackSystem;
+using static GlobalCallbackSystem;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using GlobalCallbackSystem;
+using static GlobalCallbackSystem;
 
 /// <summary>
 /// HUD icon for whichever ultimate the active player has unlocked: it fills as the cooldown
