@@ -116,6 +116,25 @@ namespace UnityEngine
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
+        // Blends the numbers, colours and vectors of two materials into this one; textures are not blended.
+        public void Lerp(Material start, Material end, float t)
+        {
+            var ids = new HashSet<int>();
+            foreach (MaterialProperty p in start.m_Props) ids.Add(p.id);
+            foreach (MaterialProperty p in end.m_Props) ids.Add(p.id);
+            foreach (int id in ids)
+            {
+                MaterialProperty a = MaterialProperties.Get(start.m_Props, id), b = MaterialProperties.Get(end.m_Props, id);
+                MaterialProperties.Set(m_Props, id, p =>
+                {
+                    p.number = a.number + (b.number - a.number) * t;
+                    Vector4 va = a.vector, vb = b.vector;
+                    p.vector = new Vector4(va.x + (vb.x - va.x) * t, va.y + (vb.y - va.y) * t, va.z + (vb.z - va.z) * t, va.w + (vb.w - va.w) * t);
+                    return p;
+                });
+            }
+        }
+
         // Nothing is drawn, so there is always a pass to use.
         public bool SetPass(int pass) { return true; }
     }

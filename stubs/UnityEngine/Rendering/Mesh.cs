@@ -48,11 +48,12 @@ namespace UnityEngine
 
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
 
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_UV = uvs.ToArray(); }
+        public void SetVertices(Vector3[] inVertices) { vertices = inVertices; }
 
-        public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
+        // Only the first channel is kept.
+        public void SetUVs(int channel, Vector2[] uvs) { if (channel == 0) m_UV = (Vector2[])uvs.Clone(); }
 
-        public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
+        public void SetTriangles(List<int> triangles, int submesh) { SetIndices(triangles.ToArray(), MeshTopology.Triangles, submesh); }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {

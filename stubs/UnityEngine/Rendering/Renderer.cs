@@ -75,6 +75,7 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public Transform rootBone { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
+        public bool forceMatrixRecalculationPerRender { get; set; }
         internal override Mesh LocalMesh { get { return sharedMesh; } }
     }
 
