@@ -123,6 +123,14 @@ namespace UnityEngine
             return Fill(found, results);
         }
 
+        // The capsule is tested as its axis-aligned bounds.
+        public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            Vector3 r = Vector3.one * radius;
+            Bounds box = PhysicsMath.FromMinMax(PhysicsMath.Min(point0, point1) - r, PhysicsMath.Max(point0, point1) + r);
+            return Fill(Candidates(layerMask, queryTriggerInteraction).Where(c => PhysicsMath.Overlaps(box, c.bounds)).ToList(), results);
+        }
+
         // The point of the collider, placed at the given pose, nearest to the given point; a point inside is returned as it is.
         public static Vector3 ClosestPoint(Vector3 point, Collider collider, Vector3 position, Quaternion rotation)
         {

@@ -18,17 +18,12 @@ namespace UnityEngine
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
         public bool allowOcclusionWhenDynamic { get; set; } = true;
 
-        // The world box of the renderer's mesh, or a point at the transform when it has none.
-        public Bounds bounds
-        {
-            get
-            {
-                Mesh mesh = LocalMesh;
-                return PhysicsMath.TransformBounds(mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.zero), transform.localToWorldMatrix);
-            }
-        }
+        // The world box of what the renderer shows, or a point at the transform when it shows nothing.
+        public Bounds bounds { get { return PhysicsMath.TransformBounds(LocalBounds, transform.localToWorldMatrix); } }
 
-        internal virtual Mesh LocalMesh { get { return GetComponent<MeshFilter>()?.sharedMesh; } }
+        internal virtual Bounds LocalBounds { get { return MeshBounds(GetComponent<MeshFilter>()?.sharedMesh); } }
+
+        internal static Bounds MeshBounds(Mesh mesh) { return mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.zero); }
 
         public Material sharedMaterial
         {
@@ -76,7 +71,7 @@ namespace UnityEngine
         public Transform rootBone { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
         public bool forceMatrixRecalculationPerRender { get; set; }
-        internal override Mesh LocalMesh { get { return sharedMesh; } }
+        internal override Bounds LocalBounds { get { return MeshBounds(sharedMesh); } }
     }
 
     public class LineRenderer : Renderer
@@ -100,6 +95,8 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
+        internal override Bounds LocalBounds { get { return sprite != null ? sprite.bounds : base.LocalBounds; } }
     }
 }
