@@ -23,7 +23,6 @@ namespace UnityEngine.AI
         public Vector3 position { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public int mask { get; set; }
         public bool hit { get; set; }
     }
 
@@ -33,12 +32,6 @@ namespace UnityEngine.AI
 
         public Vector3[] corners { get { return (Vector3[])m_Corners.Clone(); } }
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-        public void ClearCorners()
-        {
-            m_Corners = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     public static class NavMesh
@@ -60,7 +53,7 @@ namespace UnityEngine.AI
         // Every point lies on the walkable surface, so the nearest one is the point itself.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, hit = true };
             return true;
         }
 
@@ -98,7 +91,6 @@ namespace UnityEngine.AI
         public Vector3 velocity { get; private set; }
 
         public bool hasPath { get { return m_Corner < m_Path.m_Corners.Length; } }
-        public bool pathPending { get { return false; } }
         public Vector3 destination { get { return hasPath ? m_Path.m_Corners[m_Path.m_Corners.Length - 1] : transform.position; } set { SetDestination(value); } }
 
         public NavMeshPath path

@@ -30,8 +30,6 @@ namespace UnityEngine
             set { m_Aspect = value; }
         }
 
-        public void ResetAspect() { m_Aspect = -1f; }
-
         public int pixelWidth { get { return (int)((targetTexture != null ? targetTexture.width : Screen.width) * rect.width); } }
         public int pixelHeight { get { return (int)((targetTexture != null ? targetTexture.height : Screen.height) * rect.height); } }
 
@@ -42,8 +40,6 @@ namespace UnityEngine
         public static Camera current { get { return null; } }
 
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         // Half the view's size at one unit in front of the camera (or the orthographic half size).
         Vector2 HalfExtentsAt(float depth)
@@ -82,8 +78,6 @@ namespace UnityEngine
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewport(position)); }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position) { return ScreenToViewport(position); }
 
         // The ray starts on the near plane and runs away from the camera through the point.
         public Ray ViewportPointToRay(Vector3 pos)

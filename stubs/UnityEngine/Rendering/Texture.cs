@@ -15,8 +15,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
@@ -43,11 +41,8 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool IsCreated() { return m_Created; }
-        bool m_Created;
-
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
+        // Nothing is allocated on a graphics device.
+        public bool Create() { return true; }
 
         // Temporary textures are handed out from a pool of released ones of the same size.
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
