@@ -1,4 +1,4 @@
-using GlobalCallbackSystem;
+using static GlobalCallbackSystem;
 
 
 using UnityEngine;
@@ -63,17 +63,4 @@ public interface ZS_IItem
     Sprite ItemPreviewFull();
     Sprite ItemPreviewSolid();
     bool IsAvailable(ZS_PlayerControl activePlayer);
-}
-
-public interface ZS_INewInputSystemRequester
-{
-    bool AreAnyDependenciesActive { get; }
-    string RequesterName { get; }
-    bool IsRequesterActive { get; }
-    /// <summary>
-    /// Returns a long result for the container passed in.
-    /// </summary>
-    long UpdateRequester(ZS_NewInputSystemContainer container);
-    void OnEnter();
-    void OnExit();
 }
