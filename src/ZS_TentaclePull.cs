@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using ZS_Vector3 = Pathfinding.Util.ZS_Vector3;
 using Maths = ZS_Math.Maths;
-using ZS_Vector2 = Pathfinding.Util.ZS_Vector2;
 
 [RequireComponent (typeof(ZS_ZombieController))]
 public class ZS_TentaclePull : ZS_MonoBehaviour, ZS_IOnCharacterDied, Effects.ZS_IDisableOwner, ZS_EffectsManager.ZS_IEffect, ZS_IOnPlayerBodyChanged, ZS_IEnemyDamageModifier
