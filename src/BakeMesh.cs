@@ -1,4 +1,3 @@
-using SharedScripts;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using I2.Loc;
-using UI;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Random = UnityEngine.Random;

@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class ZS_CustomizatorToggle : ZS_CustomizatorBase
 {
-	[SerializeField]
 	private bool isOn
 	{
 		get

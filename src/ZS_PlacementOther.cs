@@ -90,6 +90,11 @@ public class ZS_PlacementOther : ZS_Placement {
 			return true;
 		}
 	}
+	public override ZS_BuildingLimit BuildingLimit {
+		get {
+			return null;
+		}
+	}
 	public override bool BuildingEnabled {
 		get {
 			return true;

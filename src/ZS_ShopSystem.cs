@@ -1,4 +1,3 @@
-using SharedScripts.UI;
 using UnityEngine;
 
 /// <summary>
