@@ -24,7 +24,7 @@ public class UniStormSystem : MonoBehaviour
 	public int DayLength = 10;
 	public float m_TimeFloat;
 	public Transform PlayerTransform;
-	//CAMERA
+	public Camera PlayerCamera;
 
 	/// <summary>
 	/// Morning from 6:00, day from 12:00, evening from 17:00, night from 20:00.
