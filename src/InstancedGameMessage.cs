@@ -32,7 +32,7 @@ public class InstancedGameMessage : GameMessage
     }
 
     public InstancedGameMessage(EInstancedGameMessages instancedGameMessages)
-        : base(EGameMessages.InstancedGameMessage)
+        : base(EGameMessages.InstancedMessage)
     {
         // Starts with the invalid id so an unset target never matches a registered object.
         InstancedGameID = new ZS_InstanceID(ZS_InstanceID.kInvalid);

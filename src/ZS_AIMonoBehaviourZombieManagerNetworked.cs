@@ -17,7 +17,7 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
 
     public class MeleeAttackStartMessage : InstancedGameMessage
     {
-        public MeleeAttackStartMessage( ) : base( EInstancedGameMessages.MeleeAttackStart )
+        public MeleeAttackStartMessage( ) : base( EInstancedGameMessages.NetworkedAIZombie_MeleeAttackStart )
         {
         }
 
@@ -28,7 +28,7 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
 
     public class MeleeAttackEndMessage : InstancedGameMessage
     {
-        public MeleeAttackEndMessage( ) : base( EInstancedGameMessages.MeleeAttackEnd )
+        public MeleeAttackEndMessage( ) : base( EInstancedGameMessages.NetworkedAIZombie_MeleeAttackEnd )
         {
         }
 
@@ -39,7 +39,7 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
 
     public class RangedAttackStartMessage : InstancedGameMessage
     {
-        public RangedAttackStartMessage( ) : base( EInstancedGameMessages.RangedAttackStart )
+        public RangedAttackStartMessage( ) : base( EInstancedGameMessages.NetworkedAIZombie_RangedAttackStart )
         {
         }
 
@@ -50,7 +50,7 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
 
     public class RangedAttackEndMessage : InstancedGameMessage
     {
-        public RangedAttackEndMessage( ) : base( EInstancedGameMessages.RangedAttackEnd )
+        public RangedAttackEndMessage( ) : base( EInstancedGameMessages.NetworkedAIZombie_RangedAttackEnd )
         {
         }
 
@@ -63,7 +63,7 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
     {
         public ZS_InstanceID Target;
 
-        public RangedAttackSetTargetMessage( ) : base( EInstancedGameMessages.RangedAttackSetTarget )
+        public RangedAttackSetTargetMessage( ) : base( EInstancedGameMessages.NetworkedAIZombie_RangedAttackSetTarget )
         {
         }
 
@@ -99,12 +99,12 @@ public class ZS_AIMonoBehaviourZombieManagerNetworked : ZS_AIMonoBehaviourZombie
 
         // Each message type maps to its own OnMessage overload, so a remote attack event replays
         // the same local start or end path.
-        characterControl.Register<MeleeAttackStartMessage>( EInstancedGameMessages.MeleeAttackStart, this.OnMessage );
-        characterControl.Register<MeleeAttackEndMessage>( EInstancedGameMessages.MeleeAttackEnd, this.OnMessage );
+        characterControl.Register<MeleeAttackStartMessage>( EInstancedGameMessages.NetworkedAIZombie_MeleeAttackStart, this.OnMessage );
+        characterControl.Register<MeleeAttackEndMessage>( EInstancedGameMessages.NetworkedAIZombie_MeleeAttackEnd, this.OnMessage );
 
-        characterControl.Register<RangedAttackStartMessage>( EInstancedGameMessages.RangedAttackStart, this.OnMessage );
-        characterControl.Register<RangedAttackEndMessage>( EInstancedGameMessages.RangedAttackEnd, this.OnMessage );
-        characterControl.Register<RangedAttackSetTargetMessage>( EInstancedGameMessages.RangedAttackSetTarget, this.OnMessage );
+        characterControl.Register<RangedAttackStartMessage>( EInstancedGameMessages.NetworkedAIZombie_RangedAttackStart, this.OnMessage );
+        characterControl.Register<RangedAttackEndMessage>( EInstancedGameMessages.NetworkedAIZombie_RangedAttackEnd, this.OnMessage );
+        characterControl.Register<RangedAttackSetTargetMessage>( EInstancedGameMessages.NetworkedAIZombie_RangedAttackSetTarget, this.OnMessage );
 
         // Interpolation state is seeded only once the network object is initialised, so the first
         // lerp starts and ends at the spawn pose.

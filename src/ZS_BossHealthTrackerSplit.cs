@@ -24,7 +24,7 @@ public class ZS_BossHealthTrackerSplit : ZS_MonoBehaviour
 		ZS_CharacterControl _characterControl = ZombieController.CharacterController;
 		_characterControl.OnInitialiseCallback.AddListener(OnInitialise);
 
-		_characterControl.Register<BossHealthTrackerSplitInitialiseMessage>(EInstancedGameMessages.BossSplitSpawnedMessage, OnMessage);
+		_characterControl.Register<BossHealthTrackerSplitInitialiseMessage>(EInstancedGameMessages.BossHealthTrackerSplitInitialise, OnMessage);
 	}
 
 	private void OnInitialise()
@@ -97,7 +97,7 @@ public class ZS_BossHealthTrackerSplit : ZS_MonoBehaviour
 	{
 		public ZS_InstanceID InstanceID;
 
-		public BossHealthTrackerSplitInitialiseMessage() : base(EInstancedGameMessages.BossSplitSpawnedMessage)
+		public BossHealthTrackerSplitInitialiseMessage() : base(EInstancedGameMessages.BossHealthTrackerSplitInitialise)
 		{
 		}
 

@@ -100,11 +100,11 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		UpdateLaserLength();
 		Interactible.OnInteract.AddListener(OnPlayerInteracted);
 		UpdateInteractibility();
-		Register<OnStateChangedMessage>(EInstancedGameMessages.AutomatedTurretOnStateChangedMessage, OnMessage);
-		Register<TriggerStateChangedMessage>(EInstancedGameMessages.TurretTriggerStateChangedMessage, OnMessage);
-		Register<LookAtMessage>(EInstancedGameMessages.TurretLookAtMessage, OnMessage);
-		Register<SetInteractibilityMessage>(EInstancedGameMessages.AutomatedTurretSetInteractibility, OnMessage);
-		Register<ReloadSentryMessage>(EInstancedGameMessages.AutomatedTurretReloadSentry, OnMessage);
+		Register<OnStateChangedMessage>(EInstancedGameMessages.Sentry_OnStateChanged, OnMessage);
+		Register<TriggerStateChangedMessage>(EInstancedGameMessages.Turret_TriggerStateChanged, OnMessage);
+		Register<LookAtMessage>(EInstancedGameMessages.Turret_LookAt, OnMessage);
+		Register<SetInteractibilityMessage>(EInstancedGameMessages.Sentry_SetInteractibility, OnMessage);
+		Register<ReloadSentryMessage>(EInstancedGameMessages.Sentry_ReloadSentry, OnMessage);
 		NetworkTickUpdateRegister(delegate
 		{
 			PlatformIntegration_Matchmaking matchmaking = PlatformIntegrationBase.Matchmaking;
@@ -120,7 +120,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 					item.Set(turretTargetPosition);
 					// Aim is sent unreliably because each new tick replaces the last one, so a
 					// lost update is soon overwritten.
-					SendNetworkMessage(item, throwReliably: true, EMessageReliability.Unreliable);
+					SendNetworkMessage(item, autoRelease: true, EMessageReliability.Unreliable);
 				}
 			}
 		});
@@ -202,7 +202,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		}
 		ReloadSentryMessage instance = ObjectPoolingSystem.GetInstance<ReloadSentryMessage>();
 		instance.Set();
-		SendNetworkMessage(PlatformIntegration_Networking.ESendTo.Host, instance, throwReliably: true);
+		SendNetworkMessage(PlatformIntegration_Networking.ESendTo.Host, instance, autoRelease: true);
 	}
 
 	private void ReloadSentry()
@@ -221,7 +221,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		{
 			ReloadSentryMessage instance = ObjectPoolingSystem.GetInstance<ReloadSentryMessage>();
 			instance.Set();
-			SendNetworkMessage(PlatformIntegration_Networking.ESendTo.All, instance, throwReliably: true);
+			SendNetworkMessage(PlatformIntegration_Networking.ESendTo.All, instance, autoRelease: true);
 		}
 	}
 
@@ -336,7 +336,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		{
 			SetInteractibilityMessage instance = ObjectPoolingSystem.GetInstance<SetInteractibilityMessage>();
 			instance.Set(isInteractible);
-			SendNetworkMessage(PlatformIntegration_Networking.ESendTo.All, instance, throwReliably: true);
+			SendNetworkMessage(PlatformIntegration_Networking.ESendTo.All, instance, autoRelease: true);
 		}
 	}
 
@@ -353,7 +353,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		{
 			TriggerStateChangedMessage instance = ObjectPoolingSystem.GetInstance<TriggerStateChangedMessage>();
 			instance.Set(triggerState);
-			SendNetworkMessage(instance, throwReliably: true);
+			SendNetworkMessage(instance, autoRelease: true);
 		}
 	}
 
@@ -380,14 +380,14 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		{
 			OnStateChangedMessage instance = ObjectPoolingSystem.GetInstance<OnStateChangedMessage>();
 			instance.Set(state);
-			SendNetworkMessage(instance, throwReliably: true);
+			SendNetworkMessage(instance, autoRelease: true);
 		}
 	}
 
 	public class ReloadSentryMessage : InstancedGameMessage
 	{
 		public ReloadSentryMessage()
-			: base(EInstancedGameMessages.AutomatedTurretReloadSentry)
+			: base(EInstancedGameMessages.Sentry_ReloadSentry)
 		{
 		}
 
@@ -401,7 +401,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		public bool IsInteractible;
 
 		public SetInteractibilityMessage()
-			: base(EInstancedGameMessages.AutomatedTurretSetInteractibility)
+			: base(EInstancedGameMessages.Sentry_SetInteractibility)
 		{
 		}
 
@@ -434,7 +434,7 @@ public class ZS_BuildingAutomatedTurret : ZS_BuildingTurret
 		}
 
 		public OnStateChangedMessage()
-			: base(EInstancedGameMessages.AutomatedTurretOnStateChangedMessage)
+			: base(EInstancedGameMessages.Sentry_OnStateChanged)
 		{
 		}
 

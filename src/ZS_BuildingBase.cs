@@ -159,7 +159,7 @@ public class ZS_BuildingBase : ZS_BuildingConstData, ZS_IOnChangeHealth, GlobalC
 
         GetComponent(out health);
         
-        Register<ZS_CharacterControl.SetHealthMessage>(EInstancedGameMessages.CHARACTER_SHEALTH, OnMessage);
+        Register<ZS_CharacterControl.SetHealthMessage>(EInstancedGameMessages.SetHealth, OnMessage);
 
         ZS_FlameEffect flameEffect = GetComponent<ZS_FlameEffect>();
         if (flameEffect != null)

@@ -30,7 +30,7 @@ public class ZS_BuildingGate : ZS_BuildingBase
         public bool IsOpen;
 
         public BuildingGateOpenMessage()
-            : base(EInstancedGameMessages.BuildingGateOpenMessage)
+            : base(EInstancedGameMessages.BuildingGateOpen)
         {
         }
 
@@ -56,7 +56,7 @@ public class ZS_BuildingGate : ZS_BuildingBase
         // network sends.
         SetState(gateOpen, false);
 
-        this.Register<BuildingGateOpenMessage>(EInstancedGameMessages.BuildingGateOpenMessage, OnMessage);
+        this.Register<BuildingGateOpenMessage>(EInstancedGameMessages.BuildingGateOpen, OnMessage);
     }
 
     protected override void OnValidate()

@@ -52,7 +52,7 @@ public class ZS_BuildingLaser : ZS_BuildingBase, ZS_IOnTriggerEnter3D, GlobalCal
 
         collisionDetection.callbackSystem_TriggerEnter.Register(this);
 
-        this.Register<FireMessage>(EInstancedGameMessages.BuildingLaser, OnMessage);
+        this.Register<FireMessage>(EInstancedGameMessages.BuildingTesla_Fire, OnMessage);
     }
 
     protected override void OnValidate()
@@ -241,7 +241,7 @@ public class ZS_BuildingLaser : ZS_BuildingBase, ZS_IOnTriggerEnter3D, GlobalCal
     public class FireMessage : InstancedGameMessage
     {
         public FireMessage() :
-            base(EInstancedGameMessages.BuildingLaser)
+            base(EInstancedGameMessages.BuildingTesla_Fire)
         {
 
         }

@@ -40,7 +40,7 @@ public class ZS_BuildingLight : ZS_BuildingBase
 	{
 		public bool IsOn;
 
-		public BuildingLightOnMessage() : base((EInstancedGameMessages)EInstancedGameMessages.BuildingLight)
+		public BuildingLightOnMessage() : base((EInstancedGameMessages)EInstancedGameMessages.BuildingLightOn)
 		{
 		}
 
@@ -98,7 +98,7 @@ public class ZS_BuildingLight : ZS_BuildingBase
 		// -1 means no flicker pattern until damage picks one.
 		flickering.currentFlickIndex = -1;
 
-		Register<BuildingLightOnMessage>(EInstancedGameMessages.BuildingLight, OnMessage);
+		Register<BuildingLightOnMessage>(EInstancedGameMessages.BuildingLightOn, OnMessage);
 	}
 	
 	protected override void OnValidate()

@@ -206,7 +206,7 @@ public class ZS_BuildingManagerNetworked : ZS_BuildingManager
 
     public class RequestRepairAllBuildingMessage : InstancedGameMessage
     {
-        public RequestRepairAllBuildingMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.BuildingManager_RequestRepairAllBuilding))
+        public RequestRepairAllBuildingMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.BuildingManager_RequestRepairAllBuildings))
         {
 
         }
@@ -622,7 +622,7 @@ public class ZS_BuildingManagerNetworked : ZS_BuildingManager
         NetworkedBehaviour.Register<SellBuildingMessage>(EInstancedGameMessages.BuildingManager_SellBuilding, OnMessage);
         NetworkedBehaviour.Register<RequestSellBuildingMessage>(EInstancedGameMessages.BuildingManager_RequestSellBuilding, OnMessage);
         NetworkedBehaviour.Register<RequestRepairBuildingMessage>(EInstancedGameMessages.BuildingManager_RequestRepairBuilding, OnMessage);
-        NetworkedBehaviour.Register<RequestRepairAllBuildingMessage>(EInstancedGameMessages.BuildingManager_RequestRepairAllBuilding, OnMessage);
+        NetworkedBehaviour.Register<RequestRepairAllBuildingMessage>(EInstancedGameMessages.BuildingManager_RequestRepairAllBuildings, OnMessage);
         NetworkedBehaviour.Register<BuildingBuiltSpecialMessage>(EInstancedGameMessages.BuildingManager_BuildingBuiltSpecial, OnMessage);
         NetworkedBehaviour.Register<RequestBuildBuildingSpecialMessage>(EInstancedGameMessages.BuildingManager_RequestBuildBuildingSpecial, OnMessage);
     }

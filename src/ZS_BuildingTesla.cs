@@ -78,8 +78,8 @@ public class ZS_BuildingTesla : ZS_BuildingBase
     {
         base.Awake();
 
-        Register<StartChargingMessage>(EInstancedGameMessages.TeslaStartCharging_ProtoApi, OnMessage);
-        Register<FireMessage>(EInstancedGameMessages.TeslaFire_ProtoApi, OnMessage);
+        Register<StartChargingMessage>(EInstancedGameMessages.Tesla_StartCharging, OnMessage);
+        Register<FireMessage>(EInstancedGameMessages.Tesla_Fire, OnMessage);
     }
 
     protected override void OnEnable()
@@ -280,7 +280,7 @@ public class ZS_BuildingTesla : ZS_BuildingBase
 
     private class StartChargingMessage : InstancedGameMessage
     {
-        public StartChargingMessage() : base(EInstancedGameMessages.TeslaStartCharging_ProtoApi)
+        public StartChargingMessage() : base(EInstancedGameMessages.Tesla_StartCharging)
         {
         }
 
@@ -297,7 +297,7 @@ public class ZS_BuildingTesla : ZS_BuildingBase
         /// </summary>
         public List<KeyValuePair<ZS_InstanceID, CompressedVector3>> List = new List<KeyValuePair<ZS_InstanceID, CompressedVector3>>();
 
-        public FireMessage() : base(EInstancedGameMessages.TeslaFire_ProtoApi)
+        public FireMessage() : base(EInstancedGameMessages.Tesla_Fire)
         {
 
         }

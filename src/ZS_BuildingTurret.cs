@@ -183,7 +183,7 @@ public class ZS_BuildingTurret : ZS_BuildingBase, ZS_IOnPlaneWeaponOutOfAmmo
             }
         }
 
-        public TriggerStateChangedMessage() : base(EInstancedGameMessages.TurretTriggerStateChanged_ProtoApi)
+        public TriggerStateChangedMessage() : base(EInstancedGameMessages.Turret_TriggerStateChanged)
         {
 
         }
@@ -218,7 +218,7 @@ public class ZS_BuildingTurret : ZS_BuildingBase, ZS_IOnPlaneWeaponOutOfAmmo
         }
         private CompressedVector3 target = new CompressedVector3(1);
 
-        public LookAtMessage() : base(EInstancedGameMessages.TurretLookAt_ProtoApi)
+        public LookAtMessage() : base(EInstancedGameMessages.Turret_LookAt)
         {
 
         }

@@ -68,8 +68,8 @@ public class ZS_BuildingUsableTurret : ZS_BuildingTurret
         }
 
         // Add the messages
-        this.Register<TriggerStateChangedMessage>(EInstancedGameMessages.BuildingUseableTurretTriggerState, this.OnMessage);
-        this.Register<LookAtMessage>(EInstancedGameMessages.BuildingUseableTurretLookAt, this.OnMessage);
+        this.Register<TriggerStateChangedMessage>(EInstancedGameMessages.Turret_TriggerStateChanged, this.OnMessage);
+        this.Register<LookAtMessage>(EInstancedGameMessages.Turret_LookAt, this.OnMessage);
 
         this.NetworkTickUpdateRegister(this.NetworkTickUpdateCallback);
     }

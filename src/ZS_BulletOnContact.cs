@@ -20,7 +20,7 @@ public class ZS_BulletOnContact : ZS_BulletPhysical
         /// </summary>
         private         CompressedVector3		position = new CompressedVector3(1);
 
-        public OnBulletOnContactActiveMessage() : base(EInstancedGameMessages.kBulletOnContactActiveMessage)
+        public OnBulletOnContactActiveMessage() : base(EInstancedGameMessages.OnBulletOnContactActive)
         {
         }
 
@@ -51,7 +51,7 @@ public class ZS_BulletOnContact : ZS_BulletPhysical
     {
         base.Awake();
 
-		NetworkBehaviour.Register<OnBulletOnContactActiveMessage>(EInstancedGameMessages.kBulletOnContactActiveMessage, OnMessage);
+		NetworkBehaviour.Register<OnBulletOnContactActiveMessage>(EInstancedGameMessages.OnBulletOnContactActive, OnMessage);
     }
 
     protected override void                     OnTrigger(Collider collider, ZS_PhysicsProperties physicalProperties)

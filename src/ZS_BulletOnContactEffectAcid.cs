@@ -15,7 +15,7 @@ public class ZS_BulletOnContactEffectAcid : ZS_BulletOnContactEffect
         base.Awake();
 
         // Registered in Awake, so replication messages arriving right after spawn are handled.
-        NetworkBehaviour.Register<BulletOnContactEffectAcidInitialiseMessage>(EInstancedGameMessages.kBulletOnContactEffectAcidReplication, OnMessage);
+        NetworkBehaviour.Register<BulletOnContactEffectAcidInitialiseMessage>(EInstancedGameMessages.BulletOnContactEffectAcidInitialise, OnMessage);
     }
 
     protected override 	void 		            OnInitialise(bool shouldSendMessages)
@@ -55,7 +55,7 @@ public class ZS_BulletOnContactEffectAcid : ZS_BulletOnContactEffect
         public          float                   Duration;
         public          float                   Damage;
 
-        public BulletOnContactEffectAcidInitialiseMessage() : base(EInstancedGameMessages.kBulletOnContactEffectAcidReplication)
+        public BulletOnContactEffectAcidInitialiseMessage() : base(EInstancedGameMessages.BulletOnContactEffectAcidInitialise)
         {
         }
 

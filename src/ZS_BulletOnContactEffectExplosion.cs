@@ -20,7 +20,7 @@ public sealed class ZS_BulletOnContactEffectExplosion : ZS_BulletOnContactEffect
         base.Awake();
         // Clients receive the radius and faction through this message instead of from the local
         // SetExplosiveStats call.
-        Register<BulletOnContactEffectExplosionMessage>(EInstancedGameMessages.BULLETONCONTACTEFFECTEXPLOSION, OnMessage);
+        NetworkBehaviour.Register<BulletOnContactEffectExplosionMessage>(EInstancedGameMessages.BulletOnContactEffectExplosionInitialise, OnMessage);
         // Warms the pool with five explosion effects so the first impacts do not instantiate.
         ZS_GlobalPoolingSystem.EnsurePrefabs(explosionEffect, 5);
     }
@@ -41,11 +41,11 @@ public sealed class ZS_BulletOnContactEffectExplosion : ZS_BulletOnContactEffect
         ZS_GameManagerClient.ConnectedPlayer playerObj;
         // With no game manager the blast still goes off, just with no owning player.
         if (!SingletonBase<ZS_GameManagerClient>.Instance) { DebugWrapper.LogException("No game manager client"); playerObj = null; }
-        else playerObj = SingletonBase<ZS_GameManagerClient>.Instance.GetConnectedPlayer(Owner);
+        else playerObj = SingletonBase<ZS_GameManagerClient>.Instance.GetConnectedPlayer(NetworkBehaviour.Owner);
         ZS_GameUtilities.SpawnExplosion(
-            broadcastToClients: true, explosiveOwner: playerObj == null ? null : playerObj.connectedPlayer.player, faction,
-            explosiveParent: gameObject, hitObject, prefab: explosionEffect, position: transform.position, damage: OnContact.damage,
-            blastRadius, cullGameObjectsOutOfRange: true, ZS_GameUtilities.FalloffDamageModel.Linear, explosiveOwnerGameObject: owner, sizeOfEffect: 1f, modifierMotherlode: 1f,
+            spawnDecal: true, player: playerObj == null ? null : playerObj.connectedPlayer.player, faction,
+            source: gameObject, hitObject, prefab: explosionEffect, position: transform.position, damage: OnContact.damage,
+            blastRadius, damageSelf: true, ZS_GameUtilities.FalloffDamageModel.Linear, owner: owner, modifierCharacters: 1f, modifierBuildings: 1f,
             modifierBosses);
         // Killed after the explosion is spawned so the blast reads this bullet's position and
         // parent first.
@@ -69,7 +69,7 @@ public sealed class ZS_BulletOnContactEffectExplosion : ZS_BulletOnContactEffect
         byte faction;
         public ZS_EFaction Faction { get { return (ZS_EFaction)faction; } set { faction = (byte)value; } }
 
-        public BulletOnContactEffectExplosionMessage() : base(EInstancedGameMessages.BULLETONCONTACTEFFECTEXPLOSION) { }
+        public BulletOnContactEffectExplosionMessage() : base(EInstancedGameMessages.BulletOnContactEffectExplosionInitialise) { }
 
         public void Set(float blastRadius, ZS_EFaction faction)
         {
@@ -90,7 +90,7 @@ public sealed class ZS_BulletOnContactEffectExplosion : ZS_BulletOnContactEffect
     {
         BulletOnContactEffectExplosionMessage message = ObjectPoolingSystem.GetInstance<BulletOnContactEffectExplosionMessage>();
         message.Set(blastRadius, faction);
-        SendNetworkMessage(message);
+        NetworkBehaviour.SendNetworkMessage(message);
     }
 
     void OnMessage(BulletOnContactEffectExplosionMessage message)

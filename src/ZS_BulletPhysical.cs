@@ -71,7 +71,7 @@ public class ZS_BulletPhysical : ZS_Bullet {
 		public bool ShouldUseCustomGravity;
 
 		public OnPhysicalBulletInitialiseMessage() :
-		base(EInstancedGameMessages.ONEVENT_PHSYICALBULLET_INIT) {
+		base(EInstancedGameMessages.OnPhysicalBulletInitialise) {
 		}
 
 		public void
@@ -135,7 +135,7 @@ public class ZS_BulletPhysical : ZS_Bullet {
 
 		GetComponent(out rigidBody);
 
-		NetworkBehaviour.Register<OnPhysicalBulletInitialiseMessage>(EInstancedGameMessages.ONEVENT_PHSYICALBULLET_INIT, OnMessage);
+		NetworkBehaviour.Register<OnPhysicalBulletInitialiseMessage>(EInstancedGameMessages.OnPhysicalBulletInitialise, OnMessage);
 	}
 
 	protected

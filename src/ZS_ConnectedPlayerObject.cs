@@ -31,7 +31,7 @@ public abstract class ZS_ConnectedPlayerObject : ZS_NetworkedMonoBehaviour
 		public ZS_InstanceID PlayerInstanceID => playerInstanceID;
 
 		public SpawnPlayerMessage()
-			: base(EInstancedGameMessages.PlayerSpawn)
+			: base(EInstancedGameMessages.SpawnPlayer)
 		{
 		}
 
@@ -88,7 +88,7 @@ public abstract class ZS_ConnectedPlayerObject : ZS_NetworkedMonoBehaviour
 	protected override void Awake()
 	{
 		base.Awake();
-		Register<SpawnPlayerMessage>(EInstancedGameMessages.PlayerSpawn, OnSpawnPlayerMessage);
+		Register<SpawnPlayerMessage>(EInstancedGameMessages.SpawnPlayer, OnSpawnPlayerMessage);
 	}
 
 	private void OnSpawnPlayerMessage(SpawnPlayerMessage message)

@@ -20,13 +20,13 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		base.OnAwake();
 
 		ZS_StaticNetworkedMonoBehaviour networkedBehaviour = NetworkedBehaviour;
-		networkedBehaviour.Register<DamageObjectClientMessage>( EInstancedGameMessages.kDamageObjectClient, OnMessage );
-		networkedBehaviour.Register<DamageObjectHostMessage>( EInstancedGameMessages.kDamageObjectHost, OnMessage );
-		networkedBehaviour.Register<HealObjectMessage>( EInstancedGameMessages.kHealObject, OnMessage );
-		networkedBehaviour.Register<ReplenishArmourMessage>( EInstancedGameMessages.kReplenishArmour, OnMessage );
-		networkedBehaviour.Register<DamageObjectBufferedClientMessage>( EInstancedGameMessages.kDamageObjectBufferedClient, OnMessage );
-		networkedBehaviour.Register<DamageObjectBufferedHostMessage>( EInstancedGameMessages.kDamageObjectBufferedHost, OnMessage );
-		networkedBehaviour.Register<SetObjectHealthPercMessage>( EInstancedGameMessages.kSetObjectHealthPerc, OnMessage );
+		networkedBehaviour.Register<DamageObjectClientMessage>( EInstancedGameMessages.DamageManager_DamageObjectClient, OnMessage );
+		networkedBehaviour.Register<DamageObjectHostMessage>( EInstancedGameMessages.DamageManager_DamageObjectHost, OnMessage );
+		networkedBehaviour.Register<HealObjectMessage>( EInstancedGameMessages.DamageManager_HealObject, OnMessage );
+		networkedBehaviour.Register<ReplenishArmourMessage>( EInstancedGameMessages.DamageManager_ReplenishArmour, OnMessage );
+		networkedBehaviour.Register<DamageObjectBufferedClientMessage>( EInstancedGameMessages.DamageManager_DamageObjectBufferedClient, OnMessage );
+		networkedBehaviour.Register<DamageObjectBufferedHostMessage>( EInstancedGameMessages.DamageManager_DamageObjectBufferedHost, OnMessage );
+		networkedBehaviour.Register<SetObjectHealthPercMessage>( EInstancedGameMessages.DamageManager_SetObjectHealthPerc, OnMessage );
 
 		networkedBehaviour.NetworkTickUpdateRegister( NetworkTickUpdate );
 	}
@@ -535,7 +535,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		public List<SubMessage> subMessages = new List<SubMessage>();
 		public List<CompressedVector3> directions = new List<CompressedVector3>();
 
-		public DamageObjectBufferedClientMessage() : base( EInstancedGameMessages.kDamageObjectBufferedClient )
+		public DamageObjectBufferedClientMessage() : base( EInstancedGameMessages.DamageManager_DamageObjectBufferedClient )
 		{
 		}
 
@@ -702,7 +702,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		public List<SubMessage> subMessages = new List<SubMessage>();
 		public List<CompressedVector3> directions = new List<CompressedVector3>();
 
-		public DamageObjectBufferedHostMessage() : base( EInstancedGameMessages.kDamageObjectBufferedHost )
+		public DamageObjectBufferedHostMessage() : base( EInstancedGameMessages.DamageManager_DamageObjectBufferedHost )
 		{
 		}
 
@@ -901,7 +901,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 			get { return subMessage.DistributeReward; }
 		}
 
-		public DamageObjectClientMessage() : base( EInstancedGameMessages.kDamageObjectClient )
+		public DamageObjectClientMessage() : base( EInstancedGameMessages.DamageManager_DamageObjectClient )
 		{
 		}
 
@@ -1046,7 +1046,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 			get { return subMessage.DistributeReward; }
 		}
 
-		public DamageObjectHostMessage() : base( EInstancedGameMessages.kDamageObjectHost )
+		public DamageObjectHostMessage() : base( EInstancedGameMessages.DamageManager_DamageObjectHost )
 		{
 		}
 
@@ -1067,7 +1067,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		public ZS_InstanceID Health;
 		public float HealRate;
 
-		public HealObjectMessage() : base(EInstancedGameMessages.kHealObject)
+		public HealObjectMessage() : base(EInstancedGameMessages.DamageManager_HealObject)
 		{
 		}
 
@@ -1096,7 +1096,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		}
 		private CompressedFloatRanged healPerc = new CompressedFloatRanged( 2, 0.0f, 1.0f ); // as this is a percentage, this only needs to go to a cap of a 100 instead of 360, so use (2), same as angles for directions
 
-		public SetObjectHealthPercMessage() : base( EInstancedGameMessages.kSetObjectHealthPerc )
+		public SetObjectHealthPercMessage() : base( EInstancedGameMessages.DamageManager_SetObjectHealthPerc )
 		{
 		}
 
@@ -1118,7 +1118,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 	{
 		public ZS_InstanceID Health;
 
-		public ReplenishArmourMessage() : base( EInstancedGameMessages.kReplenishArmour )
+		public ReplenishArmourMessage() : base( EInstancedGameMessages.DamageManager_ReplenishArmour )
 		{
 		}
 

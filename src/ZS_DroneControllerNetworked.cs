@@ -10,7 +10,7 @@ public class ZS_DroneControllerNetworked : ZS_DroneController
     protected override void Awake()
     {
         base.Awake();
-        Register<ZS_BuildingTurret.TriggerStateChangedMessage>(EInstancedGameMessages.Turret_TriggerState, OnMessage);
+        Register<ZS_BuildingTurret.TriggerStateChangedMessage>(EInstancedGameMessages.Turret_TriggerStateChanged, OnMessage);
         Register<UpdateDroneTargetMessage>(UpdateDroneTargetMessage.sMessage, OnMessage);
         NetworkTickCurrentUpdateRegister(OnUpdateCurrent);
     }

@@ -353,7 +353,7 @@ public class ZS_EnemySpawningLogic : ZS_MonoBehaviour
 		public List<Vector3> Positions = new List<Vector3>();
 
 		public CreateSpawningPointMessage()
-			: base(EInstancedGameMessages.CreateSpawningPoint)
+			: base(EInstancedGameMessages.EnemySpawningLogic_SpawnVFX)
 		{
 		}
 
@@ -429,7 +429,7 @@ public class ZS_EnemySpawningLogic : ZS_MonoBehaviour
 		}
 
 		public PlaySpawnAudioMessage()
-			: base(EInstancedGameMessages.PlaySpawnAudio)
+			: base(EInstancedGameMessages.EnemySpawningLogic_PlaySpawnAudio)
 		{
 		}
 

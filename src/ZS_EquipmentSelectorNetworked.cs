@@ -28,8 +28,8 @@ public class ZS_EquipmentSelectorNetworked : ZS_EquipmentSelector, ZS_IOnRequest
     protected override void Awake()
     {
         base.Awake();
-        NetworkedBehaviour.Register<UnlockUniqueMessage>(EInstancedGameMessages.EquipmentSelectorUnlockUnique, OnMessage);
-        NetworkedBehaviour.Register<OnEquipmentStateChangedMessage>(EInstancedGameMessages.EquipmentSelectorSetState, OnMessage);
+        NetworkedBehaviour.Register<UnlockUniqueMessage>(EInstancedGameMessages.EquipmentSelector_UnlockUnique, OnMessage);
+        NetworkedBehaviour.Register<OnEquipmentStateChangedMessage>(EInstancedGameMessages.EquipmentSelector_UpdateState, OnMessage);
     }
 
     protected override void OnEnable()
@@ -93,7 +93,7 @@ public class ZS_EquipmentSelectorNetworked : ZS_EquipmentSelector, ZS_IOnRequest
     {
         public string UpgradeName;
 
-        public UnlockUniqueMessage() : base(EInstancedGameMessages.EquipmentSelectorUnlockUnique) { }
+        public UnlockUniqueMessage() : base(EInstancedGameMessages.EquipmentSelector_UnlockUnique) { }
 
         public void Set(string upgradeName)
         {
@@ -146,7 +146,7 @@ public class ZS_EquipmentSelectorNetworked : ZS_EquipmentSelector, ZS_IOnRequest
         public uint EquipmentIndex;
         public bool State;
 
-        public OnEquipmentStateChangedMessage() : base(EInstancedGameMessages.EquipmentSelectorSetState) { }
+        public OnEquipmentStateChangedMessage() : base(EInstancedGameMessages.EquipmentSelector_UpdateState) { }
 
         public void Set(int index, bool state)
         {

@@ -5,7 +5,7 @@ public partial class ZS_GameManagerServer
         public PlayerIdentity Player;
         public int Deaths;
 
-        public DeathCountChangedMessage() : base(EInstancedGameMessages.GameManager_OnDeathCountChanged)
+        public DeathCountChangedMessage() : base(EInstancedGameMessages.GameManager_DeathCountChanged)
         {
         }
 

@@ -5,7 +5,7 @@ public partial class ZS_GameManagerServer
         public PlayerIdentity Player;
         public bool IsReady;
 
-        public OnToggleReadyMessage() : base(EInstancedGameMessages.GameManager_OnToggleRead)
+        public OnToggleReadyMessage() : base(EInstancedGameMessages.GameManager_OnToggleReady)
         {
         }
 

@@ -4,7 +4,7 @@ public class XPChangedMessage : InstancedGameMessage
 	public PlayerIdentity Player;
 	public float XP;
 	
-	public XPChangedMessage() : base(EInstancedGameMessages.GameManager_OnXPChanged)
+	public XPChangedMessage() : base(EInstancedGameMessages.GameManager_XPChanged)
 	{
 	}
 	

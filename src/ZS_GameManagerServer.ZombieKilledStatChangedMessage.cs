@@ -5,7 +5,7 @@ public partial class ZS_GameManagerServer
         public PlayerIdentity Player;
         public int KilledCount;
 
-        public ZombieKilledStatChangedMessage() : base(EInstancedGameMessages.GameManager_OnStatsChanged)
+        public ZombieKilledStatChangedMessage() : base(EInstancedGameMessages.GameManager_ZombieKilledStatChanged)
         {
         }
 

@@ -238,10 +238,10 @@ public partial class ZS_GameManagerServer : ZS_GameManagerClient, ZS_IOnGameOver
 		networkInstance.Register<OnCashChangedBufferedMessage>(EInstancedGameMessages.GameManager_OnCashChangedBuffered, OnMessage);
 		networkInstance.Register<OnScoreChangedMessage>(EInstancedGameMessages.GameManager_OnScoreChanged, OnMessage);
 		networkInstance.Register<OnScoreChangedBufferedMessage>(EInstancedGameMessages.GameManager_OnScoreChangedBuffered, OnMessage);
-		networkInstance.Register<OnToggleReadyMessage>(EInstancedGameMessages.GameManager_OnToggleRead, OnMessage);
-		networkInstance.Register<ZombieKilledStatChangedMessage>(EInstancedGameMessages.GameManager_OnStatsChanged, OnMessage);
-		networkInstance.Register<XPChangedMessage>(EInstancedGameMessages.GameManager_OnXPChanged, OnMessage);
-		networkInstance.Register<DeathCountChangedMessage>(EInstancedGameMessages.GameManager_OnDeathCountChanged, OnMessage);
+		networkInstance.Register<OnToggleReadyMessage>(EInstancedGameMessages.GameManager_OnToggleReady, OnMessage);
+		networkInstance.Register<ZombieKilledStatChangedMessage>(EInstancedGameMessages.GameManager_ZombieKilledStatChanged, OnMessage);
+		networkInstance.Register<XPChangedMessage>(EInstancedGameMessages.GameManager_XPChanged, OnMessage);
+		networkInstance.Register<DeathCountChangedMessage>(EInstancedGameMessages.GameManager_DeathCountChanged, OnMessage);
 		networkInstance.Register<OnChangeFloorIndexMessage>(EInstancedGameMessages.GameManager_OnChangeFloorIndex, OnMessage);
 		networkInstance.Register<OnChangeFloorIndexFinishedMessage>(EInstancedGameMessages.GameManager_OnChangeFloorIndexFinished, OnMessage);
 

@@ -10,7 +10,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		public bool isAiming;
 
 		public OnAimingChangedMessage()
-			: base(EInstancedGameMessages.OnAimingChanged)
+			: base(EInstancedGameMessages.ItemSelector_OnAimingChanged)
 		{
 		}
 
@@ -47,7 +47,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		}
 
 		public OnWeaponSetMessage()
-			: base(EInstancedGameMessages.OnWeaponSet)
+			: base(EInstancedGameMessages.ItemSelector_OnWeaponSet)
 		{
 		}
 
@@ -88,7 +88,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		}
 
 		public OnEquipIndexMessage()
-			: base(EInstancedGameMessages.EquipIndex)
+			: base(EInstancedGameMessages.ItemSelector_OnEquipIndex)
 		{
 		}
 
@@ -141,7 +141,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		private byte triggerState;
 
 		public FirePrimaryLocationMessage()
-			: base(EInstancedGameMessages.FirePrimaryLocation)
+			: base(EInstancedGameMessages.ItemSelector_FirePrimaryLocation)
 		{
 		}
 
@@ -176,7 +176,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		private uint triggerState;
 
 		public FirePrimaryMessage()
-			: base(EInstancedGameMessages.FirePrimary)
+			: base(EInstancedGameMessages.ItemSelector_FirePrimary)
 		{
 		}
 
@@ -197,7 +197,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 	public class OnReloadMessage : InstancedGameMessage
 	{
 		public OnReloadMessage()
-			: base(EInstancedGameMessages.OnReload)
+			: base(EInstancedGameMessages.ItemSelector_Reload)
 		{
 		}
 
@@ -219,22 +219,22 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 
 	protected void OnEnable()
 	{
-		NetworkedBehaviour.Register<OnAimingChangedMessage>(EInstancedGameMessages.OnAimingChanged, OnMessage);
-		NetworkedBehaviour.Register<OnWeaponSetMessage>(EInstancedGameMessages.OnWeaponSet, OnMessage);
-		NetworkedBehaviour.Register<OnEquipIndexMessage>(EInstancedGameMessages.EquipIndex, OnMessage);
-		NetworkedBehaviour.Register<FirePrimaryLocationMessage>(EInstancedGameMessages.FirePrimaryLocation, OnMessage);
-		NetworkedBehaviour.Register<FirePrimaryMessage>(EInstancedGameMessages.FirePrimary, OnMessage);
-		NetworkedBehaviour.Register<OnReloadMessage>(EInstancedGameMessages.OnReload, OnMessage);
+		NetworkedBehaviour.Register<OnAimingChangedMessage>(EInstancedGameMessages.ItemSelector_OnAimingChanged, OnMessage);
+		NetworkedBehaviour.Register<OnWeaponSetMessage>(EInstancedGameMessages.ItemSelector_OnWeaponSet, OnMessage);
+		NetworkedBehaviour.Register<OnEquipIndexMessage>(EInstancedGameMessages.ItemSelector_OnEquipIndex, OnMessage);
+		NetworkedBehaviour.Register<FirePrimaryLocationMessage>(EInstancedGameMessages.ItemSelector_FirePrimaryLocation, OnMessage);
+		NetworkedBehaviour.Register<FirePrimaryMessage>(EInstancedGameMessages.ItemSelector_FirePrimary, OnMessage);
+		NetworkedBehaviour.Register<OnReloadMessage>(EInstancedGameMessages.ItemSelector_Reload, OnMessage);
 	}
 
 	protected void OnDisable()
 	{
-		NetworkedBehaviour.Unregister<OnAimingChangedMessage>(EInstancedGameMessages.OnAimingChanged, OnMessage);
-		NetworkedBehaviour.Unregister<OnWeaponSetMessage>(EInstancedGameMessages.OnWeaponSet, OnMessage);
-		NetworkedBehaviour.Unregister<OnEquipIndexMessage>(EInstancedGameMessages.EquipIndex, OnMessage);
-		NetworkedBehaviour.Unregister<FirePrimaryLocationMessage>(EInstancedGameMessages.FirePrimaryLocation, OnMessage);
-		NetworkedBehaviour.Unregister<FirePrimaryMessage>(EInstancedGameMessages.FirePrimary, OnMessage);
-		NetworkedBehaviour.Unregister<OnReloadMessage>(EInstancedGameMessages.OnReload, OnMessage);
+		NetworkedBehaviour.Unregister<OnAimingChangedMessage>(EInstancedGameMessages.ItemSelector_OnAimingChanged, OnMessage);
+		NetworkedBehaviour.Unregister<OnWeaponSetMessage>(EInstancedGameMessages.ItemSelector_OnWeaponSet, OnMessage);
+		NetworkedBehaviour.Unregister<OnEquipIndexMessage>(EInstancedGameMessages.ItemSelector_OnEquipIndex, OnMessage);
+		NetworkedBehaviour.Unregister<FirePrimaryLocationMessage>(EInstancedGameMessages.ItemSelector_FirePrimaryLocation, OnMessage);
+		NetworkedBehaviour.Unregister<FirePrimaryMessage>(EInstancedGameMessages.ItemSelector_FirePrimary, OnMessage);
+		NetworkedBehaviour.Unregister<OnReloadMessage>(EInstancedGameMessages.ItemSelector_Reload, OnMessage);
 	}
 
 	/// <summary>
@@ -257,14 +257,14 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 				// reference to it afterwards.
 				OnWeaponSetMessage instance = ObjectPoolingSystem.GetInstance<OnWeaponSetMessage>();
 				instance.Set((WeaponSlot)i, ZS_MultiplayerPrefabContainer.GetPrefabID(weapon.OrigPrefab), isDefault: false);
-				NetworkedBehaviour.SendNetworkMessage(player, instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+				NetworkedBehaviour.SendNetworkMessage(player, instance, autoRelease: true, EMessageReliability.Unreliable);
 			}
 		}
 		// Force is set so the joining player equips the current slot even if its own state would
 		// otherwise refuse the change.
 		OnEquipIndexMessage instance2 = ObjectPoolingSystem.GetInstance<OnEquipIndexMessage>();
 		instance2.Set(GetCurrentWeaponSlot(), force: true);
-		NetworkedBehaviour.SendNetworkMessage(player, instance2, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+		NetworkedBehaviour.SendNetworkMessage(player, instance2, autoRelease: true, EMessageReliability.Unreliable);
 	}
 
 	protected override void AimChange(bool isAiming)
@@ -276,7 +276,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			OnAimingChangedMessage instance = ObjectPoolingSystem.GetInstance<OnAimingChangedMessage>();
 			instance.Set(isAiming);
-			NetworkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			NetworkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 	}
 
@@ -296,7 +296,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			OnWeaponSetMessage instance = ObjectPoolingSystem.GetInstance<OnWeaponSetMessage>();
 			instance.Set(itemSlot, ZS_MultiplayerPrefabContainer.GetPrefabID(prefab), isDefault);
-			NetworkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			NetworkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 		// The base call runs after sending, so the message reflects the request even if the base
 		// then changes state.
@@ -329,7 +329,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			OnEquipIndexMessage instance = ObjectPoolingSystem.GetInstance<OnEquipIndexMessage>();
 			instance.Set(index, force);
-			NetworkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			NetworkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 	}
 
@@ -356,7 +356,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			FirePrimaryLocationMessage instance = ObjectPoolingSystem.GetInstance<FirePrimaryLocationMessage>();
 			instance.Set(target, triggerState);
-			networkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			networkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 	}
 
@@ -368,7 +368,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			FirePrimaryMessage instance = ObjectPoolingSystem.GetInstance<FirePrimaryMessage>();
 			instance.Set(triggerState);
-			networkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			networkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 	}
 
@@ -380,7 +380,7 @@ public class ZS_ItemSelectorNetworked : ZS_ItemSelector
 		{
 			OnReloadMessage instance = ObjectPoolingSystem.GetInstance<OnReloadMessage>();
 			instance.Set();
-			networkedBehaviour.SendNetworkMessage(instance, persistAcrossPlayers: true, EMessageReliability.Unreliable);
+			networkedBehaviour.SendNetworkMessage(instance, autoRelease: true, EMessageReliability.Unreliable);
 		}
 	}
 

@@ -16,12 +16,12 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 		base.Awake();
 		ZS_CharacterControl c = CharacterControl;
 		c.NetworkTickUpdateRegister(NetworkTickUpdate);
-		c.Register<PlayerMovementMessage>(EInstancedGameMessages.PlayerMovement, OnNetworkedPlayer_MovementMessage);
-		c.Register<PlayerEntersTurretMessage>(EInstancedGameMessages.PlayerEntersTurret, OnMessage);
-		c.Register<PlayerExitTurretMessage>(EInstancedGameMessages.PlayerExitTurret, OnMessage);
-		c.Register<ForceUpdatePositionMessage>(EInstancedGameMessages.ForceUpdatePosition, OnMessage);
-		c.Register<SetInvulnerableStateMessage>(EInstancedGameMessages.SetInvulnerableState, OnMessage);
-		c.Register<SetBerserkStateMessage>(EInstancedGameMessages.SetBerserkState, OnMessage);
+		c.Register<PlayerMovementMessage>(EInstancedGameMessages.NetworkedPlayer_MovementMessage, OnNetworkedPlayer_MovementMessage);
+		c.Register<PlayerEntersTurretMessage>(EInstancedGameMessages.NetworkedPlayer_PlayerEntersTurret, OnMessage);
+		c.Register<PlayerExitTurretMessage>(EInstancedGameMessages.NetworkedPlayer_PlayerExitTurret, OnMessage);
+		c.Register<ForceUpdatePositionMessage>(EInstancedGameMessages.NetworkedPlayer_ForceUpdatePosition, OnMessage);
+		c.Register<SetInvulnerableStateMessage>(EInstancedGameMessages.NetworkedPlayer_SetInvulnerableState, OnMessage);
+		c.Register<SetBerserkStateMessage>(EInstancedGameMessages.NetworkedPlayer_SetBerserkState, OnMessage);
 
 		c.OnInitialiseCallback.AddListener(OnNetworkInitialise);
 	}
@@ -374,7 +374,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 			set{ actualTargetObjectPosition.v = value; }
 		}
 
-		public PlayerMovementMessage() : base(EInstancedGameMessages.PlayerMovement)
+		public PlayerMovementMessage() : base(EInstancedGameMessages.NetworkedPlayer_MovementMessage)
 		{}
 
 		public void Set(ZS_Vector2 position, ZS_Vector3 target, bool set, ZS_Vector3 actualTargetObjectPosition, ZS_Vector2 animationVector, float rotation)
@@ -416,7 +416,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 	{
 		public ZS_InstanceID TurretID;
 		
-		public PlayerEntersTurretMessage() : base(EInstancedGameMessages.PlayerEntersTurret)
+		public PlayerEntersTurretMessage() : base(EInstancedGameMessages.NetworkedPlayer_PlayerEntersTurret)
 		{ }
 		
 		public void Set(ZS_InstanceID turretID)
@@ -435,7 +435,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 	{
 		public ZS_InstanceID TurretID;
 		
-		public PlayerExitTurretMessage() : base(EInstancedGameMessages.PlayerExitTurret)
+		public PlayerExitTurretMessage() : base(EInstancedGameMessages.NetworkedPlayer_PlayerExitTurret)
 		{ }
 
 		public void Set(ZS_InstanceID turretID)
@@ -459,7 +459,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 			set{ position.v = value; }
 		}
 
-		public ForceUpdatePositionMessage() : base(EInstancedGameMessages.ForceUpdatePosition)
+		public ForceUpdatePositionMessage() : base(EInstancedGameMessages.NetworkedPlayer_ForceUpdatePosition)
 		{ }
 
 		public void Set(ZS_Vector3 position)
@@ -493,7 +493,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 		public float RunTime;
 		public float Cooldown;
 
-		public SetInvulnerableStateMessage() : base(EInstancedGameMessages.SetInvulnerableState)
+		public SetInvulnerableStateMessage() : base(EInstancedGameMessages.NetworkedPlayer_SetInvulnerableState)
 		{ }
 
 		public void Set(PlayerIdentity sender, ZS_PlayerControl.SkillCooldown.EState before, ZS_PlayerControl.SkillCooldown.EState after, float runTime, float cooldown)
@@ -536,7 +536,7 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 		public float RunTime;
 		public float Cooldown;
 
-		public SetBerserkStateMessage() : base(EInstancedGameMessages.SetBerserkState)
+		public SetBerserkStateMessage() : base(EInstancedGameMessages.NetworkedPlayer_SetBerserkState)
 		{ }
 
 		public void Set(ZS_PlayerControl.SkillCooldown.EState before, ZS_PlayerControl.SkillCooldown.EState after, float damage, float runTime, float cooldown)

@@ -13,7 +13,7 @@ public class ZS_PlayerManagerServer : ZS_PlayerManagerClient
     /// </summary>
     public class OnSpawnDeadPlayersMessage : InstancedGameMessage
     {
-        public OnSpawnDeadPlayersMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.ON_SPAWN_DEAD_PLAYERS))
+        public OnSpawnDeadPlayersMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.PlayerManager_OnSpawnDeadPlayers))
         {
 
         }
@@ -24,7 +24,7 @@ public class ZS_PlayerManagerServer : ZS_PlayerManagerClient
     /// </summary>
     public class SetPlayerSpectatorMessage : InstancedGameMessage
     {
-        public SetPlayerSpectatorMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.SET_PLAYER_SPECTATOR))
+        public SetPlayerSpectatorMessage() : base((EInstancedGameMessages)((byte)EInstancedGameMessages.PlayerManager_SetPlayerSpectator))
         {
 
         }
@@ -41,8 +41,8 @@ public class ZS_PlayerManagerServer : ZS_PlayerManagerClient
         base.OnAwake();
         // Both messages are registered in Awake, before any sends, so messages received early are
         // not dropped.
-        NetworkedMonoBehaviour.Register<OnSpawnDeadPlayersMessage>((EInstancedGameMessages)((byte)EInstancedGameMessages.ON_SPAWN_DEAD_PLAYERS), OnMessage);
-        NetworkedMonoBehaviour.Register<SetPlayerSpectatorMessage>((EInstancedGameMessages)((byte)EInstancedGameMessages.SET_PLAYER_SPECTATOR), OnMessage);
+        NetworkedMonoBehaviour.Register<OnSpawnDeadPlayersMessage>((EInstancedGameMessages)((byte)EInstancedGameMessages.PlayerManager_OnSpawnDeadPlayers), OnMessage);
+        NetworkedMonoBehaviour.Register<SetPlayerSpectatorMessage>((EInstancedGameMessages)((byte)EInstancedGameMessages.PlayerManager_SetPlayerSpectator), OnMessage);
     }
     #endregion
 

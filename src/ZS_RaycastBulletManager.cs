@@ -22,8 +22,8 @@ public class ZS_RaycastBulletManager : Singleton<ZS_RaycastBulletManager>
 		base.OnAwake();
 		// Handlers are registered in OnAwake, so messages arriving before this manager wakes are
 		// not handled.
-		this.NetworkedBehaviour.Register<ZS_RaycastBulletManager.FireRaycastBulletMessage>(EInstancedGameMessages.FIRE_RAYCAST_BULLET, new UnityAction<ZS_RaycastBulletManager.FireRaycastBulletMessage>(this.OnFireRaycastBullet));
-		this.NetworkedBehaviour.Register<ZS_RaycastBulletManager.FirePhysicalBulletMessage>(EInstancedGameMessages.FIRE_BULLET, new UnityAction<ZS_RaycastBulletManager.FirePhysicalBulletMessage>(this.OnMessage));
+		this.NetworkedBehaviour.Register<ZS_RaycastBulletManager.FireRaycastBulletMessage>(EInstancedGameMessages.RaycastBullet_FireRaycastBullet, new UnityAction<ZS_RaycastBulletManager.FireRaycastBulletMessage>(this.OnFireRaycastBullet));
+		this.NetworkedBehaviour.Register<ZS_RaycastBulletManager.FirePhysicalBulletMessage>(EInstancedGameMessages.RaycastBullet_FirePhysicalBullet, new UnityAction<ZS_RaycastBulletManager.FirePhysicalBulletMessage>(this.OnMessage));
 	}
 
 	private void OnFireRaycastBullet(ZS_RaycastBulletManager.FireRaycastBulletMessage message)
@@ -145,7 +145,7 @@ public class ZS_RaycastBulletManager : Singleton<ZS_RaycastBulletManager>
 			}
 		}
 
-		public FireRaycastBulletMessage() : base(EInstancedGameMessages.FIRE_RAYCAST_BULLET)
+		public FireRaycastBulletMessage() : base(EInstancedGameMessages.RaycastBullet_FireRaycastBullet)
 		{
 		}
 
@@ -207,7 +207,7 @@ public class ZS_RaycastBulletManager : Singleton<ZS_RaycastBulletManager>
 			}
 		}
 
-		public FirePhysicalBulletMessage() : base(EInstancedGameMessages.FIRE_BULLET)
+		public FirePhysicalBulletMessage() : base(EInstancedGameMessages.RaycastBullet_FirePhysicalBullet)
 		{
 		}
 

@@ -31,7 +31,7 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
         }
 
         public RequestBuyWeaponMessage()
-            : base(EInstancedGameMessages.RequestBuyWeapon)
+            : base(EInstancedGameMessages.Shop_RequestBuyWeapon)
         {
         }
 
@@ -67,7 +67,7 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
         public NetworkedPrefabID NetworkedPrefabID;
 
         public RequestBuyEquipmentMessage()
-            : base(EInstancedGameMessages.RequestBuyEquipment)
+            : base(EInstancedGameMessages.Shop_RequestBuyEquipment)
         {
         }
 
@@ -97,7 +97,7 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
         public NetworkedPrefabID NetworkedPrefabID;
 
         public OnEquipmentBoughtMessage()
-            : base(EInstancedGameMessages.OnEquipmentBought)
+            : base(EInstancedGameMessages.Shop_EquipmentBought)
         {
         }
 
@@ -135,7 +135,7 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
         }
 
         public RequestBuyItemMessage()
-            : base(EInstancedGameMessages.RequestBuyItem)
+            : base(EInstancedGameMessages.Shop_RequestBuyItem)
         {
         }
 
@@ -181,7 +181,7 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
         }
 
         public OnBuyItemMessage()
-            : base(EInstancedGameMessages.OnBuyItem)
+            : base(EInstancedGameMessages.Shop_BuyItem)
         {
         }
 
@@ -243,20 +243,20 @@ public partial class ZS_ShopSystemNetworked : ZS_ShopSystem
 
         ZS_NetworkedMonoBehaviour networkedBehaviour = NetworkedBehaviour;
         networkedBehaviour.Register<RequestBuyEquipmentMessage>(
-            EInstancedGameMessages.RequestBuyEquipment,
+            EInstancedGameMessages.Shop_RequestBuyEquipment,
             OnMessage);
         networkedBehaviour.Register<OnEquipmentBoughtMessage>(
-            EInstancedGameMessages.OnEquipmentBought,
+            EInstancedGameMessages.Shop_EquipmentBought,
             OnMessage);
 
         networkedBehaviour.Register<RequestBuyItemMessage>(
-            EInstancedGameMessages.RequestBuyItem,
+            EInstancedGameMessages.Shop_RequestBuyItem,
             OnMessage);
         networkedBehaviour.Register<RequestBuyWeaponMessage>(
-            EInstancedGameMessages.RequestBuyWeapon,
+            EInstancedGameMessages.Shop_RequestBuyWeapon,
             OnMessage);
         networkedBehaviour.Register<OnBuyItemMessage>(
-            EInstancedGameMessages.OnBuyItem,
+            EInstancedGameMessages.Shop_BuyItem,
             OnMessage);
         
     }

@@ -34,13 +34,13 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 
 		// Every message type is registered here so any of them can arrive once the object is
 		// awake.
-		networked.Register<CancelMessage>(EInstancedGameMessages.TentaclePailCancel, OnMessage);
-		networked.Register<PlayerGrabbedMessage>(EInstancedGameMessages.TentaclePailPlayerGrabbed, OnMessage);
-		networked.Register<StartAttackingMessage>(EInstancedGameMessages.TentaclePailStartAttacking, OnMessage);
-		networked.Register<UpdateTentaclePercMessage>(EInstancedGameMessages.TentaclePailUpdatePercentage, OnMessage);
-		networked.Register<UpdateTentacleDistanceMessage>(EInstancedGameMessages.TentaclePailUpdateDistance, OnMessage);
-		networked.Register<UpdateControllingPlayerMessage>(EInstancedGameMessages.TentaclePailUpdateController, OnMessage);
-		networked.Register<SetPulledPlayerMessage>(EInstancedGameMessages.TentaclePailSetPulledPlayer, OnMessage);
+		networked.Register<CancelMessage>(EInstancedGameMessages.Tentacle_Cancel, OnMessage);
+		networked.Register<PlayerGrabbedMessage>(EInstancedGameMessages.Tentacle_PlayerGrabbed, OnMessage);
+		networked.Register<StartAttackingMessage>(EInstancedGameMessages.Tentacle_StartAttacking, OnMessage);
+		networked.Register<UpdateTentaclePercMessage>(EInstancedGameMessages.Tentacle_UpdateTentaclePositionPerc, OnMessage);
+		networked.Register<UpdateTentacleDistanceMessage>(EInstancedGameMessages.Tentacle_UpdateTentaclePositionDistance, OnMessage);
+		networked.Register<UpdateControllingPlayerMessage>(EInstancedGameMessages.Tentacle_UpdateControllingPlayer, OnMessage);
+		networked.Register<SetPulledPlayerMessage>(EInstancedGameMessages.Tentacle_SetPulledPlayer, OnMessage);
 	}
 
 	protected void OnEnable()
@@ -294,7 +294,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 		/// </summary>
 		CompressedFloatRanged perc = new CompressedFloatRanged(1, 0.0f, 1.0f);
 
-		public UpdateTentaclePercMessage() : base(EInstancedGameMessages.TentaclePailUpdatePercentage)
+		public UpdateTentaclePercMessage() : base(EInstancedGameMessages.Tentacle_UpdateTentaclePositionPerc)
 		{
 		}
 
@@ -367,7 +367,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 		public float Distance;
 		CompressedVector3 position = new CompressedVector3(1);
 
-		public UpdateTentacleDistanceMessage() : base(EInstancedGameMessages.TentaclePailUpdateDistance)
+		public UpdateTentacleDistanceMessage() : base(EInstancedGameMessages.Tentacle_UpdateTentaclePositionDistance)
 		{
 		}
 
@@ -473,7 +473,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 	{
 		public PlayerIdentity Player;
 
-		public UpdateControllingPlayerMessage() : base(EInstancedGameMessages.TentaclePailUpdateController)
+		public UpdateControllingPlayerMessage() : base(EInstancedGameMessages.Tentacle_UpdateControllingPlayer)
 		{
 		}
 
@@ -493,7 +493,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 	{
 		public float Delay;
 
-		public CancelMessage() : base(EInstancedGameMessages.TentaclePailCancel)
+		public CancelMessage() : base(EInstancedGameMessages.Tentacle_Cancel)
 		{
 		}
 
@@ -513,7 +513,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 	{
 		public ZS_InstanceID PlayerID;
 
-		public PlayerGrabbedMessage() : base(EInstancedGameMessages.TentaclePailPlayerGrabbed)
+		public PlayerGrabbedMessage() : base(EInstancedGameMessages.Tentacle_PlayerGrabbed)
 		{
 		}
 
@@ -531,7 +531,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 
 	public class StartAttackingMessage : InstancedGameMessage
 	{
-		public StartAttackingMessage() : base(EInstancedGameMessages.TentaclePailStartAttacking)
+		public StartAttackingMessage() : base(EInstancedGameMessages.Tentacle_StartAttacking)
 		{
 		}
 
@@ -544,7 +544,7 @@ public class ZS_TentaclePullNetworked : ZS_TentaclePull, ZS_IOnPlayerConnectionC
 	{
 		public ZS_InstanceID InstanceID;
 
-		public SetPulledPlayerMessage() : base(EInstancedGameMessages.TentaclePailSetPulledPlayer)
+		public SetPulledPlayerMessage() : base(EInstancedGameMessages.Tentacle_SetPulledPlayer)
 		{
 		}
 

@@ -12,7 +12,7 @@ public class ZS_UpgradeManager : Singleton<ZS_UpgradeManager>, ZS_IOnPlayerConne
         public int Level;
 
         public RequestWeaponUpgradeMessage()
-            : base(EInstancedGameMessages.RequestWeaponUpgrade)
+            : base(EInstancedGameMessages.WeaponUpgrades_Request)
         {
         }
 
@@ -40,7 +40,7 @@ public class ZS_UpgradeManager : Singleton<ZS_UpgradeManager>, ZS_IOnPlayerConne
         public int Level;
 
         public WeaponUpgradeMessage()
-            : base(EInstancedGameMessages.WeaponUpgrade)
+            : base(EInstancedGameMessages.WeaponUpgrades_UpgradeWeapon)
         {
         }
 
@@ -113,8 +113,8 @@ public class ZS_UpgradeManager : Singleton<ZS_UpgradeManager>, ZS_IOnPlayerConne
     {
         base.OnAwake();
 
-        this.NetworkBehaviour.Register<RequestWeaponUpgradeMessage>(EInstancedGameMessages.RequestWeaponUpgrade, OnMessage);
-        this.NetworkBehaviour.Register<WeaponUpgradeMessage>(EInstancedGameMessages.WeaponUpgrade, OnMessage);
+        this.NetworkBehaviour.Register<RequestWeaponUpgradeMessage>(EInstancedGameMessages.WeaponUpgrades_Request, OnMessage);
+        this.NetworkBehaviour.Register<WeaponUpgradeMessage>(EInstancedGameMessages.WeaponUpgrades_UpgradeWeapon, OnMessage);
     }
 
     protected override void OnEnable()

@@ -191,7 +191,7 @@ public class ZS_WaveSystemClient : Singleton<ZS_WaveSystemClient>
         NetworkedComponent.Register<SetTotalZombiesCountMessage>(EInstancedGameMessages.WaveSystem_TotalZombieCount,
             OnMessage);
         NetworkedComponent.Register<OnWaveEndMessage>(EInstancedGameMessages.WaveSystem_OnWaveEnd, OnMessage);
-        NetworkedComponent.Register<SetWaveBeginAudioCollectionMessage>(EInstancedGameMessages.WaveSystem_PlayOnWaveBegin, OnMessage);
+        NetworkedComponent.Register<SetWaveBeginAudioCollectionMessage>(EInstancedGameMessages.WaveSystem_SetWaveBeginAudioCollection, OnMessage);
     }
 
     protected override void OnEnable()
@@ -588,7 +588,7 @@ public class ZS_WaveSystemClient : Singleton<ZS_WaveSystemClient>
             set => prefabId = ZS_MultiplayerPrefabContainer.GetPrefabID(value);
         }
 
-        public SetWaveBeginAudioCollectionMessage() : base(EInstancedGameMessages.WaveSystem_PlayOnWaveBegin)
+        public SetWaveBeginAudioCollectionMessage() : base(EInstancedGameMessages.WaveSystem_SetWaveBeginAudioCollection)
         {
             
         }

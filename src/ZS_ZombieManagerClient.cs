@@ -33,7 +33,7 @@ public class ZS_ZombieManagerClient : Singleton<ZS_ZombieManagerClient>, ZS_IOnW
         private CompressedVector3 position = new CompressedVector3(1);
 
         public SpawnZombieMessage()
-            : base(EInstancedGameMessages.kSpawnZombie)
+            : base(EInstancedGameMessages.SpawnZombie)
         {
         }
 
@@ -71,7 +71,7 @@ public class ZS_ZombieManagerClient : Singleton<ZS_ZombieManagerClient>, ZS_IOnW
         public ZS_InstanceID ZombieInstanceID;
 
         public RemoveZombieMessage()
-            : base(EInstancedGameMessages.kRemoveZombie)
+            : base(EInstancedGameMessages.RemoveZombie)
         {
         }
 
@@ -142,8 +142,8 @@ public class ZS_ZombieManagerClient : Singleton<ZS_ZombieManagerClient>, ZS_IOnW
         this.zombieParent = new GameObject("Zombie Parent").transform;
         this.zombieParent.SetParent(this.transform);
 
-        this.NetworkBehaviour.Register<SpawnZombieMessage>(EInstancedGameMessages.kSpawnZombie, this.OnMessage);
-        this.NetworkBehaviour.Register<RemoveZombieMessage>(EInstancedGameMessages.kRemoveZombie, this.OnMessage);
+        this.NetworkBehaviour.Register<SpawnZombieMessage>(EInstancedGameMessages.SpawnZombie, this.OnMessage);
+        this.NetworkBehaviour.Register<RemoveZombieMessage>(EInstancedGameMessages.RemoveZombie, this.OnMessage);
     }
 
     protected override void OnEnable()

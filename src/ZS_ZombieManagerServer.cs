@@ -76,7 +76,7 @@ public class ZS_ZombieManagerServer : Singleton<ZS_ZombieManagerServer>, ZS_IOnP
 		}
 
 		this.NetworkedComponent.NetworkTickCurrentUpdateRegister(this.CurrentUpdate);
-		this.NetworkedComponent.Register<MassZombieMovementMessage>(EInstancedGameMessages.zombie_server_mass_movement, this.OnMessage);
+		this.NetworkedComponent.Register<MassZombieMovementMessage>(EInstancedGameMessages.MassZombieMovement, this.OnMessage);
 	}
 	protected override void OnEnable()
 	{
@@ -533,7 +533,7 @@ public class ZS_ZombieManagerServer : Singleton<ZS_ZombieManagerServer>, ZS_IOnP
 	{
 		public List<SubMessage> subMessages = new List<SubMessage>(255);
 
-		public MassZombieMovementMessage() : base(EInstancedGameMessages.zombie_server_mass_movement) { }
+		public MassZombieMovementMessage() : base(EInstancedGameMessages.MassZombieMovement) { }
 
 		public void Clear()
 		{

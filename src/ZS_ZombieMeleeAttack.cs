@@ -83,7 +83,7 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 			animatorEvents.ListenForEvent("Attack_Ended", new UnityEngine.Events.UnityAction(this.AttackEnded));
 		}
 		// Registered regardless of applyPattern, so clients still accept host index updates.
-		base.CharacterControl.Register<ZS_ZombieMeleeAttack.OnAttackIndexChangedMessage>(EInstancedGameMessages.OnAttackIndexChanged, new UnityEngine.Events.UnityAction<ZS_ZombieMeleeAttack.OnAttackIndexChangedMessage>(this.OnMessage));
+		base.CharacterControl.Register<ZS_ZombieMeleeAttack.OnAttackIndexChangedMessage>(EInstancedGameMessages.MeleeAttackIndexChanged, new UnityEngine.Events.UnityAction<ZS_ZombieMeleeAttack.OnAttackIndexChangedMessage>(this.OnMessage));
 	}
 
 	private float attackSpeedExtraModifier = 1f;
@@ -441,7 +441,7 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 			}
 		}
 
-		public OnAttackIndexChangedMessage() : base(EInstancedGameMessages.OnAttackIndexChanged)
+		public OnAttackIndexChangedMessage() : base(EInstancedGameMessages.MeleeAttackIndexChanged)
 		{
 		}
 

@@ -42,7 +42,7 @@ public class ZS_ZombieMultiLife : ZS_MonoBehaviour, ZS_IOnChangeHealth, ZS_IOnRe
         /// Message fields are read and written in the order life, then getUp, and both sides must
         /// keep that order.
         /// </summary>
-        public OnSetCurrentLifeMessage() : base(EInstancedGameMessages.ZombieMultiLife)
+        public OnSetCurrentLifeMessage() : base(EInstancedGameMessages.MultiLife_SetCurrentLife)
         {
         }
 
@@ -92,7 +92,7 @@ public class ZS_ZombieMultiLife : ZS_MonoBehaviour, ZS_IOnChangeHealth, ZS_IOnRe
     {
         CharacterControl.AnimatorEvents.ListenForEvent("OnGetUp", OnGetUp);
 
-        CharacterControl.Register<OnSetCurrentLifeMessage>(EInstancedGameMessages.ZombieMultiLife, this.OnMessage);
+        CharacterControl.Register<OnSetCurrentLifeMessage>(EInstancedGameMessages.MultiLife_SetCurrentLife, this.OnMessage);
     }
 
     protected void OnEnable()

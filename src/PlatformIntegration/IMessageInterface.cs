@@ -1,3 +1,5 @@
+using Serialization;
+
 /// <summary>
 /// How a ranged float is turned into its whole step when written.
 /// </summary>
@@ -10,16 +12,6 @@ public enum ERoundingMethod
 	kRandom,
 
 	LIBRARY_DEFINED = kNearest,
-}
-
-/// <summary>
-/// Packings of an integer chosen by its expected size.
-/// </summary>
-public enum SerializationType
-{
-	/// <summary>One bit telling whether the value fits in 7 bits, then 7 or 32 bits.</summary>
-	SmallInt,
-	Full,
 }
 
 /// <summary>
@@ -50,7 +42,9 @@ public interface IMessageInterface
 	void Serialize(ref float value, string name = null);
 	void Serialize(ref double value, string name = null);
 	void Serialize(ref string value, string name = null);
+	/// <summary>SmallInt: one bit telling whether the value fits in 7 bits, then 7 or 32 bits.</summary>
 	void Serialize(ref int value, SerializationType type, string name = null);
+	void Serialize(ref byte value, SerializationType type, string name = null);
 
 	/// <summary>A float between min and max in the given bits; values outside are clamped.</summary>
 	void Serialize(ref float value, float min, float max, int bits, string name = null, ERoundingMethod rounding = ERoundingMethod.LIBRARY_DEFINED);

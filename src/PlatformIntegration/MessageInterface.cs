@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Serialization;
 
 /// <summary>
 /// The serialisation shared by MessageInterfaceReader and MessageInterfaceWriter: every value comes
@@ -198,6 +199,13 @@ public abstract class MessageInterface : PooledObject, IMessageInterface
 		{
 			Serialize(ref value, name);
 		}
+	}
+
+	public void Serialize(ref byte value, SerializationType type, string name = null)
+	{
+		int wide = value;
+		Serialize(ref wide, type, name);
+		value = (byte)wide;
 	}
 
 	public void Serialize(ref float value, float min, float max, int bits, string name = null, ERoundingMethod rounding = ERoundingMethod.LIBRARY_DEFINED)
