@@ -153,7 +153,7 @@ public class ZS_AcidCloud : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCallbackS
         /// </summary>
         private int                         refCount = 1;
 
-        public                              ZS_AcidCloudDamage_Effect(ZS_ConnectedPlayerObject player, float _damage, float _fadeTime) : base(FadeOut: false)
+        public                              ZS_AcidCloudDamage_Effect(ZS_ConnectedPlayerObject player, float _damage, float _fadeTime) : base(allowMultipleInstances: false)
         {
             this.player = player;
             damage          = _damage;

@@ -272,7 +272,7 @@ public class ZS_BuildingBarbedWire : ZS_BuildingBase, ZS_IOnTriggerEnter3D, Glob
 			BarbedWire activeEffect = activeEffects[i];
 
 			// Only horizontal movement counts; vertical motion is ignored by taking XZ.
-			ZS_Vector2 pos = activeEffect.manager.transform.position.XZ;
+			ZS_Vector2 pos = ((ZS_Vector3)activeEffect.manager.transform.position).XZ;
 
 			// update is moving
 			bool isMoving = (pos - activeEffect.lastPos).sqrMagnitude <= 0.000001f;

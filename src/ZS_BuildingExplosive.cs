@@ -20,7 +20,7 @@ public class ZS_BuildingExplosive : ZS_BuildingBase
     /// Spawns immediately (zero delay), with linear falloff, credited to the owning player and
     /// faction.
     /// </summary>
-    protected void ExplodeThis(ZS_Vector3 position, GameObject target, GameObject owner, bool damageSelf = true)
+    protected void ExplodeThis(ZS_Vector3 position, GameObject target, GameObject owner = null, bool damageSelf = true)
     {
         ZS_GameUtilities.SpawnExplosionDelayed<ZS_PooledAudioAndParticleSystem>(
             0f,

@@ -35,11 +35,11 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
 
 #pragma warning disable 0414
     [SerializeField]
-    private ZS_Skill_IncreaseHelper skillBuildingsCheaperBuy = new ZS_Skill_IncreaseHelper(invert: false, defaultValue: 1f);
+    private ZS_Skill_IncreaseHelper skillBuildingsCheaperBuy = new ZS_Skill_IncreaseHelper(isIncreasing: false, baseValue: 1f);
     [SerializeField]
-    private ZS_Skill_IncreaseHelper skillBuildingsCheaperRepair = new ZS_Skill_IncreaseHelper(invert: false, defaultValue: 1f);
+    private ZS_Skill_IncreaseHelper skillBuildingsCheaperRepair = new ZS_Skill_IncreaseHelper(isIncreasing: false, baseValue: 1f);
     [SerializeField]
-    private ZS_Skill_IncreaseHelper skillBuildingsStronger = new ZS_Skill_IncreaseHelper(invert: true, defaultValue: 1f);
+    private ZS_Skill_IncreaseHelper skillBuildingsStronger = new ZS_Skill_IncreaseHelper(isIncreasing: true, baseValue: 1f);
 #pragma warning restore 0414
 
     public float SkillBuildingsCheaperBuy(PlayerIdentity player)
@@ -111,9 +111,9 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
                     for (var i = 0; i < count; i++)
                     {
                         BlockedCoordinatePair pair = new BlockedCoordinatePair();
-                        reader.Read(ref pair.floor);
-                        reader.Read(ref pair.coordinateX);
-                        reader.Read(ref pair.coordinateY);
+                        pair.floor = reader.ReadByte();
+                        pair.coordinateX = reader.ReadInt16();
+                        pair.coordinateY = reader.ReadInt16();
                         coordinates.Add(pair);
                     }
                 }
@@ -1656,7 +1656,7 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
     /// whole unit along the line. Example: a line 3.7 long is truncated to 3, so points at 0, 1, 2
     /// and 3 are tested.
     /// </summary>
-    public static EBuildableStatus GetPlacementSpecialStatus(ZS_Placement placement, ZS_Vector3 from, ZS_Vector3 to, int amount, bool checkPlayerRestrictions)
+    public static EBuildableStatus GetPlacementSpecialStatus(ZS_Placement placement, ZS_Vector3 from, ZS_Vector3 to, int amount, bool checkPlayerRestrictions = true)
     {
         if (ZS_BuildingManager.Instance.GetRemainingPlacementLimits(placement.BuildingLimit) < amount)
         {
@@ -1692,7 +1692,7 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
     /// Checks run in order: nearness to players, type limit, normal placement, then corner upgrade.
     /// A limited type is refused even where a corner upgrade would fit.
     /// </summary>
-    public static EBuildableStatus GetPlacementStatus(ZS_Placement placement, ZS_Vector3 position, ZS_Vector3 eulerAngles, bool checkPlayerRestrictions)
+    public static EBuildableStatus GetPlacementStatus(ZS_Placement placement, ZS_Vector3 position, ZS_Vector3 eulerAngles, bool checkPlayerRestrictions = true)
     {
         if (checkPlayerRestrictions)
         {

@@ -94,7 +94,7 @@ public class ZS_BuildingSpike : ZS_MonoBehaviour, ZS_IDamagingBuildingDamaging, 
                         continue;
                     }
 
-                    health.TakeDamage(ownerPlayer, damage, default, EDamageType.Physical, gameObject, EAttackType.Buffered, shouldDistributeIncome, damageMultiplier: 1.0f, healthMultiplier: 1.0f, damageTakenMultiplier: 1.0f);
+                    health.TakeDamage(ownerPlayer, damage, default, EDamageType.Physical, gameObject, EAttackType.Buffered, shouldDistributeIncome, modifierCharacters: 1.0f, modifierBuildings: 1.0f, modifierBosses: 1.0f);
                 }
             }
         }

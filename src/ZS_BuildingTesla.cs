@@ -213,7 +213,7 @@ public class ZS_BuildingTesla : ZS_BuildingBase
             bool shouldDistributeIncome = distributeReward;
             foreach (ZS_ZombieController zombie in sZombieCache_ToAttack)
             {
-                zombie.Health.TakeDamage(ZS_PlaceableObject.OwningPlayerGlobal(Owner), damage, default, EDamageType.Electricity, gameObject, EAttackType.Direct, shouldDistributeIncome, damageMultiplier: 1.0f, healthMultiplier: 1.0f, damageTakenMultiplier: 1.0f);
+                zombie.Health.TakeDamage(ZS_PlaceableObject.OwningPlayerGlobal(Owner), damage, default, EDamageType.Electricity, gameObject, EAttackType.Direct, shouldDistributeIncome, modifierCharacters: 1.0f, modifierBuildings: 1.0f, modifierBosses: 1.0f);
                 ZS_GlobalPoolingSystem.SpawnPrefab(lightningPrefab).PerformLightning(centrePoint, zombie.CharacterController.TargetPoint);
             }
 

@@ -328,7 +328,7 @@ public class ZS_BuildingTurret : ZS_BuildingBase, ZS_IOnPlaneWeaponOutOfAmmo
         }
 
         // Fires every frame the trigger is held, using the owner saved by the last Fire call.
-        if (currentState == ZS_WeaponTrigger.TriggerState.Held && weapon.CanFire())
+        if (currentState == ZS_WeaponTrigger.TriggerState.Pressed && weapon.CanFire())
         {
             Transform weaponTransform = weapon.GunBarrelConstraintTransform;
 
@@ -364,7 +364,7 @@ public class ZS_BuildingTurret : ZS_BuildingBase, ZS_IOnPlaneWeaponOutOfAmmo
         Fire(PlatformIntegration.Instance.GetPlayerID(), ownerPlayer, triggerState, owner);
     }
 
-    public void Fire(PlayerIdentity sendingIdentity, ZS_ConnectedPlayerObject ownerPlayer, ZS_WeaponTrigger.TriggerState triggerState, GameObject owner)
+    public void Fire(PlayerIdentity sendingIdentity, ZS_ConnectedPlayerObject ownerPlayer, ZS_WeaponTrigger.TriggerState triggerState, GameObject owner = null)
     {
         // A release triggers one last weapon shot with the release state, with reward distribution
         // always off, before the saved owner is cleared.

@@ -15,7 +15,7 @@ public class ZS_CharacterSlownessModifier
 	private float modifier = 0.0f;
 	public ZS_IEffect_SlowDown Owner { get; private set; }
 
-	public ZS_CharacterSlownessModifier(float modifier, ZS_IEffect_SlowDown owner)
+	public ZS_CharacterSlownessModifier(float modifier, ZS_IEffect_SlowDown owner = null)
 	{
 		this.modifier = modifier;
 		this.Owner = owner;

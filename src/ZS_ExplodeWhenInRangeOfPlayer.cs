@@ -68,9 +68,9 @@ public class ZS_ExplodeWhenInRangeOfPlayer : ZS_MonoBehaviour, ZS_IOnTriggerEnte
 			// entering the trigger are ignored.
 			if ((bool)component && (bool)component.Health && (bool)component.Health.TargetGameObject.GetComponent<ZS_PlayerControl>())
 			{
-				ZS_GameUtilities.SpawnExplosion(explode: true, null, Faction.Faction, base.gameObject, null, explosion, 0.5f, base.transform.position, explosionDamage, explosionRange);
+				ZS_GameUtilities.SpawnExplosion(spawnDecal: true, null, Faction.Faction, base.gameObject, null, explosion, 0.5f, base.transform.position, explosionDamage, explosionRange);
 				// Killing right after the explosion raises the died callback, which sets isDead.
-				GetComponent<ZS_CharacterControl>().KillCharacter(ZS_Vector3.up, new DeathCircumstance(arrestedByPolice: false, base.gameObject));
+				GetComponent<ZS_CharacterControl>().KillCharacter(ZS_Vector3.up, new DeathCircumstance(removed: false, base.gameObject, PlayerIdentity.kInvalidPlayerIdentity));
 			}
 		}
 	}

@@ -55,7 +55,7 @@ public class ZS_FootstepPlayer : ZS_FootstepPlayerBase
         base.Awake();
         foreach (var surfaceType in audioClips)
         {
-            if (surfaceType.enumVal != ZS_HitReactionManager.ESurfaceType.None)
+            if (surfaceType.enumVal != ZS_HitReactionManager.ESurfaceType.Invalid)
             {
                 foreach (var type in surfaceType.other)
                 {

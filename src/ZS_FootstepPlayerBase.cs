@@ -97,10 +97,10 @@ public abstract class ZS_FootstepPlayerBase : ZS_MonoBehaviour
         }
 
         
-        var surfaceType = ZS_SurfaceTypeInformation.Instance.GetSurfaceType(footPosition);
+        var surfaceType = ZS_SurfaceTypeInformation.Instance.GetSurfaceType(footPosition.x, footPosition.z);
 
         // None surfaces play neither a sound nor a camera shake.
-        if (surfaceType != ZS_HitReactionManager.ESurfaceType.None)
+        if (surfaceType != ZS_HitReactionManager.ESurfaceType.Invalid)
         {
             PlayFootstep(foot, type, surfaceType);
         }

@@ -149,7 +149,7 @@ public static class ZS_GameUtilities
                 ZS_EFactionAttitude attitude = targetFaction.GetAttitude(owningFaction);
                 switch (attitude)
                 {
-                    case ZS_EFactionAttitude.Enemy:
+                    case ZS_EFactionAttitude.Hostile:
                         friendlyFireCheck = true;
                         break;
                     case ZS_EFactionAttitude.Neutral:

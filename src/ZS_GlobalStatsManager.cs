@@ -108,7 +108,7 @@ public class ZS_GlobalStatsManager : PersistentSingleton<ZS_GlobalStatsManager>,
 		throw new System.Exception(achievement.ToString());
 	}
 
-	public static void IncrementStat(EStat stat, int value)
+	public static void IncrementStat(EStat stat, int value = 1)
 	{
 		if (!PlatformIntegrationBase.Stats.AreStatsSupported)
 		{

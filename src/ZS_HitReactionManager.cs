@@ -82,9 +82,9 @@ public class ZS_HitReactionManager : Singleton<ZS_HitReactionManager>
             {
                 if (container.particlePrefabs != null)
                 {
-                    foreach (ZS_PoolObject particles in container.particlePrefabs)
+                    foreach (ZS_PoolObject particle in container.particlePrefabs)
                     {
-                        ZS_GlobalPoolingSystem.EnsurePrefabs(particles, 20);
+                        ZS_GlobalPoolingSystem.EnsurePrefabs(particle, 20);
                     }
                 }
 

@@ -75,7 +75,7 @@ public class ZS_Interactable : ZS_MonoBehaviour
         /// </summary>
         public bool canBeInteracted;
 
-        public Information(Sprite icon, string primary, string secondary, bool canBeInteracted)
+        public Information(Sprite icon, string primary, string secondary = null, bool canBeInteracted = true)
         {
             this.icon = icon;
             this.primary = primary;

@@ -42,7 +42,7 @@ ZS_PhysicsProperties : ZS_MonoBehaviour {
 	}
 
     [SerializeField]
-    private ZS_HitReactionManager.ESurfaceType surfaceType = ZS_HitReactionManager.ESurfaceType.NONE;
+    private ZS_HitReactionManager.ESurfaceType surfaceType = ZS_HitReactionManager.ESurfaceType.Invalid;
 
     public ZS_HitReactionManager.ESurfaceType SurfaceType {
         get {
@@ -101,7 +101,7 @@ ZS_PhysicsProperties : ZS_MonoBehaviour {
     OnValidate() {
         base.OnValidate();
 
-        if (surfaceType == ZS_HitReactionManager.ESurfaceType.NONE) {
+        if (surfaceType == ZS_HitReactionManager.ESurfaceType.Invalid) {
             Debug.LogError("You need to specify the collision type fo[r " + this.GetFullName() + "]", this);
         }
 

@@ -47,7 +47,7 @@ public class ZS_PlacementBuilding : ZS_Placement {
 	}
 	public override string PlacementDescription {
 		get {
-			return prefabTargetBuilding.BuildingDescription;
+			return prefabTargetBuilding.BuildingTooltipDescription;
 		}
 	}
 	public override string PlacementTooltipDescription {

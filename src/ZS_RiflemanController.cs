@@ -103,8 +103,8 @@ public class ZS_RiflemanController : ZS_CharacterControl, ZS_IOnTriggerEnter3D, 
                     yield return new WaitForSeconds( this.automaticGunTimePostDelay );
                     break;
                 case ZS_WeaponTrigger.FiringModeEnum.Single:
-                case ZS_WeaponTrigger.FiringModeEnum.Burst:
-                case ZS_WeaponTrigger.FiringModeEnum.Clip:
+                case ZS_WeaponTrigger.FiringModeEnum.Burst2:
+                case ZS_WeaponTrigger.FiringModeEnum.Burst3:
                     yield return new WaitForSeconds( this.singleShootEvery );
                     FirePrimary( ZS_WeaponTrigger.TriggerState.Released );
                     yield return new WaitForSeconds( this.singleShootEvery );

@@ -13,4 +13,5 @@ public enum ZS_EFaction
     Zombie,
     Human,
     Nature,
+    None,
 }

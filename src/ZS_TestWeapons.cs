@@ -42,17 +42,17 @@ public class ZS_TestWeapons : ZS_IOnChangeHealth, ZS_IOnGunReloadStarted, ZS_IOn
         foreach (ZS_WeaponBase weapon in weapons)
         {
             Debug.Log("Testing weapon " + weapon.ItemName());
-            if ((weapon.ItemMask & ZS_WeaponBase.EWeaponMask.Weapon_1) > 0)
+            if ((weapon.ItemMask & ZS_ItemSelector.WeaponMask.Slot_1) > 0)
             {
                 itemSelector.SetWeaponPrefab(ZS_ItemSelector.WeaponSlot.Slot_1, weapon);
                 itemSelector.EquipWeaponIndex(ZS_ItemSelector.WeaponSlot.Slot_1, false);
             }
-            else if ((weapon.ItemMask & ZS_WeaponBase.EWeaponMask.Weapon_2) > 0)
+            else if ((weapon.ItemMask & ZS_ItemSelector.WeaponMask.Slot_2) > 0)
             {
                 itemSelector.SetWeaponPrefab(ZS_ItemSelector.WeaponSlot.Slot_2, weapon);
                 itemSelector.EquipWeaponIndex(ZS_ItemSelector.WeaponSlot.Slot_2, false);
             }
-            else if ((weapon.ItemMask & ZS_WeaponBase.EWeaponMask.Weapon_3) > 0)
+            else if ((weapon.ItemMask & ZS_ItemSelector.WeaponMask.Slot_3) > 0)
             {
                 itemSelector.SetWeaponPrefab(ZS_ItemSelector.WeaponSlot.Slot_3, weapon);
                 itemSelector.EquipWeaponIndex(ZS_ItemSelector.WeaponSlot.Slot_3, false);

@@ -404,7 +404,7 @@ public class ZS_FlameContainer
                     // Any attitude other than Enemy or Friendly throws instead of being treated as
                     // neutral.
                     throw new System.NotImplementedException(attitude.ToString());
-                case ZS_EFactionAttitude.Enemy:
+                case ZS_EFactionAttitude.Hostile:
                     canAffect = true;
                     break;
                 case ZS_EFactionAttitude.Friendly:

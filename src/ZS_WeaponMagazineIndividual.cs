@@ -20,7 +20,7 @@ public class ZS_WeaponMagazineIndividual : ZS_WeaponMagazine
         // fire. With an empty magazine the reload carries on.
         if (reloading &&
             CurrentAmmo > 0 &&
-            triggerState == ZS_WeaponTrigger.TriggerState.Down)
+            triggerState == ZS_WeaponTrigger.TriggerState.Pressed)
         {
             StopReloading();
         }

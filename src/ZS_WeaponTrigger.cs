@@ -16,7 +16,7 @@ public class ZS_WeaponTrigger : ZS_WeaponPart, ZS_IOnGunReloadEnded
 	}
 	[SerializeField] FiringModeEnum firingMode;
 	[SerializeField] DatabaseValuesFloat fireDelays;
-	[SerializeField] ZS_Skill_IncreaseHelper skillIncreaseFireRate = new ZS_Skill_IncreaseHelper(increase: false, @base: 1);
+	[SerializeField] ZS_Skill_IncreaseHelper skillIncreaseFireRate = new ZS_Skill_IncreaseHelper(isIncreasing: false, baseValue: 1);
 	public FiringModeEnum FiringMode
 	{
 		get { return firingMode; }

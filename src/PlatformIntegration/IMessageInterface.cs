@@ -39,7 +39,7 @@ public interface IMessageInterface
 	bool Serialize(ref ushort value, int bits, string name = null);
 
 	void Serialize(ref bool value, string name = null);
-	void Serialize(ref byte value, string name = null);
+	bool Serialize(ref byte value, string name = null);
 	void Serialize(ref sbyte value, string name = null);
 	void Serialize(ref short value, string name = null);
 	void Serialize(ref ushort value, string name = null);

@@ -94,9 +94,9 @@ public abstract class MessageInterface : PooledObject, IMessageInterface
 		value = raw != 0;
 	}
 
-	public void Serialize(ref byte value, string name = null)
+	public bool Serialize(ref byte value, string name = null)
 	{
-		Serialize(ref value, 8, name);
+		return Serialize(ref value, 8, name);
 	}
 
 	public void Serialize(ref sbyte value, string name = null)
