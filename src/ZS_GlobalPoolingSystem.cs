@@ -85,15 +85,19 @@ public class ZS_GlobalPoolingSystem
 
     /// <param name="parent">The parent for the object</param>
     /// <param name="localSpace">If we should set local position of the object or global</param>
-    public static T SpawnPrefab<T>(T prefab, Transform parent = null, bool localSpace = true) where T : ZS_PoolObject
+    public static T SpawnPrefab<T>(T prefab, Transform parent = null, bool localSpace = true, bool warnIfPoolNotFound = false) where T : ZS_PoolObject
     {
+        if (warnIfPoolNotFound && !Instance.listOfDeadobj.ContainsKey(prefab.GetInstanceID()))
+        {
+            Debug.LogWarning($"No pool for {prefab.name} was ensured before spawning; one is made now", prefab);
+        }
         return Instance.GetValidList(prefab).Revive(ZS_Vector3.zero, Quaternion.identity, parent, localSpace);
     }
 
     /// <summary>
     /// Will ensure that there are at least count amount of objects of the given prefab available for spawning
     /// </summary>
-    public static void EnsurePrefabs<T>(T prefab, int count) where T : ZS_PoolObject
+    public static void EnsurePrefabs<T>(T prefab, int count = 1) where T : ZS_PoolObject
     {
         // A null prefab is ignored, so callers may pass unassigned slots.
         if (prefab == null)

@@ -48,7 +48,7 @@ public class ZS_UISoundManager : PersistentSingleton<ZS_UISoundManager>
         }
     }
 
-    public static void ReserveInstances( AudioCollection collection, AudioMixerGroup mixerGroup, int amount )
+    public static void ReserveInstances( AudioCollection collection, AudioMixerGroup mixerGroup, int amount = 1 )
     {
         for ( int i=0; i < collection.Length; ++i )
         {

@@ -176,7 +176,7 @@ public class ZS_WorldDecalManager : Singleton<ZS_WorldDecalManager>, ZS_IOnGraph
 	public void AddPiece(EBloodType bloodType, ZS_Vector3 position, ZS_Vector2 size)
 	{
 		Quaternion rotation = Quaternion.AngleAxis(RandWrapper.Random(0f, 360f), Vector3.up);
-		ZS_BloodSplatDecal component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(GetStruct(bloodType).decalPrefab), Vector3.zero, rotation, base.transform, simpleParticles: true);
+		ZS_BloodSplatDecal component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(GetStruct(bloodType).decalPrefab), Vector3.zero, rotation, base.transform);
 		component.transform.position = position;
 		component.gameObject.SetActive(value: true);
 		component.TargetSize = size;
@@ -194,7 +194,7 @@ public class ZS_WorldDecalManager : Singleton<ZS_WorldDecalManager>, ZS_IOnGraph
 		if (!(direction.sqrMagnitude <= 0f))
 		{
 			float num = ZS_Utilities.CalculateAngleDeg(new Vector2(direction.x, direction.z));
-			ZS_BloodSplatProjector component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(GetStruct(bloodType).splatPrefabs), Vector3.zero, Quaternion.identity, base.transform, simpleParticles: true);
+			ZS_BloodSplatProjector component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(GetStruct(bloodType).splatPrefabs), Vector3.zero, Quaternion.identity, base.transform);
 			component.gameObject.SetActive(value: true);
 			Transform transform = component.transform;
 			transform.position = position;
@@ -213,7 +213,7 @@ public class ZS_WorldDecalManager : Singleton<ZS_WorldDecalManager>, ZS_IOnGraph
 	public void AddExplosionDecal(ZS_Vector3 position, float size)
 	{
 		Quaternion rotation = Quaternion.AngleAxis(RandWrapper.Random(0f, 360f), Vector3.up);
-		ZS_ScorchMarks component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(scorchMarks), Vector3.zero, rotation, base.transform, simpleParticles: true);
+		ZS_ScorchMarks component = ZS_GlobalPoolingSystem.SpawnPrefab(RandWrapper.Random(scorchMarks), Vector3.zero, rotation, base.transform);
 		component.transform.position = position;
 		component.gameObject.SetActive(value: true);
 		component.TargetSize(size);

@@ -63,6 +63,22 @@ public class SharedMonoBehaviour : SharedMonoBehaviourBase
 	{
 	}
 
+	/// <summary>
+	/// Logs an error naming the field when obj is not assigned; true when it is.
+	/// </summary>
+	protected bool ObjectAssigned(UnityEngine.Object obj, string fieldName)
+	{
+		return UnityUtilities.ObjectAssigned(obj, fieldName, this);
+	}
+
+	/// <summary>
+	/// This behaviour's hierarchy path, e.g. "Level/Zombies/Grunt (ZS_ZombieController)".
+	/// </summary>
+	public string GetFullName()
+	{
+		return UnityUtilities.GetFullName(this);
+	}
+
 	public T GetOrAddComponent<T>() where T : Component
 	{
 		T component = GetComponent<T>();

@@ -8,6 +8,15 @@ public abstract class SingletonBase<T> : SharedMonoBehaviour where T : Singleton
 {
 	public static T Instance { get; private set; }
 
+	/// <summary>
+	/// Makes a game object named after T with the behaviour on it; it wakes at once and becomes
+	/// the instance.
+	/// </summary>
+	protected static void CreateNewInstance()
+	{
+		new GameObject(typeof(T).Name).AddComponent<T>();
+	}
+
 	protected override void Awake()
 	{
 		base.Awake();

@@ -16,6 +16,10 @@ public class AnimatorEvents : MonoBehaviour
     private readonly Dictionary<string, List<Delegate>> listeners = new Dictionary<string, List<Delegate>>();
     private Animator animator;
 
+    public float speed { get { return Animator.speed; } }
+
+    public AnimatorUpdateMode updateMode { get { return Animator.updateMode; } }
+
     public Animator Animator
     {
         get

@@ -32,9 +32,17 @@ public static partial class RandWrapper
 	/// <summary>
 	/// One entry of a non-empty array or list.
 	/// </summary>
-	public static T Random<T>(IList<T> list)
+	public static T Random<T>(this IList<T> list)
 	{
-		return list[RandomExclusive(0, list.Count)];
+		return list[list.RandomIndex()];
+	}
+
+	/// <summary>
+	/// A random index into a non-empty array or list.
+	/// </summary>
+	public static int RandomIndex<T>(this IList<T> list)
+	{
+		return RandomExclusive(0, list.Count);
 	}
 
 	public static T RandomEnum<T>() where T : struct

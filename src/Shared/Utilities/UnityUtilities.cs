@@ -76,12 +76,42 @@ public partial class UnityUtilities
 }
 
 /// <summary>
-/// GetFullName read as a member of the object it names.
+/// The helpers read as members of the value they work on, e.g. time.CalculatePercentage(start, end).
 /// </summary>
 public static class UnityUtilitiesExtensions
 {
 	public static string GetFullName<T>(this T obj) where T : Object
 	{
 		return DebugUtilities.ObjectNames.GetFullName(obj);
+	}
+
+	public static float CalculatePercentage(this float value, float min, float max, bool clamp = false)
+	{
+		return UnityUtilities.CalculatePercentage(value, min, max, clamp);
+	}
+
+	public static float ApplyPercentage(this float percentage, float min, float max)
+	{
+		return UnityUtilities.ApplyPercentage(percentage, min, max);
+	}
+
+	/// <summary>
+	/// string.Format with the string as the format, e.g. "Dirty {0}".FormatWith(name).
+	/// </summary>
+	public static string FormatWith(this string format, params object[] args)
+	{
+		return string.Format(format, args);
+	}
+
+	/// <summary>
+	/// Takes the transform out of its parent, keeping its world placement, so that its local
+	/// position, rotation and scale are its world ones.
+	/// </summary>
+	public static void EnsureWorldSpaceIsLocalSpace(this Transform transform)
+	{
+		if (transform.parent != null)
+		{
+			transform.SetParent(null, true);
+		}
 	}
 }

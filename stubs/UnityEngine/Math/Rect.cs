@@ -41,6 +41,12 @@ namespace UnityEngine
             }
         }
 
+        public Vector2 min
+        {
+            get { return new Vector2(xMin, yMin); }
+            set { xMin = value.x; yMin = value.y; }
+        }
+
         public float xMin
         {
             get { return Math.Min(x, x + width); }

@@ -54,6 +54,16 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
+        /// <summary>Steps from current towards target by at most maxDistanceDelta, without overshooting.</summary>
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            Vector3 delta = target - current;
+            float distance = delta.magnitude;
+            if (distance <= maxDistanceDelta || distance == 0f)
+                return target;
+            return current + delta / distance * maxDistanceDelta;
+        }
+
         public static float Dot(Vector3 a, Vector3 b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z;

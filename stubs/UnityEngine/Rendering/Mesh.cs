@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0];
         Vector2[] m_UV = new Vector2[0];
+        Vector3[] m_Normals = new Vector3[0];
         int[][] m_Indices = { new int[0] };
         MeshTopology[] m_Topology = { MeshTopology.Triangles };
 
@@ -23,6 +24,8 @@ namespace UnityEngine
         public int vertexCount { get { return m_Vertices.Length; } }
 
         public int[] triangles { get { return GetIndices(0); } set { SetIndices(value, MeshTopology.Triangles, 0); } }
+
+        public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
 
         public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
 
@@ -41,6 +44,7 @@ namespace UnityEngine
         {
             m_Vertices = new Vector3[0];
             m_UV = new Vector2[0];
+            m_Normals = new Vector3[0];
             m_Indices = new[] { new int[0] };
             m_Topology = new[] { MeshTopology.Triangles };
             bounds = default;

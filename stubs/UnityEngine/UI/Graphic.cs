@@ -8,9 +8,11 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] Material m_Material;
 
         public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+        public virtual Material material { get { return m_Material; } set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
@@ -84,7 +86,9 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
+        [SerializeField] Texture m_Texture;
         [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+        public Texture texture { get { return m_Texture; } set { if (m_Texture == value) return; m_Texture = value; SetVerticesDirty(); SetMaterialDirty(); } }
         public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
     }
 

@@ -8,6 +8,12 @@ namespace UnityEngine
         public float pixelsPerUnit { get; internal set; } = 100f;
         public Vector4 border { get; internal set; }
 
+        /// <summary>A sprite over the given rectangle of the texture; pivot is relative to the rectangle (0.5, 0.5 is its centre).</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+        }
+
         public Bounds bounds
         {
             get
