@@ -109,6 +109,16 @@ public class SharedMonoBehaviour : SharedMonoBehaviourBase
 		return components.Length > 0;
 	}
 
+	public bool GetComponentInChildren<T>(bool includeInactive, out T component)
+	{
+		return GetComponentInChildren(out component, includeInactive);
+	}
+
+	public bool GetComponentsInChildren<T>(bool includeInactive, out T[] components)
+	{
+		return GetComponentsInChildren(out components, includeInactive);
+	}
+
 	public bool GetComponentInParent<T>(out T component)
 	{
 		component = GetComponentInParent<T>();
