@@ -294,7 +294,7 @@ public class ZS_AIMonoBehaviourZombieManager : ZS_AIMonoBehaviourManager<ZS_AIMo
 				ZS_Vector3 ownPosition = Position;
 				Vector3 start = new Vector3(ownPosition.x, ownPosition.y + 1f, ownPosition.z);
 				Vector3 end = new Vector3(position.x, position.y + 1f, position.z);
-				if (ZS_TentaclePull.CheckCollisions(start, end, checkObjects: true, checkDoors: false, checkBarriers: false, checkGhosts: false))
+				if (ZS_TentaclePull.CheckCollisions(start, end, checkBuildings: true, checkExtra: false, checkReverse: false))
 				{
 					SwitchStates(EState.AttackRanged);
 				}
@@ -415,7 +415,7 @@ public class ZS_AIMonoBehaviourZombieManager : ZS_AIMonoBehaviourManager<ZS_AIMo
 			float roamDistance = RandWrapper.Random(roamRange.min, roamRange.max);
 			// Picks a random angle and distance in the horizontal plane; XZY puts the 2D vector
 			// onto x and z.
-			targetPosition = startingPosition + (direction * roamDistance).XZY();
+			targetPosition = startingPosition + (direction * roamDistance).XZY(0f);
 		}
 
 		public override void OnDrawGizmosSelected()

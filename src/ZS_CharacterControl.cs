@@ -442,7 +442,7 @@ public class ZS_CharacterControl : ZS_WorldElement, ZS_IOnChangeHealth, ZS_IEffe
 		transform.eulerAngles = euler;
 	}
 
-	public ZS_Vector3 MovePlayer(ZS_Vector2 vector, float speed, bool rotateTowards = true, bool updateAnimator = false)
+	public ZS_Vector3 MovePlayer(ZS_Vector2 vector, float speed = 0.0f, bool rotateTowards = true, bool updateAnimator = false)
 	{
 		return MovePlayer(vector, vector, speed, rotateTowards, updateAnimator);
 	}

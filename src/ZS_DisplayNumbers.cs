@@ -91,7 +91,7 @@ public class ZS_DisplayNumbers : ZS_MonoBehaviour
         base.OnValidate();
     }
 
-    public void SetNumbers(float number, bool wholeNumber)
+    public void SetNumbers(float number, bool wholeNumber = true)
     {
         Initialise();
 

@@ -1344,6 +1344,19 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
 				targetMono.StartCoroutine(PerformBenchmarkGathering());
 			}
 
+			IEnumerator PerformBenchmarkSteps()
+			{
+				// Flies the camera target along the timeline until it reports done. The flag is set
+				// before the first yield, so the gathering started right after sees it.
+				performingBenchmark = true;
+				float startTime = Time.time;
+				while (!cameraPlacement.UpdateAnimation(Time.time - startTime, cameraTarget))
+				{
+					yield return null;
+				}
+				performingBenchmark = false;
+			}
+
 			IEnumerator PerformBenchmarkGathering()
 			{
 				// Seconds since the Unix epoch go into the result file name, so runs from the same

@@ -17,7 +17,7 @@ public class ZS_HealthUI : ZS_MonoBehaviour, ZS_IOnChangeHealth
 	protected void Awake()
 	{
 		this.GetComponentInParent(out health);
-		this.GetComponentInChildren(true, out healthBar);
+		this.GetComponentInChildren(out healthBar, true);
 		// Starts empty until the first health change arrives.
 		healthBar.value = 0;
 	}

@@ -145,9 +145,9 @@ public abstract class ZS_LODSystemData : ZS_LODSystem {
 		base.OnGraphicsOptionsChanged(before, after);
 
 		switch (after.modelQuality) {
-			case ModelQualitySetting.VeryHigh:
+			case ModelQualitySetting.Ultra:
 			case ModelQualitySetting.High:
-			case ModelQualitySetting.Normal:
+			case ModelQualitySetting.Medium:
 			case ModelQualitySetting.Low:
 			case ModelQualitySetting.VeryLow:
 				// Relies on the enum values VeryHigh=0 through VeryLow=4. Example: Normal=2 gives

@@ -33,6 +33,18 @@ public class ZS_LevelInformationObject : PersistentSingleton<ZS_LevelInformation
         this.difficulty = difficulty;
     }
 
+    /// <summary>
+    /// Runs the start-up at once when Awake has not made an instance yet, so the caller can reach
+    /// it through Instance in the same frame.
+    /// </summary>
+    public void ForceInit()
+    {
+        if (Instance == null)
+        {
+            Awake();
+        }
+    }
+
     public void RestrictZombieTypes(EZombieType[] zombieTypes)
     {
         // Edits the shared ZS_WaveInformation asset in place, so every user of it sees the change.

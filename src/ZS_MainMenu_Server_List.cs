@@ -12,22 +12,22 @@ public class ZS_LobbyEntry : ZS_UIElement, IPointerClickHandler, IPointerEnterHa
     [SerializeField] private Image protectedImageElement = null;
     [SerializeField] private ImageTransition protectedBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI serverNameElement = null;
+    [SerializeField] private ZS_TextObjectUI serverNameElement = default;
     [SerializeField] private ImageTransition serverNameBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI mapNameElement = null;
+    [SerializeField] private ZS_TextObjectUI mapNameElement = default;
     [SerializeField] private ImageTransition mapNameBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI difficultyElement = null;
+    [SerializeField] private ZS_TextObjectUI difficultyElement = default;
     [SerializeField] private ImageTransition difficultyBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI waveElement = null;
+    [SerializeField] private ZS_TextObjectUI waveElement = default;
     [SerializeField] private ImageTransition waveBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI playerCountElement = null;
+    [SerializeField] private ZS_TextObjectUI playerCountElement = default;
     [SerializeField] private ImageTransition playerCountBackground = null;
 
-    [SerializeField] private ZS_TextObjectUI regionElement = null;
+    [SerializeField] private ZS_TextObjectUI regionElement = default;
     [SerializeField] private ImageTransition regionBackground = null;
 
     [SerializeField] private Color pingColour_Low = Color.white;

@@ -99,7 +99,7 @@ public class ZS_NewInputSystemRequesterGameOverManager : ZS_NewInputSystemReques
 				SingletonBase<ZS_LevelInformationObject>.Instance.LevelInformation,
 				SingletonBase<ZS_LevelInformationObject>.Instance.Difficulty,
 				UnityUtilities.BuildType(),
-				PlatformIntegrationBase.Matchmaking.IsOnline ? LeaderboardManager.EGamePlayMode.Online : LeaderboardManager.EGamePlayMode.Offline,
+				PlatformIntegrationBase.Matchmaking.IsOnline ? LeaderboardManager.EGamePlayMode.Multi : LeaderboardManager.EGamePlayMode.Single,
 				SingletonBase<ZS_WaveSystemClient>.Instance.CurrentWave,
 				currentPlayer == null ? -1 : currentPlayer.killCount,
 				currentPlayer == null ? -1 : Mathf.FloorToInt(currentPlayer.cash.Value),

@@ -693,7 +693,7 @@ public class ZS_NewInputSystemRequesterPlayer : ZS_NewInputSystemRequester, ZS_I
 	/// </summary>
 	private void ShootingLogic(ZS_NewInputSystemContainer container)
 	{
-		WorldCollisionContainer.WorldCollision worldCollision = aimingHelper.GetFurthest();
+		WorldCollisionContainer.WorldCollision worldCollision = aimingHelper.GetFurthest(true);
 
 		if (worldCollision == null)
 		{

@@ -34,8 +34,8 @@ public class ZS_SetTime_WaveBased : ZS_SetTime, ZS_IOnWaveStatusChanged
             case EWaveState.BuildPhase:
                 SetTime(currentWave);
                 break;
-            case EWaveState.InProgress:
-            case EWaveState.WaveFinished:
+            case EWaveState.StartingWavePhase:
+            case EWaveState.WavePhase:
                 break;
             default:
                 throw new NotImplementedException();

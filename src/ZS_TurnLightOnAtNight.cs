@@ -8,7 +8,7 @@ public class ZS_TurnLightOnAtNight : ZS_MonoBehaviour
 	protected void Awake()
 	{
 		// Inactive children are included, so lights under disabled objects are found as well.
-		GetComponentsInChildren( true, out lights );
+		GetComponentsInChildren( out lights, true );
 		SetLights( active );
 	}
 

@@ -17,6 +17,7 @@ public class ZS_UICustomizator : ZS_UIElement
     private List<ZS_UICustomizatorElement> elementList = new List<ZS_UICustomizatorElement>();
 
     private Dictionary<string, ZS_CustomizatorParent.Element> elements;
+    private ZS_CustomizatorParent customizator;
 
     protected override void OnInitialse()
     {
@@ -61,6 +62,7 @@ public class ZS_UICustomizator : ZS_UIElement
     private void CreateUIForCharacter(ZS_CustomizatorParent customizator)
     {
         DeleteLastElements();
+        this.customizator = customizator;
         elements = customizator.GetElements();
 
         foreach (var keyValuePair in elements)
@@ -92,6 +94,14 @@ public class ZS_UICustomizator : ZS_UIElement
                     throw new ArgumentOutOfRangeException();
             }
         }
+    }
+
+    /// <summary>
+    /// A generated control changed: the part with that id on the character being edited takes the value.
+    /// </summary>
+    public void ChangeValue(string id, int value)
+    {
+        customizator.ChangeValue(id, value);
     }
 
     public void Back()

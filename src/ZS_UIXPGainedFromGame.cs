@@ -79,10 +79,10 @@ public class ZS_UIXPGainedFromGame : ZS_MonoBehaviour
 	private Scrollbar					xpBar								= null;
 
 	[SerializeField]
-	private ZS_TextObjectUI				xpGainedText						= null;
+	private ZS_TextObjectUI				xpGainedText						= default;
 
 	[SerializeField]
-	private ZS_TextObjectUI				xpText								= null;
+	private ZS_TextObjectUI				xpText								= default;
 
 	[SerializeField]
 	private Text						levelTextPrefab						= null;

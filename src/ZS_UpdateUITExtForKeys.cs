@@ -12,7 +12,7 @@ public class ZS_UpdateUITExtForKeys : ZS_MonoBehaviour
 	private ControlsSettings.ControlType	firstKey			= default;
 
 	private Text							text				= null;
-	private ZS_TextObjectUI					textObject			= null;
+	private ZS_TextObjectUI					textObject			= default;
 
 	protected void							Awake()
 	{

@@ -173,6 +173,13 @@ public class ZS_WaveInformation{
 		// min to max ratio range; the true argument presumably clamps it.
 		return UnityUtilities.ApplyPercentage(UnityUtilities.CalculatePercentage((float)wave, (float)normalZombieWaveMin, (float)normalZombieWaveMax, true), (float)normalZombieRatioMin, (float)normalZombieRatioMax);
 	}
+	[SerializeField]
+	private ZS_LevelTimeInformation timeInformation;
+	public ZS_LevelTimeInformation.Time GetTimeForWave(int wave){
+		// The time of day for each wave, in order; waves past the end of the list keep the last one.
+		ZS_LevelTimeInformation.Time[] times	= timeInformation.timeInfo;
+		return times[Mathf.Min(wave, times.Length - 1)];
+	}
 	public Wave GetWaveInformation(int wave, int playerCount){
 		return GetWave(wave, playerCount
 			,GetNormalZombieRatio(wave)

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class ZS_ZombiesLeftUI : ZS_MonoBehaviour, ZS_IOnZombieCountChanged
 {
     [SerializeField]
-    private ZS_TextObjectUI     nameElement                         = null;
+    private ZS_TextObjectUI     nameElement                         = default;
     
     /// <summary>
     /// Both start at int.MaxValue, so the text is first written on the first count change.
