@@ -111,9 +111,9 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
                     for (var i = 0; i < count; i++)
                     {
                         BlockedCoordinatePair pair = new BlockedCoordinatePair();
-                        pair.floor = reader.ReadByte();
-                        pair.coordinateX = reader.ReadInt16();
-                        pair.coordinateY = reader.ReadInt16();
+                        reader.Read(ref pair.floor);
+                        reader.Read(ref pair.coordinateX);
+                        reader.Read(ref pair.coordinateY);
                         coordinates.Add(pair);
                     }
                 }
