@@ -22,6 +22,7 @@ public static class Program
 
         Assembly game = Assembly.Load("Game");
         RunInitialiseMethods(game, RuntimeInitializeLoadType.BeforeSceneLoad);
+        BootScene.Create();
         RunInitialiseMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
 
         EngineLoop.RunFrames(frames);

@@ -17,6 +17,8 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
         internal bool m_BeingDestroyed;
+        /// <summary>A prefab loaded from Resources: outside every scene, never active; Instantiate makes live copies.</summary>
+        internal bool m_IsAsset;
 
         public GameObject() : this("New Game Object") { }
 
@@ -43,7 +45,7 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
-        public Scene scene { get { return m_Scene.Handle; } }
+        public Scene scene { get { return m_Scene?.Handle ?? default; } }
 
         public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -53,7 +55,7 @@ namespace UnityEngine
             {
                 if (m_Destroyed) return false;
                 Transform p = m_Transform.parent;
-                return m_ActiveSelf && (p == null || p.gameObject.activeInHierarchy);
+                return m_ActiveSelf && (p == null ? !m_IsAsset : p.gameObject.activeInHierarchy);
             }
         }
 

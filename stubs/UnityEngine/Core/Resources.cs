@@ -1,8 +1,11 @@
-// Stand-in for the engine's UnityEngine.Resources: no asset ships, so loads find nothing
-// but the plain data files under Resources/ beside the game (a TextAsset, or a ScriptableObject filled from JSON).
+// Stand-in for the engine's UnityEngine.Resources: no asset ships; loads find the plain data files under
+// Resources/ beside the game: a prefab (a JSON game object with components and children), a ScriptableObject
+// (a JSON of its fields) or a TextAsset (any other file).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -23,6 +26,8 @@ namespace UnityEngine
 
     public static class Resources
     {
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         static string FindFile(string path)
@@ -39,20 +44,33 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            Object asset = LoadAsset(path);
+            if (asset is GameObject go && !systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+                return typeof(Component).IsAssignableFrom(systemTypeInstance) ? go.GetComponent(systemTypeInstance) : null;
+            return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        /// <summary>Loads the asset at the path once; later loads answer the same object, as the engine does.</summary>
+        static Object LoadAsset(string path)
+        {
+            path = path.Replace('\\', '/').TrimEnd('/');
+            if (s_Loaded.TryGetValue(path, out Object cached) && cached != null) return cached;
             string file = FindFile(path);
             if (file == null) return null;
             string text = File.ReadAllText(file);
-            Object result;
-            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract)
+            Object asset;
+            JObject json = null;
+            if (Path.GetExtension(file) == ".json")
             {
-                var so = ScriptableObject.CreateInstance(systemTypeInstance);
-                JsonUtility.FromJsonOverwrite(text, so);
-                result = so;
+                try { json = JObject.Parse(text); }
+                catch (Newtonsoft.Json.JsonReaderException) { }
             }
-            else if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) result = new TextAsset(text);
-            else return null;
-            result.name = Path.GetFileNameWithoutExtension(file);
-            return result;
+            if (json != null && (json["components"] != null || json["children"] != null)) asset = AssetReader.ReadPrefab(json);
+            else if (json != null && json["$type"] != null) asset = AssetReader.ReadScriptableObject(json);
+            else asset = new TextAsset(text);
+            asset.name = Path.GetFileNameWithoutExtension(file);
+            s_Loaded[path] = asset;
+            return asset;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
@@ -62,9 +80,14 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir)
-                .Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), systemTypeInstance))
+            if (!Directory.Exists(dir))
+            {
+                Object single = Load(path, systemTypeInstance);
+                return single == null ? new Object[0] : new[] { single };
+            }
+            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => Path.GetRelativePath(Root, Path.Combine(Path.GetDirectoryName(f), Path.GetFileNameWithoutExtension(f))))
+                .Select(p => Load(p, systemTypeInstance))
                 .Where(o => o != null).ToArray();
         }
 

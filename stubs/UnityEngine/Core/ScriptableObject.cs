@@ -5,9 +5,13 @@ namespace UnityEngine
 {
     public partial class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
+        public static ScriptableObject CreateInstance(Type type) { return CreateInstance(type, null); }
+
+        /// <summary>Creates it, lets the loader fill its serialized fields, then calls Awake and OnEnable.</summary>
+        internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> deserialize)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            deserialize?.Invoke(so);
             so.CallMessage("Awake");
             so.CallMessage("OnEnable");
             return so;
