@@ -9,6 +9,8 @@ public static class BootScene
     public static void Create()
     {
         SceneManager.SetActiveScene(SceneManager.CreateScene(kName));
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+        new GameObject("InputSystem", typeof(ZS_NewInputSystem));
         new GameObject("GlobalInitialiser", typeof(ZS_GlobalInitialiser));
     }
 }

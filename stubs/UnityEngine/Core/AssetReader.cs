@@ -26,9 +26,9 @@ namespace UnityEngine
             return root;
         }
 
-        public static ScriptableObject ReadScriptableObject(JObject json)
+        public static ScriptableObject ReadScriptableObject(JObject json, Type requested)
         {
-            Type type = FindType((string)json["$type"]);
+            Type type = json["$type"] != null ? FindType((string)json["$type"]) : requested;
             return ScriptableObject.CreateInstance(type, so => Fill(so, json, null));
         }
 

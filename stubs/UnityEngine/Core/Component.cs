@@ -18,7 +18,12 @@ namespace UnityEngine
         internal static Component Create(Type type, GameObject owner)
         {
             s_Owner = owner;
-            try { return (Component)Activator.CreateInstance(type, true); }
+            try
+            {
+                var component = (Component)Activator.CreateInstance(type, true);
+                ObjectCloner.InitialiseSerializedFields(component);
+                return component;
+            }
             finally { s_Owner = null; }
         }
 

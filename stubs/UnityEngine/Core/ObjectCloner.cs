@@ -101,6 +101,34 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>
+        /// The engine's serializer leaves no serialized field null on a new component or ScriptableObject:
+        /// arrays and lists are empty, strings "", serializable classes a new instance.
+        /// </summary>
+        internal static void InitialiseSerializedFields(object target, int depth = 0)
+        {
+            if (target.GetType().Assembly == s_StubAssembly || depth >= kMaxDepth) return;
+            for (Type t = target.GetType(); t != null && !s_CoreTypes.Contains(t) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(kFields))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    Type type = f.FieldType;
+                    object value = null;
+                    if (type == typeof(string)) value = "";
+                    else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+                    else if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                        && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsGenericTypeDefinition)
+                    {
+                        value = CreateInstance(type);
+                        InitialiseSerializedFields(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(target, value);
+                }
+            }
+        }
+
         static object CreateInstance(Type type)
         {
             if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -44,17 +44,20 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            Object asset = LoadAsset(path);
+            Object asset = LoadAsset(path, systemTypeInstance);
             if (asset is GameObject go && !systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
                 return typeof(Component).IsAssignableFrom(systemTypeInstance) ? go.GetComponent(systemTypeInstance) : null;
             return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }
 
-        /// <summary>Loads the asset at the path once; later loads answer the same object, as the engine does.</summary>
-        static Object LoadAsset(string path)
+        /// <summary>Loads the asset at the path once; later loads answer the same object, as the engine does.
+        /// A JSON file without "$type" is read as the ScriptableObject type asked for.</summary>
+        static Object LoadAsset(string path, Type requested)
         {
             path = path.Replace('\\', '/').TrimEnd('/');
-            if (s_Loaded.TryGetValue(path, out Object cached) && cached != null) return cached;
+            bool asScriptable = typeof(ScriptableObject).IsAssignableFrom(requested) && !requested.IsAbstract;
+            string key = path + (asScriptable ? "|" + requested.FullName : "");
+            if (s_Loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
             string file = FindFile(path);
             if (file == null) return null;
             string text = File.ReadAllText(file);
@@ -66,10 +69,10 @@ namespace UnityEngine
                 catch (Newtonsoft.Json.JsonReaderException) { }
             }
             if (json != null && (json["components"] != null || json["children"] != null)) asset = AssetReader.ReadPrefab(json);
-            else if (json != null && json["$type"] != null) asset = AssetReader.ReadScriptableObject(json);
+            else if (json != null && (json["$type"] != null || asScriptable)) asset = AssetReader.ReadScriptableObject(json, requested);
             else asset = new TextAsset(text);
             asset.name = Path.GetFileNameWithoutExtension(file);
-            s_Loaded[path] = asset;
+            s_Loaded[key] = asset;
             return asset;
         }
 

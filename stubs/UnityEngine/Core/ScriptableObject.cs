@@ -11,6 +11,7 @@ namespace UnityEngine
         internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> deserialize)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            ObjectCloner.InitialiseSerializedFields(so);
             deserialize?.Invoke(so);
             so.CallMessage("Awake");
             so.CallMessage("OnEnable");
