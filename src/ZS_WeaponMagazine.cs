@@ -85,7 +85,7 @@ public class ZS_WeaponMagazine : ZS_WeaponPart
 
     public int MagazineSizes(int level)
     {
-        return Mathf.FloorToInt(magazineSizes[level] * 100000f);
+        return Mathf.FloorToInt(magazineSizes[level] * skillMagazineSize.Value(WeaponInterface.OwnerIdenty));
     }
 
     public int MagazineSize
@@ -144,7 +144,7 @@ public class ZS_WeaponMagazine : ZS_WeaponPart
         }
     }
 
-    public bool IsInfinite => StoredAmmoMax >= 0;
+    public bool IsInfinite => StoredAmmoMax <= 0;
 
 
 
@@ -358,6 +358,7 @@ public class ZS_WeaponMagazine : ZS_WeaponPart
             }
 
             currentAmmo += ammoToFill;
+            StoredAmmo -= ammoToFill;
         }
     }
 

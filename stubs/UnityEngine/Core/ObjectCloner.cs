@@ -151,6 +151,15 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(kFields))
                 {
                     if (!IsSerialized(f)) continue;
+                    object existing = f.GetValue(target);
+                    if (existing != null && f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum
+                        && f.FieldType.Assembly != s_StubAssembly && f.FieldType.Assembly != typeof(object).Assembly && depth < kMaxDepth)
+                    {
+                        // The engine reads a serialized struct into the field in place: what the constructor set stays.
+                        CopyFields(f.GetValue(source), existing, map, depth + 1);
+                        f.SetValue(target, existing);
+                        continue;
+                    }
                     object value = CloneValue(f.GetValue(source), map, depth);
                     if (value != Skip) f.SetValue(target, value);
                 }

@@ -1,0 +1,133 @@
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>Player and weapon rules, through the game's own components built from the shipped prefabs.</summary>
+public class PlayerTests
+{
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+    }
+
+    static ZS_Health NewHealth(float max)
+    {
+        var go = new GameObject("Target");
+        go.SetActive(false);
+        var health = go.AddComponent<ZS_Health>();
+        health.SetMaxHealth(max, max);
+        go.SetActive(true);
+        return health;
+    }
+
+    static ZS_WeaponMagazine NewRifleMagazine()
+    {
+        var prefab = Resources.Load<ZS_WeaponBase>("Weapons/Rifle");
+        var weapon = ZS_WeaponBase.InstantiateWeapon(prefab);
+        EngineLoop.Step();
+        return weapon.Magazine;
+    }
+
+    [Test]
+    public void DamageLowersHealthUntilDeathAndHealingIsClamped()
+    {
+        var health = NewHealth(100);
+        bool killed = health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(killed, Is.False);
+        Assert.That(health.Health, Is.EqualTo(70));
+
+        health.Heal(50);
+        Assert.That(health.Health, Is.EqualTo(100), "healing stops at the maximum");
+
+        Assert.That(health.TakeDamage(null, 150, ZS_Vector3.zero, EDamageType.Unknown), Is.True, "the killing hit reports the kill");
+        Assert.That(health.IsDead, Is.True);
+        Assert.That(health.Health, Is.EqualTo(0));
+        Assert.That(health.TakeDamage(null, 10, ZS_Vector3.zero, EDamageType.Unknown), Is.False, "a dead target reports no second kill");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void MaxHealthChangesKeepTheHealthShareAndModifiersDoNotCompound()
+    {
+        var health = NewHealth(100);
+        health.TakeDamage(null, 50, ZS_Vector3.zero, EDamageType.Unknown);
+        health.SetMaxHealth(200);
+        Assert.That(health.Health, Is.EqualTo(100));
+
+        health.ApplyHealthModifier(1.5f);
+        health.ApplyHealthModifier(2f);
+        Assert.That(health.MaxHealth, Is.EqualTo(400), "the second modifier replaces the first");
+    }
+
+    [Test]
+    public void SlowEffectsMultiplyAndWearOffWhenTerminated()
+    {
+        var go = new GameObject("Character", typeof(ZS_StaticNetworkedMonoBehaviour));
+        var character = go.AddComponent<ZS_CharacterControl>();
+        Effects.ZS_IEffect_SlowDown receiver = character;
+        var acid = new ZS_CharacterSlownessModifier(0.5f, receiver);
+        var wire = new ZS_CharacterSlownessModifier(0.5f, receiver);
+        receiver.SpeedModifierFromEffect(acid);
+        receiver.SpeedModifierFromEffect(wire);
+        Assert.That(character.SpeedModifier(), Is.EqualTo(0.25f));
+
+        acid.Terminate();
+        Assert.That(character.SpeedModifier(), Is.EqualTo(0.5f));
+        wire.Terminate();
+        Assert.That(character.SpeedModifier(), Is.EqualTo(1f));
+    }
+
+    [Test]
+    public void CooldownRunsThenCoolsThenEnds()
+    {
+        var cooldown = new ZS_PlayerControl.SkillCooldown();
+        cooldown.Enable(true, Time.time, 0.05f, 0.05f);
+        Assert.That(cooldown.Update(), Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
+        EngineLoop.RunFrames(5);
+        Assert.That(cooldown.Update(), Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Cooldown));
+        Assert.That(cooldown.Update(), Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Cooldown), "one step per call, and not before the cooldown ends");
+        EngineLoop.RunFrames(5);
+        Assert.That(cooldown.Update(), Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.None));
+    }
+
+    [Test]
+    public void RifleFiresItsMagazineDryThenReloadsFromItsReserve()
+    {
+        var magazine = NewRifleMagazine();
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(30));
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(90));
+        Assert.That(magazine.IsInfinite, Is.False);
+
+        for (int i = 0; i < 30; i++)
+        {
+            Assert.That(magazine.Loaded(), Is.True);
+            magazine.Fired();
+        }
+        Assert.That(magazine.Loaded(), Is.False);
+        Assert.That(magazine.DoesNeedReloading(), Is.True);
+
+        magazine.ForceReload();
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(30));
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(60), "the rounds loaded come out of the reserve");
+        Assert.That(magazine.CanReload(), Is.False, "a full magazine needs no reload");
+    }
+
+    [Test]
+    public void ReloadTakesOnlyWhatIsMissingAndStopsWhenTheReserveIsEmpty()
+    {
+        var magazine = NewRifleMagazine();
+        for (int i = 0; i < 12; i++) magazine.Fired();
+        magazine.ForceReload();
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(78));
+
+        for (int round = 0; round < 3; round++)
+        {
+            for (int i = 0; i < 30; i++) magazine.Fired();
+            magazine.ForceReload();
+        }
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(0));
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(18), "the last reload gets only what is left");
+        for (int i = 0; i < 18; i++) magazine.Fired();
+        Assert.That(magazine.DoesNeedReloading(), Is.False, "nothing left to reload from");
+    }
+}
