@@ -26,10 +26,11 @@ namespace UnityEngine
             return root;
         }
 
-        public static ScriptableObject ReadScriptableObject(JObject json, Type requested)
+        /// <summary>created sees the object before its fields are read, so assets that refer back to it find it.</summary>
+        public static ScriptableObject ReadScriptableObject(JObject json, Type requested, Action<ScriptableObject> created)
         {
             Type type = json["$type"] != null ? FindType((string)json["$type"]) : requested;
-            return ScriptableObject.CreateInstance(type, so => Fill(so, json, null));
+            return ScriptableObject.CreateInstance(type, so => { created(so); Fill(so, json, null); });
         }
 
         static GameObject Build(JObject json, Transform parent, List<(object, JObject)> pending)

@@ -69,7 +69,8 @@ namespace UnityEngine
                 catch (Newtonsoft.Json.JsonReaderException) { }
             }
             if (json != null && (json["components"] != null || json["children"] != null)) asset = AssetReader.ReadPrefab(json);
-            else if (json != null && (json["$type"] != null || asScriptable)) asset = AssetReader.ReadScriptableObject(json, requested);
+            else if (json != null && (json["$type"] != null || asScriptable))
+                asset = AssetReader.ReadScriptableObject(json, requested, so => { so.name = Path.GetFileNameWithoutExtension(file); s_Loaded[key] = so; });
             else asset = new TextAsset(text);
             asset.name = Path.GetFileNameWithoutExtension(file);
             s_Loaded[key] = asset;

@@ -1,0 +1,82 @@
+using NUnit.Framework;
+using UnityEngine;
+
+public class SkillTests
+{
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+    }
+
+    static ZS_SkillBase Base => ZS_SkillManager.GetSkill(0, 0);
+    static ZS_SkillBase Health => ZS_SkillManager.GetSkill(0, 1);
+
+    [Test]
+    public void XPGainedUnlocksASkillThatSavesAndLoadsBack()
+    {
+        var container = ZS_SkillManager.InitDefault();
+        Assert.That(container.GetLevel(Base), Is.EqualTo(1), "the default skill starts unlocked");
+        Assert.That(Health.CanBeUpgraded(container), Is.False, "no points without XP");
+
+        container.XPGained(0, 150);
+        Assert.That(container.GetLevel(0), Is.EqualTo(1));
+        Assert.That(Health.CanBeUpgraded(container), Is.True);
+        container.Upgrade(Health);
+        Assert.That(container.GetFreePoints(0), Is.EqualTo(0));
+        container.Save();
+
+        var loaded = new ZS_SkillContainer();
+        Assert.That(loaded.Load(), Is.True);
+        Assert.That(loaded.GetLevel(Health), Is.EqualTo(1));
+        Assert.That(loaded.GetTotalXP(0), Is.EqualTo(150));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void LevelsFollowTheXPTableAndXPStopsAtWhatTheTreeCanSpend()
+    {
+        // Table 100, 200, 300...: level 1 at 100, level 2 at 300, level 3 at 600.
+        Assert.That(ZS_SkillContainer.GetLevelForXP(99), Is.EqualTo(0));
+        Assert.That(ZS_SkillContainer.GetLevelForXP(300), Is.EqualTo(2));
+        Assert.That(ZS_SkillContainer.GetXPLeft(350), Is.EqualTo(50));
+
+        // Base skill: 1 buyable level, Health: 3, so 4 levels = 1000 XP at most.
+        var container = ZS_SkillManager.InitDefault();
+        container.XPGained(0, 5000);
+        Assert.That(container.GetTotalXP(0), Is.EqualTo(1000));
+        container.XPGained(10, 50);
+        Assert.That(container.GetTotalXP(), Is.EqualTo(1000), "an out-of-range class gains nothing");
+    }
+
+    [Test]
+    public void SkillsNeedTheirDependencyAndStopAtMaxLevel()
+    {
+        var container = new ZS_SkillContainer();
+        container.XPGained(0, 1000);
+        Assert.That(Health.CanBeUpgraded(container), Is.False, "the base skill is not unlocked");
+        container.Upgrade(Base);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.That(Health.CanBeUpgraded(container), Is.True);
+            container.Upgrade(Health);
+        }
+        Assert.That(Health.IsMaxLevel(container), Is.True);
+        Assert.That(Health.CanBeUpgraded(container), Is.False);
+    }
+
+    [Test]
+    public void LoadingMoreSpentPointsThanEarnedResetsTheClass()
+    {
+        var container = ZS_SkillManager.InitDefault();
+        container.XPGained(0, 100);
+        container.Upgrade(Health);
+        container.Upgrade(Health);
+        container.Save();
+
+        var loaded = new ZS_SkillContainer();
+        Assert.That(loaded.Load(), Is.True);
+        Assert.That(loaded.GetLevel(Health), Is.EqualTo(0));
+        Assert.That(loaded.GetLevel(Base), Is.EqualTo(1), "the default skill comes back after the reset");
+    }
+}
