@@ -80,3 +80,83 @@ public class SkillTests
         Assert.That(loaded.GetLevel(Base), Is.EqualTo(1), "the default skill comes back after the reset");
     }
 }
+
+public class BuildingTests
+{
+    ZS_BuildingManager manager;
+    ZS_Placement wall;
+
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+        new GameObject("GameManager").AddComponent<ZS_GameManagerClient>();
+        new GameObject("WaveSystem").AddComponent<ZS_WaveSystemClient>();
+        Set(new GameObject("Height").AddComponent<ZS_HeightInformation>(), "sendConstant", true);
+        var min = new GameObject("Min").transform;
+        var max = new GameObject("Max").transform;
+        max.position = new Vector3(10, 0, 10);
+        var go = new GameObject("BuildingManager");
+        go.SetActive(false);
+        manager = go.AddComponent<ZS_BuildingManager>();
+        var boundaries = typeof(ZS_BuildingManager).GetField("boundaries", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var array = System.Array.CreateInstance(boundaries.FieldType.GetElementType(), 1);
+        var boundary = System.Activator.CreateInstance(boundaries.FieldType.GetElementType(), true);
+        boundary.GetType().GetField("min").SetValue(boundary, min);
+        boundary.GetType().GetField("max").SetValue(boundary, max);
+        array.SetValue(boundary, 0);
+        boundaries.SetValue(manager, array);
+        go.SetActive(true);
+        wall = Resources.Load<ZS_Placement>("Buildings/WallPlacement");
+        EngineLoop.Step();
+        // A game manager made outside a level started from the menu logs that it should not be.
+        TestGame.Errors.Clear();
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    [Test]
+    public void AWallIsPlacedRepairedAndSold()
+    {
+        var position = new ZS_Vector3(2, 0, 2);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
+        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        EngineLoop.Step();
+        var building = ZS_BuildingManager.GetBuildingAtPosition(position);
+        Assert.That(building, Is.Not.Null);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+
+        // The list price is 100, but the game charges nothing for a building (cost times 0).
+        Assert.That((float)wall.CostToBuildRaw, Is.EqualTo(100));
+        Assert.That((float)building.MoneySpent, Is.EqualTo(0));
+        building.Health.Unheal(50);
+        Assert.That(building.Health.Health, Is.EqualTo(150));
+        building.Repair(0.5f);
+        Assert.That(building.Health.Health, Is.EqualTo(175), "repair heals a share of the missing health");
+        Assert.That(building.CalculateSellCost(), Is.EqualTo(0));
+
+        building.SellBuilding();
+        Assert.That(building.Health.Health, Is.EqualTo(0), "a sold building goes down through its death");
+        building.UnPlace();
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
+    {
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-3, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(12, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(1, 0, 1), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.GetRemainingPlacementLimits(wall.BuildingLimit), Is.EqualTo(1));
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(3, 0, 3), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.IsPlacementLimited(wall), Is.True);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.BuildingCount(), Is.EqualTo(2));
+    }
+}

@@ -2,7 +2,8 @@
 // Prefab: {"name", "active", "tag", "layer", "position", "rotation" (euler), "scale", "components": [{"type",
 // "enabled", "fields": {...}}], "children": [...]}. ScriptableObject: {"$type", field: value, ...}.
 // A field's value may be {"$ref": "child/path:TypeName"} (an object inside the prefab; "" is the root,
-// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset).
+// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset; "resources/path:TypeName" is
+// a component of that prefab).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,10 +19,11 @@ namespace UnityEngine
         const BindingFlags kMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
-        public static GameObject ReadPrefab(JObject json)
+        public static GameObject ReadPrefab(JObject json, Action<GameObject> created)
         {
             var pending = new List<(object target, JObject fields)>();
             GameObject root = Build(json, null, pending);
+            created(root);
             foreach (var (target, fields) in pending) Fill(target, fields, root);
             return root;
         }
@@ -102,7 +104,7 @@ namespace UnityEngine
         {
             if (token == null || token.Type == JTokenType.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (token is JObject obj && obj["$ref"] != null) return Resolve((string)obj["$ref"], root);
-            if (token is JObject asset && asset["$asset"] != null) return Resources.Load((string)asset["$asset"], type);
+            if (token is JObject asset && asset["$asset"] != null) return LoadAsset((string)asset["$asset"], type);
             if (token is JArray array)
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -125,6 +127,14 @@ namespace UnityEngine
                 return value;
             }
             return token.ToObject(type);
+        }
+
+        /// <summary>"path:TypeName" names a component of the prefab at path, whatever the field's type.</summary>
+        static object LoadAsset(string reference, Type type)
+        {
+            string[] parts = reference.Split(':');
+            if (parts.Length == 1) return Resources.Load(reference, type);
+            return Resources.Load<GameObject>(parts[0])?.GetComponent(FindType(parts[1]));
         }
 
         static object Resolve(string reference, GameObject root)

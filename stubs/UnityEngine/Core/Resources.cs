@@ -68,7 +68,8 @@ namespace UnityEngine
                 try { json = JObject.Parse(text); }
                 catch (Newtonsoft.Json.JsonReaderException) { }
             }
-            if (json != null && (json["components"] != null || json["children"] != null)) asset = AssetReader.ReadPrefab(json);
+            if (json != null && (json["components"] != null || json["children"] != null))
+                asset = AssetReader.ReadPrefab(json, go => s_Loaded[key] = go);
             else if (json != null && (json["$type"] != null || asScriptable))
                 asset = AssetReader.ReadScriptableObject(json, requested, so => { so.name = Path.GetFileNameWithoutExtension(file); s_Loaded[key] = so; });
             else asset = new TextAsset(text);
