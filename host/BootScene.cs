@@ -12,5 +12,6 @@ public static class BootScene
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         new GameObject("InputSystem", typeof(ZS_NewInputSystem));
         new GameObject("GlobalInitialiser", typeof(ZS_GlobalInitialiser));
+        LevelScene.Listen();
     }
 }
