@@ -178,6 +178,20 @@ public class SessionTests
     }
 
     [Test]
+    public void QuickJoinWithNoGameListedClosesTheRoomWithAnError()
+    {
+        server = new GameObject("ServerManager").AddComponent<ZS_ServerManagment>();
+        int forcedCloses = 0;
+        server.event_OnServerForceClose.AddListener(() => forcedCloses++);
+
+        server.QuickJoin();
+
+        Assert.That(forcedCloses, Is.EqualTo(1));
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);
+        Assert.That(SingletonBase<AlertManager>.Instance.CurrentlyShown, Is.True, "the player is told why");
+    }
+
+    [Test]
     public void LobbyMessagesComeBackIntactThroughSerialisation()
     {
         var writer = new MessageInterfaceWriter();
