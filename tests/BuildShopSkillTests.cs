@@ -160,3 +160,15 @@ public class BuildingTests
         Assert.That(manager.BuildingCount(), Is.EqualTo(2));
     }
 }
+
+public class ShopTests
+{
+    [Test]
+    public void CashChecksTakeEqualCashAndRefuseLess()
+    {
+        TestGame.Reset();
+        var player = new ZS_GameManagerClient.ConnectedPlayer { cash = new ZS_ResourceCash(100) };
+        Assert.That(ZS_ShopSystem.CanBuy(player, 100), Is.True);
+        Assert.That(ZS_ShopSystem.CanBuy(player, 101), Is.False);
+    }
+}
