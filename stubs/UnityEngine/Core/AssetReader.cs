@@ -2,7 +2,8 @@
 // Prefab: {"name", "active", "tag", "layer", "position", "rotation" (euler), "scale", "components": [{"type",
 // "enabled", "fields": {...}}], "children": [...]}. ScriptableObject: {"$type", field: value, ...}.
 // A field's value may be {"$ref": "child/path:TypeName"} (an object inside the prefab; "" is the root,
-// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset).
+// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset). Another asset type (e.g. a
+// Material) is a JSON of its fields with "$type".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,10 +27,14 @@ namespace UnityEngine
             return root;
         }
 
-        public static ScriptableObject ReadScriptableObject(JObject json, Type requested)
+        /// <summary>A ScriptableObject, or another asset type named by "$type" (e.g. a Material), filled from its fields.</summary>
+        public static Object ReadScriptableObject(JObject json, Type requested)
         {
             Type type = json["$type"] != null ? FindType((string)json["$type"]) : requested;
-            return ScriptableObject.CreateInstance(type, so => Fill(so, json, null));
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type, so => Fill(so, json, null));
+            var asset = (Object)Activator.CreateInstance(type, true);
+            Fill(asset, json, null);
+            return asset;
         }
 
         static GameObject Build(JObject json, Transform parent, List<(object, JObject)> pending)
