@@ -1,8 +1,10 @@
 // The start: does the engine player's part at launch, then runs the frame loop.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -21,13 +23,20 @@ public static class Program
         Debug.Log("Data folder: " + Application.persistentDataPath);
 
         Assembly game = Assembly.Load("Game");
+        SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene loaded: " + scene.name + " (" + mode + ")");
         RunInitialiseMethods(game, RuntimeInitializeLoadType.BeforeSceneLoad);
         BootScene.Create();
         RunInitialiseMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
+        Debug.Log("Boot: graphics preset " + GlobalOptionsManager.CurrentOptions.graphicsPreset + ", language "
+            + LocalisationManager.CurrentLanguage + ", kept objects: "
+            + string.Join(", ", UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null
+                && g.scene.name == "DontDestroyOnLoad").Select(g => g.name)));
 
         EngineLoop.RunFrames(frames);
         EngineLoop.Quit();
-        Debug.Log("Ran " + Time.frameCount + " frames.");
+        Debug.Log("Ran " + Time.frameCount + " frames; active scene " + SceneManager.GetActiveScene().name + "; data files: "
+            + string.Join(", ", Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories)
+                .Select(f => Path.GetRelativePath(Application.persistentDataPath, f)).OrderBy(f => f)));
         return 0;
     }
 

@@ -28,7 +28,7 @@ public static class GlobalOptionsManager
     private static string FilePath { get { return Path.Combine(Application.persistentDataPath, kFileName); } }
 
     /// <summary>
-    /// Loads the saved options (or the defaults) and applies them; later calls do nothing.
+    /// Loads the saved options (or the defaults, saved at once) and applies them; later calls do nothing.
     /// </summary>
     public static void Initialise()
     {
@@ -39,18 +39,23 @@ public static class GlobalOptionsManager
         sInitialised = true;
 
         OptionsContainer options = DefaultOptions();
-        if (File.Exists(FilePath))
+        bool saved = File.Exists(FilePath);
+        if (saved)
         {
-            OptionsContainer_Saveable saved = JsonUtility.FromJson<OptionsContainer_Saveable>(File.ReadAllText(FilePath));
-            if (saved != null)
+            OptionsContainer_Saveable saveable = JsonUtility.FromJson<OptionsContainer_Saveable>(File.ReadAllText(FilePath));
+            if (saveable != null)
             {
-                options = saved.options;
+                options = saveable.options;
             }
         }
         options.graphicsPreset = MatchingPreset(options.graphicsSettings);
 
         sCurrentOptions = options;
         Apply(options, true);
+        if (!saved)
+        {
+            SaveSettings();
+        }
     }
 
     public static void SaveSettings()
