@@ -73,7 +73,9 @@ namespace UnityEngine
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
             }).ToArray();
-            found = all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name)
+            // A short name means an engine object type (a component, an asset) before any other type of that name.
+            found = all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t))
+                ?? all.FirstOrDefault(t => t.Name == name)
                 ?? throw new ArgumentException("An asset names the unknown type " + name);
             return s_Types[name] = found;
         }
