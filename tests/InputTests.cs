@@ -4,7 +4,7 @@ using UnityEngine;
 public class InputTests
 {
     [SetUp]
-    public void SetUp() { TestGame.Boot(1); }
+    public void SetUp() { BootTests.Boot(1); }
 
     [TearDown]
     public void TearDown() { Input.ResetInputState(); }
@@ -37,5 +37,6 @@ public class InputTests
     {
         new GameObject("Unlisted").AddComponent<ZS_NewInputSystemRequester>();
         Assert.That(TestGame.Errors, Has.Some.Contains("Failed to find a priority for [ZS_NewInputSystemRequester]"));
+        EngineLoop.Step(); // the boot's error reporting takes the error now, not in a later test
     }
 }

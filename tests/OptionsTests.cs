@@ -17,7 +17,7 @@ public class OptionsTests
     [SetUp]
     public void SetUp()
     {
-        TestGame.Boot(1);
+        BootTests.Boot(1);
         Reload();
     }
 

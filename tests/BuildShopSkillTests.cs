@@ -1,0 +1,174 @@
+using NUnit.Framework;
+using UnityEngine;
+
+public class SkillTests
+{
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+    }
+
+    static ZS_SkillBase Base => ZS_SkillManager.GetSkill(0, 0);
+    static ZS_SkillBase Health => ZS_SkillManager.GetSkill(0, 1);
+
+    [Test]
+    public void XPGainedUnlocksASkillThatSavesAndLoadsBack()
+    {
+        var container = ZS_SkillManager.InitDefault();
+        Assert.That(container.GetLevel(Base), Is.EqualTo(1), "the default skill starts unlocked");
+        Assert.That(Health.CanBeUpgraded(container), Is.False, "no points without XP");
+
+        container.XPGained(0, 150);
+        Assert.That(container.GetLevel(0), Is.EqualTo(1));
+        Assert.That(Health.CanBeUpgraded(container), Is.True);
+        container.Upgrade(Health);
+        Assert.That(container.GetFreePoints(0), Is.EqualTo(0));
+        container.Save();
+
+        var loaded = new ZS_SkillContainer();
+        Assert.That(loaded.Load(), Is.True);
+        Assert.That(loaded.GetLevel(Health), Is.EqualTo(1));
+        Assert.That(loaded.GetTotalXP(0), Is.EqualTo(150));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void LevelsFollowTheXPTableAndXPStopsAtWhatTheTreeCanSpend()
+    {
+        // Table 100, 200, 300...: level 1 at 100, level 2 at 300, level 3 at 600.
+        Assert.That(ZS_SkillContainer.GetLevelForXP(99), Is.EqualTo(0));
+        Assert.That(ZS_SkillContainer.GetLevelForXP(300), Is.EqualTo(2));
+        Assert.That(ZS_SkillContainer.GetXPLeft(350), Is.EqualTo(50));
+
+        // Base skill: 1 buyable level, Health: 3, so 4 levels = 1000 XP at most.
+        var container = ZS_SkillManager.InitDefault();
+        container.XPGained(0, 5000);
+        Assert.That(container.GetTotalXP(0), Is.EqualTo(1000));
+        container.XPGained(10, 50);
+        Assert.That(container.GetTotalXP(), Is.EqualTo(1000), "an out-of-range class gains nothing");
+    }
+
+    [Test]
+    public void SkillsNeedTheirDependencyAndStopAtMaxLevel()
+    {
+        var container = new ZS_SkillContainer();
+        container.XPGained(0, 1000);
+        Assert.That(Health.CanBeUpgraded(container), Is.False, "the base skill is not unlocked");
+        container.Upgrade(Base);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.That(Health.CanBeUpgraded(container), Is.True);
+            container.Upgrade(Health);
+        }
+        Assert.That(Health.IsMaxLevel(container), Is.True);
+        Assert.That(Health.CanBeUpgraded(container), Is.False);
+    }
+
+    [Test]
+    public void LoadingMoreSpentPointsThanEarnedResetsTheClass()
+    {
+        var container = ZS_SkillManager.InitDefault();
+        container.XPGained(0, 100);
+        container.Upgrade(Health);
+        container.Upgrade(Health);
+        container.Save();
+
+        var loaded = new ZS_SkillContainer();
+        Assert.That(loaded.Load(), Is.True);
+        Assert.That(loaded.GetLevel(Health), Is.EqualTo(0));
+        Assert.That(loaded.GetLevel(Base), Is.EqualTo(1), "the default skill comes back after the reset");
+    }
+}
+
+public class BuildingTests
+{
+    ZS_BuildingManager manager;
+    ZS_Placement wall;
+
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+        new GameObject("GameManager").AddComponent<ZS_GameManagerClient>();
+        new GameObject("WaveSystem").AddComponent<ZS_WaveSystemClient>();
+        Set(new GameObject("Height").AddComponent<ZS_HeightInformation>(), "sendConstant", true);
+        var min = new GameObject("Min").transform;
+        var max = new GameObject("Max").transform;
+        max.position = new Vector3(10, 0, 10);
+        var go = new GameObject("BuildingManager");
+        go.SetActive(false);
+        manager = go.AddComponent<ZS_BuildingManager>();
+        var boundaries = typeof(ZS_BuildingManager).GetField("boundaries", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var array = System.Array.CreateInstance(boundaries.FieldType.GetElementType(), 1);
+        var boundary = System.Activator.CreateInstance(boundaries.FieldType.GetElementType(), true);
+        boundary.GetType().GetField("min").SetValue(boundary, min);
+        boundary.GetType().GetField("max").SetValue(boundary, max);
+        array.SetValue(boundary, 0);
+        boundaries.SetValue(manager, array);
+        go.SetActive(true);
+        wall = Resources.Load<ZS_Placement>("Buildings/WallPlacement");
+        EngineLoop.Step();
+        // A game manager made outside a level started from the menu logs that it should not be.
+        TestGame.Errors.Clear();
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    [Test]
+    public void AWallIsPlacedRepairedAndSold()
+    {
+        var position = new ZS_Vector3(2, 0, 2);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
+        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        EngineLoop.Step();
+        var building = ZS_BuildingManager.GetBuildingAtPosition(position);
+        Assert.That(building, Is.Not.Null);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+
+        // The list price is 100, but the game charges nothing for a building (cost times 0).
+        Assert.That((float)wall.CostToBuildRaw, Is.EqualTo(100));
+        Assert.That((float)building.MoneySpent, Is.EqualTo(0));
+        building.Health.Unheal(50);
+        Assert.That(building.Health.Health, Is.EqualTo(150));
+        building.Repair(0.5f);
+        Assert.That(building.Health.Health, Is.EqualTo(175), "repair heals a share of the missing health");
+        Assert.That(building.CalculateSellCost(), Is.EqualTo(0));
+
+        building.SellBuilding();
+        Assert.That(building.Health.Health, Is.EqualTo(0), "a sold building goes down through its death");
+        building.UnPlace();
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
+    {
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-3, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(12, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(1, 0, 1), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.GetRemainingPlacementLimits(wall.BuildingLimit), Is.EqualTo(1));
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(3, 0, 3), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.IsPlacementLimited(wall), Is.True);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        manager.UserBuildBuilding(null, wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero, 0, 0);
+        Assert.That(manager.BuildingCount(), Is.EqualTo(2));
+    }
+}
+
+public class ShopTests
+{
+    [Test]
+    public void CashChecksTakeEqualCashAndRefuseLess()
+    {
+        TestGame.Reset();
+        var player = new ZS_GameManagerClient.ConnectedPlayer { cash = new ZS_ResourceCash(100) };
+        Assert.That(ZS_ShopSystem.CanBuy(player, 100), Is.True);
+        Assert.That(ZS_ShopSystem.CanBuy(player, 101), Is.False);
+    }
+}
