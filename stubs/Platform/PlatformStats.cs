@@ -19,6 +19,7 @@ namespace PlatformService
 	{
 		private static Dictionary<string, int> s_Stats;
 		private static HashSet<string> s_Achievements;
+		private static string s_Folder;
 
 		private static string StatsPath { get { return Path.Combine(PlatformAccount.DataFolder, "stats.txt"); } }
 		private static string AchievementsPath { get { return Path.Combine(PlatformAccount.DataFolder, "achievements.txt"); } }
@@ -136,11 +137,13 @@ namespace PlatformService
 
 		private static void Load()
 		{
-			if (s_Stats != null)
+			// Read again when the engine's data folder changes, as each folder holds its own player's values.
+			if (s_Stats != null && s_Folder == PlatformAccount.DataFolder)
 			{
 				return;
 			}
 
+			s_Folder = PlatformAccount.DataFolder;
 			s_Stats = new Dictionary<string, int>();
 			if (File.Exists(StatsPath))
 			{

@@ -13,7 +13,6 @@ public static class DynamicContentSpecialEvents
     [Serializable]
     public class SpecialEventData
     {
-        public string name;
         public int bit;
         public int startMonth;
         public int startDay;
