@@ -104,7 +104,7 @@ public class ZS_UITaskListManager : ZS_MonoBehaviour
         TextContainer container = new TextContainer();
 
         container.animation = UnityEngine.Object.Instantiate(this.prefab, this.parent);
-        container.text = container.animation.GetComponentInChildren<UnityEngine.UI.Text>();
+        container.text = container.animation.GetComponentInChildren<UnityEngine.UI.Text>(true);
         container.rect = container.animation.transform as UnityEngine.RectTransform;
 
         container.priority = priority;

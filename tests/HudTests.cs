@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
@@ -64,5 +65,37 @@ public class HudTests
         other.OnHealthChanged.Register(ui);
         other.SetCurrentHealth(90);
         Assert.That(scrollbar.size, Is.EqualTo(0.25f).Within(1e-5f), "another character's health must not move the bar");
+    }
+
+    [Test]
+    public void TaskListStacksByPriorityAndCloses()
+    {
+        var root = new GameObject("TaskList", typeof(RectTransform));
+        root.SetActive(false);
+        var tasks = root.AddComponent<ZS_UITaskListManager>();
+        var row = new GameObject("Row", typeof(RectTransform)).AddComponent<Animation>();
+        row.transform.SetParent(root.transform, false);
+        NewText(row.transform, "").rectTransform.sizeDelta = new Vector2(100, 30);
+        SetField(tasks, "prefab", row);
+        SetField(tasks, "parent", root.transform as RectTransform);
+        SetField(tasks, "spacing", 5f);
+        SetField(tasks, "speedY", 100000f);
+        root.SetActive(true);
+
+        ZS_IUITaskListCallback kill = tasks.Add();
+        kill.SetText("Kill the zombies");
+        ZS_IUITaskListCallback heal = tasks.Add(priority: -100);
+        heal.SetText("Heal up");
+        EngineLoop.Step();
+        RectTransform[] rows = root.GetComponentsInChildren<Text>().Where(t => t.text.Length > 0).Select(t => (RectTransform)t.transform.parent).ToArray();
+        Assert.That(rows.Select(r => r.GetComponentInChildren<Text>().text), Is.EquivalentTo(new[] { "•Kill the zombies", "•Heal up" }));
+        float Y(string text) => rows.First(r => r.GetComponentInChildren<Text>().text == text).anchoredPosition.y;
+        Assert.That(Y("•Heal up"), Is.EqualTo(0f));
+        Assert.That(Y("•Kill the zombies"), Is.EqualTo(-25f));
+
+        heal.Dismiss();
+        EngineLoop.RunFrames(2);
+        Assert.That(rows.First(r => r != null).anchoredPosition.y, Is.EqualTo(0f), "the rows below a closed task move up");
+        Assert.That(root.GetComponentsInChildren<Text>(true).Count(t => t.text == "•Heal up"), Is.EqualTo(0), "a closed task is destroyed");
     }
 }
