@@ -28,6 +28,13 @@ public class GlobalListFixture : UnitTest_GlobalList
         TestGame.Reset();
         if (TestContext.CurrentContext.Test.MethodName == nameof(UnitTest_ZombiesSpawnCorrectly) && UnityEngine.Resources.Load("GameControllers/CharacterManager") == null)
             Assert.Ignore("needs a level scene's game-controller prefabs (character manager, NavMesh, zombie manager), which don't ship");
+        if (TestContext.CurrentContext.Test.MethodName == nameof(UnitTest_PlaceablesSpawnCorrectly))
+        {
+            // Buildings are placed on the level's floor, which the level scene's game controllers hold.
+            TestGame.Boot();
+            UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("GameControllers/GameManager"));
+            UnityEngine.EngineLoop.Step();
+        }
     }
 }
 
