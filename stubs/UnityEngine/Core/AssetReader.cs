@@ -2,7 +2,7 @@
 // Prefab: {"name", "active", "tag", "layer", "position", "rotation" (euler), "scale", "components": [{"type",
 // "enabled", "fields": {...}}], "children": [...]}. ScriptableObject: {"$type", field: value, ...}.
 // A field's value may be {"$ref": "child/path:TypeName"} (an object inside the prefab; "" is the root,
-// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset).
+// "GameObject" the object itself) or {"$asset": "resources/path"} (another asset; "path:TypeName" a component of a prefab).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -101,7 +101,12 @@ namespace UnityEngine
         {
             if (token == null || token.Type == JTokenType.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (token is JObject obj && obj["$ref"] != null) return Resolve((string)obj["$ref"], root);
-            if (token is JObject asset && asset["$asset"] != null) return Resources.Load((string)asset["$asset"], type);
+            if (token is JObject asset && asset["$asset"] != null)
+            {
+                // "path:TypeName" names a component of a prefab asset, for fields typed more loosely than it.
+                string[] parts = ((string)asset["$asset"]).Split(':');
+                return Resources.Load(parts[0], parts.Length > 1 ? FindType(parts[1]) : type);
+            }
             if (token is JArray array)
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];

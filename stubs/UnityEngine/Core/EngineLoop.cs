@@ -62,6 +62,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.inFixedTimeStep = true;
                 CallAll("FixedUpdate");
+                PhysicsTriggers.Step();
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             }

@@ -150,6 +150,12 @@ namespace UnityEngine
             else s_Ignored.Remove(key);
         }
 
+        internal static bool IsIgnored(Collider collider1, Collider collider2)
+        {
+            int a = collider1.GetInstanceID(), b = collider2.GetInstanceID();
+            return s_Ignored.Contains(a < b ? (a, b) : (b, a));
+        }
+
         // Bounds are read from the transforms at each query, so there is nothing to bring up to date.
         public static void SyncTransforms() { }
     }
