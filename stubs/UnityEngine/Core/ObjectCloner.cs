@@ -151,7 +151,17 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(kFields))
                 {
                     if (!IsSerialized(f)) continue;
-                    object value = CloneValue(f.GetValue(source), map, depth);
+                    object current = f.GetValue(source);
+                    // As the engine does, a serializable class instance that the target's constructor already made
+                    // is filled in place, so what the constructor set up beside its serialized fields stays.
+                    object existing = target.GetType().IsValueType ? null : f.GetValue(target);
+                    if (existing != null && current != null && existing != current && existing.GetType() == current.GetType()
+                        && !(current is Object) && !(current is IList) && !existing.GetType().IsValueType && existing.GetType().IsDefined(typeof(SerializableAttribute), false))
+                    {
+                        if (depth < kMaxDepth) CopyFields(current, existing, map, depth + 1);
+                        continue;
+                    }
+                    object value = CloneValue(current, map, depth);
                     if (value != Skip) f.SetValue(target, value);
                 }
             }
