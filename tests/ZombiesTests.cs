@@ -39,7 +39,8 @@ public class ZombiesTests
         TestGame.Boot();
         CreateGameManagers();
         EngineLoop.RunFrames(1);
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        // The zombie list as loaded from Resources now (the global list keeps what an earlier test loaded).
+        var zombie = ZS_GlobalPoolingSystem.SpawnPrefab(ZS_GlobalList.GatherAllZombies(false).First(z => z.ZombieType == EZombieType.ZombieWalking));
         zombie.ApplyHealth(100, 1);
         EngineLoop.RunFrames(2);
         // A human steps into the zombie's reach: its melee reach reports it as a valid target.
