@@ -151,16 +151,26 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(kFields))
                 {
                     if (!IsSerialized(f)) continue;
+                    object current = f.GetValue(source);
                     object existing = f.GetValue(target);
                     if (existing != null && f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum
                         && f.FieldType.Assembly != s_StubAssembly && f.FieldType.Assembly != typeof(object).Assembly && depth < kMaxDepth)
                     {
                         // The engine reads a serialized struct into the field in place: what the constructor set stays.
-                        CopyFields(f.GetValue(source), existing, map, depth + 1);
+                        CopyFields(current, existing, map, depth + 1);
                         f.SetValue(target, existing);
                         continue;
                     }
-                    object value = CloneValue(f.GetValue(source), map, depth);
+                    // As the engine does, a serializable class instance that the target's constructor already made
+                    // is filled in place, so what the constructor set up beside its serialized fields stays.
+                    if (target.GetType().IsValueType) existing = null;
+                    if (existing != null && current != null && existing != current && existing.GetType() == current.GetType()
+                        && !(current is Object) && !(current is IList) && !existing.GetType().IsValueType && existing.GetType().IsDefined(typeof(SerializableAttribute), false))
+                    {
+                        if (depth < kMaxDepth) CopyFields(current, existing, map, depth + 1);
+                        continue;
+                    }
+                    object value = CloneValue(current, map, depth);
                     if (value != Skip) f.SetValue(target, value);
                 }
             }
