@@ -1,4 +1,4 @@
-// What a level's scene holds: scenes are not written, so when a level's scene loads the host puts the level's game controllers in it.
+// What the main menu's and a level's scenes hold: scenes are not written, so when one loads the host puts its objects in it.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,13 +12,25 @@ public static class LevelScene
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
+        if (scene.name == BootScene.kMainMenu)
+        {
+            Add("Helpers/CCTVPending", scene);
+            Add("MainMenu/MenuManager", scene);
+            return;
+        }
         foreach (ZS_LevelInformation level in ZS_GlobalList.GetAllLevels())
         {
             if (level.level == scene.name)
             {
-                SceneManager.MoveGameObjectToScene((GameObject)Object.Instantiate(Resources.Load("GameControllers/GameManager")), scene);
+                Add("GameControllers/GameManager", scene);
+                Add("GameControllers/HUD", scene);
                 return;
             }
         }
+    }
+
+    static void Add(string prefab, Scene scene)
+    {
+        SceneManager.MoveGameObjectToScene((GameObject)Object.Instantiate(Resources.Load(prefab)), scene);
     }
 }

@@ -594,8 +594,8 @@ public partial class ZS_PlayerManagerClient : Singleton<ZS_PlayerManagerClient>,
 
         // The extents are multiplied by zero, so min and max equal the transform position and no
         // point passes the strict comparisons.
-        float extentX = barrierSize.x * 0.0f;
-        float extentZ = barrierSize.z * 0.0f;
+        float extentX = barrierSize.x * 0.5f;
+        float extentZ = barrierSize.z * 0.5f;
 
         Vector3 minPoint = pos - new Vector3(extentX, 0.0f, extentZ);
         Vector3 maxPoint = pos + new Vector3(extentX, 0.0f, extentZ);

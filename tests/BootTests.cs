@@ -37,7 +37,8 @@ public class BootTests
         string data = Path.Combine(Path.GetTempPath(), "game-tests", "host-" + System.Guid.NewGuid().ToString("N"));
         string first = RunHost(data, 120);
         Assert.That(first, Does.Contain("Scene loaded: MainMenu"));
-        Assert.That(first, Does.Contain("active scene MainMenu"));
+        // The main menu shows the last selected level behind it: that level's scene is the active one.
+        Assert.That(first, Does.Contain("Scene loaded: Level (Additive)").And.Contain("active scene Level"));
         Assert.That(first, Does.Not.Contain("Exception"));
         Assert.That(first, Does.Contain("UserData.json").And.Contain("skill.save").And.Contain("options.json"));
 
@@ -51,7 +52,7 @@ public class BootTests
         string second = RunHost(data, 120);
         Assert.That(second, Does.Contain("graphics preset Low"));
         Assert.That(second, Does.Not.Contain("Saving"), "user data and skills are read back, not made anew");
-        Assert.That(second, Does.Contain("active scene MainMenu"));
+        Assert.That(second, Does.Contain("active scene Level"));
     }
 
     [Test]
@@ -83,7 +84,7 @@ public class BootTests
         Assert.That(ZS_LoadingScreen.Instance.gameObject.activeSelf);
 
         EngineLoop.RunFrames(120);
-        Assert.That(SceneManager.GetActiveScene().name, Is.EqualTo(BootScene.kMainMenu));
+        Assert.That(SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded);
         Assert.That(ZS_LoadingScreen.Instance.gameObject.activeSelf, Is.False, "the loading screen fades out");
         Assert.That(ZS_GlobalInitialiser.Instance, Is.Null, "the boot scene is gone");
         Assert.That(ZS_SceneManager.Instance, Is.Not.Null, "kept across the change");

@@ -26,6 +26,10 @@ public static class TestGame
             };
         }
         EngineLoop.Reset();
+        // Errors an earlier test logged wait in the boot's error reporting until a global initialiser posts them.
+        ((List<string>)typeof(ZS_GlobalInitialiser).GetField("sPost", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+        // The global lists hold assets that the reset destroyed: the next use gathers them anew.
+        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
         Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Errors.Clear();
     }
@@ -36,5 +40,32 @@ public static class TestGame
         Reset();
         BootScene.Create();
         EngineLoop.RunFrames(frames);
+    }
+
+    /// <summary>
+    /// What the program does to start playing: boot to the main menu, press Solo, Ready and Start in the host room,
+    /// then frames until the level runs with the local player spawned. Returns the local player.
+    /// </summary>
+    public static ZS_PlayerControl StartSession()
+    {
+        Boot();
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
+        UnityEngine.Object.FindObjectOfType<ZS_MenuManager>().SoloButtonPressed();
+        // The host room shows the chosen level behind it: the start waits until it is loaded.
+        EngineLoop.RunFrames(2);
+        RunUntil(() => !ZS_CCTVPending.Instance.IsPending && ZS_ServerManagment.Instance.CurrentLevel.IsLoaded() && ZS_GameManagerClient.Instance != null, "the host room's level");
+        var hostRoom = UnityEngine.Object.FindObjectOfType<ZS_MainMenu_HostRoom>();
+        hostRoom.CallEvent(new ZS_HostRoomEvent_ReadyButtonPressed());
+        RunUntil(() => ZS_ServerManagment.Instance.AllPlayersReady(), "every player ready");
+        hostRoom.CallEvent(new ZS_HostRoomEvent_RequestStartGame());
+        RunUntil(() => ZS_GameManagerClient.Instance.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
+        return ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player.control;
+    }
+
+    /// <summary>Frames until the condition holds; fails after ten seconds of game time.</summary>
+    public static void RunUntil(System.Func<bool> condition, string what)
+    {
+        for (int i = 0; i < 600 && !condition(); i++) EngineLoop.Step();
+        if (!condition()) throw new System.Exception("Not reached: " + what + (Errors.Count > 0 ? "\n" + Errors[0] : ""));
     }
 }

@@ -103,7 +103,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The engine's serializer leaves no serialized field null on a new component or ScriptableObject:
-        /// arrays and lists are empty, strings "", serializable classes a new instance.
+        /// arrays and lists are empty, strings "", serializable classes a new instance, also inside serializable structs.
         /// </summary>
         internal static void InitialiseSerializedFields(object target, int depth = 0)
         {
@@ -112,8 +112,19 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(kFields))
                 {
-                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    if (!IsSerialized(f)) continue;
                     Type type = f.FieldType;
+                    object current = f.GetValue(target);
+                    if (current != null)
+                    {
+                        // A serializable struct's own fields are filled in place too.
+                        if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsDefined(typeof(SerializableAttribute), false))
+                        {
+                            InitialiseSerializedFields(current, depth + 1);
+                            f.SetValue(target, current);
+                        }
+                        continue;
+                    }
                     object value = null;
                     if (type == typeof(string)) value = "";
                     else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
