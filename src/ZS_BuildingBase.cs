@@ -741,6 +741,7 @@ public class ZS_BuildingBase : ZS_BuildingConstData, ZS_IOnChangeHealth, GlobalC
 
     private void RanOutOfHealth()
     {
+        Destroy(gameObject);
     }
 
     /// <summary>

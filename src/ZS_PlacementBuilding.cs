@@ -153,6 +153,7 @@ public class ZS_PlacementBuilding : ZS_Placement {
 
 		// destroy the old ones
 		foreach (var replace in toReplace) {
+			replace.UnPlace ();
 			UnityEngine.GameObject.Destroy (replace.gameObject);
 		}
 

@@ -140,8 +140,34 @@ public class BuildingTests
 
         building.SellBuilding();
         Assert.That(building.Health.Health, Is.EqualTo(0), "a sold building goes down through its death");
-        building.UnPlace();
+        EngineLoop.Step();
+        Assert.That(building == null, Is.True, "a building out of health is removed");
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void AWallIsUpgradedIntoACornerOnlyAcrossIt()
+    {
+        // A cell centre: a point on a cell edge snaps to one side or the other with the turn.
+        var position = new ZS_Vector3(2.5f, 0, 2.5f);
+        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        EngineLoop.Step();
+        var old = ZS_BuildingManager.GetBuildingAtPosition(position);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 180, 0)), Is.EqualTo(EBuildableStatus.CantBuild), "a parallel wall makes no corner");
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 95, 0)), Is.EqualTo(EBuildableStatus.CanUpgradeIntoCorner), "the angle snaps to 90");
+
+        manager.UserBuildBuilding(null, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
+        Assert.That(TestGame.Errors, Is.Empty, "a corner asked through a plain build is refused quietly");
+        manager.UserBuildBuildingCorner(null, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
+        EngineLoop.Step();
+        var corner = ZS_BuildingManager.GetBuildingAtPosition(position);
+        Assert.That(old == null, Is.True);
+        Assert.That(corner, Is.Not.Null);
+        Assert.That(corner.name, Does.StartWith("WallCorner"));
+        Assert.That(corner.transform.eulerAngles.y, Is.EqualTo(90).Within(0.01f));
+        Assert.That(corner.Health.Health, Is.EqualTo(300));
+        Assert.That(manager.BuildingCount(), Is.EqualTo(1));
         Assert.That(TestGame.Errors, Is.Empty);
     }
 
