@@ -52,7 +52,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step(deltaTime);
         }
 
-        /// <summary>One frame: fixed updates, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destruction.</summary>
+        /// <summary>One frame: fixed updates, Start, Update, Invoke, coroutines, LateUpdate, rendering, end of frame, destruction.</summary>
         public static void Step(float deltaTime = kDefaultFrameTime)
         {
             Time.Advance(deltaTime);
@@ -80,6 +80,7 @@ namespace UnityEngine
             ResumeCoroutines(Coroutine.Wait.NextFrame);
             foreach (Action task in s_FrameTasks.ToList()) task();
             CallAll("LateUpdate");
+            Camera.RenderAll();
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             ProcessDestroys();
         }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.Camera: projection settings kept, with the real math between world, screen and viewport points; nothing is drawn.
+// Stand-in for the engine's UnityEngine.Camera: projection settings kept, with the real math between world, screen and viewport points; after LateUpdate each enabled camera calls OnWillRenderObject beside the renderers in its view; nothing is drawn.
 using System;
 using System.Linq;
 
@@ -36,8 +36,30 @@ namespace UnityEngine
         // The enabled camera tagged MainCamera.
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
 
-        // The camera that is drawing; nothing draws here, so there is none.
-        public static Camera current { get { return null; } }
+        static Camera s_Current;
+
+        // The camera that is drawing, while the frame loop renders.
+        public static Camera current { get { return s_Current; } }
+
+        // Each enabled camera renders after LateUpdate: the behaviours beside every visible renderer in its view
+        // get OnWillRenderObject with that camera as current. Nothing is drawn.
+        internal static void RenderAll()
+        {
+            foreach (Camera camera in allCameras)
+            {
+                s_Current = camera;
+                foreach (Renderer renderer in FindObjectsOfType<Renderer>().Where(r => r.isVisible && camera.InView(r.bounds.center)))
+                    foreach (MonoBehaviour mb in renderer.GetComponents<MonoBehaviour>())
+                        if (mb.isActiveAndEnabled) MessageDispatch.Call(mb, "OnWillRenderObject", null);
+            }
+            s_Current = null;
+        }
+
+        bool InView(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return v.z >= nearClipPlane && v.z <= farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+        }
 
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); } }
 
