@@ -57,9 +57,8 @@ public class ZS_CarControllerAI : ZS_MonoBehaviour
         float forwardness = Vector3.Cross(current, direction).y;
         steerToAngle *= Mathf.Sign(forwardness);
 
-        // Direction is normalised to length 1, so this compares 1 to breakingDistance, unlike
-        // IsTargetReached.
-        bool notAtTarget = direction.magnitude > breakingDistance;
+        // The same horizontal distance test as IsTargetReached.
+        bool notAtTarget = !IsTargetReached();
 
         car.UpdateCarDrive(notAtTarget ? 1 : 0, forcedMove);
         car.UpdateCarBreaking(notAtTarget ? 0 : 1, forcedMove);

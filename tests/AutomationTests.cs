@@ -1,0 +1,95 @@
+using System.Reflection;
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>Automation relays, analytics and the RGB-lighting effects with no lighting device.</summary>
+public class AutomationTests
+{
+    [SetUp]
+    public void SetUp()
+    {
+        TestGame.Boot();
+    }
+
+    [Test]
+    public void FloorChangeRelaysStartTheElevatorMusicAndFadeItOut()
+    {
+        var elevator = Object.Instantiate(Resources.Load<GameObject>("World/Elevator"));
+        ZS_AudioController music = elevator.transform.Find("Music").GetComponent<ZS_AudioController>();
+        EngineLoop.Step();
+        Assert.That(music.IsPlaying, Is.False);
+
+        ZS_IOnLevelIndexChangePendingHelper.Call(0, 1);
+        Assert.That(music.IsPlaying, Is.True);
+        EngineLoop.RunFrames(60);
+        Assert.That(music.AudioSource.volume, Is.EqualTo(1f).Within(0.02f), "faded in");
+
+        ZS_IOnLevelIndexChangedHelper.Call(0, 1);
+        EngineLoop.RunFrames(90);
+        Assert.That(music.AudioSource.volume, Is.EqualTo(0f).Within(0.02f), "faded out on arrival");
+
+        elevator.SetActive(false);
+        ZS_IOnLevelIndexChangePendingHelper.Call(1, 0);
+        Assert.That(music.AudioSource.volume, Is.EqualTo(0f), "a disabled elevator no longer listens");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    static Color AuraColour(AuraAPI aura)
+    {
+        return (Color)WorldTests.Get(aura, "currentColor");
+    }
+
+    static void AuraOptions(bool enabled)
+    {
+        OptionsContainer options = GlobalOptionsManager.CurrentOptions;
+        options.gameSettings.auraEnableSupport = enabled;
+        options.gameSettings.auraDefaultR = 0f;
+        options.gameSettings.auraDefaultG = 0f;
+        options.gameSettings.auraDefaultB = 1f;
+        options.gameSettings.auraMaxAlpha = 1f;
+        GlobalOptionsManager.OnOptionsChanged(options, false, false);
+    }
+
+    [Test]
+    public void LightingEffectsPulseByPriorityWithNoDevice()
+    {
+        typeof(AuraAPI).GetMethod("Initialise", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        AuraAPI aura = Object.FindObjectOfType<AuraAPI>();
+        try
+        {
+            AuraOptions(true);
+            EngineLoop.Step();
+            Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "the default colour");
+
+            AuraAPI.Effect_Berserk(true);
+            EngineLoop.RunFrames(15);
+            Assert.That(AuraColour(aura).r, Is.GreaterThan(0.9f), "berserk pulses red");
+
+            AuraAPI.Effect_Invulnerability(true);
+            EngineLoop.RunFrames(15);
+            Assert.That(AuraColour(aura).g, Is.GreaterThan(0.9f), "invulnerability outranks berserk");
+
+            AuraAPI.Effect_Invulnerability(false);
+            EngineLoop.RunFrames(2);
+            Assert.That(AuraColour(aura).g, Is.LessThan(0.1f), "back to berserk");
+
+            AuraAPI.Effect_Berserk(false);
+            EngineLoop.RunFrames(2);
+            Assert.That(AuraColour(aura), Is.EqualTo(Color.blue));
+
+            AuraAPI.Effect_TakeDamageZombie();
+            EngineLoop.RunFrames(40);
+            Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "a hit flash ends by itself");
+
+            AuraOptions(false);
+            AuraAPI.Effect_Berserk(true);
+            EngineLoop.RunFrames(15);
+            Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "no effects while support is off");
+            Assert.That(TestGame.Errors, Is.Empty);
+        }
+        finally
+        {
+            AuraOptions(false);
+        }
+    }
+}
