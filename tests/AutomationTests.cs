@@ -92,4 +92,34 @@ public class AutomationTests
             AuraOptions(false);
         }
     }
+
+    [Test]
+    public void HostRecordsEachWaveStartInTheAnalyticsLog()
+    {
+        ZS_ServerManagment server = WorldTests.HostLevel();
+        try
+        {
+            new GameObject("Analytics").AddComponent<ZS_IngameAnalytics>();
+            string log = System.IO.Path.Combine(Application.persistentDataPath, "analytics.log");
+
+            ZS_IOnWaveStatusChangedHelper.Call(0, 1, EWaveState.StartOfTheGame, EWaveState.BuildPhase);
+            Assert.That(System.IO.File.Exists(log), Is.False, "only wave starts are recorded");
+
+            ZS_IOnWaveStatusChangedHelper.Call(1, 2, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
+            ZS_IOnWaveStatusChangedHelper.Call(2, 3, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
+            string[] lines = System.IO.File.ReadAllLines(log);
+            Assert.That(lines, Has.Length.EqualTo(2));
+            Assert.That(lines[0], Does.Contain("WaveStarting {full=1_0, wave=1, player_kills=0}"));
+            Assert.That(TestGame.Errors, Is.Empty);
+
+            server.ClientDisconnect();
+            server = null;
+            ZS_IOnWaveStatusChangedHelper.Call(3, 4, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
+            Assert.That(System.IO.File.ReadAllLines(log), Has.Length.EqualTo(2), "a client does not report");
+        }
+        finally
+        {
+            if (server != null) server.ClientDisconnect();
+        }
+    }
 }
