@@ -3,7 +3,7 @@
 // "enabled", "fields": {...}}], "children": [...]}. ScriptableObject: {"$type", field: value, ...}.
 // A field's value may be {"$ref": "child/path:TypeName"} (an object inside the prefab; "" is the root,
 // "GameObject" the object itself) or {"$asset": "resources/path"} (another asset; "resources/path:TypeName" is
-// a component of that prefab).
+// a component of that prefab). Another asset type (e.g. a Material) is a JSON of its fields with "$type".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,11 +28,16 @@ namespace UnityEngine
             return root;
         }
 
-        /// <summary>created sees the object before its fields are read, so assets that refer back to it find it.</summary>
-        public static ScriptableObject ReadScriptableObject(JObject json, Type requested, Action<ScriptableObject> created)
+        /// <summary>created sees the object before its fields are read, so assets that refer back to it find it.
+        /// "$type" may name another asset type than a ScriptableObject (e.g. a Material).</summary>
+        public static Object ReadScriptableObject(JObject json, Type requested, Action<Object> created)
         {
             Type type = json["$type"] != null ? FindType((string)json["$type"]) : requested;
-            return ScriptableObject.CreateInstance(type, so => { created(so); Fill(so, json, null); });
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type, so => { created(so); Fill(so, json, null); });
+            var asset = (Object)Activator.CreateInstance(type, true);
+            created(asset);
+            Fill(asset, json, null);
+            return asset;
         }
 
         static GameObject Build(JObject json, Transform parent, List<(object, JObject)> pending)
@@ -71,7 +76,9 @@ namespace UnityEngine
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
             }).ToArray();
-            found = all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name)
+            // A short name means an engine object type (a component, an asset) before any other type of that name.
+            found = all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t))
+                ?? all.FirstOrDefault(t => t.Name == name)
                 ?? throw new ArgumentException("An asset names the unknown type " + name);
             return s_Types[name] = found;
         }
