@@ -8,7 +8,7 @@ public class AutomationTests
     [SetUp]
     public void SetUp()
     {
-        TestGame.Boot();
+        WorldTests.BootToMenu();
     }
 
     [Test]

@@ -31,10 +31,12 @@ public class BenchmarkTests
         File.WriteAllText(kShots + "/old.png", "");
         ZS_BenchmarkInitialiser initialiser = StartBasic();
         Assert.That(File.Exists(kShots + "/old.png"), Is.False, "earlier results are cleared");
-        EngineLoop.RunFrames(30);
         Assert.That(Status(initialiser), Does.Contain("main menu"));
+        while (SceneManager.GetActiveScene().name != BootScene.kMainMenu) EngineLoop.Step();
+        EngineLoop.Step();
+        Assert.That(Status(initialiser), Does.Contain("Loaded into the main menu"));
 
-        SceneManager.SetActiveScene(SceneManager.CreateScene("MainMenu"));
+        // The main menu's buttons, as its scene holds them.
         int solo = 0, benchmark = 0;
         new GameObject("Solo", typeof(MainMenuButton)).GetComponent<MainMenuButton>().ClickEvent.AddListener(() => solo++);
         new GameObject("Benchmark01", typeof(MainMenuButton)).GetComponent<MainMenuButton>().ClickEvent.AddListener(() => benchmark++);
@@ -56,7 +58,7 @@ public class BenchmarkTests
     {
         TestGame.Boot();
         ZS_BenchmarkInitialiser initialiser = StartBasic();
-        SceneManager.SetActiveScene(SceneManager.CreateScene("MainMenu"));
+        while (SceneManager.GetActiveScene().name != BootScene.kMainMenu) EngineLoop.Step();
         var solo = new GameObject("Solo");
         EngineLoop.RunFrames(60 * 3);
         Assert.That(Status(initialiser), Does.Contain("has no ZS_MainMenuButton"));
