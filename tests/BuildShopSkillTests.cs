@@ -172,6 +172,26 @@ public class BuildingTests
     }
 
     [Test]
+    public void AGateStartsClosedAndOpensAndClosesWhenUsed()
+    {
+        var position = new ZS_Vector3(4.5f, 0, 4.5f);
+        manager.UserBuildBuilding(null, Resources.Load<ZS_Placement>("Buildings/GatePlacement"), position, ZS_Vector3.zero, 0, 0);
+        EngineLoop.Step();
+        var gate = (ZS_BuildingGate)ZS_BuildingManager.GetBuildingAtPosition(position);
+        var open = gate.transform.Find("Open").gameObject;
+        var closed = gate.transform.Find("Closed").gameObject;
+        Assert.That(open.activeSelf || !closed.activeSelf, Is.False, "a new gate is closed");
+        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Closed"));
+
+        gate.Interactible.Interact(null);
+        Assert.That(open.activeSelf && !closed.activeSelf, Is.True);
+        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Open"));
+        gate.Interactible.Interact(null);
+        Assert.That(open.activeSelf || !closed.activeSelf, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
     public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
     {
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-3, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
