@@ -192,6 +192,21 @@ public class BuildingTests
     }
 
     [Test]
+    public void SellingRefundsTheHealthShareOfTheSpendInFullOnlyOnTheWaveBuilt()
+    {
+        var position = new ZS_Vector3(2.5f, 0, 2.5f);
+        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        var building = ZS_BuildingManager.GetBuildingAtPosition(position);
+        // Buildings are free as the game stands; a price paid is set as a build would set it.
+        typeof(ZS_PlaceableObject).GetProperty("MoneySpent").SetValue(building, new ZS_ResourceCash(100));
+        building.Health.Unheal(50);
+        Assert.That(building.CalculateSellCost(), Is.EqualTo(75));
+        Assert.That(building.CalculateRepairCost(), Is.EqualTo(25));
+        typeof(ZS_PlaceableObject).GetProperty("WaveBuiltOn").SetValue(building, 5);
+        Assert.That(building.CalculateSellCost(), Is.EqualTo(57), "three quarters, rounded up, after the wave it was built on");
+    }
+
+    [Test]
     public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
     {
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-3, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
