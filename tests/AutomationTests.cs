@@ -101,6 +101,8 @@ public class AutomationTests
         {
             new GameObject("Analytics").AddComponent<ZS_IngameAnalytics>();
             string log = System.IO.Path.Combine(Application.persistentDataPath, "analytics.log");
+            // The running wave system tells a new listener its current state: only what follows is looked at.
+            System.IO.File.Delete(log);
 
             ZS_IOnWaveStatusChangedHelper.Call(0, 1, EWaveState.StartOfTheGame, EWaveState.BuildPhase);
             Assert.That(System.IO.File.Exists(log), Is.False, "only wave starts are recorded");

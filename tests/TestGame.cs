@@ -59,6 +59,8 @@ public static class TestGame
         RunUntil(() => ZS_ServerManagment.Instance.AllPlayersReady(), "every player ready");
         hostRoom.CallEvent(new ZS_HostRoomEvent_RequestStartGame());
         RunUntil(() => ZS_GameManagerClient.Instance.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
+        // The spawned player starts in the next frame.
+        EngineLoop.Step();
         return ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player.control;
     }
 
