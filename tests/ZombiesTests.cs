@@ -33,6 +33,57 @@ public class ZombiesTests
         return health;
     }
 
+    /// <summary>Boots, lets the main menu come up, then puts in what a level's scene holds for zombies:
+    /// the game controllers as data prefabs (character manager, navigation with the ground height, zombie manager) and a wave system.</summary>
+    static void StartLevel()
+    {
+        TestGame.Boot(60);
+        // The global lists hold the assets an earlier test loaded, which that test's reset destroyed: load them afresh.
+        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
+        foreach (string name in new[] { "CharacterManager", "NavMesh", "ZombieManager" })
+            Object.Instantiate(Resources.Load("GameControllers/" + name));
+        var waves = new GameObject("WaveSystem");
+        waves.AddComponent<ZS_NetworkedMonoBehaviour>();
+        waves.AddComponent<ZS_WaveSystemClient>();
+        EngineLoop.RunFrames(1);
+    }
+
+    /// <summary>A zombie spawned as the wave system spawns one: from its type, then handed to the zombie manager.</summary>
+    static ZS_ZombieController SpawnZombie(Vector3 position)
+    {
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = position;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
+        return zombie;
+    }
+
+    [Test]
+    public void ZombieWalksToAHumanEntersMeleeAndDamagesIt()
+    {
+        StartLevel();
+        var target = CreateTarget(new Vector3(0f, 0f, 5f));
+        var zombie = SpawnZombie(Vector3.zero);
+        EngineLoop.RunFrames(150);
+        Assert.That(zombie.transform.position.z, Is.GreaterThan(1.5f), "the walk's root motion carries the zombie toward the human");
+        Assert.That(target.Health, Is.EqualTo(100f));
+        EngineLoop.RunFrames(120);
+        Assert.That(target.Health, Is.LessThan(100f), "the attack clip's DoDamage event lands the melee hit");
+    }
+
+    [Test]
+    public void ZombieHeadsForTheClosestHumanAndIgnoresZombies()
+    {
+        StartLevel();
+        CreateTarget(new Vector3(0f, 0f, 8f));
+        CreateTarget(new Vector3(-8f, 0f, 0f)).GetComponent<ZS_Faction>().Faction = ZS_EFaction.Zombie;
+        CreateTarget(new Vector3(6f, 0f, 0f));
+        var zombie = SpawnZombie(Vector3.zero);
+        EngineLoop.RunFrames(120);
+        Vector3 p = zombie.transform.position;
+        Assert.That(p.x, Is.GreaterThan(0.5f), "walks toward the nearest human (+x)");
+        Assert.That(Mathf.Abs(p.z), Is.LessThan(0.2f));
+    }
+
     [Test]
     public void SpawnedZombieFindsAHumanSteppingIntoItsReach()
     {

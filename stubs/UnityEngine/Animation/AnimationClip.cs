@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.AnimationClip, AnimationEvent and StateMachineBehaviour: clips hold their curves, events and length; nothing is sampled.
+// Stand-in for the engine's UnityEngine.AnimationClip, AnimationEvent and StateMachineBehaviour: clips hold their curves, events, length and root motion speed; the Animator stand-in samples the curves that drive its parameters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,8 +21,22 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Motion
     {
+        /// <summary>One curve of the clip: the property of the component of that type on the object at the path.</summary>
+        [Serializable]
+        internal class CurveBinding
+        {
+            public string path = "";
+            public string type = "";
+            public string property = "";
+            public AnimationCurve curve;
+        }
+
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
-        readonly Dictionary<string, AnimationCurve> m_Curves = new Dictionary<string, AnimationCurve>();
+        [SerializeField] List<CurveBinding> m_Curves = new List<CurveBinding>();
+        /// <summary>The root's average velocity in the clip, in the character's own space (what root motion moves it by).</summary>
+        [SerializeField] internal Vector3 m_AverageSpeed;
+
+        internal IEnumerable<CurveBinding> Curves { get { return m_Curves; } }
 
         public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
@@ -32,7 +46,7 @@ namespace UnityEngine
         /// <summary>The time of the last key of any curve.</summary>
         public float length
         {
-            get { return m_Curves.Values.Select(c => c.length > 0 ? c[c.length - 1].time : 0f).DefaultIfEmpty(0f).Max(); }
+            get { return m_Curves.Select(b => b.curve.length > 0 ? b.curve[b.curve.length - 1].time : 0f).DefaultIfEmpty(0f).Max(); }
         }
 
         public AnimationEvent[] events
@@ -45,9 +59,8 @@ namespace UnityEngine
 
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
-            string key = relativePath + "|" + type.FullName + "|" + propertyName;
-            if (curve == null) m_Curves.Remove(key);
-            else m_Curves[key] = curve;
+            m_Curves.RemoveAll(b => b.path == relativePath && b.type == type.FullName && b.property == propertyName);
+            if (curve != null) m_Curves.Add(new CurveBinding { path = relativePath, type = type.FullName, property = propertyName, curve = curve });
         }
 
         public void ClearCurves() { m_Curves.Clear(); }

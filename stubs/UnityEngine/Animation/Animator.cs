@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.Animator and its types: parameters kept and read back by name or hash, layers and weights, the state set by Play; no motion is simulated.
+// Stand-in for the engine's UnityEngine.Animator and its types: parameters kept and read back by name or hash, layers and weights, the state set by Play; the base layer's states, clip events, animated parameters and root motion as AnimatorStates.cs runs them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +44,7 @@ namespace UnityEngine
     }
 
     /// <summary>A controller: its layers and clips. With no assets, a host builds one with the stand-in's AddLayer and AddClip.</summary>
-    public class RuntimeAnimatorController : Object
+    public partial class RuntimeAnimatorController : Object
     {
         internal readonly List<string> m_Layers = new List<string> { "Base Layer" };
         internal readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
@@ -131,13 +131,13 @@ namespace UnityEngine
         public AnimatorCullingMode cullingMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
         public bool isInitialized { get { return m_Controller != null && isActiveAndEnabled; } }
-        public bool hasRootMotion { get { return false; } }
+        public bool hasRootMotion { get { return m_Controller != null && m_Controller.m_States.Any(st => st.motions.Any(m => m.clip != null && m.clip.m_AverageSpeed != Vector3.zero)); } }
         public bool isHuman { get { return avatar != null && avatar.isHuman; } }
 
-        /// <summary>No root motion is simulated: the animator does not move its object.</summary>
-        public Vector3 velocity { get { return Vector3.zero; } }
+        /// <summary>The root motion of the last animation step (see AnimatorStates.cs); clips turn no one.</summary>
+        public Vector3 velocity { get { return m_Velocity; } }
         public Vector3 angularVelocity { get { return Vector3.zero; } }
-        public Vector3 deltaPosition { get { return Vector3.zero; } }
+        public Vector3 deltaPosition { get { return m_DeltaPosition; } }
         public Quaternion deltaRotation { get { return Quaternion.identity; } }
 
         // ---- parameters ----
@@ -233,7 +233,7 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) { Play(stateName, layer, 0f); }
 
         /// <summary>Binds again to the hierarchy: the states start over.</summary>
-        public void Rebind() { m_LayerStates.Clear(); }
+        public void Rebind() { m_LayerStates.Clear(); m_State = null; }
 
         public void Update(float deltaTime) { }
 
