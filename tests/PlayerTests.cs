@@ -1,13 +1,17 @@
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
-/// <summary>Player and weapon rules, through the game's own components built from the shipped prefabs.</summary>
+/// <summary>Player, weapons and items, character choice and customisation, through the game's own components built from the shipped prefabs.</summary>
 public class PlayerTests
 {
     [SetUp]
     public void SetUp()
     {
         TestGame.Boot();
+        // The global lists hold assets that the last engine reset destroyed: load them again, as a fresh start would.
+        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
     }
 
     static ZS_Health NewHealth(float max)
@@ -26,6 +30,74 @@ public class PlayerTests
         var weapon = ZS_WeaponBase.InstantiateWeapon(prefab);
         EngineLoop.Step();
         return weapon.Magazine;
+    }
+
+    static void SetField(object target, string name, object value) => HudTests.SetField(target, name, value);
+
+    /// <summary>A scene object holding one component, made inactive so its fields can be set before it wakes.</summary>
+    static T NewInactive<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>The shop's character preview object: a turntable, the body it builds and an item selector.</summary>
+    static ZS_CharacterPreview NewCharacterPreview()
+    {
+        var preview = NewInactive<ZS_CharacterPreview>("CharacterPreview");
+        var body = new GameObject("Body", typeof(Animator));
+        body.transform.SetParent(preview.transform, false);
+        SetField(preview, "target", body.AddComponent<ZS_CreatePlayerBody>());
+        SetField(preview, "rotationTransform", body.transform);
+        SetField(preview, "itemSelector", NewInactive<ZS_ItemSelector>("Items", preview.transform));
+        preview.gameObject.SetActive(true);
+        return preview;
+    }
+
+    [Test]
+    public void CharacterChosenInTheHostRoomIsSavedAndPreviewedWithItsOutfit()
+    {
+        // The host room panel with its look editor's character slider, as the main menu holds them.
+        var hostRoom = NewInactive<ZS_MainMenu_HostRoom>("HostRoom");
+        SetField(hostRoom, "menuTransition", new GameObject("Menu", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        SetField(hostRoom, "loadAfterCreation", new GameObject("Loading", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        SetField(hostRoom, "mapLocked", new GameObject("MapLocked", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        var cctv = NewInactive<ZS_CCTVPending>("CCTV");
+        SetField(cctv, "image", new GameObject("Fade", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        cctv.gameObject.SetActive(true);
+        var editor = NewInactive<ZS_UICustomizator>("Customizator", hostRoom.transform);
+        editor.gameObject.SetActive(true);
+        SetField(editor, "togglePrefab", NewInactive<ZS_UICustomizatorElementToggle>("Toggle", editor.transform));
+        SetField(editor, "rangePrefab", NewInactive<ZS_UICustomizatorElementRange>("Range", editor.transform));
+        SetField(editor, "texturePrefab", NewInactive<ZS_UICustomizatorElementTexture>("Texture", editor.transform));
+        var selector = new GameObject("Selector").AddComponent<Slider>();
+        SetField(editor, "characterSelector", selector);
+        hostRoom.gameObject.SetActive(true);
+        hostRoom.CreateHostRoom_offline();
+        EngineLoop.RunFrames(2);
+
+        Assert.That(selector.maxValue, Is.EqualTo(ZS_GlobalList.GetAllPlayerChars().Length - 1));
+        selector.value = 1;
+        Assert.That(UserDataManager.Instance.UserData.lastSelectedCharacter, Is.EqualTo(1));
+        string saved = (string)typeof(UserDataManager).GetProperty("SavePathFullNew", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        Assert.That(System.IO.File.ReadAllText(saved), Does.Contain("\"lastSelectedCharacter\": 1"), "the choice is written to the user data file");
+
+        // The shop's preview builds the chosen body, outfit parts and all.
+        var player = Object.FindObjectOfType<ZS_ServerManagment>().GetCurrentPlayer(false);
+        Assert.That(player.BodyInfo.CharacterName, Is.EqualTo("Worker"));
+        var preview = NewCharacterPreview();
+        preview.Initialise(player.BodyInfo);
+        var outfit = preview.GetComponentInChildren<ZS_CustomizatorParent>(true);
+        Assert.That(outfit.GetElements().Keys, Is.EquivalentTo(new[] { "helmet", "lamp", "hair" }));
+        outfit.ChangeValue("hair", 1);
+        Assert.That(outfit.transform.Find("LongHair").gameObject.activeSelf, Is.True);
+        Assert.That(outfit.transform.Find("ShortHair").gameObject.activeSelf, Is.False);
+        Assert.That(preview.ItemSelection.GunHolderTransform.parent.name, Is.EqualTo("RightHand"));
+        selector.value = 0; // user data outlives the test in this process: the first character again
+        hostRoom.Disconnect();
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]

@@ -165,7 +165,7 @@ namespace UnityEngine
                     // is filled in place, so what the constructor set up beside its serialized fields stays.
                     if (target.GetType().IsValueType) existing = null;
                     if (existing != null && current != null && existing != current && existing.GetType() == current.GetType()
-                        && !(current is Object) && !(current is IList) && !existing.GetType().IsValueType && existing.GetType().IsDefined(typeof(SerializableAttribute), false))
+                        && !(current is Object) && !(current is IList) && !(current is string) && !existing.GetType().IsValueType && existing.GetType().IsDefined(typeof(SerializableAttribute), false))
                     {
                         if (depth < kMaxDepth) CopyFields(current, existing, map, depth + 1);
                         continue;
