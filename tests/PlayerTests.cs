@@ -202,4 +202,58 @@ public class PlayerTests
         for (int i = 0; i < 18; i++) magazine.Fired();
         Assert.That(magazine.DoesNeedReloading(), Is.False, "nothing left to reload from");
     }
+    /// <summary>A shootable body on a physical layer: collider, faction, health and hit properties, as the characters carry them.</summary>
+    static ZS_Health NewShootable(string name, ZS_EFaction faction, Vector3 position)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("AimablePhysicalSurface");
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<ZS_Faction>().Faction = faction;
+        var health = go.AddComponent<ZS_Health>();
+        var hitProperties = go.AddComponent<ZS_PhysicsProperties>();
+        hitProperties.hitSmall.canBeHit = true;
+        SetField(hitProperties, "surfaceType", ZS_HitReactionManager.ESurfaceType.Flesh);
+        go.SetActive(true);
+        health.SetMaxHealth(100, 100);
+        return health;
+    }
+
+    static void FireRifleForward(ZS_WeaponBase rifle, GameObject shooter)
+    {
+        rifle.Ballistics.Fire(null, shooter, ZS_EFaction.Human, ZS_Vector3.zero, new ZS_Vector3(0, 0, 100), new ZS_Vector3(0, 0, 1));
+    }
+
+    [Test]
+    public void RifleRaycastDamagesTheFirstEnemyInRangeAndStopsThere()
+    {
+        var rifle = NewRifleMagazine().GetComponent<ZS_WeaponBase>();
+        var shooter = NewShootable("Shooter", ZS_EFaction.Human, Vector3.zero).gameObject;
+        var first = NewShootable("Zombie", ZS_EFaction.Zombie, new Vector3(0, 0, 10));
+        var behind = NewShootable("Zombie behind", ZS_EFaction.Zombie, new Vector3(0, 0, 20));
+
+        FireRifleForward(rifle, shooter);
+        Assert.That(first.Health, Is.EqualTo(75), "the rifle's damage");
+        Assert.That(behind.Health, Is.EqualTo(100), "no penetration: the first body stops the bullet");
+        Assert.That(shooter.GetComponent<ZS_Health>().Health, Is.EqualTo(100), "the shooter's own collider is skipped");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void RifleRaycastSparesFriendsAndWhatIsOutOfRange()
+    {
+        var rifle = NewRifleMagazine().GetComponent<ZS_WeaponBase>();
+        var shooter = new GameObject("Shooter");
+        var friend = NewShootable("Friend", ZS_EFaction.Human, new Vector3(0, 0, 5));
+        var zombie = NewShootable("Zombie", ZS_EFaction.Zombie, new Vector3(0, 0, 10));
+        FireRifleForward(rifle, shooter);
+        Assert.That(friend.Health, Is.EqualTo(100), "no friendly fire");
+        Assert.That(zombie.Health, Is.EqualTo(100), "a friend still stops the bullet");
+
+        Object.DestroyImmediate(friend.gameObject);
+        zombie.transform.position = new Vector3(0, 0, 60);
+        FireRifleForward(rifle, shooter);
+        Assert.That(zombie.Health, Is.EqualTo(100), "beyond the rifle's 50 m range");
+    }
 }
