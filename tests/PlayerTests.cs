@@ -203,7 +203,7 @@ public class PlayerTests
         Assert.That(magazine.DoesNeedReloading(), Is.False, "nothing left to reload from");
     }
     /// <summary>A shootable body on a physical layer: collider, faction, health and hit properties, as the characters carry them.</summary>
-    static ZS_Health NewShootable(string name, ZS_EFaction faction, Vector3 position)
+    static ZS_Health NewShootable(string name, ZS_EFaction faction, Vector3 position, params System.Type[] more)
     {
         var go = new GameObject(name);
         go.SetActive(false);
@@ -215,6 +215,7 @@ public class PlayerTests
         var hitProperties = go.AddComponent<ZS_PhysicsProperties>();
         hitProperties.hitSmall.canBeHit = true;
         SetField(hitProperties, "surfaceType", ZS_HitReactionManager.ESurfaceType.Flesh);
+        foreach (var type in more) go.AddComponent(type);
         go.SetActive(true);
         health.SetMaxHealth(100, 100);
         return health;
@@ -255,5 +256,60 @@ public class PlayerTests
         zombie.transform.position = new Vector3(0, 0, 60);
         FireRifleForward(rifle, shooter);
         Assert.That(zombie.Health, Is.EqualTo(100), "beyond the rifle's 50 m range");
+    }
+    [Test]
+    public void AcidFromOverlappingAreasIsOneEffectThatWearsOffWhenTheLastAreaIsLeft()
+    {
+        // The level's wave system: acid grows with the wave.
+        var waves = NewInactive<ZS_StaticNetworkedMonoBehaviour>("WaveSystem").gameObject;
+        SetField(waves.AddComponent<ZS_WaveSystemClient>(), "waveClearedSource", waves.AddComponent<AudioSource>());
+        waves.SetActive(true);
+        var target = NewShootable("Target", ZS_EFaction.Human, Vector3.zero, typeof(ZS_EffectsManager), typeof(ZS_AcidEffectDamage));
+        var collider = target.GetComponent<Collider>();
+        var pool = new ZS_AcidEffect2.ZS_AcidContainer();
+        var puddle = new ZS_AcidEffect2.ZS_AcidContainer();
+        pool.Initialise(null, 100, new GameObject("Pool"));
+        puddle.Initialise(null, 100, new GameObject("Puddle"));
+
+        pool.CollisionDetection_OnTriggerEnter(null, collider);
+        puddle.CollisionDetection_OnTriggerEnter(null, collider);
+        EngineLoop.RunFrames(5);
+        float burnt = 100 - target.Health;
+        Assert.That(burnt, Is.GreaterThan(0).And.LessThanOrEqualTo(100 * Time.time + 0.01f), "one effect: damage per second, not per area");
+
+        pool.CollisionDetection_OnTriggerExit(null, collider);
+        EngineLoop.RunFrames(3);
+        Assert.That(100 - target.Health, Is.GreaterThan(burnt), "still in the puddle");
+
+        puddle.ResetRefs();
+        EngineLoop.RunFrames(1);
+        float left = target.Health;
+        EngineLoop.RunFrames(3);
+        Assert.That(target.Health, Is.EqualTo(left), "out of every area, the acid has worn off");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+    [Test]
+    public void OutfitPartsFollowTheirChoiceAndTheirDependencies()
+    {
+        var body = Object.Instantiate(Resources.Load<ZS_PlayerBodyInfo>("PlayerCharacters/Worker"));
+        var outfit = body.GetComponentInChildren<ZS_CustomizatorParent>();
+        GameObject Part(string name) => outfit.transform.Find(name).gameObject;
+        var elements = outfit.GetElements();
+        Assert.That(elements["hair"].max, Is.EqualTo(2), "three hair parts: choices 0 to 2");
+        Assert.That(elements["helmet"].value, Is.EqualTo(0));
+
+        outfit.ChangeValue("hair", 2);
+        Assert.That(new[] { Part("ShortHair").activeSelf, Part("LongHair").activeSelf, Part("Beard").activeSelf }, Is.EqualTo(new[] { false, false, true }));
+        Assert.That(outfit.GetElements()["hair"].value, Is.EqualTo(2));
+
+        outfit.ChangeValue("lamp", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.False, "no lamp without its helmet");
+        outfit.ChangeValue("helmet", 1);
+        outfit.ChangeValue("lamp", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.True);
+        outfit.ChangeValue("helmet", 0);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.False, "taking the helmet off hides its lamp");
+        outfit.ChangeValue("helmet", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.True, "putting it back on brings the lamp back");
     }
 }
