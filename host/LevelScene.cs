@@ -22,8 +22,8 @@ public static class LevelScene
         {
             if (level.level == scene.name)
             {
-                Add("GameControllers/GameManager", scene);
-                Add("GameControllers/HUD", scene);
+                foreach (string controller in new[] { "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD" })
+                    Add("GameControllers/" + controller, scene);
                 return;
             }
         }
