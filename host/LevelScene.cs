@@ -22,7 +22,7 @@ public static class LevelScene
         {
             if (level.level == scene.name)
             {
-                foreach (string controller in new[] { "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD" })
+                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole" })
                     Add("GameControllers/" + controller, scene);
                 return;
             }

@@ -1,6 +1,8 @@
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>The game session and the game server console, from the host room's start to the return to the main menu.</summary>
 public class GameSessionTests
@@ -21,6 +23,55 @@ public class GameSessionTests
 
         Assert.That(ZS_ServerManagment.Instance, Is.Null, "the game's lobby is left");
         Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    static T Console<T>(string path) where T : Component
+    {
+        return GameObject.Find("ServerConsole(Clone)").transform.Find(path).GetComponent<T>();
+    }
+
+    [Test]
+    public void ServerConsoleChangesTheWaveSetsACustomWaveAndActsOnZombiesAndPlayers()
+    {
+        TestGame.StartSession();
+        var waves = ZS_WaveSystemServer.Instance;
+
+        // Change wave: a number typed in sets the next wave; anything else is put back.
+        var wave = Console<InputField>("ChangeWave");
+        wave.onEndEdit.Invoke("2");
+        Assert.That(waves.NextWave, Is.EqualTo(2));
+        wave.onEndEdit.Invoke("seven");
+        Assert.That(wave.text, Is.EqualTo("2"));
+
+        // Custom wave: the amounts typed in for the zombie types go to the wave system; clear drops them.
+        Console<InputField>("CustomWave/Zombies/Zombie(Clone)/Amount").text = "3";
+        Console<Button>("CustomWave/Add").onClick.Invoke();
+        Assert.That(waves.IsCustomWave);
+        Assert.That(waves.CustomWaveSpawn[0].zombies[0].Value, Is.EqualTo(3));
+        Console<Button>("CustomWave/Clear").onClick.Invoke();
+        Assert.That(waves.IsCustomWave, Is.False);
+
+        // Zombie list: a row for each live zombie; kill all empties it.
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
+        EngineLoop.RunFrames(2);
+        var row = Object.FindObjectsOfType<ZS_GameServerConsole_ZombieListEntry>().Single(e => e.gameObject.activeSelf);
+        Assert.That(row.transform.Find("Health").GetComponent<Text>().text, Is.EqualTo("100/100"));
+        Console<Button>("ZombieList/KillAll").onClick.Invoke();
+        EngineLoop.RunFrames(2);
+        Assert.That(zombie.Health.IsDead);
+        Assert.That(row == null, "the dead zombie's row is gone");
+
+        // Connected players: the host's own row gives cash and kills the player.
+        var player = ZS_GameManagerClient.Instance.CurrentPlayer;
+        var entry = Object.FindObjectsOfType<ZS_GameServerConsole_ConnectedPlayerEntry>().Single(e => e.gameObject.activeSelf);
+        Assert.That(entry.transform.Find("Name").GetComponent<Text>().text, Does.Contain(", me, host"));
+        float cash = player.cash.Value;
+        entry.transform.Find("Cash").GetComponent<Button>().onClick.Invoke();
+        Assert.That(player.cash.Value, Is.EqualTo(cash + 100f));
+        entry.transform.Find("Kill").GetComponent<Button>().onClick.Invoke();
+        Assert.That(player.connectedPlayer.player.control.Health.IsDead);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

@@ -25,6 +25,8 @@ public static class TestGame
                     Errors.Add(type + ": " + condition + "\n" + stackTrace);
             };
         }
+        // A game an earlier test left running leaves its lobby, as the game's own exit does.
+        if (ZS_ServerManagment.Instance != null) ZS_ServerManagment.Instance.ClientDisconnect();
         EngineLoop.Reset();
         // Errors an earlier test logged wait in the boot's error reporting until a global initialiser posts them.
         ((List<string>)typeof(ZS_GlobalInitialiser).GetField("sPost", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
