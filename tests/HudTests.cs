@@ -2,16 +2,22 @@ using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class HudTests
 {
     [SetUp]
-    public void SetUp() => TestGame.Boot();
+    public void SetUp() => TestGame.Reset();
 
     /// <summary>Sets a serialized field as the scene would have.</summary>
-    public static void SetField(object target, string name, object value) =>
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    public static void SetField(object target, string name, object value)
+    {
+        System.Type type = target.GetType();
+        while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
+            type = type.BaseType;
+        type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).SetValue(target, value);
+    }
 
     static Text NewText(Transform parent, string text)
     {
@@ -97,5 +103,238 @@ public class HudTests
         EngineLoop.RunFrames(2);
         Assert.That(rows.First(r => r != null).anchoredPosition.y, Is.EqualTo(0f), "the rows below a closed task move up");
         Assert.That(root.GetComponentsInChildren<Text>(true).Count(t => t.text == "•Heal up"), Is.EqualTo(0), "a closed task is destroyed");
+    }
+
+    static CanvasGroupTransition NewPanel(Transform parent)
+    {
+        var panel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup));
+        panel.transform.SetParent(parent, false);
+        return panel.AddComponent<CanvasGroupTransition>();
+    }
+
+    static T NewBuildModeButton<T>(string tooltip, bool affectAll) where T : ZS_BuildModeExtra
+    {
+        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+        go.SetActive(false);
+        var button = go.AddComponent<T>();
+        SetField(button, "tooltip", new LocalisedString(tooltip));
+        SetField(button, "affectAll", affectAll);
+        go.SetActive(true);
+        return button;
+    }
+
+    static void Pointer(Component target, bool enter)
+    {
+        var data = new PointerEventData(EventSystem.current);
+        if (enter)
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerEnterHandler);
+        else
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerExitHandler);
+    }
+
+    [Test]
+    public void TooltipTakesTheLastHoveredTextAndStaysWhileAnyOwnerHoldsIt()
+    {
+        var scaler = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler)).GetComponent<CanvasScaler>();
+        scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+        scaler.referenceResolution = new Vector2(Screen.width * 2, Screen.height * 2);
+        var root = new GameObject("Tooltip", typeof(RectTransform));
+        root.SetActive(false);
+        root.transform.SetParent(scaler.transform, false);
+        var manager = root.AddComponent<ZS_TooltipManager>();
+        CanvasGroupTransition panel = NewPanel(root.transform);
+        Text text = NewText(panel.transform, "");
+        SetField(manager, "group", panel);
+        SetField(manager, "text", text);
+        SetField(manager, "parent", (RectTransform)panel.transform);
+        root.SetActive(true);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "the tooltip starts hidden");
+
+        var repair = NewBuildModeButton<ZS_BuildModeExtraRepair>("Repair", false);
+        var sell = NewBuildModeButton<ZS_BuildModeExtraDestroy>("Sell {0}", false);
+        Input.SetMousePosition(new Vector3(100, 200, 0));
+        Pointer(repair, true);
+        Assert.That(text.text, Is.EqualTo("Repair"));
+        Assert.That(((RectTransform)panel.transform).anchoredPosition, Is.EqualTo(new Vector2(200, 430)), "the mouse point, 15 up, in the canvas's scaled units");
+
+        Input.SetMousePosition(new Vector3(300, 300, 0));
+        Pointer(sell, true);
+        Assert.That(text.text, Is.EqualTo("Sell {0}"), "a button without a cost leaves its text unformatted");
+        ZS_TooltipManager.MoveTooltipScreen(repair, new ZS_Vector2(0, 0));
+        Assert.That(((RectTransform)panel.transform).anchoredPosition, Is.EqualTo(new Vector2(600, 630)), "only the last owner moves the tooltip");
+
+        Pointer(sell, false);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.True, "the other owner still holds the tooltip");
+        repair.gameObject.SetActive(false);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "a button hidden while hovered lets go of the tooltip, which fades out");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void PromptReusesItsBottomRowsAndHidesTheIconWithoutOne()
+    {
+        var root = new GameObject("Prompt", typeof(RectTransform));
+        root.SetActive(false);
+        var prompt = root.AddComponent<ZS_PromptDisplay>();
+        CanvasGroupTransition panel = NewPanel(root.transform);
+        panel.DisableObjectOnDisable = false;
+        var icon = new GameObject("Icon", typeof(RectTransform)).AddComponent<Image>();
+        icon.transform.SetParent(panel.transform, false);
+        var row = new GameObject("Row", typeof(RectTransform));
+        row.transform.SetParent(panel.transform, false);
+        NewText(row.transform, "");
+        SetField(prompt, "parent", panel);
+        SetField(prompt, "iconImage", icon);
+        SetField(prompt, "primaryText", NewText(panel.transform, ""));
+        SetField(prompt, "secondaryText", NewText(panel.transform, ""));
+        SetField(prompt, "bottomPrefab", (RectTransform)row.transform);
+        root.SetActive(true);
+        string[] Rows() => panel.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.StartsWith("[")).ToArray();
+
+        prompt.SetInformation(null, "Gate", "Open", "[E] open", "[R] repair", "[F] sell");
+        prompt.SetActive(true);
+        Assert.That(Rows(), Is.EqualTo(new[] { "[E] open", "[R] repair", "[F] sell" }));
+        Assert.That(icon.enabled, Is.False, "no icon, no image");
+
+        prompt.SetInformation(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), "Box", "Ammo", "[E] take");
+        Assert.That(Rows(), Is.EqualTo(new[] { "[E] take" }), "rows past the new count are hidden");
+        Assert.That(icon.enabled, Is.True);
+        Assert.That(panel.GetComponentsInChildren<Text>(true).Count(t => t.transform.parent.name.StartsWith("Row")), Is.EqualTo(4), "rows are reused, not made again");
+
+        prompt.SetActive(true);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.Alpha, Is.EqualTo(1f), "the prompt fades in");
+        prompt.SetActive(false);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.Alpha, Is.EqualTo(0f), "and out");
+    }
+
+    static ZS_DisplayNumbers NewDigits(int digits, out RectTransform parent)
+    {
+        var root = new GameObject("Digits", typeof(RectTransform));
+        root.SetActive(false);
+        var numbers = root.AddComponent<ZS_DisplayNumbers>();
+        var digit = new GameObject("Digit", typeof(RectTransform));
+        digit.transform.SetParent(root.transform, false);
+        SetField(numbers, "textPrefab", NewText(digit.transform, ""));
+        SetField(numbers, "parent", parent = (RectTransform)root.transform);
+        SetField(numbers, "digits", digits);
+        SetField(numbers, "lhs", new ZS_DisplayNumbers.DigitObject { colour = Color.grey });
+        SetField(numbers, "rhs", new ZS_DisplayNumbers.DigitObject { colour = Color.white });
+        root.SetActive(true);
+        return numbers;
+    }
+
+    static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
+        .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>()).ToArray();
+
+    [Test]
+    public void NumbersShowLeadingZerosClampAndFadeOnlyTheDigitsThatChange()
+    {
+        var numbers = NewDigits(3, out RectTransform parent);
+        numbers.SetNumbers(7);
+        Text[] digits = Digits(parent);
+        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("007"), "the ones digit is rightmost");
+        Assert.That(digits.Select(t => t.color), Is.EqualTo(new[] { Color.grey, Color.grey, Color.white }), "leading zeros in the left style");
+
+        numbers.SetNumbers(1234);
+        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("999"), "capped at the digits' maximum");
+        numbers.SetNumbers(-5);
+        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("000"));
+        numbers.SetNumbers(2.5f, false);
+        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("000"), "a number that is not whole changes nothing");
+
+        EngineLoop.RunFrames(10);
+        numbers.SetNumbers(5);
+        Text[] fading = parent.GetComponentsInChildren<Text>().Except(digits).ToArray();
+        Assert.That(fading.Select(t => t.text), Is.EqualTo(new[] { "0" }), "only the changed digit leaves a fading copy of its old value");
+        Assert.That(fading[0].transform.parent.parent, Is.SameAs(digits[2].transform.parent), "the copy lies over the digit it replaced");
+        EngineLoop.RunFrames(3);
+        Assert.That(fading[0].color.a, Is.GreaterThan(0f).And.LessThan(1f), "the copy fades");
+        EngineLoop.RunFrames(6);
+        Assert.That(fading[0].gameObject.activeInHierarchy, Is.False, "the faded copy goes back to the pool");
+        int made = parent.GetComponentsInChildren<Text>(true).Length;
+        numbers.SetNumbers(6);
+        EngineLoop.RunFrames(10);
+        Assert.That(parent.GetComponentsInChildren<Text>(true).Length, Is.EqualTo(made), "the next fade reuses a pooled copy");
+
+        numbers.SetInfinity();
+        Assert.That(digits.Select(t => t.text), Is.EqualTo(new[] { "", "", "∞" }));
+    }
+
+    static (ZS_Health health, ZS_CreateMinimapBlipCharacter creator) NewCharacterWithBlip(ZS_MinimapBlip prefab, Vector3 position)
+    {
+        var character = new GameObject("Character");
+        character.SetActive(false);
+        character.transform.position = position;
+        var health = character.AddComponent<ZS_Health>();
+        var creator = character.AddComponent<ZS_CreateMinimapBlipCharacter>();
+        SetField(creator, "prefab", prefab);
+        SetField(creator, "colour", Color.red);
+        health.SetMaxHealth(100, 100);
+        character.SetActive(true);
+        return (health, creator);
+    }
+
+    static ZS_MinimapBlip NewBlipPrefab()
+    {
+        var go = new GameObject("Blip");
+        go.SetActive(false);
+        var sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+        sprite.transform.SetParent(go.transform, false);
+        sprite.color = new Color(1, 1, 1, 0.2f);
+        var blip = go.AddComponent<ZS_MinimapBlip_Test>();
+        SetField(blip, "blipRenderer", sprite);
+        return blip;
+    }
+
+    [Test]
+    public void MinimapPinsFarBlipsToItsEdgeAndBlipsLeaveWithTheirCharacter()
+    {
+        var minimapObject = new GameObject("Minimap", typeof(Camera));
+        minimapObject.SetActive(false);
+        var minimap = minimapObject.AddComponent<ZS_Minimap>();
+        var pulseObject = new GameObject("Pulse", typeof(LineRenderer));
+        pulseObject.transform.SetParent(minimapObject.transform, false);
+        var pulse = pulseObject.AddComponent<ZS_MinimapPulse>();
+        SetField(pulse, "lineRenderer", pulse.GetComponent<LineRenderer>());
+        SetField(minimap, "prefabPulse", pulse);
+        SetField(minimap, "root", minimapObject.transform);
+        SetField(minimap, "scanDistance", 5f);
+        SetField(minimap, "pulseDistance", 4f);
+        minimapObject.SetActive(true);
+        Assert.That(minimapObject.GetComponent<Camera>().orthographicSize, Is.EqualTo(5f), "the camera sees the scan distance");
+
+        ZS_MinimapBlip prefab = NewBlipPrefab();
+        var near = NewCharacterWithBlip(prefab, new Vector3(3, 0, 0));
+        var far = NewCharacterWithBlip(prefab, new Vector3(30, 0, 40));
+        EngineLoop.RunFrames(30);
+        ZS_MinimapBlip nearBlip = near.health.GetComponentInChildren<ZS_MinimapBlip>(), farBlip = far.health.GetComponentInChildren<ZS_MinimapBlip>();
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EquivalentTo(new[] { nearBlip, farBlip }));
+        SpriteRenderer farSprite = farBlip.GetComponentInChildren<SpriteRenderer>();
+        Assert.That(farSprite.color, Is.EqualTo(Color.red), "the blip takes the creator's colour, fully opaque");
+        Assert.That(farSprite.transform.position.x, Is.EqualTo(3f).Within(1e-4f), "a far blip sits on the edge in its direction");
+        Assert.That(farSprite.transform.position.z, Is.EqualTo(4f).Within(1e-4f));
+        Assert.That(nearBlip.GetComponentInChildren<SpriteRenderer>().transform.position.x, Is.EqualTo(3f).Within(1e-4f), "a near blip stays on its character");
+
+        ZS_MinimapPulse[] pulses = minimapObject.GetComponentsInChildren<ZS_MinimapPulse>();
+        Assert.That(pulses.Length, Is.EqualTo(3), "enough rings to cover the scan distance");
+        Assert.That(pulses.Select(p => p.currentScanDistance), Is.EqualTo(new[] { 0.5f, 2.5f, 4f }).Within(0.02f), "rings two seconds apart, held at the pulse distance");
+
+        ZS_IOnLevelIndexChangedHelper.Call(0, 1);
+        Assert.That(farSprite.enabled, Is.True, "a character's blip shows on every floor");
+
+        far.health.TakeDamage(null, 200, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EqualTo(new[] { nearBlip }), "a dead character's blip leaves the minimap");
+
+        ((ZS_IDisableInterface)near.creator).OnDisable(true);
+        Assert.That(nearBlip.gameObject.activeSelf, Is.False);
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.Empty);
+        ((ZS_IDisableInterface)near.creator).OnDisable(false);
+        Assert.That(near.health.GetComponentInChildren<ZS_MinimapBlip>(), Is.SameAs(nearBlip), "the blip comes back from the pool");
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EqualTo(new[] { nearBlip }));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
