@@ -10,6 +10,9 @@ public class HudTests
     [SetUp]
     public void SetUp() => TestGame.Reset();
 
+    [TearDown]
+    public void TearDown() => Input.ResetInputState();
+
     /// <summary>Sets a serialized field as the scene would have.</summary>
     public static void SetField(object target, string name, object value)
     {
@@ -335,6 +338,55 @@ public class HudTests
         ((ZS_IDisableInterface)near.creator).OnDisable(false);
         Assert.That(near.health.GetComponentInChildren<ZS_MinimapBlip>(), Is.SameAs(nearBlip), "the blip comes back from the pool");
         Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EqualTo(new[] { nearBlip }));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void CrosshairTakesTheCursorOptionsClampedAndFallsBackToRed()
+    {
+        TestGame.Boot();
+        var crosshair = new GameObject("Crosshair", typeof(RectTransform)).AddComponent<ZS_UICrosshair2>();
+        var image = new GameObject("Image", typeof(RectTransform)).AddComponent<Image>();
+        image.transform.SetParent(crosshair.transform, false);
+        SetField(crosshair, "targetImage", image);
+        OptionsContainer options = GlobalOptionsManager.CurrentOptions;
+
+        options.gameSettings.cursorColour = GameSettings.ECursorColour.Blue;
+        options.gameSettings.cursorSize = 5f;
+        GlobalOptionsManager.OnOptionsChanged(options, false, false);
+        Assert.That(image.color, Is.EqualTo(Color.blue));
+        Assert.That(crosshair.transform.localScale, Is.EqualTo(Vector3.one * 3f), "the size is held to its largest");
+
+        options.gameSettings.cursorColour = (GameSettings.ECursorColour)42;
+        options.gameSettings.cursorSize = 0f;
+        GlobalOptionsManager.OnOptionsChanged(options, false, false);
+        Assert.That(image.color, Is.EqualTo(Color.red), "an unknown colour falls back to red");
+        Assert.That(crosshair.transform.localScale.x, Is.EqualTo(0.1f).Within(1e-6f), "and never below its smallest");
+    }
+
+    [Test]
+    public void ScoreTabShowsWhileTheScoreKeyIsHeld()
+    {
+        // The boot's input, without its intro's change to the main menu.
+        ZS_Input.Initialise();
+        new GameObject("InputSystem", typeof(ZS_NewInputSystem));
+        var hud = new GameObject("ScoreTab", typeof(RectTransform));
+        hud.SetActive(false);
+        var tab = hud.AddComponent<ZS_ShowStatsTabUI>();
+        CanvasGroupTransition panel = NewPanel(hud.transform);
+        SetField(tab, "transition", panel);
+        hud.SetActive(true);
+        new GameObject("ScoreBoardInput").AddComponent<ZS_NewInputSystemRequesterScoreBoard>();
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "hidden until asked for");
+
+        var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[ControlsSettings.ControlType.ShowScore].primary.key;
+        Input.SetKey(key, true);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.Alpha, Is.EqualTo(1f));
+        Input.SetKey(key, false);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "released, it fades out");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
