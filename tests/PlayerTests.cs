@@ -1,13 +1,17 @@
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
-/// <summary>Player and weapon rules, through the game's own components built from the shipped prefabs.</summary>
+/// <summary>Player, weapons and items, character choice and customisation, through the game's own components built from the shipped prefabs.</summary>
 public class PlayerTests
 {
     [SetUp]
     public void SetUp()
     {
         TestGame.Boot();
+        // The global lists hold assets that the last engine reset destroyed: load them again, as a fresh start would.
+        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
     }
 
     static ZS_Health NewHealth(float max)
@@ -26,6 +30,74 @@ public class PlayerTests
         var weapon = ZS_WeaponBase.InstantiateWeapon(prefab);
         EngineLoop.Step();
         return weapon.Magazine;
+    }
+
+    static void SetField(object target, string name, object value) => HudTests.SetField(target, name, value);
+
+    /// <summary>A scene object holding one component, made inactive so its fields can be set before it wakes.</summary>
+    static T NewInactive<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>The shop's character preview object: a turntable, the body it builds and an item selector.</summary>
+    static ZS_CharacterPreview NewCharacterPreview()
+    {
+        var preview = NewInactive<ZS_CharacterPreview>("CharacterPreview");
+        var body = new GameObject("Body", typeof(Animator));
+        body.transform.SetParent(preview.transform, false);
+        SetField(preview, "target", body.AddComponent<ZS_CreatePlayerBody>());
+        SetField(preview, "rotationTransform", body.transform);
+        SetField(preview, "itemSelector", NewInactive<ZS_ItemSelector>("Items", preview.transform));
+        preview.gameObject.SetActive(true);
+        return preview;
+    }
+
+    [Test]
+    public void CharacterChosenInTheHostRoomIsSavedAndPreviewedWithItsOutfit()
+    {
+        // The host room panel with its look editor's character slider, as the main menu holds them.
+        var hostRoom = NewInactive<ZS_MainMenu_HostRoom>("HostRoom");
+        SetField(hostRoom, "menuTransition", new GameObject("Menu", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        SetField(hostRoom, "loadAfterCreation", new GameObject("Loading", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        SetField(hostRoom, "mapLocked", new GameObject("MapLocked", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        var cctv = NewInactive<ZS_CCTVPending>("CCTV");
+        SetField(cctv, "image", new GameObject("Fade", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
+        cctv.gameObject.SetActive(true);
+        var editor = NewInactive<ZS_UICustomizator>("Customizator", hostRoom.transform);
+        editor.gameObject.SetActive(true);
+        SetField(editor, "togglePrefab", NewInactive<ZS_UICustomizatorElementToggle>("Toggle", editor.transform));
+        SetField(editor, "rangePrefab", NewInactive<ZS_UICustomizatorElementRange>("Range", editor.transform));
+        SetField(editor, "texturePrefab", NewInactive<ZS_UICustomizatorElementTexture>("Texture", editor.transform));
+        var selector = new GameObject("Selector").AddComponent<Slider>();
+        SetField(editor, "characterSelector", selector);
+        hostRoom.gameObject.SetActive(true);
+        hostRoom.CreateHostRoom_offline();
+        EngineLoop.RunFrames(2);
+
+        Assert.That(selector.maxValue, Is.EqualTo(ZS_GlobalList.GetAllPlayerChars().Length - 1));
+        selector.value = 1;
+        Assert.That(UserDataManager.Instance.UserData.lastSelectedCharacter, Is.EqualTo(1));
+        string saved = (string)typeof(UserDataManager).GetProperty("SavePathFullNew", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        Assert.That(System.IO.File.ReadAllText(saved), Does.Contain("\"lastSelectedCharacter\": 1"), "the choice is written to the user data file");
+
+        // The shop's preview builds the chosen body, outfit parts and all.
+        var player = Object.FindObjectOfType<ZS_ServerManagment>().GetCurrentPlayer(false);
+        Assert.That(player.BodyInfo.CharacterName, Is.EqualTo("Worker"));
+        var preview = NewCharacterPreview();
+        preview.Initialise(player.BodyInfo);
+        var outfit = preview.GetComponentInChildren<ZS_CustomizatorParent>(true);
+        Assert.That(outfit.GetElements().Keys, Is.EquivalentTo(new[] { "helmet", "lamp", "hair" }));
+        outfit.ChangeValue("hair", 1);
+        Assert.That(outfit.transform.Find("LongHair").gameObject.activeSelf, Is.True);
+        Assert.That(outfit.transform.Find("ShortHair").gameObject.activeSelf, Is.False);
+        Assert.That(preview.ItemSelection.GunHolderTransform.parent.name, Is.EqualTo("RightHand"));
+        selector.value = 0; // user data outlives the test in this process: the first character again
+        hostRoom.Disconnect();
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
@@ -129,5 +201,115 @@ public class PlayerTests
         Assert.That(magazine.CurrentAmmo, Is.EqualTo(18), "the last reload gets only what is left");
         for (int i = 0; i < 18; i++) magazine.Fired();
         Assert.That(magazine.DoesNeedReloading(), Is.False, "nothing left to reload from");
+    }
+    /// <summary>A shootable body on a physical layer: collider, faction, health and hit properties, as the characters carry them.</summary>
+    static ZS_Health NewShootable(string name, ZS_EFaction faction, Vector3 position, params System.Type[] more)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("AimablePhysicalSurface");
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<ZS_Faction>().Faction = faction;
+        var health = go.AddComponent<ZS_Health>();
+        var hitProperties = go.AddComponent<ZS_PhysicsProperties>();
+        hitProperties.hitSmall.canBeHit = true;
+        SetField(hitProperties, "surfaceType", ZS_HitReactionManager.ESurfaceType.Flesh);
+        foreach (var type in more) go.AddComponent(type);
+        go.SetActive(true);
+        health.SetMaxHealth(100, 100);
+        return health;
+    }
+
+    static void FireRifleForward(ZS_WeaponBase rifle, GameObject shooter)
+    {
+        rifle.Ballistics.Fire(null, shooter, ZS_EFaction.Human, ZS_Vector3.zero, new ZS_Vector3(0, 0, 100), new ZS_Vector3(0, 0, 1));
+    }
+
+    [Test]
+    public void RifleRaycastDamagesTheFirstEnemyInRangeAndStopsThere()
+    {
+        var rifle = NewRifleMagazine().GetComponent<ZS_WeaponBase>();
+        var shooter = NewShootable("Shooter", ZS_EFaction.Human, Vector3.zero).gameObject;
+        var first = NewShootable("Zombie", ZS_EFaction.Zombie, new Vector3(0, 0, 10));
+        var behind = NewShootable("Zombie behind", ZS_EFaction.Zombie, new Vector3(0, 0, 20));
+
+        FireRifleForward(rifle, shooter);
+        Assert.That(first.Health, Is.EqualTo(75), "the rifle's damage");
+        Assert.That(behind.Health, Is.EqualTo(100), "no penetration: the first body stops the bullet");
+        Assert.That(shooter.GetComponent<ZS_Health>().Health, Is.EqualTo(100), "the shooter's own collider is skipped");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void RifleRaycastSparesFriendsAndWhatIsOutOfRange()
+    {
+        var rifle = NewRifleMagazine().GetComponent<ZS_WeaponBase>();
+        var shooter = new GameObject("Shooter");
+        var friend = NewShootable("Friend", ZS_EFaction.Human, new Vector3(0, 0, 5));
+        var zombie = NewShootable("Zombie", ZS_EFaction.Zombie, new Vector3(0, 0, 10));
+        FireRifleForward(rifle, shooter);
+        Assert.That(friend.Health, Is.EqualTo(100), "no friendly fire");
+        Assert.That(zombie.Health, Is.EqualTo(100), "a friend still stops the bullet");
+
+        Object.DestroyImmediate(friend.gameObject);
+        zombie.transform.position = new Vector3(0, 0, 60);
+        FireRifleForward(rifle, shooter);
+        Assert.That(zombie.Health, Is.EqualTo(100), "beyond the rifle's 50 m range");
+    }
+    [Test]
+    public void AcidFromOverlappingAreasIsOneEffectThatWearsOffWhenTheLastAreaIsLeft()
+    {
+        // The level's wave system: acid grows with the wave.
+        var waves = NewInactive<ZS_StaticNetworkedMonoBehaviour>("WaveSystem").gameObject;
+        SetField(waves.AddComponent<ZS_WaveSystemClient>(), "waveClearedSource", waves.AddComponent<AudioSource>());
+        waves.SetActive(true);
+        var target = NewShootable("Target", ZS_EFaction.Human, Vector3.zero, typeof(ZS_EffectsManager), typeof(ZS_AcidEffectDamage));
+        var collider = target.GetComponent<Collider>();
+        var pool = new ZS_AcidEffect2.ZS_AcidContainer();
+        var puddle = new ZS_AcidEffect2.ZS_AcidContainer();
+        pool.Initialise(null, 100, new GameObject("Pool"));
+        puddle.Initialise(null, 100, new GameObject("Puddle"));
+
+        pool.CollisionDetection_OnTriggerEnter(null, collider);
+        puddle.CollisionDetection_OnTriggerEnter(null, collider);
+        EngineLoop.RunFrames(5);
+        float burnt = 100 - target.Health;
+        Assert.That(burnt, Is.GreaterThan(0).And.LessThanOrEqualTo(100 * Time.time + 0.01f), "one effect: damage per second, not per area");
+
+        pool.CollisionDetection_OnTriggerExit(null, collider);
+        EngineLoop.RunFrames(3);
+        Assert.That(100 - target.Health, Is.GreaterThan(burnt), "still in the puddle");
+
+        puddle.ResetRefs();
+        EngineLoop.RunFrames(1);
+        float left = target.Health;
+        EngineLoop.RunFrames(3);
+        Assert.That(target.Health, Is.EqualTo(left), "out of every area, the acid has worn off");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+    [Test]
+    public void OutfitPartsFollowTheirChoiceAndTheirDependencies()
+    {
+        var body = Object.Instantiate(Resources.Load<ZS_PlayerBodyInfo>("PlayerCharacters/Worker"));
+        var outfit = body.GetComponentInChildren<ZS_CustomizatorParent>();
+        GameObject Part(string name) => outfit.transform.Find(name).gameObject;
+        var elements = outfit.GetElements();
+        Assert.That(elements["hair"].max, Is.EqualTo(2), "three hair parts: choices 0 to 2");
+        Assert.That(elements["helmet"].value, Is.EqualTo(0));
+
+        outfit.ChangeValue("hair", 2);
+        Assert.That(new[] { Part("ShortHair").activeSelf, Part("LongHair").activeSelf, Part("Beard").activeSelf }, Is.EqualTo(new[] { false, false, true }));
+        Assert.That(outfit.GetElements()["hair"].value, Is.EqualTo(2));
+
+        outfit.ChangeValue("lamp", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.False, "no lamp without its helmet");
+        outfit.ChangeValue("helmet", 1);
+        outfit.ChangeValue("lamp", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.True);
+        outfit.ChangeValue("helmet", 0);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.False, "taking the helmet off hides its lamp");
+        outfit.ChangeValue("helmet", 1);
+        Assert.That(Part("HelmetLamp").activeSelf, Is.True, "putting it back on brings the lamp back");
     }
 }
