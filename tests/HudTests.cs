@@ -389,4 +389,65 @@ public class HudTests
         Assert.That(panel.gameObject.activeSelf, Is.False, "released, it fades out");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    static ZS_TextObjectUI Field(Transform row, string format) => new ZS_TextObjectUI { text = NewText(row, format) };
+
+    /// <summary>The scoreboard with its row, as the level's HUD holds it.</summary>
+    static ZS_StatsTabUI NewScoreboard()
+    {
+        var board = new GameObject("Scoreboard", typeof(RectTransform));
+        board.SetActive(false);
+        var tab = board.AddComponent<ZS_StatsTabUI>();
+        var rowObject = new GameObject("Row", typeof(RectTransform));
+        rowObject.transform.SetParent(board.transform, false);
+        var row = rowObject.AddComponent<ZS_StatsTabElementUI>();
+        SetField(row, "valueTexts", new Text[0]);
+        SetField(row, "backgroundImages", new Image[0]);
+        SetField(row, "characterImage", row.gameObject.AddComponent<Image>());
+        foreach (string name in new[] { "nameElement", "levelElement", "killsElement", "xpElement", "deathsElement", "pingElement" })
+            SetField(row, name, Field(row.transform, "{0}"));
+        SetField(row, "cashElement", Field(row.transform, "${0}"));
+        var kick = new GameObject("Kick", typeof(RectTransform)).AddComponent<Button>();
+        kick.transform.SetParent(row.transform, false);
+        SetField(row, "kickButton", kick);
+        SetField(tab, "playerRowPrefab", row);
+        board.SetActive(true);
+        return tab;
+    }
+
+    static string[] Row(ZS_StatsTabUI tab, int index, string element) => new[] { element }
+        .Select(e => ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(tab.GetComponentsInChildren<ZS_StatsTabElementUI>()[index])).text.text).ToArray();
+
+    [Test]
+    public void ScoreboardRowsFillInJoinOrderCloseUpOnLeavingAndColourThePing()
+    {
+        TestGame.StartSession();
+        ZS_GameManagerClient.ConnectedPlayer local = ZS_GameManagerClient.Instance.CurrentPlayer;
+        ZS_StatsTabUI tab = NewScoreboard();
+        ZS_StatsTabElementUI[] rows = tab.GetComponentsInChildren<ZS_StatsTabElementUI>();
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        Assert.That(rows.Length, Is.EqualTo(4));
+        Assert.That(rows[0].TargetPlayer, Is.SameAs(local), "a player already in the game gets the first row");
+        Assert.That(Row(tab, 0, "nameElement")[0], Is.EqualTo(local.connectedPlayer.player.PlayerName));
+        Assert.That(Row(tab, 0, "cashElement")[0], Is.EqualTo("$" + local.cash.Value));
+        Assert.That(rows[0].GetComponentInChildren<Button>(true).gameObject.activeSelf, Is.False, "no kick button on our own row");
+        Assert.That(Row(tab, 1, "killsElement")[0], Is.EqualTo("-"));
+
+        var second = new ZS_GameManagerClient.ConnectedPlayer { connectedPlayer = local.connectedPlayer, killCount = 7 };
+        tab.OnPlayerConnectionChanged(second, EPlayerStatus.Connected);
+        tab.OnPlayerConnectionChanged(local, EPlayerStatus.Disconnected);
+        Assert.That(rows.Select(r => r.TargetPlayer), Is.EqualTo(new[] { second, null, null, null }), "the rows below a leaver move up");
+        Assert.That(Row(tab, 0, "killsElement")[0], Is.EqualTo("7"));
+        Assert.That(Row(tab, 1, "nameElement")[0], Is.EqualTo("-"));
+
+        var ping = PlatformIntegrationBase.Matchmaking.GetPlayer(local.connectedPlayer.identity);
+        Text pingText = ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField("pingElement", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rows[0])).text;
+        foreach (var (seconds, shown, colour) in new[] { (0.085f, "85.0ms", Color.green), (0.15f, "150ms", Color.yellow), (0.2f, "200ms", Color.red) })
+        {
+            ping.pingInfo.lastPing = seconds;
+            EngineLoop.RunFrames(3);
+            Assert.That((pingText.text, pingText.color), Is.EqualTo((shown, colour)));
+        }
+    }
 }
