@@ -592,8 +592,7 @@ public partial class ZS_PlayerManagerClient : Singleton<ZS_PlayerManagerClient>,
     {
         Vector3 pos = transform.position;
 
-        // The extents are multiplied by zero, so min and max equal the transform position and no
-        // point passes the strict comparisons.
+        // The play area reaches half the barrier size either side of the manager.
         float extentX = barrierSize.x * 0.5f;
         float extentZ = barrierSize.z * 0.5f;
 

@@ -74,4 +74,40 @@ public class GameSessionTests
         Assert.That(player.connectedPlayer.player.control.Health.IsDead);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void HostReceivesItsOwnMessageToEveryoneOnceAndNoneOfItsMessagesToTheOthers()
+    {
+        TestGame.StartSession();
+        int received = 0;
+        ZS_GameManagerClient.Instance.RegisterNetworkedMessageCallback(EGameMessages.InstancedMessage, buffer =>
+        {
+            InstancedGameMessage.GetInstanceTypeAndID(buffer, out EInstancedGameMessages type, out ZS_InstanceID id);
+            if (type == EInstancedGameMessages.PlayerManager_OnSpawnDeadPlayers) received++;
+        });
+        var sender = ZS_PlayerManagerClient.Instance.NetworkedMonoBehaviour;
+        var message = ObjectPoolingSystem.GetInstance<ZS_PlayerManagerServer.OnSpawnDeadPlayersMessage>();
+
+        sender.SendNetworkMessage(PlatformIntegration_Networking.ESendTo.OtherPlayers, message);
+        EngineLoop.Step();
+        Assert.That(received, Is.Zero, "nobody else plays");
+        sender.SendNetworkMessage(PlatformIntegration_Networking.ESendTo.Everyone, message);
+        EngineLoop.Step();
+        Assert.That(received, Is.EqualTo(1));
+        sender.SendNetworkMessage(PlatformIntegration_Networking.ESendTo.HostOnly, message, true);
+        EngineLoop.Step();
+        Assert.That(received, Is.EqualTo(2));
+    }
+
+    [Test]
+    public void PlayerSpawnsAtTheLevelsSpawnPointInsideThePlayArea()
+    {
+        var player = TestGame.StartSession();
+        var spawn = ZS_PlayerSpawn.sSpawns[0][0].transform.position;
+        Assert.That(Vector3.Distance(player.transform.position, spawn), Is.LessThan(1f));
+        var manager = ZS_PlayerManagerClient.Instance;
+        Assert.That(manager.IsInPlayArea(new Vector3(40f, 0f, -40f)), "within the barriers");
+        Assert.That(manager.IsInPlayArea(new Vector3(60f, 0f, 0f)), Is.False, "beyond the barriers");
+        Assert.That(TestGame.Errors, Is.Empty, "a valid position was found without searching");
+    }
 }
