@@ -17,6 +17,7 @@ public static class BootScene
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         new GameObject("InputSystem", typeof(ZS_NewInputSystem));
         new GameObject("GlobalInitialiser", typeof(ZS_GlobalInitialiser));
+        new GameObject("BenchmarkInitialiser", typeof(ZS_BenchmarkInitialiser));
         LevelScene.Listen();
         CreateIntro();
     }
