@@ -4,7 +4,7 @@ using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-/// <summary>Benchmark mode: the benchmark script steps through the menu and writes its screenshots.</summary>
+/// <summary>Benchmark mode: the benchmark script steps through the main menu's own buttons, writes its screenshots and quits.</summary>
 public class BenchmarkTests
 {
     static readonly string kShots = Application.dataPath + "/Screenshots";
@@ -24,7 +24,7 @@ public class BenchmarkTests
 
 
     [Test]
-    public void BenchmarkWaitsForTheMenuPressesItsButtonsAndWritesScreenshots()
+    public void BenchmarkPressesTheMenusSoloAndBenchmarkButtonsThenQuitsWithItsScreenshots()
     {
         TestGame.Boot();
         Directory.CreateDirectory(kShots);
@@ -36,21 +36,21 @@ public class BenchmarkTests
         EngineLoop.Step();
         Assert.That(Status(initialiser), Does.Contain("Loaded into the main menu"));
 
-        // The main menu's buttons, as its scene holds them.
-        int solo = 0, benchmark = 0;
-        new GameObject("Solo", typeof(MainMenuButton)).GetComponent<MainMenuButton>().ClickEvent.AddListener(() => solo++);
-        new GameObject("Benchmark01", typeof(MainMenuButton)).GetComponent<MainMenuButton>().ClickEvent.AddListener(() => benchmark++);
-        EngineLoop.RunFrames(60 * 9);
-        Assert.That(solo, Is.EqualTo(1));
-        Assert.That(benchmark, Is.EqualTo(1));
+        // Solo opens the offline host room; Benchmark01, the host room's ready button, readies the player.
+        TestGame.RunUntil(() => ZS_ServerManagment.Instance != null, "the solo host room");
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsOffline);
+        TestGame.RunUntil(() => ZS_ServerManagment.Instance.AllPlayersReady(), "the benchmark button pressed");
         Assert.That(Status(initialiser), Does.Contain("60 seconds"));
         Assert.That(initialiser.transform.childCount, Is.EqualTo(1), "the script runs under the initialiser");
 
+        EngineLoop.RunFrames(60 * 40);
+        Assert.That(Application.isQuitting, "the benchmark quits the game at its end");
         byte[] png = File.ReadAllBytes(kShots + "/fixed/screenshot_1.png");
         Assert.That(png[1..4], Is.EqualTo(new byte[] { 80, 78, 71 }));
-        Assert.That(File.Exists(kShots + "/fixed/screenshot_2.png"), Is.True);
-        Assert.That(File.Exists(kShots + "/periodic/screenshot_0.png"), Is.True);
-        Assert.That(TestGame.Errors, Is.Empty);
+        Assert.That(File.Exists(kShots + "/fixed/screenshot_8.png"), Is.True, "one before each of the six waits and one after");
+        Assert.That(File.Exists(kShots + "/fixed/screenshot_9.png"), Is.False);
+        Assert.That(File.Exists(kShots + "/periodic/screenshot_6.png"), Is.True);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
@@ -59,7 +59,9 @@ public class BenchmarkTests
         TestGame.Boot();
         ZS_BenchmarkInitialiser initialiser = StartBasic();
         while (SceneManager.GetActiveScene().name != BootScene.kMainMenu) EngineLoop.Step();
-        var solo = new GameObject("Solo");
+        EngineLoop.Step();
+        var solo = GameObject.Find("Solo");
+        Object.DestroyImmediate(solo.GetComponent<MainMenuButton>());
         EngineLoop.RunFrames(60 * 3);
         Assert.That(Status(initialiser), Does.Contain("has no ZS_MainMenuButton"));
         int reported = TestGame.Errors.Count;

@@ -48,7 +48,7 @@ namespace UnityEngine
         public static string productName { get; set; } = "Game";
         public static string companyName { get; set; } = "";
         public static string identifier { get { return companyName + "." + productName; } }
-        public static bool isQuitting { get; private set; }
+        public static bool isQuitting { get; internal set; }
 
         /// <summary>The data folder; the host sets it. Until then, "data" under the working folder.</summary>
         public static string persistentDataPath

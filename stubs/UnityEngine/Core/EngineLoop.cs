@@ -49,7 +49,8 @@ namespace UnityEngine
 
         public static void RunFrames(int frames, float deltaTime = kDefaultFrameTime)
         {
-            for (int i = 0; i < frames; i++) Step(deltaTime);
+            // The player stops running frames once the game quits.
+            for (int i = 0; i < frames && !Application.isQuitting; i++) Step(deltaTime);
         }
 
         /// <summary>One frame: fixed updates, Start, Update, Invoke, coroutines, LateUpdate, rendering, end of frame, destruction.</summary>
@@ -163,6 +164,7 @@ namespace UnityEngine
             s_DelayedDestroy.Clear();
             s_Invokes.Clear();
             Time.ResetClock();
+            Application.isQuitting = false;
             SceneManagement.SceneManager.ResetScenes();
         }
     }

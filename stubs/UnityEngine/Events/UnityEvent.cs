@@ -1,6 +1,8 @@
-// Stand-in for the engine's UnityEngine.Events.UnityEvent family: listeners added at run time, removed and invoked in order.
+// Stand-in for the engine's UnityEngine.Events.UnityEvent family: the serialized (persistent) calls a scene or prefab
+// joins to it, then the listeners added at run time, invoked in order.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -20,6 +22,29 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { m_Listeners?.Clear(); }
 
+        /// <summary>The calls joined in the scene or prefab: a target object's public method, with no arguments or the event's.</summary>
+        [Serializable]
+        public class PersistentCall
+        {
+            public Object m_Target;
+            public string m_MethodName;
+        }
+
+        // Serialized: a copy calls the copy's own targets; RemoveAllListeners leaves them, as in the engine.
+        List<PersistentCall> m_PersistentCalls;
+
+        protected void InvokePersistent(params object[] args)
+        {
+            if (m_PersistentCalls == null) return;
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target == null) continue;
+                MethodInfo method = call.m_Target.GetType().GetMethod(call.m_MethodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+                if (method != null) method.Invoke(call.m_Target, null);
+                else call.m_Target.GetType().GetMethod(call.m_MethodName, BindingFlags.Instance | BindingFlags.Public).Invoke(call.m_Target, args);
+            }
+        }
+
     }
 
     [Serializable]
@@ -27,7 +52,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { Add(call); }
         public void RemoveListener(UnityAction call) { Remove(call); }
-        public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(); foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
     [Serializable]
@@ -35,7 +60,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]
@@ -43,7 +68,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
     }
 
     [Serializable]
@@ -51,7 +76,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(arg0, arg1, arg2); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
     }
 
     [Serializable]
@@ -59,6 +84,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokePersistent(arg0, arg1, arg2, arg3); foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
     }
 }
