@@ -22,7 +22,8 @@ public static class LevelScene
         {
             if (level.level == scene.name)
             {
-                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole" })
+                // The pause requester goes before the game manager: when the level unloads it hands it the unpaused state.
+                foreach (string controller in new[] { "LevelInformation", "PlayerCamera", "Pause", "Spectator", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole" })
                     Add("GameControllers/" + controller, scene);
                 return;
             }

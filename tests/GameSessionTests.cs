@@ -110,4 +110,65 @@ public class GameSessionTests
         Assert.That(manager.IsInPlayArea(new Vector3(60f, 0f, 0f)), Is.False, "beyond the barriers");
         Assert.That(TestGame.Errors, Is.Empty, "a valid position was found without searching");
     }
+
+    static void Press(ControlsSettings.ControlType control)
+    {
+        var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
+        Input.SetKey(key, true);
+        EngineLoop.Step();
+        Input.SetKey(key, false);
+        EngineLoop.Step();
+    }
+
+    [Test]
+    public void PauseKeyPausesTheSoloGameAndPressedAgainResumesIt()
+    {
+        TestGame.StartSession();
+        var mixer = SoundMixerContainer.Instance().Pausing[0].audioMixer;
+        try
+        {
+            Press(ControlsSettings.ControlType.PauseGame);
+            Assert.That(ZS_GameManagerClient.Instance.IsPaused);
+            Assert.That(Time.timeScale, Is.Zero, "offline, time stops");
+            Assert.That(mixer.GetFloat("PausedPitch", out float pitch) && pitch == 0f, "the pausing mixer groups' pitch drops");
+            Assert.That(PlayerCameraObject.StackCount, Is.EqualTo(1), "the pause camera holds the player camera");
+
+            Press(ControlsSettings.ControlType.PauseGame);
+            Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False);
+            Assert.That(Time.timeScale, Is.EqualTo(1f));
+            Assert.That(mixer.GetFloat("PausedPitch", out pitch) && pitch == 1f);
+            Assert.That(PlayerCameraObject.StackCount, Is.Zero);
+            Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        }
+        finally
+        {
+            Input.ResetInputState();
+            Time.timeScale = 1f;
+        }
+    }
+
+    [Test]
+    public void SpectatorFollowsTheLivingPlayerFramesTheBodyOnDeathAndStopsAtGameOver()
+    {
+        var player = TestGame.StartSession();
+        var spectator = Object.FindObjectOfType<ZS_NewInputSystemRequesterSpectator>();
+        var camera = (ZS_BasicCameraController)WorldTests.Get(spectator, "cameraController");
+
+        ZS_IForcePlayerSpectatorHelper.Call();
+        EngineLoop.Step();
+        Assert.That(spectator.IsRequesterActive);
+        Assert.That(spectator.IsTop, "spectating takes the input");
+        Assert.That(camera.TargetTransform, Is.EqualTo(player.transform));
+        Assert.That(camera.gameObject.activeInHierarchy, "the spectator camera holds the player camera");
+        player.transform.position = new Vector3(5f, 0f, 5f);
+        EngineLoop.Step();
+        Assert.That(camera.transform.position, Is.EqualTo(player.transform.position), "the camera follows its target");
+
+        // Alone, the death is also the game over: the body is framed and the spectating ends.
+        player.Health.Remove();
+        EngineLoop.Step();
+        Assert.That(camera.TargetTransform, Is.EqualTo(player.transform), "the local player's body is framed");
+        Assert.That(spectator.IsRequesterActive, Is.False, "the game over ends the spectating");
+        Assert.That(camera.gameObject.activeInHierarchy, Is.False, "the camera is let go");
+    }
 }

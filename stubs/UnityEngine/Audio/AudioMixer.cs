@@ -79,6 +79,9 @@ namespace UnityEngine.Audio
             name = path.Substring(path.LastIndexOf('/') + 1);
         }
 
+        /// <summary>A group read from its own asset file, which names its mixer.</summary>
+        AudioMixerGroup() { m_Path = ""; }
+
         public AudioMixer audioMixer { get; private set; }
     }
 
