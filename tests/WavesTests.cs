@@ -45,4 +45,57 @@ public class WavesTests
         Assert.That(Hud("Wave"), Is.EqualTo("Wave 2"), "between waves the HUD shows the coming wave");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    static T Filter<T>(params (string field, object value)[] fields) where T : ZS_WaveZombieFilter
+    {
+        var filter = ScriptableObject.CreateInstance<T>();
+        foreach (var (field, value) in fields) HudTests.SetField(filter, field, value);
+        return filter;
+    }
+
+    [Test]
+    public void SingleZombieFilterCutsAWaveHoldingItsTypeDownToOneAndLeavesOthers()
+    {
+        var filter = Filter<ZS_WaveZombieFilterSingleZombie>(("zombieType", EZombieType.ZombieWalking));
+        var info = new ZS_WaveZombieFilter.AdditionalInfo();
+        var holding = new System.Collections.Generic.List<EZombieType> { EZombieType.ZombieWalking, EZombieType.ZombieSpecialHellDog, EZombieType.ZombieWalking };
+        Assert.That(filter.Process(3, holding, ref info), Is.False, "later filters still run");
+        Assert.That(holding, Is.EqualTo(new[] { EZombieType.ZombieWalking }));
+        var without = new System.Collections.Generic.List<EZombieType> { EZombieType.ZombieSpecialHellDog, EZombieType.ZombieSpecialHellDog };
+        filter.Process(3, without, ref info);
+        Assert.That(without.Count, Is.EqualTo(2));
+    }
+
+    [Test]
+    public void DogWaveRunsOnlyOnOddFifthWavesAndTricklesItsDogs()
+    {
+        TestGame.Boot();
+        var always = Filter<ZS_WaveZombieDogWave>(("spawnChance_dog_barkrex", 1f), ("spawnDogsPercentage", 0.1f), ("spawnDogsDelay", 5f));
+        var info = new ZS_WaveZombieFilter.AdditionalInfo();
+        foreach (int wave in new[] { 4, 10, 20 })
+        {
+            var list = Enumerable.Repeat(EZombieType.ZombieWalking, 23).ToList();
+            always.Process(wave, list, ref info);
+            Assert.That(list.Distinct(), Is.EqualTo(new[] { EZombieType.ZombieWalking }), "wave " + wave + " untouched");
+        }
+        var dogs = Enumerable.Repeat(EZombieType.ZombieWalking, 23).ToList();
+        always.Process(15, dogs, ref info);
+        Assert.That(dogs.Count, Is.EqualTo(23));
+        Assert.That(dogs.Distinct(), Is.EqualTo(new[] { EZombieType.ZombieSpecialHellDog }));
+        Assert.That(info.spawnCount, Is.EqualTo(3), "ceil(23 * 0.1) released at a time");
+        Assert.That(info.spawnDelay, Is.EqualTo(5f));
+    }
+
+    [Test]
+    public void WaveSizeAndZombieHealthGrowWithTheWave()
+    {
+        Assert.That(ZS_WaveSystemClient.GetBaseZombieHealth(0), Is.EqualTo(150));
+        Assert.That(ZS_WaveSystemClient.GetBaseZombieHealth(8), Is.EqualTo(950));
+        Assert.That(ZS_WaveSystemClient.GetBaseZombieHealth(9), Is.EqualTo(1045), "past wave 8 it grows by a tenth a wave");
+        TestGame.StartSession();
+        var waves = ZS_WaveSystemServer.Instance;
+        int Count(int wave) => waves.GetWaveInformation(wave).toSpawn.Sum(t => t.amount);
+        Assert.That(Count(1), Is.GreaterThan(0));
+        Assert.That(Count(10), Is.GreaterThan(Count(1)));
+    }
 }
