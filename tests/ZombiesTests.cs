@@ -100,4 +100,26 @@ public class ZombiesTests
         var melee = zombie.GetComponent<ZS_ZombieMeleeAttack>();
         Assert.That(melee.GetValidTarget(), Is.Not.Null);
     }
+
+    [Test]
+    public void MultiLifeZombieFakesItsFirstDeathGetsUpHealedThenDiesForReal()
+    {
+        TestGame.StartSession();
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieSpecialArmoured);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
+        EngineLoop.RunFrames(2);
+        var ai = zombie.GetComponent<ZS_AIMonoBehaviourZombieManager>();
+        zombie.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(ai.enabled, Is.False, "lying down: its AI is off");
+        Assert.That(zombie.Health.IsDead && zombie.gameObject.activeSelf, "lying down, not gone");
+        EngineLoop.RunFrames(90);
+        Assert.That(ai.enabled, "the get-up clip's event brings it back");
+        Assert.That(zombie.Health.Health, Is.EqualTo(zombie.Health.MaxHealth));
+        zombie.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(zombie.GetComponent<ZS_AIMonoBehaviourZombieManager>().enabled, Is.False);
+        Assert.That(zombie.Health.IsDead, "its last life is a real death");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }

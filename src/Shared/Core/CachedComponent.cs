@@ -81,6 +81,9 @@ public abstract class CachedComponent
 	{
 		foreach (FieldInfo field in GetFields(behaviour.GetType()))
 		{
+			// A [ParentComponent] field that nothing made is filled from the object and its parents, as the inspector sets it up.
+			if (field.GetValue(behaviour) == null && field.IsDefined(typeof(ParentComponentAttribute), false))
+				field.SetValue(behaviour, Activator.CreateInstance(field.FieldType, behaviour, global::ESourceOfCachedComponent.Parent, true, false, false, false));
 			if (field.GetValue(behaviour) is CachedComponent cached && cached.owner == null)
 				cached.owner = behaviour;
 		}

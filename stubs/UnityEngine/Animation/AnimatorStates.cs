@@ -38,6 +38,7 @@ namespace UnityEngine
         static bool s_Hooked;
 
         RuntimeAnimatorController.State m_State;
+        bool m_TriggerHeld;
         float m_NormalizedTime;
         Vector3 m_DeltaPosition, m_Velocity;
 
@@ -60,7 +61,9 @@ namespace UnityEngine
         {
             float deltaTime = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             m_DeltaPosition = m_Velocity = Vector3.zero;
-            RuntimeAnimatorController.State state = m_Controller.m_States.FirstOrDefault(s => s.condition == "" || GetBool(s.condition));
+            // A state entered by a trigger uses the trigger up and plays to the end of its clip, as the engine's transition does.
+            RuntimeAnimatorController.State state = m_Controller.m_States.FirstOrDefault(s => s.condition == "" || GetBool(s.condition)
+                || (s == m_State && m_TriggerHeld && m_NormalizedTime < 1f));
             if (state != null)
             {
                 float before = m_NormalizedTime;
@@ -68,6 +71,8 @@ namespace UnityEngine
                 {
                     // A state entered starts at its beginning; an event at time 0 fires in this step.
                     m_State = state;
+                    m_TriggerHeld = m_Parameters.TryGetValue(StringToHash(state.condition), out Parameter p) && p.type == AnimatorControllerParameterType.Trigger;
+                    if (m_TriggerHeld) p.value = 0f;
                     m_NormalizedTime = 0f;
                     before = -1e-6f;
                 }
