@@ -1,0 +1,113 @@
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>Buying with cash in a running solo session, through the shop and the upgrade manager the level holds, as the shop tabs call them.</summary>
+public class ShopSessionTests
+{
+    ZS_PlayerControl player;
+    ZS_ConnectedPlayerObject buyer;
+    ZS_WeaponBase rifle;
+    ZS_UsableItem grenade;
+    ZS_BuyableEquipment armour;
+
+    [SetUp]
+    public void SetUp()
+    {
+        player = TestGame.StartSession();
+        buyer = ZS_ServerManagment.Instance.GetCurrentPlayer();
+        rifle = ZS_GlobalList.GetAllWeapons()[0];
+        grenade = ZS_GlobalList.GetAllUsableItems()[0];
+        armour = ZS_GlobalList.GetAllEquimentUpgrades()[0];
+    }
+
+    static ZS_ShopSystem Shop => ZS_ShopSystem.Instance;
+    static float Cash => ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+
+    void SetCash(float cash)
+    {
+        var manager = ZS_GameManagerClient.Instance;
+        manager.CashRemove(buyer, manager.CurrentPlayer.cash);
+        manager.CashAdd(buyer, new ZS_ResourceCash(cash));
+    }
+
+    [Test]
+    public void CashBuysAWeaponAnItemArmourAndAWeaponUpgrade()
+    {
+        SetCash(1200);
+        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle), Is.True);
+        var bought = player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3);
+        Assert.That(bought.OrigPrefab, Is.SameAs(rifle));
+        Assert.That(player.ItemSelection.GetCurrentWeapon(), Is.SameAs(bought), "a bought weapon is equipped");
+
+        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.True);
+        Assert.That(player.ItemSelection.GetUsableItem().ItemName(), Is.EqualTo(grenade.ItemName()));
+
+        Assert.That(Shop.BuyEquipment(buyer, armour), Is.True);
+        Assert.That(player.Health.Armour, Is.EqualTo(player.Health.MaxArmour));
+        Assert.That(Cash, Is.EqualTo(1200 - 200 - 150 - 300));
+
+        // The upgrade menu's button: the weapon's next level for its upgrade cost.
+        ZS_UpgradeManager.UpgradeLevel(PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity, rifle, 1);
+        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(1));
+        Assert.That(Cash, Is.EqualTo(50));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void TooLittleCashBuysNothingAndKeepsTheCash()
+    {
+        SetCash(100);
+        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle), Is.False);
+        Assert.That(player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3), Is.Null);
+        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.False);
+        Assert.That(player.ItemSelection.GetUsableItem(), Is.Null);
+        Assert.That(Shop.BuyEquipment(buyer, armour), Is.False);
+        Assert.That(player.Health.Armour, Is.EqualTo(0));
+        ZS_UpgradeManager.UpgradeLevel(PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity, rifle, 1);
+        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(0));
+        Assert.That(Cash, Is.EqualTo(100));
+
+        SetCash(150);
+        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.True, "exactly the price is enough");
+        Assert.That(Cash, Is.EqualTo(0));
+    }
+
+    [Test]
+    public void TheWeaponAlreadyInTheSlotAndFullArmourAreNotSoldAgain()
+    {
+        SetCash(1000);
+        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_1, rifle), Is.False, "slot 1 holds the rifle already");
+        Assert.That(Shop.BuyEquipment(buyer, armour), Is.True);
+        Assert.That(Shop.BuyEquipment(buyer, armour), Is.False, "armour is full");
+        Assert.That(Cash, Is.EqualTo(700));
+        Assert.That(TestGame.Errors, Has.Count.EqualTo(1), "buying what is not available is reported");
+    }
+
+    [Test]
+    public void ASecondUsableItemReplacesTheFirst()
+    {
+        SetCash(1000);
+        Shop.BuyUsableItem(buyer, grenade);
+        var first = player.ItemSelection.GetUsableItem();
+        Shop.BuyUsableItem(buyer, grenade);
+        EngineLoop.Step();
+        Assert.That(first == null, Is.True, "only one usable item is held");
+        Assert.That(player.ItemSelection.GetUsableItem(), Is.Not.Null);
+        Assert.That(Cash, Is.EqualTo(700));
+    }
+
+    [Test]
+    public void UpgradesStopAtTheWeaponsMaxLevelAndAreNotBoughtTwice()
+    {
+        SetCash(2000);
+        var me = PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity;
+        ZS_UpgradeManager.UpgradeLevel(me, rifle, 2);
+        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(0), "past the max level");
+        ZS_UpgradeManager.UpgradeLevel(me, rifle, 1);
+        ZS_UpgradeManager.UpgradeLevel(me, rifle, 1);
+        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(1));
+        Assert.That(Cash, Is.EqualTo(1500), "the same level is paid once");
+        Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle);
+        Assert.That(player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3).CurrentLevel, Is.EqualTo(1), "a rifle bought later has the level");
+    }
+}
