@@ -22,7 +22,7 @@ public static class LevelScene
         {
             if (level.level == scene.name)
             {
-                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole" })
+                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "PlayerCamera" })
                     Add("GameControllers/" + controller, scene);
                 return;
             }

@@ -214,7 +214,7 @@ public class HudTests
         Assert.That(panel.Alpha, Is.EqualTo(0f), "and out");
     }
 
-    static ZS_DisplayNumbers NewDigits(int digits, out RectTransform parent)
+    internal static ZS_DisplayNumbers NewDigits(int digits, out RectTransform parent)
     {
         var root = new GameObject("Digits", typeof(RectTransform));
         root.SetActive(false);
@@ -230,7 +230,7 @@ public class HudTests
         return numbers;
     }
 
-    static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
+    internal static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
         .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>()).ToArray();
 
     [Test]

@@ -49,24 +49,41 @@ namespace UnityEngine
         internal readonly List<string> m_Layers = new List<string> { "Base Layer" };
         internal readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
 
-        public virtual AnimationClip[] animationClips { get { return m_Clips.ToArray(); } }
+        /// <summary>The clips added and those of the states.</summary>
+        public virtual AnimationClip[] animationClips { get { return m_Clips.Concat(States.SelectMany(st => st.motions.Select(m => m.clip))).Where(c => c != null).Distinct().ToArray(); } }
 
         public void AddLayer(string layerName) { m_Layers.Add(layerName); }
         public void AddClip(AnimationClip clip) { m_Clips.Add(clip); }
 
         internal virtual List<string> Layers { get { return m_Layers; } }
+        internal virtual List<State> States { get { return m_States; } }
+        internal virtual AnimationClip Playing(AnimationClip clip) { return clip; }
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        readonly Dictionary<AnimationClip, AnimationClip> m_Overrides = new Dictionary<AnimationClip, AnimationClip>();
+        /// <summary>The asset's form: the base controller and each original clip with the clip that plays instead.</summary>
+        [Serializable]
+        internal class ClipPair
+        {
+            public AnimationClip m_OriginalClip;
+            public AnimationClip m_OverrideClip;
+        }
+
+        [SerializeField] RuntimeAnimatorController m_Controller;
+        [SerializeField] List<ClipPair> m_Overrides = new List<ClipPair>();
 
         public AnimatorOverrideController() { }
         public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
 
         internal override List<string> Layers { get { return runtimeAnimatorController != null ? runtimeAnimatorController.Layers : m_Layers; } }
+
+        /// <summary>The base controller's states, whose clips play overridden.</summary>
+        internal override List<State> States { get { return runtimeAnimatorController != null ? runtimeAnimatorController.States : m_States; } }
+
+        internal override AnimationClip Playing(AnimationClip clip) { return this[clip] ?? clip; }
 
         AnimationClip[] Originals { get { return runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0]; } }
 
@@ -77,8 +94,12 @@ namespace UnityEngine
 
         public AnimationClip this[AnimationClip originalClip]
         {
-            get { return originalClip != null && m_Overrides.TryGetValue(originalClip, out AnimationClip o) ? o : null; }
-            set { if (value == null) m_Overrides.Remove(originalClip); else m_Overrides[originalClip] = value; }
+            get { return originalClip != null ? m_Overrides.FirstOrDefault(p => p.m_OriginalClip == originalClip)?.m_OverrideClip : null; }
+            set
+            {
+                m_Overrides.RemoveAll(p => p.m_OriginalClip == originalClip);
+                if (value != null) m_Overrides.Add(new ClipPair { m_OriginalClip = originalClip, m_OverrideClip = value });
+            }
         }
 
         public AnimationClip this[string name]
@@ -131,7 +152,7 @@ namespace UnityEngine
         public AnimatorCullingMode cullingMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
         public bool isInitialized { get { return m_Controller != null && isActiveAndEnabled; } }
-        public bool hasRootMotion { get { return m_Controller != null && m_Controller.m_States.Any(st => st.motions.Any(m => m.clip != null && m.clip.m_AverageSpeed != Vector3.zero)); } }
+        public bool hasRootMotion { get { return m_Controller != null && m_Controller.States.Any(st => st.motions.Any(m => m.clip != null && m.clip.m_AverageSpeed != Vector3.zero)); } }
         public bool isHuman { get { return avatar != null && avatar.isHuman; } }
 
         /// <summary>The root motion of the last animation step (see AnimatorStates.cs); clips turn no one.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the engine's animation step of UnityEngine.Animator: after Update, each playing animator picks its base layer's state from the parameters, advances it, fires the clips' events, sets the parameters that the clips' curves drive, and hands the root motion to OnAnimatorMove (or moves its object when applyRootMotion).
 // The controller asset's plain form: "m_States", the base layer's states in order; each plays while its "condition" (a bool
-// parameter; none for the default state) is set, the first one that holds wins, and a change takes effect at once. A state's
+// parameter; none for the default state) is set, the first one that holds wins, and a change takes effect at once; a state whose
+// condition is a trigger consumes it on entering and plays to its end before the conditions are read again. A state's
 // "motions" are one clip, or clips blended by "blendParameter" at their "threshold"s (the engine's 1D blend tree).
 // The engine derives root motion from the clips' bone curves; here a clip carries its root's average velocity (m_AverageSpeed),
 // so a step moves the object by the blended velocity, turned into the object's facing, times the step's time.
@@ -60,11 +61,15 @@ namespace UnityEngine
         {
             float deltaTime = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             m_DeltaPosition = m_Velocity = Vector3.zero;
-            RuntimeAnimatorController.State state = m_Controller.m_States.FirstOrDefault(s => s.condition == "" || GetBool(s.condition));
+            List<RuntimeAnimatorController.State> states = m_Controller.States;
+            bool held = m_State != null && m_NormalizedTime < 1f && IsTrigger(m_State.condition) && states.Contains(m_State);
+            RuntimeAnimatorController.State state = held ? m_State : states.FirstOrDefault(s => s.condition == "" || GetBool(s.condition));
             if (state != null)
             {
                 float before = m_NormalizedTime;
-                if (state != m_State)
+                bool triggered = !held && IsTrigger(state.condition);
+                if (triggered) ResetTrigger(state.condition);
+                if (state != m_State || triggered)
                 {
                     // A state entered starts at its beginning; an event at time 0 fires in this step.
                     m_State = state;
@@ -103,16 +108,21 @@ namespace UnityEngine
             if (!handled && applyRootMotion) transform.position += m_DeltaPosition;
         }
 
+        bool IsTrigger(string parameter)
+        {
+            return parameter != "" && m_Parameters.TryGetValue(StringToHash(parameter), out Parameter p) && p.type == AnimatorControllerParameterType.Trigger;
+        }
+
         // A single clip plays fully; a blend weighs the two clips whose thresholds surround the parameter, linearly.
         List<(AnimationClip, float)> Weights(RuntimeAnimatorController.State state)
         {
             List<RuntimeAnimatorController.ChildMotion> motions = state.motions.Where(m => m.clip != null).OrderBy(m => m.threshold).ToList();
-            if (motions.Count <= 1 || state.blendParameter == "") return motions.Take(1).Select(m => (m.clip, 1f)).ToList();
+            if (motions.Count <= 1 || state.blendParameter == "") return motions.Take(1).Select(m => (m_Controller.Playing(m.clip), 1f)).ToList();
             float value = Mathf.Clamp(GetFloat(state.blendParameter), motions[0].threshold, motions[motions.Count - 1].threshold);
             int upper = Math.Max(1, motions.FindIndex(m => m.threshold >= value));
             RuntimeAnimatorController.ChildMotion a = motions[upper - 1], b = motions[upper];
             float t = b.threshold > a.threshold ? (value - a.threshold) / (b.threshold - a.threshold) : 1f;
-            return new List<(AnimationClip, float)> { (a.clip, 1f - t), (b.clip, t) };
+            return new List<(AnimationClip, float)> { (m_Controller.Playing(a.clip), 1f - t), (m_Controller.Playing(b.clip), t) };
         }
 
         // The events whose time the clip passed in this step, once per loop; a clip that doesn't loop stops at its end.

@@ -1,0 +1,119 @@
+using System.Linq;
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>The player, its weapons and its equipment in a running game: the local player spawned in a solo session, driven by the input.</summary>
+public class PlayerSessionTests
+{
+    [TearDown]
+    public void TearDown() => Input.ResetInputState();
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.Step();
+        Input.SetKey(key, false);
+        EngineLoop.Step();
+    }
+
+    /// <summary>The spawned player with its rifle drawn by the draw animation.</summary>
+    static ZS_PlayerControl StartWithRifleDrawn(out ZS_WeaponBase rifle)
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
+        EngineLoop.Step();
+        rifle = player.ItemSelection.GetCurrentWeapon();
+        return player;
+    }
+
+    static string Shown(ZS_DisplayNumbers numbers) => string.Concat(HudTests.Digits((RectTransform)numbers.transform).Select(t => t.text));
+
+    /// <summary>An ammo counter on the HUD's player UI, as the level's HUD holds it.</summary>
+    static void AddAmmoCounter(out ZS_DisplayNumbers current, out ZS_DisplayNumbers stored)
+    {
+        GameObject ui = Object.FindObjectOfType<ZS_PlayerUI>().gameObject;
+        ui.SetActive(false);
+        var counter = ui.AddComponent<ZS_AmmoCounterUI>();
+        var minMax = new GameObject("MinMax", typeof(RectTransform)).transform;
+        var percentage = new GameObject("Percent", typeof(RectTransform)).transform;
+        minMax.SetParent(ui.transform, false);
+        percentage.SetParent(ui.transform, false);
+        HudTests.SetField(counter, "minMaxTransform", minMax);
+        HudTests.SetField(counter, "percentTransform", percentage);
+        HudTests.SetField(counter, "currentAmmoElement", current = HudTests.NewDigits(2, out _));
+        HudTests.SetField(counter, "maxAmmoElement", stored = HudTests.NewDigits(3, out _));
+        HudTests.SetField(counter, "percentageElement", HudTests.NewDigits(3, out _));
+        HudTests.SetField(counter, "grenadeCountElement", HudTests.NewDigits(1, out _));
+        ui.SetActive(true);
+    }
+
+    /// <summary>A zombie's shootable body: collider on the aimable layer, faction, health and hit properties.</summary>
+    static ZS_Health NewZombieBody(Vector3 position)
+    {
+        var go = new GameObject("Zombie");
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("AimablePhysicalSurface");
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<ZS_Faction>().Faction = ZS_EFaction.Zombie;
+        var health = go.AddComponent<ZS_Health>();
+        go.AddComponent<ZS_PhysicsProperties>().hitSmall.canBeHit = true;
+        go.SetActive(true);
+        health.SetMaxHealth(1000, 1000);
+        return health;
+    }
+
+    [Test]
+    public void PlayerWalksWithTheMoveKeysTheCameraFollowsAndDeathStopsTheInput()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        var camera = Object.FindObjectOfType<ZS_CameraController>();
+        Vector3 start = player.transform.position;
+
+        Input.SetKey(KeyCode.W, true);
+        EngineLoop.RunFrames(30);
+        Assert.That(player.transform.position.z - start.z, Is.GreaterThan(1f), "half a second forward");
+        Assert.That(Vector3.Distance(camera.transform.position, player.transform.position), Is.LessThan(0.01f), "the camera rig is on the player");
+
+        player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
+        EngineLoop.RunFrames(2);
+        Vector3 dead = player.transform.position;
+        EngineLoop.RunFrames(30);
+        Assert.That(player.Health.IsDead, Is.True);
+        Assert.That(player.transform.position, Is.EqualTo(dead), "a dead player no longer walks");
+    }
+
+    [Test]
+    public void RifleFiresWhileTheTriggerIsHeldHitsWhatTheMouseAimsAtAndReloadsByItsAnimation()
+    {
+        ZS_PlayerControl player = StartWithRifleDrawn(out ZS_WeaponBase rifle);
+        AddAmmoCounter(out var current, out var stored);
+        ZS_Health zombie = NewZombieBody(player.transform.position + new Vector3(0, 1, 8));
+        EngineLoop.Step();
+        Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(zombie.transform.position));
+        EngineLoop.RunFrames(30);
+        Assert.That(Shown(current) + "/" + Shown(stored), Is.EqualTo("30/090"));
+
+        Input.SetKey(KeyCode.Mouse0, true);
+        EngineLoop.RunFrames(30);
+        Input.SetKey(KeyCode.Mouse0, false);
+        EngineLoop.Step();
+        int fired = 30 - rifle.Magazine.CurrentAmmo;
+        Assert.That(fired, Is.InRange(4, 6), "half a second at ten shots a second");
+        Assert.That(zombie.Health, Is.EqualTo(1000 - 25 * fired), "every shot hits");
+        EngineLoop.RunFrames(10);
+        Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30 - fired), "releasing the trigger stops the fire");
+        Assert.That(Shown(current), Is.EqualTo((30 - fired).ToString("00")));
+
+        Press(KeyCode.R);
+        Assert.That(rifle.Magazine.IsReloading, Is.True);
+        EngineLoop.RunFrames(60);
+        Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30 - fired), "the magazine goes in late in the animation");
+        EngineLoop.RunFrames(60);
+        Assert.That(rifle.Magazine.IsReloading, Is.False);
+        Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30));
+        Assert.That(rifle.Magazine.StoredAmmo, Is.EqualTo(90 - fired));
+        Assert.That(Shown(current) + "/" + Shown(stored), Is.EqualTo("30/" + (90 - fired).ToString("000")));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+}
