@@ -57,7 +57,9 @@ public class PlayerSessionTests
         go.AddComponent<BoxCollider>();
         go.AddComponent<ZS_Faction>().Faction = ZS_EFaction.Zombie;
         var health = go.AddComponent<ZS_Health>();
-        go.AddComponent<ZS_PhysicsProperties>().hitSmall.canBeHit = true;
+        var hitProperties = go.AddComponent<ZS_PhysicsProperties>();
+        hitProperties.hitSmall.canBeHit = true;
+        HudTests.SetField(hitProperties, "surfaceType", ZS_HitReactionManager.ESurfaceType.Flesh);
         go.SetActive(true);
         health.SetMaxHealth(1000, 1000);
         return health;
@@ -89,9 +91,12 @@ public class PlayerSessionTests
         ZS_PlayerControl player = StartWithRifleDrawn(out ZS_WeaponBase rifle);
         AddAmmoCounter(out var current, out var stored);
         ZS_Health zombie = NewZombieBody(player.transform.position + new Vector3(0, 1, 8));
-        EngineLoop.Step();
-        Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(zombie.transform.position));
-        EngineLoop.RunFrames(30);
+        for (int i = 0; i < 30; i++)
+        {
+            // The mouse kept on the zombie while the camera settles.
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(zombie.transform.position));
+            EngineLoop.Step();
+        }
         Assert.That(Shown(current) + "/" + Shown(stored), Is.EqualTo("30/090"));
 
         Input.SetKey(KeyCode.Mouse0, true);
