@@ -33,7 +33,7 @@ public static class Program
                 && g.scene.name == "DontDestroyOnLoad").Select(g => g.name)));
 
         EngineLoop.RunFrames(frames);
-        EngineLoop.Quit();
+        if (!Application.isQuitting) EngineLoop.Quit();
         Debug.Log("Ran " + Time.frameCount + " frames; active scene " + SceneManager.GetActiveScene().name + "; data files: "
             + string.Join(", ", Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories)
                 .Select(f => Path.GetRelativePath(Application.persistentDataPath, f)).OrderBy(f => f)));
