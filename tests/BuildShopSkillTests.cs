@@ -85,37 +85,17 @@ public class BuildingTests
 {
     ZS_BuildingManager manager;
     ZS_Placement wall;
+    ZS_ConnectedPlayerObject player;
 
     [SetUp]
     public void SetUp()
     {
-        TestGame.Boot();
-        new GameObject("GameManager").AddComponent<ZS_GameManagerClient>();
-        new GameObject("WaveSystem").AddComponent<ZS_WaveSystemClient>();
-        Set(new GameObject("Height").AddComponent<ZS_HeightInformation>(), "sendConstant", true);
-        var min = new GameObject("Min").transform;
-        var max = new GameObject("Max").transform;
-        max.position = new Vector3(10, 0, 10);
-        var go = new GameObject("BuildingManager");
-        go.SetActive(false);
-        manager = go.AddComponent<ZS_BuildingManager>();
-        var boundaries = typeof(ZS_BuildingManager).GetField("boundaries", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        var array = System.Array.CreateInstance(boundaries.FieldType.GetElementType(), 1);
-        var boundary = System.Activator.CreateInstance(boundaries.FieldType.GetElementType(), true);
-        boundary.GetType().GetField("min").SetValue(boundary, min);
-        boundary.GetType().GetField("max").SetValue(boundary, max);
-        array.SetValue(boundary, 0);
-        boundaries.SetValue(manager, array);
-        go.SetActive(true);
+        // The level's own building manager (networked, host side), its area -50..50.
+        TestGame.StartSession();
+        manager = ZS_BuildingManager.Instance;
+        // The local player, as the build mode hands it on.
+        player = ZS_ServerManagment.Instance.GetCurrentPlayer(true);
         wall = Resources.Load<ZS_Placement>("Buildings/WallPlacement");
-        EngineLoop.Step();
-        // A game manager made outside a level started from the menu logs that it should not be.
-        TestGame.Errors.Clear();
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 
     [Test]
@@ -123,7 +103,7 @@ public class BuildingTests
     {
         var position = new ZS_Vector3(2, 0, 2);
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
-        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
         EngineLoop.Step();
         var building = ZS_BuildingManager.GetBuildingAtPosition(position);
         Assert.That(building, Is.Not.Null);
@@ -151,15 +131,15 @@ public class BuildingTests
     {
         // A cell centre: a point on a cell edge snaps to one side or the other with the turn.
         var position = new ZS_Vector3(2.5f, 0, 2.5f);
-        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
         EngineLoop.Step();
         var old = ZS_BuildingManager.GetBuildingAtPosition(position);
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 180, 0)), Is.EqualTo(EBuildableStatus.CantBuild), "a parallel wall makes no corner");
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 95, 0)), Is.EqualTo(EBuildableStatus.CanUpgradeIntoCorner), "the angle snaps to 90");
 
-        manager.UserBuildBuilding(null, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
+        manager.UserBuildBuilding(player, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
         Assert.That(TestGame.Errors, Is.Empty, "a corner asked through a plain build is refused quietly");
-        manager.UserBuildBuildingCorner(null, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
+        manager.UserBuildBuildingCorner(player, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
         EngineLoop.Step();
         var corner = ZS_BuildingManager.GetBuildingAtPosition(position);
         Assert.That(old == null, Is.True);
@@ -175,7 +155,7 @@ public class BuildingTests
     public void AGateStartsClosedAndOpensAndClosesWhenUsed()
     {
         var position = new ZS_Vector3(4.5f, 0, 4.5f);
-        manager.UserBuildBuilding(null, Resources.Load<ZS_Placement>("Buildings/GatePlacement"), position, ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, Resources.Load<ZS_Placement>("Buildings/GatePlacement"), position, ZS_Vector3.zero, 0, 0);
         EngineLoop.Step();
         var gate = (ZS_BuildingGate)ZS_BuildingManager.GetBuildingAtPosition(position);
         var open = gate.transform.Find("Open").gameObject;
@@ -195,7 +175,7 @@ public class BuildingTests
     public void SellingRefundsTheHealthShareOfTheSpendInFullOnlyOnTheWaveBuilt()
     {
         var position = new ZS_Vector3(2.5f, 0, 2.5f);
-        manager.UserBuildBuilding(null, wall, position, ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
         var building = ZS_BuildingManager.GetBuildingAtPosition(position);
         // Buildings are free as the game stands; a price paid is set as a build would set it.
         typeof(ZS_PlaceableObject).GetProperty("MoneySpent").SetValue(building, new ZS_ResourceCash(100));
@@ -209,15 +189,15 @@ public class BuildingTests
     [Test]
     public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
     {
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-3, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(12, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-53, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(52, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
 
-        manager.UserBuildBuilding(null, wall, new ZS_Vector3(1, 0, 1), ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, new ZS_Vector3(1, 0, 1), ZS_Vector3.zero, 0, 0);
         Assert.That(manager.GetRemainingPlacementLimits(wall.BuildingLimit), Is.EqualTo(1));
-        manager.UserBuildBuilding(null, wall, new ZS_Vector3(3, 0, 3), ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, new ZS_Vector3(3, 0, 3), ZS_Vector3.zero, 0, 0);
         Assert.That(manager.IsPlacementLimited(wall), Is.True);
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
-        manager.UserBuildBuilding(null, wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero, 0, 0);
+        manager.UserBuildBuilding(player, wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero, 0, 0);
         Assert.That(manager.BuildingCount(), Is.EqualTo(2));
     }
 }
