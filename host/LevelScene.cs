@@ -24,6 +24,7 @@ public static class LevelScene
             {
                 foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole" })
                     Add("GameControllers/" + controller, scene);
+                Add("World/DecalManager", scene);
                 return;
             }
         }

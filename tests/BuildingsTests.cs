@@ -1,0 +1,47 @@
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>The buildings in a running solo game: each placed through the level's building manager and run by its own logic.</summary>
+public class BuildingsTests
+{
+    ZS_PlayerControl player;
+
+    [SetUp]
+    public void SetUp()
+    {
+        player = TestGame.StartSession();
+    }
+
+    /// <summary>Builds as the build mode does, for the local player, and returns the building at the spot.</summary>
+    static ZS_BuildingBase Build(string placement, Vector3 position)
+    {
+        var prefab = Resources.Load<ZS_Placement>("Buildings/" + placement);
+        ZS_BuildingManager.Instance.UserBuildBuilding(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, (ZS_Vector3)position, ZS_Vector3.zero, 0, 0);
+        var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        Assert.That(building, Is.Not.Null, placement + " built");
+        return building;
+    }
+
+    /// <summary>A zombie spawned as the wave system spawns one.</summary>
+    static ZS_ZombieController SpawnZombie(Vector3 position, int health = 100)
+    {
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = position;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
+        return zombie;
+    }
+
+    [Test]
+    public void AMineGoesOffUnderAZombieAndBlastsIt()
+    {
+        var mine = Build("MinePlacement", new Vector3(20.5f, 0, 20.5f));
+        var zombie = SpawnZombie(new Vector3(25f, 0, 20.5f));
+        EngineLoop.RunFrames(2);
+        Assert.That(zombie.Health.Health, Is.EqualTo(100f));
+        zombie.transform.position = new Vector3(20.5f, 0, 20.5f);
+        EngineLoop.RunFrames(3);
+        Assert.That(mine == null, Is.True, "the mine is spent");
+        Assert.That(zombie.Health.IsDead, Is.True, "150 at the centre kills a 100 zombie");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+}
