@@ -44,4 +44,16 @@ public class BuildingsTests
         Assert.That(zombie.Health.IsDead, Is.True, "150 at the centre kills a 100 zombie");
         Assert.That(TestGame.Errors, Is.Empty);
     }
+
+    [Test]
+    public void ATurretTurnsToAZombieInRangeAndShootsIt()
+    {
+        var turret = (ZS_BuildingAutomatedTurret)Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
+        var zombie = SpawnZombie(new Vector3(20.5f, 0, 28f));
+        int ammo = turret.Weapon.Magazine.CurrentAmmo;
+        EngineLoop.RunFrames(120);
+        Assert.That(turret.Weapon.Magazine.CurrentAmmo, Is.LessThan(ammo), "the turret fires");
+        Assert.That(zombie.Health.Health, Is.LessThan(100f), "its shots hit the zombie");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
 }
