@@ -56,4 +56,17 @@ public class BuildingsTests
         Assert.That(zombie.Health.Health, Is.LessThan(100f), "its shots hit the zombie");
         Assert.That(TestGame.Errors, Is.Empty);
     }
+
+    [Test]
+    public void ATeslaChargesForItsChargingTimeThenStrikesZombiesInRange()
+    {
+        Build("TeslaPlacement", new Vector3(20.5f, 0, 20.5f));
+        var near = SpawnZombie(new Vector3(20.5f, 0, 24f));
+        // One frame for the zombie manager to list it, then the charge starts.
+        EngineLoop.RunFrames(2);
+        Assert.That(near.Health.Health, Is.EqualTo(100f), "nothing before the charge completes");
+        EngineLoop.RunFrames(70);
+        Assert.That(near.Health.Health, Is.EqualTo(60f), "one strike of 40 after a second's charge");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
 }
