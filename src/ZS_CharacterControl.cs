@@ -249,7 +249,7 @@ public class ZS_CharacterControl : ZS_WorldElement, ZS_IOnChangeHealth, ZS_IEffe
 
 		if (EffectsManager != null)
 		{
-			EffectsManager.RegisterReceiver(this);
+			EffectsManager.RegisterReceiver<ZS_IEffect_SlowDown>(this);
 		}
 
 		// Re-enabling clears any electrocution and slow-downs left from before, so a reused
@@ -275,7 +275,7 @@ public class ZS_CharacterControl : ZS_WorldElement, ZS_IOnChangeHealth, ZS_IEffe
 
 		if (EffectsManager != null)
 		{
-			EffectsManager.UnregisterReceiver(this);
+			EffectsManager.UnregisterReceiver<ZS_IEffect_SlowDown>(this);
 		}
 	}
 

@@ -69,4 +69,24 @@ public class BuildingsTests
         Assert.That(near.Health.Health, Is.EqualTo(60f), "one strike of 40 after a second's charge");
         Assert.That(TestGame.Errors, Is.Empty);
     }
+
+    [Test]
+    public void SpikesHurtAZombieStandingInThemAndBarbedWireSlowsAndHurtsIt()
+    {
+        Build("SpikesPlacement", new Vector3(20.5f, 0, 20.5f));
+        Build("BarbedWirePlacement", new Vector3(-20.5f, 0, 20.5f));
+        var spiked = SpawnZombie(new Vector3(20.5f, 0, 20.5f));
+        var wired = SpawnZombie(new Vector3(-20.5f, 0, 20.5f));
+        // Kept in place: the walk would carry them out of the traps.
+        for (int i = 0; i < 60; i++)
+        {
+            spiked.transform.position = new Vector3(20.5f, 0, 20.5f);
+            wired.transform.position = new Vector3(-20.5f, 0, 20.5f);
+            EngineLoop.Step();
+        }
+        Assert.That(spiked.Health.Health, Is.EqualTo(70f).Within(1f), "30 a second");
+        Assert.That(wired.Health.Health, Is.EqualTo(90f).Within(1f), "10 a second");
+        Assert.That(wired.CharacterController.SpeedModifier(), Is.EqualTo(0.5f), "half speed in the wire");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
 }
