@@ -22,7 +22,7 @@ public static class LevelScene
         {
             if (level.level == scene.name)
             {
-                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "Shop", "SupportPlane", "DamageManager" })
+                foreach (string controller in new[] { "LevelInformation", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "Shop", "SupportPlane", "DamageManager", "PlayerCamera" })
                     Add("GameControllers/" + controller, scene);
                 Add("World/DecalManager", scene);
                 return;
