@@ -89,4 +89,19 @@ public class BuildingsTests
         Assert.That(wired.CharacterController.SpeedModifier(), Is.EqualTo(0.5f), "half speed in the wire");
         Assert.That(TestGame.Errors, Is.Empty);
     }
+
+    [Test]
+    public void ALaserFenceSpendsItsHealthOnAZombieCrossingIt()
+    {
+        var prefab = Resources.Load<ZS_Placement>("Buildings/LaserPlacement");
+        // Dragged over five cells, as the build mode places a special building.
+        ZS_BuildingManager.Instance.UserBuildSpecial(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, ZS_Vector3.zero, new ZS_Vector3(18.5f, 0, 20.5f), new ZS_Vector3(22.5f, 0, 20.5f), 5, 0, 0);
+        var laser = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(20.5f, 0, 20.5f));
+        Assert.That(laser, Is.Not.Null);
+        var zombie = SpawnZombie(new Vector3(21.5f, 0, 20.5f));
+        EngineLoop.RunFrames(2);
+        Assert.That(zombie.Health.IsDead, Is.True, "the fence's 5 x 200 damage kills at once");
+        Assert.That(laser.Health.Health, Is.EqualTo(180f).Within(0.01f), "it pays 100 damage / 5 in health");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
 }
