@@ -104,4 +104,29 @@ public class BuildingsTests
         Assert.That(laser.Health.Health, Is.EqualTo(180f).Within(0.01f), "it pays 100 damage / 5 in health");
         Assert.That(TestGame.Errors, Is.Empty);
     }
+
+    [Test]
+    public void AnAmmoBoxRefillsThePlayersStoredAmmo()
+    {
+        var box = Build("AmmoBoxPlacement", new Vector3(2.5f, 0, 2.5f));
+        var magazine = System.Array.Find(player.ItemSelection.GetWeaponList(), w => w != null).Magazine;
+        // The reserve spent, as reloads spend it.
+        typeof(ZS_WeaponMagazine).GetProperty("StoredAmmo").SetValue(magazine, 0);
+        Assert.That(box.Interactible.OnVerify(player), Is.True, "offered while the reserve is short");
+        box.Interactible.Interact(player);
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(magazine.StoredAmmoMax));
+        Assert.That(box.Interactible.OnVerify(player), Is.False, "nothing to refill on a full reserve");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void AHealingStationHealsAHurtPlayerNearIt()
+    {
+        Build("HealingStationPlacement", (Vector3)player.transform.position + new Vector3(2f, 0, 0));
+        player.Health.Unheal(50);
+        float hurt = player.Health.Health;
+        EngineLoop.RunFrames(60);
+        Assert.That(player.Health.Health, Is.EqualTo(hurt + 10f).Within(0.5f), "10 a second");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
 }

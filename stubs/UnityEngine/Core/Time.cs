@@ -4,9 +4,11 @@ namespace UnityEngine
     public static class Time
     {
         static float s_TimeScale = 1f;
+        static float s_DeltaTime;
 
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
+        // Read inside FixedUpdate, it is the fixed step, as the engine gives it.
+        public static float deltaTime { get { return inFixedTimeStep ? fixedDeltaTime : s_DeltaTime; } private set { s_DeltaTime = value; } }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
