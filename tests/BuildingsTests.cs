@@ -31,6 +31,17 @@ public class BuildingsTests
         return zombie;
     }
 
+    /// <summary>Frames with the zombies kept where they stand: their walk toward the player would carry them off.</summary>
+    static void Hold(int frames, params ZS_ZombieController[] zombies)
+    {
+        var positions = System.Array.ConvertAll(zombies, z => z.transform.position);
+        for (int i = 0; i < frames; i++)
+        {
+            for (int z = 0; z < zombies.Length; z++) zombies[z].transform.position = positions[z];
+            EngineLoop.Step();
+        }
+    }
+
     [Test]
     public void AMineGoesOffUnderAZombieAndBlastsIt()
     {
@@ -128,5 +139,122 @@ public class BuildingsTests
         EngineLoop.RunFrames(60);
         Assert.That(player.Health.Health, Is.EqualTo(hurt + 10f).Within(0.5f), "10 a second");
         Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    // Rules the buildings rest on.
+
+    [Test]
+    public void AMineIgnoresThePlayerAndItsBlastFallsOffLinearlyToItsRadius()
+    {
+        var mine = Build("MinePlacement", new Vector3(20.5f, 0, 20.5f));
+        player.transform.position = new Vector3(20.5f, 0, 20.5f);
+        EngineLoop.RunFrames(3);
+        Assert.That(mine == null, Is.False, "a human does not set it off");
+
+        var near = SpawnZombie(new Vector3(22f, 0, 20.5f));
+        var far = SpawnZombie(new Vector3(24f, 0, 20.5f));
+        var trigger = SpawnZombie(new Vector3(20.5f, 0, 20.5f), 1000);
+        Hold(3, near, far, trigger);
+        Assert.That(mine == null, Is.True);
+        Assert.That(trigger.Health.Health, Is.EqualTo(850f).Within(0.01f), "full damage at the centre");
+        Assert.That(near.Health.Health, Is.EqualTo(25f).Within(0.01f), "150 x (1 - 1.5 / 3)");
+        Assert.That(far.Health.Health, Is.EqualTo(100f), "outside the 3 m radius");
+    }
+
+    [Test]
+    public void ATurretIgnoresZombiesBehindItOrBeyondItsSearchDistance()
+    {
+        var turret = (ZS_BuildingAutomatedTurret)Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
+        // It faces +z, searching 12 m within 60 degrees either side.
+        var behind = SpawnZombie(new Vector3(20.5f, 0, 15f));
+        var beyond = SpawnZombie(new Vector3(20.5f, 0, 33.5f));
+        Hold(90, behind, beyond);
+        Assert.That(turret.Weapon.Magazine.CurrentAmmo, Is.EqualTo(turret.Weapon.Magazine.MagazineSize));
+        Assert.That(behind.Health.Health + beyond.Health.Health, Is.EqualTo(200f));
+
+        beyond.transform.position = new Vector3(20.5f, 0, 31f);
+        Hold(90, behind, beyond);
+        Assert.That(beyond.Health.Health, Is.LessThan(100f), "10.5 m ahead is in reach");
+    }
+
+    [Test]
+    public void ATeslaStrikesOnlyAfterItsChargeAndAtMostItsAttackCountInRange()
+    {
+        Build("TeslaPlacement", new Vector3(20.5f, 0, 20.5f));
+        // The coil's top is 2 m up: 3 m out is 3.6 m away, 6 m out is 6.3 m, past its 6 m range.
+        var a = SpawnZombie(new Vector3(23.5f, 0, 20.5f));
+        var b = SpawnZombie(new Vector3(17.5f, 0, 20.5f));
+        var c = SpawnZombie(new Vector3(20.5f, 0, 23.5f));
+        var outside = SpawnZombie(new Vector3(20.5f, 0, 14.5f));
+        Hold(55, a, b, c, outside);
+        Assert.That(a.Health.Health + b.Health.Health + c.Health.Health, Is.EqualTo(300f), "still charging");
+        Hold(10, a, b, c, outside);
+        Assert.That(a.Health.Health + b.Health.Health + c.Health.Health, Is.EqualTo(220f), "two strikes of 40 for an attack count of 2");
+        Assert.That(outside.Health.Health, Is.EqualTo(100f));
+    }
+
+    [Test]
+    public void AnAmmoBoxGivesAtMostItsMagazinesThenBreaks()
+    {
+        var box = Build("AmmoBoxPlacement", new Vector3(2.5f, 0, 2.5f));
+        var magazines = System.Array.ConvertAll(System.Array.FindAll(player.ItemSelection.GetWeaponList(), w => w != null), w => w.Magazine);
+        Assert.That(magazines.Length, Is.EqualTo(2), "the player carries two rifles");
+        var stored = typeof(ZS_WeaponMagazine).GetProperty("StoredAmmo");
+        // 10 magazines in the box; each rifle misses 3 (90 of 30 a magazine) with its reserve spent.
+        foreach (var m in magazines) stored.SetValue(m, 0);
+        box.Interactible.Interact(player);
+        Assert.That(magazines[0].StoredAmmo + magazines[1].StoredAmmo, Is.EqualTo(180), "6 of 10 given in full");
+        foreach (var m in magazines) stored.SetValue(m, 0);
+        box.Interactible.Interact(player);
+        Assert.That(magazines[0].StoredAmmo + magazines[1].StoredAmmo, Is.EqualTo(120), "the 4 left shared out: 2 each");
+        EngineLoop.Step();
+        Assert.That(box == null, Is.True, "an overdrawn box is gone");
+    }
+
+    [Test]
+    public void AHealingStationHealsUpToFullHealthAndOnlyWithinItsRadius()
+    {
+        Vector3 station = new Vector3(20.5f, 0, 20.5f);
+        Build("HealingStationPlacement", station);
+        player.transform.position = station + new Vector3(4.5f, 0, 0);
+        player.Health.Unheal(20);
+        float hurt = player.Health.Health;
+        EngineLoop.RunFrames(30);
+        Assert.That(player.Health.Health, Is.EqualTo(hurt), "4.5 m is outside its 4 m");
+
+        player.transform.position = station + new Vector3(3.5f, 0, 0);
+        EngineLoop.RunFrames(180);
+        Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth), "healed to full and no further");
+    }
+
+    [Test]
+    public void TrapsLetGoOfAZombieThatLeavesThem()
+    {
+        Build("SpikesPlacement", new Vector3(20.5f, 0, 20.5f));
+        Build("BarbedWirePlacement", new Vector3(-20.5f, 0, 20.5f));
+        var spiked = SpawnZombie(new Vector3(20.5f, 0, 20.5f));
+        var wired = SpawnZombie(new Vector3(-20.5f, 0, 20.5f));
+        Hold(10, spiked, wired);
+        Assert.That(wired.CharacterController.SpeedModifier(), Is.EqualTo(0.5f));
+        spiked.transform.position = new Vector3(20.5f, 0, 25f);
+        wired.transform.position = new Vector3(-20.5f, 0, 25f);
+        Hold(2, spiked, wired);
+        float spikedHealth = spiked.Health.Health, wiredHealth = wired.Health.Health;
+        Hold(30, spiked, wired);
+        Assert.That(spiked.Health.Health, Is.EqualTo(spikedHealth), "no spike damage outside");
+        Assert.That(wired.Health.Health, Is.EqualTo(wiredHealth), "no wire damage outside");
+        Assert.That(wired.CharacterController.SpeedModifier(), Is.EqualTo(1f), "full speed again");
+    }
+
+    [Test]
+    public void ALaserFenceOutOfHealthGoesDownHavingDealtAllItHad()
+    {
+        var prefab = Resources.Load<ZS_Placement>("Buildings/LaserPlacement");
+        ZS_BuildingManager.Instance.UserBuildSpecial(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, ZS_Vector3.zero, new ZS_Vector3(18.5f, 0, 20.5f), new ZS_Vector3(22.5f, 0, 20.5f), 5, 0, 0);
+        var laser = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(20.5f, 0, 20.5f));
+        var zombie = SpawnZombie(new Vector3(21.5f, 0, 20.5f), 1500);
+        Hold(2, zombie);
+        Assert.That(zombie.Health.Health, Is.EqualTo(500f).Within(0.01f), "200 health x 5 cells");
+        Assert.That(laser == null, Is.True);
     }
 }
