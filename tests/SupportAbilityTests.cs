@@ -78,4 +78,80 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>2", "PlaneRun 2>3", "PlaneRun 3>2" }));
         Assert.That(planeRuns, Is.EqualTo(new[] { Held<ZS_SupportAbilityPlaneRun>() }), "the player's own instance is handed to its listeners");
     }
+
+    static ZS_HelicopterManager Helicopter(Vector3 position)
+    {
+        var go = new GameObject("Helicopter");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<Animator>();
+        go.AddComponent<AudioSource>();
+        var helicopter = go.AddComponent<ZS_HelicopterManager>();
+        go.SetActive(true);
+        return helicopter;
+    }
+
+    static ZS_HelicopterState State(bool rotor, float rotorSpeed, bool transition, float transitionSpeed, bool leftDoor, bool rightDoor)
+    {
+        var state = ScriptableObject.CreateInstance<ZS_HelicopterState>();
+        state.rotorSpeed = new ZS_HelicopterState.StateFloat { enabled = rotor, target = rotorSpeed };
+        state.rotorTransitionSpeed = new ZS_HelicopterState.StateFloat { enabled = transition, target = transitionSpeed };
+        state.leftDoorOpen = new ZS_HelicopterState.StateBool { enabled = leftDoor, target = true };
+        state.rightDoorOpen = new ZS_HelicopterState.StateBool { enabled = rightDoor, target = true };
+        return state;
+    }
+
+    [Test]
+    public void TheHelicopterSpinsItsRotorUpToAStateOverItsTransitionAndOpensTheStatesDoor()
+    {
+        var helicopter = Helicopter(Vector3.zero);
+        var animator = helicopter.GetComponent<Animator>();
+        helicopter.SetState(State(true, 1f, true, 4f, true, false));
+        EngineLoop.RunFrames(60);
+        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(0.25f).Within(0.001f), "a quarter per second at a transition of 4");
+        Assert.That(animator.GetBool("LeftDoorOpen"), Is.True);
+        Assert.That(animator.GetBool("RightDoorOpen"), Is.False, "a field the state leaves off is not applied");
+        EngineLoop.RunFrames(181);
+        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(1f), "it reaches the target exactly");
+        Assert.That(helicopter.GetComponent<AudioSource>().pitch, Is.EqualTo(1f));
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void TheHelicoptersPitchIsClampedWhileItsAnimatorGetsTheRotorSpeedAndItEasesBackDown()
+    {
+        var helicopter = Helicopter(Vector3.zero);
+        var animator = helicopter.GetComponent<Animator>();
+        var sound = helicopter.GetComponent<AudioSource>();
+        helicopter.SetState(State(true, 1.5f, true, 0.1f, false, false));
+        EngineLoop.RunFrames(10);
+        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(1.5f), "a gap within one step snaps to the target");
+        Assert.That(sound.pitch, Is.EqualTo(1f));
+        helicopter.SetState(State(true, 0f, false, 0f, false, false));
+        EngineLoop.RunFrames(30);
+        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(0f), "the kept transition speed brings it down");
+        Assert.That(sound.pitch, Is.EqualTo(0f));
+        helicopter.SetState(null);
+        Assert.That(TestGame.Errors, Has.Count.EqualTo(1).And.Some.Contains("NULL state"));
+    }
+
+    [Test]
+    public void TheHelicoptersWindPushesBodiesLessWithDistanceAndNoneBeyondItsReach()
+    {
+        var helicopter = Helicopter(new Vector3(100, 0, 100));
+        var wind = helicopter.gameObject.AddComponent<ZS_HelicopterWindPush>();
+        wind.force = 50f;
+        wind.totalDistance = 20f;
+        var near = new GameObject("Near").AddComponent<Rigidbody>();
+        near.transform.position = new Vector3(105, 0, 100);
+        var half = new GameObject("Half").AddComponent<Rigidbody>();
+        half.transform.position = new Vector3(100, 0, 90);
+        var far = new GameObject("Far").AddComponent<Rigidbody>();
+        far.transform.position = new Vector3(100, 0, 121);
+        EngineLoop.RunFrames(2);
+        Assert.That(near.velocity.x / near.velocity.magnitude, Is.EqualTo(1f).Within(0.001f), "pushed away from the helicopter");
+        Assert.That(half.velocity.z, Is.LessThan(0f));
+        Assert.That(near.velocity.x / -half.velocity.z, Is.EqualTo(1.5f).Within(0.001f), "three quarters of the force at a quarter of the reach, half at half");
+        Assert.That(far.velocity, Is.EqualTo(Vector3.zero));
+    }
 }
