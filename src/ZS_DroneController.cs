@@ -151,7 +151,7 @@ public class ZS_DroneController : ZS_NetworkedMonoBehaviour
         var weapon = Weapon;
         // Per-frame fire happens only in the Released state; the pressed path goes through Fire
         // with the trigger state instead.
-        if (currentState == ZS_WeaponTrigger.TriggerState.Released && weapon.CanFire())
+        if (currentState == ZS_WeaponTrigger.TriggerState.Pressed && weapon.CanFire())
         {
             var barrelEnd = weapon.GunBarrelConstraintTransform;
             weapon.Fire(currentFiring_ownerPlayer, currentFiring_owner, Faction.Faction, barrelEnd.position, barrelEnd.position + barrelEnd.forward, currentState, distributeRewrd, 1f);

@@ -155,3 +155,83 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         Assert.That(far.velocity, Is.EqualTo(Vector3.zero));
     }
 }
+
+/// <summary>The drone of a player who learned its skill, in a running solo session.</summary>
+public class DroneTests : ZS_IOnPlayerSpawned
+{
+    ZS_PlayerControl player;
+    bool learnDrone;
+
+    // The skill is learned before the player's body is made, as a saved skill tree would have it.
+    public void OnPlayerSpawned(ZS_PlayerControl player, bool isLocal)
+    {
+        if (learnDrone && isLocal) ZS_SkillManager.GetPlayerSkillContainer().Upgrade(Resources.Load<ZS_SkillBase>("Skills/Soldier/Drone"));
+    }
+
+    void Start(bool drone)
+    {
+        learnDrone = drone;
+        GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerSpawned>(this);
+        player = TestGame.StartSession();
+        GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerSpawned>(this);
+    }
+
+    [TearDown]
+    public void TearDown()
+    {
+        GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerSpawned>(this);
+        // The learned skill stays in the process's skill container: later sessions start without it.
+        ZS_SkillManager.Reset();
+    }
+
+    static ZS_ZombieController Zombie(Vector3 position)
+    {
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
+        zombie.transform.position = position;
+        return zombie;
+    }
+
+    [Test]
+    public void ADroneComesWithThePlayerWhoLearnedItFollowsThemAndShootsAZombie()
+    {
+        Start(true);
+        var drone = Object.FindObjectOfType<ZS_AIMonoBehaviourDroneManager>();
+        Assert.That(Vector3.Distance(drone.transform.position, player.transform.position + new Vector3(0, 3, 0)), Is.LessThan(0.01f), "made above the player at its hover height");
+        player.transform.position += new Vector3(10, 0, 0);
+        EngineLoop.RunFrames(120);
+        Assert.That(Vector3.Distance(drone.transform.position, player.transform.position + new Vector3(-2, 3, 0)), Is.LessThan(0.01f), "it follows, stopping within its range");
+
+        var zombie = Zombie(player.transform.position + new Vector3(0, 0, 6));
+        var magazine = drone.DroneController.Weapon.Magazine;
+        int ammo = magazine.CurrentAmmo;
+        EngineLoop.RunFrames(60);
+        Assert.That(magazine.CurrentAmmo, Is.LessThan(ammo), "it turns to the zombie and fires");
+        Assert.That(zombie.Health.Health, Is.LessThan(100f), "its shots hit");
+        Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void NoDroneWithoutTheSkillAndThePlayersDeathTakesItsDroneAway()
+    {
+        Start(false);
+        Assert.That(Object.FindObjectOfType<ZS_AIMonoBehaviourDroneManager>(), Is.Null);
+        Start(true);
+        Assert.That(Object.FindObjectOfType<ZS_AIMonoBehaviourDroneManager>(), Is.Not.Null);
+        player.Health.TakeDamage(null, 1000, ZS_Vector3.zero, EDamageType.Unknown);
+        EngineLoop.Step();
+        Assert.That(Object.FindObjectOfType<ZS_AIMonoBehaviourDroneManager>(), Is.Null);
+    }
+
+    [Test]
+    public void TheDroneLeavesAZombieBeyondItsSearchDistanceAlone()
+    {
+        Start(true);
+        var drone = Object.FindObjectOfType<ZS_AIMonoBehaviourDroneManager>();
+        var zombie = Zombie(player.transform.position + new Vector3(0, 0, 14));
+        int ammo = drone.DroneController.Weapon.Magazine.CurrentAmmo;
+        EngineLoop.RunFrames(60);
+        Assert.That(drone.DroneController.Weapon.Magazine.CurrentAmmo, Is.EqualTo(ammo));
+        Assert.That(zombie.Health.Health, Is.EqualTo(100f));
+    }
+}
