@@ -149,8 +149,8 @@ public class ZS_DroneController : ZS_NetworkedMonoBehaviour
 
         // Fire weapon
         var weapon = Weapon;
-        // Per-frame fire happens only in the Released state; the pressed path goes through Fire
-        // with the trigger state instead.
+        // Per-frame fire happens while the trigger is Pressed, for the owner that Fire recorded;
+        // a release fires its single shot in Fire instead.
         if (currentState == ZS_WeaponTrigger.TriggerState.Pressed && weapon.CanFire())
         {
             var barrelEnd = weapon.GunBarrelConstraintTransform;
