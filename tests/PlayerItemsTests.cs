@@ -1,0 +1,253 @@
+using System.Linq;
+using System.Reflection;
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>
+/// The player's equipment, item switching, the usable item, burning, recoil, overheating and the crosshair's ammo fill
+/// in a running solo session, driven by the input as the player drives them.
+/// </summary>
+public class PlayerItemsTests
+{
+    ZS_PlayerControl player;
+    ZS_ConnectedPlayerObject buyer;
+    /// <summary>The character's rifle, drawn at the start from the second slot; the first holds another.</summary>
+    ZS_WeaponBase rifle;
+
+    [SetUp]
+    public void SetUp()
+    {
+        player = TestGame.StartSession();
+        buyer = ZS_ServerManagment.Instance.GetCurrentPlayer();
+        var manager = ZS_GameManagerClient.Instance;
+        manager.CashAdd(buyer, new ZS_ResourceCash(5000));
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && Drawn(player.ItemSelection.GetCurrentWeapon()), "the rifle drawn");
+        rifle = player.ItemSelection.GetCurrentWeapon();
+        // The mouse kept on a point ahead of the player while the camera settles.
+        for (int i = 0; i < 30; i++)
+        {
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(player.transform.position + new Vector3(0, 1.4f, 8)));
+            EngineLoop.Step();
+        }
+    }
+
+    [TearDown]
+    public void TearDown() => Input.ResetInputState();
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.Step();
+        Input.SetKey(key, false);
+        EngineLoop.Step();
+    }
+
+    ZS_WeaponBase Weapon(ZS_ItemSelector.WeaponSlot slot) => player.ItemSelection.GetWeapon(slot);
+
+    bool Drawn(ZS_WeaponBase weapon) => player.ItemSelection.GetCurrentWeapon() == weapon && weapon.gameObject.activeInHierarchy && player.ItemSelection.IsCurrentWeaponEquipped();
+
+    static T Get<T>(object target, string name)
+    {
+        System.Type type = target.GetType();
+        while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null) type = type.BaseType;
+        return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    GameObject Child(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+
+    /// <summary>The minigun bought into the empty third slot as the shop does, drawn.</summary>
+    ZS_WeaponBase BuyMinigun()
+    {
+        var minigun = ZS_GlobalList.GetAllWeapons().First(w => w.name == "Minigun");
+        Assert.That(ZS_ShopSystem.Instance.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, minigun), Is.True);
+        var bought = Weapon(ZS_ItemSelector.WeaponSlot.Slot_3);
+        TestGame.RunUntil(() => Drawn(bought), "the minigun drawn");
+        // The draw animation plays to its end before the fire.
+        EngineLoop.RunFrames(30);
+        return bought;
+    }
+
+    void HoldFire(int frames)
+    {
+        Input.SetKey(KeyCode.Mouse0, true);
+        EngineLoop.RunFrames(frames);
+        Input.SetKey(KeyCode.Mouse0, false);
+        EngineLoop.Step();
+    }
+
+    [Test]
+    public void BoughtFlashlightAndUnlockedLaserAndNightvisionToggleByTheirKeys()
+    {
+        GameObject flashlight = Child("Flashlight"), laser = Child("Laser");
+        var unique = ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
+        Assert.That(ZS_ShopSystem.Instance.BuyEquipment(buyer, unique), Is.True);
+        player.EquipmentSelector.UnlockUnique("Laser");
+        player.EquipmentSelector.UnlockUnique("Nightvision");
+
+        Press(KeyCode.F);
+        Press(KeyCode.L);
+        Press(KeyCode.N);
+        Assert.That(flashlight.activeSelf, Is.True);
+        Assert.That(laser.activeSelf, Is.True);
+        Assert.That(player.EquipmentSelector.NightVisionState, Is.True);
+        Press(KeyCode.F);
+        Assert.That(flashlight.activeSelf, Is.False, "a second press turns it off");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void LockedEquipmentDoesNotToggleAndAUniqueIsSoldOnce()
+    {
+        GameObject flashlight = Child("Flashlight");
+        Press(KeyCode.F);
+        Press(KeyCode.N);
+        Assert.That(flashlight.activeSelf, Is.False, "not bought");
+        Assert.That(player.EquipmentSelector.NightVisionState, Is.False);
+
+        var unique = ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
+        Assert.That(ZS_ShopSystem.Instance.BuyEquipment(buyer, unique), Is.True);
+        Assert.That(unique.IsAvailable(player), Is.False, "bought once");
+    }
+
+    [Test]
+    public void DeathTurnsTheEquipmentOffAndResumingBringsBackWhatWasOn()
+    {
+        GameObject flashlight = Child("Flashlight");
+        player.EquipmentSelector.UnlockUnique("Flashlight");
+        player.EquipmentSelector.UnlockUnique("Nightvision");
+        Press(KeyCode.F);
+        player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
+        EngineLoop.Step();
+        Assert.That(flashlight.activeSelf, Is.False);
+        player.EquipmentSelector.ResumeEquipment();
+        Assert.That(flashlight.activeSelf, Is.True, "it was on");
+        Assert.That(player.EquipmentSelector.NightVisionState, Is.False, "it was off");
+    }
+
+    [Test]
+    public void TheWeaponKeysSwitchBetweenTheRifleAndABoughtSecondWeapon()
+    {
+        ZS_WeaponBase minigun = BuyMinigun();
+
+        Press(KeyCode.Alpha3);
+        TestGame.RunUntil(() => Drawn(rifle), "the rifle drawn again");
+        Assert.That(minigun.gameObject.activeSelf, Is.False, "the minigun is put away");
+        Press(KeyCode.Alpha1);
+        TestGame.RunUntil(() => Drawn(minigun), "the minigun drawn again");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheKeyOfAnEmptySlotAndThePreviousWeaponKeyPassOverIt()
+    {
+        ZS_WeaponBase first = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
+        Press(KeyCode.Alpha1);
+        TestGame.RunUntil(() => Drawn(first), "the empty third slot passes on to the first");
+        Press(KeyCode.Q);
+        TestGame.RunUntil(() => Drawn(rifle), "the previous weapon, past the empty third slot");
+        Assert.That(first.gameObject.activeSelf, Is.False);
+    }
+
+    [Test]
+    public void TheGrenadeIsThrownByItsAnimationAndTheWeaponComesBack()
+    {
+        var grenade = ZS_GlobalList.GetAllUsableItems()[0];
+        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, grenade), Is.True);
+
+        Press(KeyCode.Alpha4);
+        Assert.That(rifle.gameObject.activeSelf, Is.False, "the rifle put away for the throw");
+        Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.True, "the throw animation still runs");
+        Press(KeyCode.Alpha2);
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_2), "no switching during the throw");
+        Assert.That(TestGame.Errors.Single(), Does.Contain("Failed to equip"), "the refused switch is reported");
+        TestGame.Errors.Clear();
+        TestGame.RunUntil(() => Drawn(rifle), "the rifle back after the throw");
+        Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void FlamesBurnWhileInContactAndTheAfterBurnWearsOff()
+    {
+        var go = new GameObject("Burning");
+        go.SetActive(false);
+        go.AddComponent<ZS_EffectsManager>();
+        go.AddComponent<ZS_FlameEffect>();
+        var health = go.AddComponent<ZS_Health>();
+        go.SetActive(true);
+        health.SetMaxHealth(1000, 1000);
+        var flames = new ZS_FlameContainer();
+        flames.Initialise(buyer, 100, player.gameObject, default);
+        var effects = go.GetComponent<ZS_EffectsManager>();
+        var me = PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity;
+
+        flames.Enter(effects, me, 100);
+        EngineLoop.RunFrames(60);
+        float inContact = 1000 - health.Health;
+        Assert.That(inContact, Is.EqualTo(200).Within(10), "contact and after-burn, 100 a second each");
+        flames.Exit(effects, me);
+        EngineLoop.RunFrames(60);
+        Assert.That(1000 - health.Health - inContact, Is.EqualTo(100).Within(10), "after-burn only");
+        EngineLoop.RunFrames(120);
+        float worn = health.Health;
+        EngineLoop.RunFrames(30);
+        Assert.That(health.Health, Is.EqualTo(worn), "worn off two seconds after the contact ended");
+    }
+
+    [Test]
+    public void RecoilGrowsWithEveryShotAndRecoversAfterwards()
+    {
+        ZS_WeaponBase minigun = BuyMinigun();
+        var recoil = minigun.GetComponent<ZS_WeaponRecoilIncreasing>();
+        Assert.That(Get<float>(recoil, "currentRecoil"), Is.EqualTo(0));
+        HoldFire(20);
+        float grown = Get<float>(recoil, "currentRecoil");
+        Assert.That(grown, Is.GreaterThan(0.005f));
+        EngineLoop.RunFrames(30);
+        Assert.That(Get<float>(recoil, "currentRecoil"), Is.LessThan(grown).And.GreaterThan(0));
+        EngineLoop.RunFrames(180);
+        Assert.That(Get<float>(recoil, "currentRecoil"), Is.EqualTo(0), "back at the minimum");
+    }
+
+    [Test]
+    public void AnOverheatedWeaponStopsFiringUntilItHasCooledDownFully()
+    {
+        ZS_WeaponBase minigun = BuyMinigun();
+        HoldFire(60);
+        int fired = 100 - minigun.Magazine.CurrentAmmo;
+        Assert.That(fired, Is.EqualTo(5), "a quarter of the limit a shot, less what cools between shots; ten a second otherwise");
+        HoldFire(60);
+        Assert.That(100 - minigun.Magazine.CurrentAmmo, Is.EqualTo(fired), "part cooled is still overheated");
+        EngineLoop.RunFrames(180);
+        HoldFire(5);
+        Assert.That(100 - minigun.Magazine.CurrentAmmo, Is.GreaterThan(fired), "cooled down");
+    }
+
+    [Test]
+    public void TheCrosshairFillsWithTheAmmoLeftInTheMagazine()
+    {
+        // An ammo crosshair as the HUD holds it: white when full, red when empty.
+        var go = new GameObject("AmmoCrosshair", typeof(RectTransform));
+        go.SetActive(false);
+        var fill = go.AddComponent<UnityEngine.UI.Image>();
+        var crosshair = go.AddComponent<ZS_UICrosshair1>();
+        HudTests.SetField(crosshair, "rect", go.transform);
+        HudTests.SetField(crosshair, "ammoFiller", fill);
+        var colour = typeof(ZS_UICrosshair1).GetNestedType("Colour", BindingFlags.NonPublic);
+        var colours = System.Array.CreateInstance(colour, 2);
+        for (int i = 0; i < 2; i++)
+        {
+            object stop = System.Activator.CreateInstance(colour);
+            colour.GetField("c").SetValue(stop, i == 0 ? Color.white : Color.red);
+            colour.GetField("t").SetValue(stop, (float)i);
+            colours.SetValue(stop, i);
+        }
+        HudTests.SetField(crosshair, "colours", colours);
+        go.SetActive(true);
+        EngineLoop.Step();
+        Assert.That(fill.fillAmount, Is.EqualTo(1));
+        HoldFire(30);
+        Assert.That(fill.fillAmount, Is.EqualTo(rifle.Magazine.CurrentAmmo / 30f).Within(1e-4));
+        Assert.That(fill.color.g, Is.EqualTo(fill.fillAmount).Within(1e-4), "white full, red empty");
+    }
+}
