@@ -23,7 +23,7 @@ public static class LevelScene
             if (level.level == scene.name)
             {
                 // The pause requester goes before the game manager: when the level unloads it hands it the unpaused state.
-                foreach (string controller in new[] { "LevelInformation", "Pause", "Spectator", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "Shop", "SupportPlane", "DamageManager", "PlayerCamera" })
+                foreach (string controller in new[] { "LevelInformation", "Pause", "Spectator", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "Shop", "BuildMode", "SupportPlane", "DamageManager", "PlayerCamera" })
                     Add("GameControllers/" + controller, scene);
                 Add("World/DecalManager", scene);
                 return;

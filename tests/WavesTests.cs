@@ -15,10 +15,14 @@ public class WavesTests
     {
         var player = TestGame.StartSession();
         var waves = ZS_WaveSystemServer.Instance;
-        // The level's starting zombies: killing them ends the start of the game and the countdown runs.
+        // The level's starting zombies: killing them ends the start of the game and the build phase runs.
         TestGame.RunUntil(() => Alive().Length == 2, "the starting zombies");
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.StartOfTheGame));
         foreach (var z in Alive()) z.Health.Remove();
+        EngineLoop.Step();
+        Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
+        // Every player ready cuts the build phase short: the countdown's last seconds run.
+        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
         EngineLoop.Step();
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.StartingWavePhase));
         TestGame.RunUntil(() => waves.CurrentWaveState() == EWaveState.WavePhase, "the first wave");

@@ -87,10 +87,24 @@ namespace UnityEngine
             ProcessDestroys();
         }
 
+        static readonly Dictionary<Type, int> s_Order = new Dictionary<Type, int>();
+
+        /// <summary>A script's place in the frame: [DefaultExecutionOrder] first, then the order they came in.</summary>
+        static int Order(MonoBehaviour mb)
+        {
+            Type type = mb.GetType();
+            if (!s_Order.TryGetValue(type, out int order))
+            {
+                var attribute = (DefaultExecutionOrder)Attribute.GetCustomAttribute(type, typeof(DefaultExecutionOrder), true);
+                s_Order[type] = order = attribute == null ? 0 : attribute.order;
+            }
+            return order;
+        }
+
         static List<MonoBehaviour> Live()
         {
             s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
-            return s_Behaviours.ToList();
+            return s_Behaviours.OrderBy(Order).ToList();
         }
 
         static void CallAll(string message)
