@@ -1,6 +1,8 @@
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>Build mode through the level's requester: its key, the mouse aiming onto the ground, the interact and cancel keys.</summary>
 public class BuildModeTests
@@ -18,7 +20,12 @@ public class BuildModeTests
     }
 
     [TearDown]
-    public void TearDown() { Input.ResetInputState(); }
+    public void TearDown()
+    {
+        // Build mode left as the player leaves it: the next test's reset would drop it without its exit.
+        if (buildMode != null && buildMode.IsTop) Press(ControlsSettings.ControlType.ToggleBuildMode);
+        Input.ResetInputState();
+    }
 
     static KeyCode Key(ControlsSettings.ControlType control) => (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
 
@@ -62,6 +69,98 @@ public class BuildModeTests
         Assert.That(building, Is.Not.Null, TestGame.Errors.FirstOrDefault());
         Press(ControlsSettings.ControlType.CancelUI);
         Assert.That(buildMode.IsTop, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    /// <summary>Build mode opened with its key and the wall chosen as its icon does.</summary>
+    void OpenWithWall()
+    {
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        ZS_IOnBuildingIconPressedHelper.Call(wall);
+        // The camera moves over to the build rig.
+        EngineLoop.RunFrames(30);
+    }
+
+    /// <summary>The mouse on a ground point, then the interact key.</summary>
+    static void ClickAt(Vector3 ground)
+    {
+        Aim(ground);
+        EngineLoop.Step();
+        Press(ControlsSettings.ControlType.InteractBuildingMode);
+    }
+
+    [Test]
+    public void BuildModeOpensOnlyInTheBuildPhaseAndShutsWhenTheCountdownStarts()
+    {
+        TestGame.RunUntil(() => ZS_GameManagerClient.Instance.IsGameStarted, "the game started");
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        Assert.That(buildMode.IsTop, Is.False, "not while the starting zombies are about");
+
+        ToBuildPhase();
+        OpenWithWall();
+        Assert.That(buildMode.IsTop, Is.True);
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        Assert.That(buildMode.IsTop, Is.False, "the key closes it again");
+
+        OpenWithWall();
+        var preview = Object.FindObjectsOfType<ZS_Placement>().Single(p => p.gameObject.activeInHierarchy);
+        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
+        EngineLoop.RunFrames(2);
+        Assert.That(ZS_WaveSystemClient.Instance.CurrentWaveState, Is.EqualTo(EWaveState.StartingWavePhase));
+        Assert.That(buildMode.IsTop, Is.False, "the countdown ends build mode");
+        Assert.That(preview.gameObject.activeInHierarchy, Is.False, "and puts its preview away");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void AWallNeedsCashForItsPriceAFreeCellAndRoomUnderItsLimit()
+    {
+        ToBuildPhase();
+        OpenWithWall();
+        var manager = ZS_BuildingManager.Instance;
+        var local = ZS_ServerManagment.Instance.GetCurrentPlayer(true);
+        ZS_GameManagerClient.Instance.CashRemove(local, ZS_GameManagerClient.Instance.CurrentPlayer.cash - new ZS_ResourceCash(50));
+        ClickAt(new Vector3(2.5f, 0, 2.5f));
+        Assert.That(manager.BuildingCount(), Is.EqualTo(0), "50 does not cover the list price of 100");
+
+        ZS_GameManagerClient.Instance.CashAdd(local, new ZS_ResourceCash(50));
+        ClickAt(new Vector3(2.5f, 0, 2.5f));
+        Assert.That(manager.BuildingCount(), Is.EqualTo(1), "exactly the price is enough");
+        ClickAt(new Vector3(2.5f, 0, 2.5f));
+        Assert.That(manager.BuildingCount(), Is.EqualTo(1), "the cell is taken");
+        ClickAt(new Vector3(6.5f, 0, 2.5f));
+        ClickAt(new Vector3(10.5f, 0, 2.5f));
+        Assert.That(manager.BuildingCount(), Is.EqualTo(2), "two walls at most");
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(10.5f, 0, 2.5f)), Is.Null);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void RepairAllShowsWhatTheLevelsDamagedBuildingsCostAndRepairsThem()
+    {
+        ToBuildPhase();
+        OpenWithWall();
+        var position = new Vector3(2.5f, 0, 2.5f);
+        ClickAt(position);
+        var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        // Buildings are free as the game stands; a price paid is set as a build would set it.
+        typeof(ZS_PlaceableObject).GetProperty("MoneySpent").SetValue(building, new ZS_ResourceCash(100));
+        building.Health.Unheal(50);
+
+        var repairAll = Object.FindObjectOfType<ZS_BuildModeExtraRepair>();
+        var data = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerEnterHandler);
+        var tooltip = Object.FindObjectOfType<ZS_TooltipManager>().GetComponentInChildren<Text>(true);
+        Assert.That(tooltip.text, Is.EqualTo("Repair all: $25"));
+
+        float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+        ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerClickHandler);
+        EngineLoop.Step();
+        Assert.That(building.Health.Health, Is.EqualTo(200));
+        Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.EqualTo(cash - 25));
+        ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerExitHandler);
+        ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerEnterHandler);
+        Assert.That(tooltip.text, Is.EqualTo("Repair all: $0"));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
