@@ -26,9 +26,11 @@ public class GameSessionTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    static GameObject ServerConsole => SceneManager.GetActiveScene().GetRootGameObjects().Single(g => g.name == "ServerConsole(Clone)");
+
     static T Console<T>(string path) where T : Component
     {
-        return GameObject.Find("ServerConsole(Clone)").transform.Find(path).GetComponent<T>();
+        return ServerConsole.transform.Find(path).GetComponent<T>();
     }
 
     [Test]
@@ -36,6 +38,8 @@ public class GameSessionTests
     {
         TestGame.StartSession();
         var waves = ZS_WaveSystemServer.Instance;
+        // The console starts hidden, as the pause menu's server controls do, and is opened from there.
+        ServerConsole.SetActive(true);
 
         // Change wave: a number typed in sets the next wave; anything else is put back.
         var wave = Console<InputField>("ChangeWave");
@@ -43,6 +47,14 @@ public class GameSessionTests
         Assert.That(waves.NextWave, Is.EqualTo(2));
         wave.onEndEdit.Invoke("seven");
         Assert.That(wave.text, Is.EqualTo("2"));
+        // The wave panels: the current wave's state and health each frame, the next wave's groups on the change.
+        EngineLoop.Step();
+        Assert.That(Console<Text>("CurrentWave").text, Is.EqualTo("CurrentWave: wave-0, state-StartOfTheGame, basehealth-150"));
+        Assert.That(Console<Text>("NextWave").text, Is.EqualTo("NextWave: wave-0, basehealth-150"));
+        var groups = waves.GetWaveInformation(2).toSpawn;
+        var rows = Console<RectTransform>("NextWave/Entries").GetComponentsInChildren<Text>().Where(t => t.gameObject.activeSelf).ToArray();
+        Assert.That(rows.Length, Is.EqualTo(groups.Length));
+        Assert.That(rows[0].text, Is.EqualTo(groups[0].amount + " x [" + string.Join(", ", groups[0].types) + "]"));
 
         // Custom wave: the amounts typed in for the zombie types go to the wave system; clear drops them.
         Console<InputField>("CustomWave/Zombies/Zombie(Clone)/Amount").text = "3";
