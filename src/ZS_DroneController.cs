@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drone that follows a movement target, aims two axes at an attack target and fires its weapon
-/// each frame while the trigger state is Released and the weapon reports it can fire.
+/// each frame while the trigger state is Pressed and the weapon reports it can fire.
 /// </summary>
 public class ZS_DroneController : ZS_NetworkedMonoBehaviour
 {
