@@ -122,4 +122,43 @@ public class ZombiesTests
         Assert.That(zombie.Health.IsDead, "its last life is a real death");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    /// <summary>A variant spawned through the game's own path, at a position, with the given base health.</summary>
+    static ZS_ZombieController SpawnInSession(EZombieType type, Vector3 position, int health = 100)
+    {
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(type);
+        zombie.transform.position = position;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
+        return zombie;
+    }
+
+    static ZS_ZombieController[] Living(EZombieType type) =>
+        Object.FindObjectsOfType<ZS_ZombieController>().Where(z => z.ZombieType == type && z.gameObject.activeInHierarchy && !z.Health.IsDead).ToArray();
+
+    [Test]
+    public void SplitterRagesOnDeathAndSpawnsItsSmallerZombies()
+    {
+        TestGame.StartSession();
+        var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        splitter.Health.Remove();
+        Assert.That(Living(EZombieType.ZombieSpecialSoupex_Mini), Is.Empty, "nothing spawns before the rage's scream");
+        EngineLoop.RunFrames(60);
+        var minis = Living(EZombieType.ZombieSpecialSoupex_Mini);
+        Assert.That(minis.Length, Is.EqualTo(3));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ExploderBlowsUpOnDeathAndDamagesTheHumanNearIt()
+    {
+        TestGame.StartSession();
+        var target = CreateTarget(new Vector3(21f, 0f, 20f));
+        var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        exploder.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(target.Health, Is.LessThan(100f));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
