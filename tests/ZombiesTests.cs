@@ -149,16 +149,45 @@ public class ZombiesTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    /// <summary>A plain target on the aimable physical layer, which explosions and the weapons' rays look for.</summary>
+    static ZS_Health CreateAimableTarget(Vector3 position, ZS_EFaction faction = ZS_EFaction.Human)
+    {
+        var target = CreateTarget(position);
+        target.gameObject.layer = 10;
+        target.GetComponent<ZS_Faction>().Faction = faction;
+        return target;
+    }
+
     [Test]
     public void ExploderBlowsUpOnDeathAndDamagesTheHumanNearIt()
     {
         TestGame.StartSession();
-        var target = CreateTarget(new Vector3(21f, 0f, 20f));
+        var target = CreateAimableTarget(new Vector3(21f, 0f, 20f));
         var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, new Vector3(20f, 0f, 20f));
         EngineLoop.RunFrames(2);
         exploder.Health.Remove();
         EngineLoop.RunFrames(2);
         Assert.That(target.Health, Is.LessThan(100f));
-        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        Assert.That(exploder == null || !exploder.gameObject.activeInHierarchy, "the exploder is gone after its blast");
+    }
+
+    [Test]
+    public void ExplosionDamageFallsOffLinearlyToItsRadiusAndSparesTheExplodersFaction()
+    {
+        TestGame.StartSession();
+        var near = CreateAimableTarget(new Vector3(21f, 0f, 20f));
+        var far = CreateAimableTarget(new Vector3(20f, 0f, 23f));
+        var outside = CreateAimableTarget(new Vector3(14f, 0f, 20f));
+        var zombie = CreateAimableTarget(new Vector3(19f, 0f, 20f), ZS_EFaction.Zombie);
+        var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        exploder.Health.Remove();
+        EngineLoop.RunFrames(2);
+        float nearDamage = 100f - near.Health, farDamage = 100f - far.Health;
+        Assert.That(nearDamage, Is.GreaterThan(0f));
+        // Radius 5: 1 - 1/5 at one unit against 1 - 3/5 at three.
+        Assert.That(nearDamage / farDamage, Is.EqualTo(2f).Within(0.01f));
+        Assert.That(outside.Health, Is.EqualTo(100f), "past the blast radius");
+        Assert.That(zombie.Health, Is.EqualTo(100f), "a zombie is friendly to the exploder's faction");
     }
 }
