@@ -190,4 +190,66 @@ public class ZombiesTests
         Assert.That(outside.Health, Is.EqualTo(100f), "past the blast radius");
         Assert.That(zombie.Health, Is.EqualTo(100f), "a zombie is friendly to the exploder's faction");
     }
+
+    [Test]
+    public void SplitterSpawnsItsSmallerZombiesWhereItDiedWithTheWavesHealthOnlyOnce()
+    {
+        TestGame.StartSession();
+        // In a wave, as the wave system counts its players then.
+        TestGame.RunUntil(() => Living(EZombieType.ZombieWalking).Length == 2, "the starting zombies");
+        foreach (var z in Living(EZombieType.ZombieWalking)) z.Health.Remove();
+        TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
+        var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f), 500);
+        EngineLoop.RunFrames(2);
+        splitter.Health.Remove();
+        EngineLoop.RunFrames(10);
+        // A second lethal hit during the rage starts nothing more.
+        splitter.Health.TakeDamage(null, 10f, ZS_Vector3.zero, EDamageType.Bullet, null, EAttackType.Direct, false, 1f, 1f, 1f);
+        EngineLoop.RunFrames(60);
+        var minis = Living(EZombieType.ZombieSpecialSoupex_Mini);
+        Assert.That(minis.Length, Is.EqualTo(3));
+        float waveHealth = ZS_WaveSystemClient.GetBaseZombieHealth(ZS_WaveSystemServer.Instance.CurrentWave);
+        foreach (var mini in minis)
+        {
+            Assert.That(mini.Health.MaxHealth, Is.EqualTo(waveHealth), "the wave's own health, not the parent's");
+            Assert.That((mini.transform.position - new Vector3(20f, 0f, 20f)).magnitude, Is.LessThan(1f));
+        }
+    }
+
+    static Transform BossPanel() => GameObject.Find("HUD(Clone)").transform.Find("BossHealth/Panel");
+
+    [Test]
+    public void BossShowsAHealthBarThatFollowsItsHealthAndGoesWithIt()
+    {
+        TestGame.StartSession();
+        var boss = SpawnInSession(EZombieType.ZombieSpecialButcher, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        Assert.That(boss.Health.MaxHealth, Is.EqualTo(500f), "five times a zombie's health");
+        var bar = BossPanel().Find("Single(Clone)");
+        Assert.That(bar != null && bar.gameObject.activeInHierarchy, "the boss bar shows");
+        boss.Health.TakeDamage(null, 125f, ZS_Vector3.zero, EDamageType.Bullet, null, EAttackType.Direct, false, 1f, 1f, 1f);
+        Assert.That(bar.Find("Bar").GetComponent<UnityEngine.UI.Slider>().value, Is.EqualTo(0.75f).Within(0.001f));
+        boss.Health.Remove();
+        EngineLoop.RunFrames(30);
+        Assert.That(BossPanel().Find("Single(Clone)") == null, "the bar goes with the boss");
+        Assert.That(BossPanel().gameObject.activeSelf, Is.False, "no boss left: the panel hides");
+    }
+
+    [Test]
+    public void SplitBossSharesItsHealthBarWithTheZombiesItSplitsInto()
+    {
+        TestGame.StartSession();
+        var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        var element = BossPanel().Find("Split(Clone)");
+        Assert.That(element, Is.Not.Null);
+        splitter.Health.Remove();
+        EngineLoop.RunFrames(60);
+        Assert.That(BossPanel().Cast<Transform>().Count(t => t.name == "Split(Clone)"), Is.EqualTo(1), "the parts join the parent's element");
+        var bars = element.Cast<Transform>().Where(t => t.name == "Bar(Clone)").Select(t => (RectTransform)t).ToArray();
+        Assert.That(bars.Length, Is.EqualTo(4), "the parent's bar, kept while its body lies there, and one per part");
+        float parentStart = bars[0].anchorMin.x;
+        Assert.That(bars.Skip(1).Select(b => b.anchorMin.x - parentStart), Is.EqualTo(new[] { 0f, 1f / 3f, 2f / 3f }).Within(0.001f), "the parts share the parent's width");
+        Assert.That(bars.Skip(1).Select(b => b.anchorMax.x - b.anchorMin.x), Is.All.EqualTo(1f / 3f).Within(0.001f));
+    }
 }
