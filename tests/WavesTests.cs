@@ -98,4 +98,28 @@ public class WavesTests
         Assert.That(Count(1), Is.GreaterThan(0));
         Assert.That(Count(10), Is.GreaterThan(Count(1)));
     }
+
+    /// <summary>The amounts of a wave by kind: exploding, walking, running, special, boss.</summary>
+    static int[] WaveCounts(int wave, int players)
+    {
+        EZombieType[] exploding = { EZombieType.ZombieSpecialBoomer }, walking = { EZombieType.ZombieWalking }, running = { EZombieType.ZombieRunning },
+            special = { EZombieType.ZombieSpecialSpitter }, boss = { EZombieType.ZombieSpecialButcher };
+        var toSpawn = ZS_WaveInformation.GetWave(wave, players, 0.75f, walking, running, exploding, special, boss).toSpawn;
+        return new[] { exploding, walking, running, special, boss }.Select(t => toSpawn.Where(s => s.types == t).Sum(s => s.amount)).ToArray();
+    }
+
+    [Test]
+    public void SpawnCountsFollowTheWaveStageAndThePlayerCount()
+    {
+        // Early waves grind up by a fifth of 35 + 10 per player each wave; a twentieth explodes, a quarter of the rest runs.
+        Assert.That(WaveCounts(0, 1), Is.EqualTo(new[] { 0, 7, 2, 0, 0 }), "45 * 0.2 = 9");
+        Assert.That(WaveCounts(2, 2), Is.EqualTo(new[] { 2, 23, 8, 0, 0 }), "55 * 0.6 = 33");
+        // From the fifth wave (zero-based) on, the base in full and specials on top, more with more players.
+        Assert.That(WaveCounts(8, 5), Is.EqualTo(new[] { 4, 61, 20, 17, 0 }), "85 and 85 / 30 * 6 specials");
+        // Every tenth wave brings a boss.
+        Assert.That(WaveCounts(9, 1), Is.EqualTo(new[] { 2, 32, 11, 3, 1 }));
+        // Past the tenth, the wave grows by 15% of its base a wave.
+        Assert.That(WaveCounts(11, 1), Is.EqualTo(new[] { 4, 58, 19, 5, 0 }), "0.15 * 12 * 45 = 81");
+        Assert.That(WaveCounts(19, 3), Is.EqualTo(new[] { 10, 139, 46, 26, 2 }));
+    }
 }
