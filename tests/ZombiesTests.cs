@@ -252,4 +252,36 @@ public class ZombiesTests
         Assert.That(bars.Skip(1).Select(b => b.anchorMin.x - parentStart), Is.EqualTo(new[] { 0f, 1f / 3f, 2f / 3f }).Within(0.001f), "the parts share the parent's width");
         Assert.That(bars.Skip(1).Select(b => b.anchorMax.x - b.anchorMin.x), Is.All.EqualTo(1f / 3f).Within(0.001f));
     }
+
+    [Test]
+    public void RifleShotsThroughTheGamesRaycastHitAWalkerUntilItDies()
+    {
+        var player = TestGame.StartSession();
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
+        var rifle = player.ItemSelection.GetCurrentWeapon();
+        var walker = SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0f, 0f, 10f));
+        try
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(walker.transform.position + Vector3.up));
+                EngineLoop.Step();
+            }
+            Assert.That(walker.Health.Health, Is.EqualTo(100f));
+            Input.SetKey(KeyCode.Mouse0, true);
+            for (int i = 0; i < 3 && !walker.Health.IsDead; i++)
+            {
+                Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(walker.transform.position + Vector3.up));
+                EngineLoop.Step();
+            }
+            Assert.That(walker.Health.Health, Is.LessThan(100f), "the first shot hits the walker's body");
+            TestGame.RunUntil(() => walker.Health.IsDead, "the walker shot dead");
+            Input.SetKey(KeyCode.Mouse0, false);
+            Assert.That(30 - rifle.Magazine.CurrentAmmo, Is.EqualTo(4), "four shots of 25 for its 100 health");
+        }
+        finally
+        {
+            Input.ResetInputState();
+        }
+    }
 }
