@@ -284,4 +284,43 @@ public class ZombiesTests
             Input.ResetInputState();
         }
     }
+
+    static ZS_BulletOnContactEffectAcid[] Projectiles() =>
+        Object.FindObjectsOfType<ZS_BulletOnContactEffectAcid>().Where(b => b.gameObject.activeInHierarchy).ToArray();
+
+    [Test]
+    public void SpitterStopsInRangeOfAHumanAndSpitsAtIt()
+    {
+        TestGame.StartSession();
+        var target = CreateAimableTarget(new Vector3(20f, 0f, 28f));
+        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(60);
+        var shots = Projectiles();
+        Assert.That(shots, Is.Not.Empty, "the spit clip's event fires a projectile");
+        var velocity = shots[0].GetComponent<Rigidbody>().velocity;
+        Assert.That(velocity.z, Is.GreaterThan(0f), "toward the human");
+        Assert.That(Mathf.Abs(velocity.x), Is.LessThan(0.01f));
+        Assert.That(spitter.transform.position.z, Is.LessThan(20.5f), "it stands and spits instead of walking in");
+    }
+
+    [Test]
+    public void SpitterHoldsItsFireBehindAWallAndOutOfRangeAndWalksOn()
+    {
+        TestGame.StartSession();
+        CreateAimableTarget(new Vector3(20f, 0f, 28f));
+        var wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer("NavMeshObstacle");
+        wall.transform.position = new Vector3(20f, 1f, 24f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
+        var blocked = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(20f, 0f, 20f));
+        CreateAimableTarget(new Vector3(40f, 0f, 34f));
+        var far = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(40f, 0f, 20f));
+        EngineLoop.RunFrames(60);
+        Assert.That(Projectiles(), Is.Empty, "no line of sight, or the human 14 away past the range of 10");
+        Assert.That(blocked.transform.position.z, Is.GreaterThan(20.2f), "walks on instead");
+        Assert.That(far.transform.position.z, Is.GreaterThan(20.2f));
+        Object.Destroy(wall);
+        EngineLoop.RunFrames(60);
+        Assert.That(Projectiles(), Is.Not.Empty, "the wall gone, the spitter fires");
+    }
 }
