@@ -198,6 +198,9 @@ public class ZombiesTests
         // In a wave, as the wave system counts its players then.
         TestGame.RunUntil(() => Living(EZombieType.ZombieWalking).Length == 2, "the starting zombies");
         foreach (var z in Living(EZombieType.ZombieWalking)) z.Health.Remove();
+        // Ready cuts the build phase short.
+        EngineLoop.Step();
+        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
         TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
         var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f), 500);
         EngineLoop.RunFrames(2);
