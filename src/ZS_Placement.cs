@@ -109,17 +109,16 @@ public abstract class ZS_Placement : ZS_PoolObject
     }
 
     /// <summary>
-    /// Result is always zero because the cost is multiplied by 0; the skill bonus call is still
-    /// made.
+    /// The cost with the player's building skill bonus applied.
     /// </summary>
     public ZS_ResourceCash CostToBuild(PlayerIdentity player)
     {
         ZS_ResourceCash currentCost = this.CostToBuildInternal;
 
         // Check for some bonuses
-        SingletonBase<ZS_BuildingManager>.Instance.SkillBuildingsCheaperBuy(player);
+        float bonus = SingletonBase<ZS_BuildingManager>.Instance.SkillBuildingsCheaperBuy(player);
 
-        return currentCost * 0f;
+        return currentCost * bonus;
     }
 
     /// <summary>

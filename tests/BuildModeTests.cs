@@ -128,6 +128,7 @@ public class BuildModeTests
         Assert.That(manager.BuildingCount(), Is.EqualTo(1), "exactly the price is enough");
         ClickAt(new Vector3(2.5f, 0, 2.5f));
         Assert.That(manager.BuildingCount(), Is.EqualTo(1), "the cell is taken");
+        ZS_GameManagerClient.Instance.CashAdd(local, new ZS_ResourceCash(200));
         ClickAt(new Vector3(6.5f, 0, 2.5f));
         ClickAt(new Vector3(10.5f, 0, 2.5f));
         Assert.That(manager.BuildingCount(), Is.EqualTo(2), "two walls at most");
@@ -143,8 +144,6 @@ public class BuildModeTests
         var position = new Vector3(2.5f, 0, 2.5f);
         ClickAt(position);
         var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
-        // Buildings are free as the game stands; a price paid is set as a build would set it.
-        typeof(ZS_PlaceableObject).GetProperty("MoneySpent").SetValue(building, new ZS_ResourceCash(100));
         building.Health.Unheal(50);
 
         var repairAll = Object.FindObjectOfType<ZS_BuildModeExtraRepair>();

@@ -109,14 +109,12 @@ public class BuildingTests
         Assert.That(building, Is.Not.Null);
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
 
-        // The list price is 100, but the game charges nothing for a building (cost times 0).
-        Assert.That((float)wall.CostToBuildRaw, Is.EqualTo(100));
-        Assert.That((float)building.MoneySpent, Is.EqualTo(0));
+        // The list price of 100 is charged.
+        Assert.That((float)building.MoneySpent, Is.EqualTo(100));
         building.Health.Unheal(50);
         Assert.That(building.Health.Health, Is.EqualTo(150));
         building.Repair(0.5f);
         Assert.That(building.Health.Health, Is.EqualTo(175), "repair heals a share of the missing health");
-        Assert.That(building.CalculateSellCost(), Is.EqualTo(0));
 
         building.SellBuilding();
         Assert.That(building.Health.Health, Is.EqualTo(0), "a sold building goes down through its death");
@@ -177,8 +175,6 @@ public class BuildingTests
         var position = new ZS_Vector3(2.5f, 0, 2.5f);
         manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
         var building = ZS_BuildingManager.GetBuildingAtPosition(position);
-        // Buildings are free as the game stands; a price paid is set as a build would set it.
-        typeof(ZS_PlaceableObject).GetProperty("MoneySpent").SetValue(building, new ZS_ResourceCash(100));
         building.Health.Unheal(50);
         Assert.That(building.CalculateSellCost(), Is.EqualTo(75));
         Assert.That(building.CalculateRepairCost(), Is.EqualTo(25));

@@ -10,6 +10,7 @@ public class BuildingsTests
     public void SetUp()
     {
         player = TestGame.StartSession();
+        ZS_GameManagerClient.Instance.CashAdd(ZS_ServerManagment.Instance.GetCurrentPlayer(), new ZS_ResourceCash(10000));
     }
 
     /// <summary>Builds as the build mode does, for the local player, and returns the building at the spot.</summary>
