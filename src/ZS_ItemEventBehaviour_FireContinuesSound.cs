@@ -144,7 +144,7 @@ public class ZS_ItemEventBehaviour_FireContinuesSound : ZS_ItemEventBehaviour_Fi
         audioSource.Stop();
         audioSource.clip = clip;
         audioSource.loop = loop;
-        audioSource.time = 0.0f;
+        audioSource.time = startingTime;
         audioSource.Play();
     }
 
@@ -186,8 +186,8 @@ public class ZS_ItemEventBehaviour_FireContinuesSound : ZS_ItemEventBehaviour_Fi
                         var percentageDone = audioSource.time / audioSource.clip.length;
 
                         PlayAudio(tailClip, false, tailClip.length * (1.0f - percentageDone));
-                        // audioSource.time is read after PlayAudio has reset it to 0, so this
-                        // waits for the full tail length.
+                        // audioSource.time is read after PlayAudio has set the tail's start, so
+                        // this waits for the rest of the tail.
                         SwitchStatesInFuture(tailClip.length - audioSource.time, SoundState.NotPlaying);
                         break;
 

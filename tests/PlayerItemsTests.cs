@@ -250,4 +250,25 @@ public class PlayerItemsTests
         Assert.That(fill.fillAmount, Is.EqualTo(rifle.Magazine.CurrentAmmo / 30f).Within(1e-4));
         Assert.That(fill.color.g, Is.EqualTo(fill.fillAmount).Within(1e-4), "white full, red empty");
     }
+    [Test]
+    public void AWindUpSoundLetGoMidwayWindsDownFromTheSamePointOfItsTail()
+    {
+        // The minigun's spin sound as a weapon's item event behaviour: start, loop and tail clips of 1.2 s.
+        ZS_WeaponBase minigun = BuyMinigun();
+        var prefab = new GameObject("SourcePrefab").AddComponent<AudioSource>();
+        var sound = minigun.gameObject.AddComponent<ZS_ItemEventBehaviour_FireContinuesSound>();
+        HudTests.SetField(sound, "audioSourcePrefab", prefab);
+        foreach (string clip in new[] { "startClip", "midClip", "tailClip" })
+            HudTests.SetField(sound, clip, AudioClip.Create(clip, 57600, 1, 48000, false));
+        EngineLoop.Step();
+        var source = Get<AudioSource>(sound, "audioSource");
+        float rate() => ((ZS_IWeaponBase)minigun).FireRateModifier;
+
+        sound.OnEvent(ZS_WeaponBase.kFireStartEvent);
+        TestGame.RunUntil(() => source.time >= 0.3f, "a quarter of the spin-up heard");
+        float heard = source.time / 1.2f;
+        sound.OnEvent(ZS_WeaponBase.kFireEndEvent);
+        Assert.That(source.time, Is.EqualTo(1.2f * (1 - heard)).Within(1e-3), "the tail starts where the spin-up had got to");
+        Assert.That(rate(), Is.LessThan(0.5f), "the fire rate only as high as the spin-up had got");
+    }
 }

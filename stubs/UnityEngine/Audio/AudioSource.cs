@@ -95,7 +95,7 @@ namespace UnityEngine
         public void PlayDelayed(float delay)
         {
             if (!CanPlay() || m_Clip == null) return;
-            if (!m_Paused) m_Time = 0f;
+            if (m_Playing && !m_Paused) m_Time = 0f;
             m_Delay = Mathf.Max(0f, delay);
             m_Playing = true;
             m_Paused = false;
