@@ -106,12 +106,11 @@ public class ZS_Health : ZS_HealthDelegate, ZS_EffectsManager.ZS_IEffect, Effect
 			return false;
 		}
 
-		// While armour remains and a modifier is set, the hit is handed to the modifier and health
-		// is left unchanged; the modified damage is not used afterwards.
+		// While armour remains and a modifier is set, the hit is handed to the modifier and the
+		// modified damage is taken.
 		if (armour > 0 && ApplyDamageModifier != null)
 		{
 			damage = ApplyDamageModifier(Health, damage);
-			return false;
 		}
 
 		base.OnTakeDamage(player, damage, direction, damageType, ownerObject, info);

@@ -121,4 +121,13 @@ public class PlayerSessionTests
         Assert.That(Shown(current) + "/" + Shown(stored), Is.EqualTo("30/" + (90 - fired).ToString("000")));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+    [Test]
+    public void AnArmouredPlayerStillTakesTheHitsDamage()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        new GameObject("Armour").AddComponent<ZS_BuyableEquipmentArmour>().Buy(player);
+        Assert.That(player.Health.Armour, Is.GreaterThan(0));
+        player.Health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth - 30));
+    }
 }
