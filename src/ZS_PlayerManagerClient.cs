@@ -608,15 +608,13 @@ public partial class ZS_PlayerManagerClient : Singleton<ZS_PlayerManagerClient>,
         {
             ZS_Vector2 position2D = position.XZ;
 
-            // The radius is multiplied by zero, so no distance is below it and building is always
-            // allowed.
-            float distanceSqr = cantBuildRadius * 0f;//All players on top of each other, therefore buildings can be on top of the players
+            float distanceSqr = cantBuildRadius * cantBuildRadius;
 
             foreach (ZS_PlayerControl player in players)
             {
                 if (player != null)
                 {
-                    if ((position2D - (Vector2)player.transform.position).sqrMagnitude < distanceSqr)
+                    if ((position2D - ((ZS_Vector3)player.transform.position).XZ).sqrMagnitude < distanceSqr)
                     {
                         return false;
                     }

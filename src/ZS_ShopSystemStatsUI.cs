@@ -87,9 +87,8 @@ public class ZS_ShopSystemStatsUI : ZS_UIElement
         {
             case EStatSide.Left:
                 barElement.UpdateLeftBar(statValue);
-                // UpdateLeftBar has just enabled the left side, so this text update never runs and
-                // the label always shows the right value.
-                if (!barElement.IsLeftEnabled)
+                // The label shows the left value unless a right value is shown for comparison.
+                if (!barElement.IsRightEnabled)
                 {
                     valueElement.UpdateText(statValue, "+");
                 }

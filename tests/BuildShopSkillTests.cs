@@ -99,6 +99,15 @@ public class BuildingTests
     }
 
     [Test]
+    public void NoBuildingWithinTheRadiusOfAPlayer()
+    {
+        ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player.control.transform.position = new Vector3(3, 0, 6);
+        var manager = ZS_PlayerManagerClient.Instance;
+        Assert.That(manager.CanBuild(new ZS_Vector3(4, 0, 6)), Is.False, "within 2 of the player on the ground");
+        Assert.That(manager.CanBuild(new ZS_Vector3(3, 0, 9)), Is.True);
+    }
+
+    [Test]
     public void AWallIsPlacedRepairedAndSold()
     {
         var position = new ZS_Vector3(2, 0, 2);

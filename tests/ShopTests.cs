@@ -1,5 +1,6 @@
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>Buying with cash in a running solo session, through the shop and the upgrade manager the level holds, as the shop tabs call them.</summary>
 public class ShopSessionTests
@@ -109,5 +110,34 @@ public class ShopSessionTests
         Assert.That(Cash, Is.EqualTo(1500), "the same level is paid once");
         Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle);
         Assert.That(player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3).CurrentLevel, Is.EqualTo(1), "a rifle bought later has the level");
+    }
+
+    [Test]
+    public void AStatRowLabelsTheEquippedValueUntilAShopItemIsCompared()
+    {
+        var go = new GameObject("Stat");
+        go.SetActive(false);
+        var row = go.AddComponent<ZS_ShopSystemStatsUI>();
+        var bar = go.AddComponent<ZS_ShopSystemStatsBarUI>();
+        foreach (var side in new[] { "leftBar", "rightBar" })
+        {
+            var scrollbar = new GameObject(side).AddComponent<Scrollbar>();
+            scrollbar.targetGraphic = scrollbar.gameObject.AddComponent<Image>();
+            HudTests.SetField(bar, side, scrollbar);
+        }
+        var label = new GameObject("Value").AddComponent<Text>();
+        label.text = "{0}";
+        HudTests.SetField(row, "valueElement", new ZS_TextObjectUI { text = label });
+        HudTests.SetField(row, "nameElement", new ZS_TextObjectUI { text = new GameObject("Name").AddComponent<Text>() });
+        HudTests.SetField(row, "barElement", bar);
+        HudTests.SetField(row, "stateBetter", new GameObject("Better").AddComponent<Image>());
+        HudTests.SetField(row, "stateWorse", new GameObject("Worse").AddComponent<Image>());
+        go.SetActive(true);
+
+        row.UpdateStat(rifle, ZS_ShopSystemStatsUI.EStatSide.Left, 0);
+        Assert.That(label.text, Is.EqualTo(rifle.GetStat_Damage(0).ToString()), "the equipped weapon alone");
+        row.UpdateStat(null, ZS_ShopSystemStatsUI.EStatSide.Right, 0);
+        row.UpdateStat(rifle, ZS_ShopSystemStatsUI.EStatSide.Left, 0);
+        Assert.That(label.text, Is.EqualTo("0"), "the compared shop item's value stays");
     }
 }
