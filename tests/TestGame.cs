@@ -28,6 +28,8 @@ public static class TestGame
         // A game an earlier test left running leaves its lobby, as the game's own exit does.
         if (ZS_ServerManagment.Instance != null) ZS_ServerManagment.Instance.ClientDisconnect();
         EngineLoop.Reset();
+        // The same draws in every run, so a test's outcome doesn't hang on chance.
+        UnityEngine.Random.InitState(1);
         // Errors an earlier test logged wait in the boot's error reporting until a global initialiser posts them.
         ((List<string>)typeof(ZS_GlobalInitialiser).GetField("sPost", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
         // The global lists hold assets that the reset destroyed: the next use gathers them anew.
