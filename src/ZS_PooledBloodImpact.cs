@@ -34,8 +34,8 @@ public class ZS_PooledBloodImpact : ZS_PoolObject
         base.OnRevive();
 
         // Each axis gets a random offset from its range added to the base scale. Example: base 1
-        // and x offset 0.1 gives 1.1. The scale is read from target but written to this transform.
-        transform.localScale = startingScale + new Vector3(RandWrapper.Random(xScale.min, xScale.max), RandWrapper.Random(yScale.min, yScale.max), RandWrapper.Random(zScale.min, zScale.max));
+        // and x offset 0.1 gives 1.1.
+        target.localScale = startingScale + new Vector3(RandWrapper.Random(xScale.min, xScale.max), RandWrapper.Random(yScale.min, yScale.max), RandWrapper.Random(zScale.min, zScale.max));
         Vector3 eulerAngles = target.localEulerAngles;
         eulerAngles.x = RandWrapper.Random(0.0f, 360.0f);
         target.localEulerAngles = eulerAngles;
