@@ -54,9 +54,9 @@ public struct ZS_Skill_IncreaseHelper
                 if (key == null)
                     continue;
                 int level = cloud.GetLevel(key);
-                if (level >= 0)
+                if (level > 0)
                 {
-                    float val = key.PercentIncreases(level + 99999);
+                    float val = key.PercentIncreases(level - 1);
 
                     if (isIncreasing)
                         increase += val;

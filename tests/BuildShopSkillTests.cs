@@ -79,6 +79,21 @@ public class SkillTests
         Assert.That(loaded.GetLevel(Health), Is.EqualTo(0));
         Assert.That(loaded.GetLevel(Base), Is.EqualTo(1), "the default skill comes back after the reset");
     }
+
+    [Test]
+    public void AnIncreaseSkillAddsTheValueOfItsLearnedLevel()
+    {
+        TestGame.StartSession();
+        var owner = ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.identity;
+        // Max health as the player's body reads it: base 100, Health adds 10, 20, 30 by level.
+        object helper = new ZS_Skill_IncreaseHelper(true, 100f);
+        typeof(ZS_Skill_IncreaseHelper).GetField("skills", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(helper, new[] { (ZS_Skill_Increase)Health });
+        Assert.That(((ZS_Skill_IncreaseHelper)helper).Value(owner), Is.EqualTo(100f), "nothing while the skill is not learned");
+        ZS_ServerManagment.Instance.GetSkillContainer(owner).Container.Upgrade(Health);
+        Assert.That(((ZS_Skill_IncreaseHelper)helper).Value(owner), Is.EqualTo(110f), "level 1 adds the first entry");
+        ZS_SkillManager.Reset();
+    }
 }
 
 public class BuildingTests
