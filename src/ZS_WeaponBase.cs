@@ -43,7 +43,7 @@ public class ZS_WeaponBase : ZS_Holdableitem, ZS_IWeaponBase, ZS_IOnSlowMoChange
 	private ZS_SetPositionAndRotationFromTarget bulletEjectConstraint;
 	private ZS_SetPositionAndRotationFromTarget magazineEjectConstraint;
 
-	private float fireRateModifier = 20f;
+	private float fireRateModifier = 1f;
 
 	public const float kMinFireRateModifier = 20f;
 	public const float kMaxFireRateModifier = 20f;

@@ -210,6 +210,14 @@ public class PlayerItemsTests
     }
 
     [Test]
+    public void TheFireAnimationPlaysAtThePaceOfTheShotDelay()
+    {
+        // The rifle's fire clip lasts 0.1 s and it shoots every 0.1 s: the clip plays at its own speed.
+        var animator = player.ItemSelection.WeaponAnimator.GetComponent<Animator>();
+        Assert.That(animator.GetFloat("FireSpeedMultiplier"), Is.EqualTo(1f).Within(0.001f));
+    }
+
+    [Test]
     public void AnOverheatedWeaponStopsFiringUntilItHasCooledDownFully()
     {
         ZS_WeaponBase minigun = BuyMinigun();
