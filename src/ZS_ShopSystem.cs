@@ -105,9 +105,7 @@ public class ZS_ShopSystem : Singleton<ZS_ShopSystem>
             return false;
         }
 
-        // Cash is taken from the local current player rather than assignedPlayer, unlike the
-        // weapon and equipment paths.
-        if (!SingletonBase<ZS_GameManagerClient>.Instance.CashRemove(SingletonBase<ZS_ServerManagment>.Instance.GetCurrentPlayer(false), new ZS_ResourceCash(price), EAttackType.Direct))
+        if (!SingletonBase<ZS_GameManagerClient>.Instance.CashRemove(assignedPlayer, new ZS_ResourceCash(price), EAttackType.Direct))
         {
             return false;
         }

@@ -98,6 +98,25 @@ public class ShopSessionTests
     }
 
     [Test]
+    public void AUsableItemBoughtForAnotherPlayerIsPaidByThatPlayer()
+    {
+        // A second player who joined the host's game, as the host's request handler buys for them.
+        SetCash(1000);
+        var other = new GameObject("Other").AddComponent<ZS_NetworkedPlayer>();
+        other.PlayerIdentity = new PlayerIdentity(77);
+        typeof(ZS_ConnectedPlayerObject).GetProperty("control").SetValue(other, player);
+        var joined = new ZS_ServerManagment.ConnectedPlayerInformation { player = other, identity = other.PlayerIdentity };
+        typeof(ZS_GameManagerClient).GetMethod("OnPlayerConnected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(ZS_GameManagerClient.Instance, new object[] { joined });
+        var record = ZS_GameManagerClient.Instance.GetConnectedPlayer(other.PlayerIdentity);
+        float before = record.cash;
+
+        Assert.That(Shop.BuyUsableItem(other, grenade), Is.True);
+        Assert.That(Cash, Is.EqualTo(1000), "the host keeps their cash");
+        Assert.That((float)record.cash, Is.EqualTo(before - 150));
+    }
+
+    [Test]
     public void UpgradesStopAtTheWeaponsMaxLevelAndAreNotBoughtTwice()
     {
         SetCash(2000);
