@@ -34,11 +34,10 @@ public class ZS_WeaponTrigger : ZS_WeaponPart, ZS_IOnGunReloadEnded
 		return fireDelays[level] * skillIncreaseFireRate.Value (playerIdentity);
 	}
 	/// <summary>
-	/// Unlike ShotDelay(level), this ignores the fire-rate skill and uses the weapon's current
-	/// level.
+	/// The shot delay at the weapon's current level.
 	/// </summary>
 	public float ShotDelay ()
-	{ return fireDelays[Weapon.CurrentLevel]; }
+	{ return ShotDelay (Weapon.CurrentLevel); }
 	public float ShotsPerSecond (int level)
 	{
 		float f = ShotDelay (level);

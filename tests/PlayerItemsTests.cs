@@ -218,6 +218,27 @@ public class PlayerItemsTests
     }
 
     [Test]
+    public void ALearnedFireRateSkillSpeedsUpTheFireAnimation()
+    {
+        // A fire-rate skill taking 20% off the shot delay at level 1, listed on the rifle's trigger and learned.
+        var skill = ScriptableObject.CreateInstance<ZS_Skill_Increase>();
+        skill.ClassId = 0;
+        var table = new DatabaseValuesFloat();
+        typeof(DatabaseValues<float>).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(table, new[] { 0.2f });
+        typeof(ZS_Skill_Increase).GetField("percentIncreases", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, table);
+        FieldInfo field = typeof(ZS_WeaponTrigger).GetField("skillIncreaseFireRate", BindingFlags.Instance | BindingFlags.NonPublic);
+        object helper = new ZS_Skill_IncreaseHelper(false, 1f);
+        typeof(ZS_Skill_IncreaseHelper).GetField("skills", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(helper, new[] { skill });
+        field.SetValue(rifle.Trigger, helper);
+        ZS_SkillManager.GetPlayerSkillContainer().Upgrade(skill);
+
+        typeof(ZS_WeaponBase).GetMethod("UpdateFireRate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rifle, null);
+        float speed = player.ItemSelection.WeaponAnimator.GetComponent<Animator>().GetFloat("FireSpeedMultiplier");
+        ZS_SkillManager.Reset();
+        Assert.That(speed, Is.EqualTo(1.25f).Within(0.001f), "a 0.1 s clip every 0.08 s");
+    }
+
+    [Test]
     public void AnOverheatedWeaponStopsFiringUntilItHasCooledDownFully()
     {
         ZS_WeaponBase minigun = BuyMinigun();
