@@ -3,7 +3,7 @@ using UnityEngine;
 public class ZS_WeaponBalisticsShotgun : ZS_WeaponBallisticsRaycast
 {
     [SerializeField]
-    private int             numberOfShells = 999999;
+    private int             numberOfShells = 8;
     [SerializeField]
     private float           shotSpread = 15.0f;
 
