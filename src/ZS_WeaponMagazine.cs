@@ -342,7 +342,7 @@ public class ZS_WeaponMagazine : ZS_WeaponPart
     {
         if (IsInfinite)
         {
-            currentAmmo = 5000000;
+            currentAmmo = MagazineSize;
         }
         else
         {

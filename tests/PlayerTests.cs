@@ -185,6 +185,20 @@ public class PlayerTests
     }
 
     [Test]
+    public void AnUnlimitedReserveReloadsAFullMagazine()
+    {
+        var magazine = NewRifleMagazine();
+        var unlimited = new DatabaseValuesInt();
+        SetField(unlimited, "values", new[] { 0 });
+        SetField(magazine, "storedAmmoMaxs", unlimited);
+        Assert.That(magazine.IsInfinite, Is.True);
+        for (int i = 0; i < 30; i++) magazine.Fired();
+        Assert.That(magazine.DoesNeedReloading(), Is.True);
+        magazine.ForceReload();
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(30), "the magazine's own size");
+    }
+
+    [Test]
     public void ReloadTakesOnlyWhatIsMissingAndStopsWhenTheReserveIsEmpty()
     {
         var magazine = NewRifleMagazine();
