@@ -302,13 +302,12 @@ public class ZS_NewInputSystemRequesterPlayer : ZS_NewInputSystemRequester, ZS_I
 				returnValue |= ControlsSettings.ControlType.EquipPrimary.BitShift();
 				returnValue |= ControlsSettings.ControlType.EquipSecondary.BitShift();
 
-				// PreviousWeapon calls EquipNextWeapon and NextWeapon calls EquipPreviousWeapon;
-				// only one weapon change is applied per frame, in this order.
-				if (container.GetButtonDown(ControlsSettings.ControlType.PreviousWeapon) || mouseWheel > 0)
+				// Only one weapon change is applied per frame, in this order.
+				if (container.GetButtonDown(ControlsSettings.ControlType.NextWeapon) || mouseWheel > 0)
 				{
 					itemSelectionSystem.EquipNextWeapon();
 				}
-				else if (container.GetButtonDown(ControlsSettings.ControlType.NextWeapon) || mouseWheel < 0)
+				else if (container.GetButtonDown(ControlsSettings.ControlType.PreviousWeapon) || mouseWheel < 0)
 				{
 					itemSelectionSystem.EquipPreviousWeapon();
 				}

@@ -125,6 +125,18 @@ public class PlayerItemsTests
     }
 
     [Test]
+    public void TheNextWeaponKeyGoesToTheNextSlotAndThePreviousKeyBack()
+    {
+        // Slots 1, 2 (the rifle) and 3 (the minigun, drawn): next wraps round to slot 1, previous from there is slot 3.
+        BuyMinigun();
+        Press(KeyCode.Q);
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
+        TestGame.RunUntil(() => Drawn(Weapon(ZS_ItemSelector.WeaponSlot.Slot_1)), "the first weapon drawn");
+        Press(KeyCode.X);
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_3));
+    }
+
+    [Test]
     public void TheWeaponKeysSwitchBetweenTheRifleAndABoughtSecondWeapon()
     {
         ZS_WeaponBase minigun = BuyMinigun();
