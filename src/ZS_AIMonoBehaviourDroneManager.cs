@@ -115,9 +115,9 @@ public class ZS_AIMonoBehaviourDroneManager : ZS_AIMonoBehaviourManager<ZS_AIMon
 
 		public override bool UpdateState()
 		{
-			// Runs a new search when there is no target, it is farther than maxDistance, or
-			// IsZombieInRange reports it in range.
-			if (target == null || DistanceToTarget(target) > maxDistance || IsZombieInRange(target))
+			// Runs a new search when there is no target, it is farther than maxDistance, or it
+			// has left the range.
+			if (target == null || DistanceToTarget(target) > maxDistance || !IsZombieInRange(target))
 			{
 				target = GetTarget(maxDistance);
 			}

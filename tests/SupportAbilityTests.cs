@@ -224,6 +224,28 @@ public class DroneTests : ZS_IOnPlayerSpawned
     }
 
     [Test]
+    public void TheDroneKeepsShootingItsTargetWhileItStaysInReach()
+    {
+        Start(true);
+        // The other zombie comes first in the zombie list, made while still out of reach.
+        var other = Zombie(player.transform.position + new Vector3(0, 0, 30));
+        var target = Zombie(player.transform.position + new Vector3(0, 0, 3));
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(target, 100000, 1, 1f, 1f);
+        EngineLoop.RunFrames(30);
+        float health = target.Health.Health;
+        Assert.That(health, Is.LessThan(100000f));
+        other.transform.position = player.transform.position + new Vector3(3, 0, 0);
+        for (int i = 0; i < 60; i++)
+        {
+            target.transform.position = player.transform.position + new Vector3(0, 0, 3);
+            other.transform.position = player.transform.position + new Vector3(3, 0, 0);
+            EngineLoop.Step();
+        }
+        Assert.That(other.Health.Health, Is.EqualTo(100f), "no switch to a zombie come nearer");
+        Assert.That(target.Health.Health, Is.LessThan(health));
+    }
+
+    [Test]
     public void TheDroneLeavesAZombieBeyondItsSearchDistanceAlone()
     {
         Start(true);
