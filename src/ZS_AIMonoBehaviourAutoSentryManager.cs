@@ -713,9 +713,8 @@ public class ZS_AIMonoBehaviourAutoSentryManager
             ZS_HealthDelegate otherHealth = physicsProperties.Health;
             if (otherHealth == null)
             {
-                // Unlike GetTarget, objects with no health do not block here, so a target behind a
-                // wall stays valid once picked.
-                continue;
+                // blocking walls etc.
+                return false;
             }
 
             GameObject physicsTarget = otherHealth.TargetGameObject;

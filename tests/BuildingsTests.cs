@@ -163,6 +163,23 @@ public class BuildingsTests
     }
 
     [Test]
+    public void ATurretLetsGoOfItsTargetOnceAWallComesBetween()
+    {
+        var turret = (ZS_BuildingAutomatedTurret)Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
+        var zombie = SpawnZombie(new Vector3(20.5f, 0, 28f), 100000);
+        Hold(120, zombie);
+        Assert.That(zombie.Health.Health, Is.LessThan(100000f), "shot at first");
+        var wall = new GameObject("Wall") { layer = LayerMask.NameToLayer("PhysicalSurface") };
+        wall.transform.position = new Vector3(20.5f, 1f, 24f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.5f);
+        wall.AddComponent<ZS_PhysicsProperties>();
+        Hold(30, zombie);
+        int ammo = turret.Weapon.Magazine.CurrentAmmo;
+        Hold(60, zombie);
+        Assert.That(turret.Weapon.Magazine.CurrentAmmo, Is.EqualTo(ammo), "no more shots into the wall");
+    }
+
+    [Test]
     public void ATurretIgnoresZombiesBehindItOrBeyondItsSearchDistance()
     {
         var turret = (ZS_BuildingAutomatedTurret)Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
