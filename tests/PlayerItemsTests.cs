@@ -155,7 +155,7 @@ public class PlayerItemsTests
         ZS_WeaponBase first = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
         Press(KeyCode.Alpha1);
         TestGame.RunUntil(() => Drawn(first), "the empty third slot passes on to the first");
-        Press(KeyCode.Q);
+        Press(KeyCode.X);
         TestGame.RunUntil(() => Drawn(rifle), "the previous weapon, past the empty third slot");
         Assert.That(first.gameObject.activeSelf, Is.False);
     }
