@@ -781,7 +781,7 @@ public class ZS_ServerManagment : PersistentSingleton<ZS_ServerManagment>
             AdminChangeLevel( serverInfo.currentLevel );
 
             UserDataLast last = UserDataManager.Instance.LastPlayed;
-            last.playMode = ( serverInfo.permission == EServerPermission.Public ? LeaderboardManager.EGamePlayMode.Single : LeaderboardManager.EGamePlayMode.Multi );
+            last.playMode = ( serverInfo.permission == EServerPermission.Offline ? LeaderboardManager.EGamePlayMode.Single : LeaderboardManager.EGamePlayMode.Multi );
             UserDataManager.Instance.UpdateLastPlayedData( last );
         }
         else

@@ -84,6 +84,16 @@ public class SessionTests
     }
 
     [Test]
+    public void HostingRecordsTheLastPlayedModeOfflineAsSoloAndOnlineAsMultiplayer()
+    {
+        Host(EServerPermission.Offline);
+        Assert.That(UserDataManager.Instance.LastPlayed.playMode, Is.EqualTo(LeaderboardManager.EGamePlayMode.Single));
+        server.ClientDisconnect();
+        Host(EServerPermission.Public);
+        Assert.That(UserDataManager.Instance.LastPlayed.playMode, Is.EqualTo(LeaderboardManager.EGamePlayMode.Multi));
+    }
+
+    [Test]
     public void JoiningWithAWrongPasswordIsRefusedBeforeJoining()
     {
         Host(EServerPermission.Public, "Locked", "secret");
