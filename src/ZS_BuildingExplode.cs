@@ -64,11 +64,8 @@ public class ZS_BuildingExplode : ZS_MonoBehaviour, IOnExternalUpdate
         this.transform.SetParent(null, true);
         this.externalUpdate.SetCallback(this, true);
         this.state = EState.Starting;
-        // UpdateState already runs Exploding_0 from the Starting state, so the direct call after
-        // it applies the impulse a second time and rereads the rigidbodies.
+        // UpdateState runs Exploding_0 from the Starting state, which gives the debris its impulse.
         UpdateState();
-
-        Exploding_0();
     }
 
     void IOnExternalUpdate.OnExternalUpdate()
