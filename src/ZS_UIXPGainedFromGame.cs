@@ -352,7 +352,7 @@ public class ZS_UIXPGainedFromGame : ZS_MonoBehaviour
 		int levelCurrent				= Mathf.FloorToInt(xpStarted + xpCurrent);
 		int xpLevelCurrent				= ZS_SkillContainer.GetLevelForXP(levelCurrent);
 		int levelNext					= xpLevelCurrent + 1;
-		int xpNextLevel					= ZS_SkillContainer.GetXPForLevelIndividual(levelNext + 1);
+		int xpNextLevel					= ZS_SkillContainer.GetXPForLevelIndividual(levelNext);
 		int xpNeededTillNext			= ZS_SkillContainer.GetXPLeft(levelCurrent);
 
 		xpBar.size						= xpNeededTillNext / (float)xpNextLevel;
