@@ -11,9 +11,8 @@ public class ZS_FlameEffectMesh : ZS_MonoBehaviour, ZS_IFlameEffectPoint
 
     protected void Awake()
     {
-        // The plain mesh renderer is only looked up when a skinned one was found, so a mesh-only
-        // object ends up with no shape.
-        if (GetComponent(out skinnedMeshRenderer))
+        // The plain mesh renderer is looked up only when no skinned one was found.
+        if (!GetComponent(out skinnedMeshRenderer))
         {
             GetComponent(out meshRenderer);
         }

@@ -207,6 +207,20 @@ public class PlayerItemsTests
     }
 
     [Test]
+    public void FlamesOnAPlainMeshTakeTheShapeOfItsRenderer()
+    {
+        var prefab = new GameObject("Flames");
+        prefab.AddComponent<ParticleSystem>();
+        var pooled = prefab.AddComponent<ZS_PooledParticleSystem>();
+        var part = new GameObject("Crate");
+        var renderer = part.AddComponent<MeshRenderer>();
+        ZS_IFlameEffectPoint point = part.AddComponent<ZS_FlameEffectMesh>();
+        point.StartFlames(pooled);
+        var spawned = Get<ZS_PooledParticleSystem>(point, "spawnedParticleSystem");
+        Assert.That(spawned.GetComponent<ParticleSystem>().shape.meshRenderer, Is.SameAs(renderer));
+    }
+
+    [Test]
     public void RecoilGrowsWithEveryShotAndRecoversAfterwards()
     {
         ZS_WeaponBase minigun = BuyMinigun();
