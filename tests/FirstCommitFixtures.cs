@@ -26,8 +26,6 @@ public class GlobalListFixture : UnitTest_GlobalList
     public void Boot()
     {
         TestGame.Reset();
-        if (TestContext.CurrentContext.Test.MethodName == nameof(UnitTest_ZombiesSpawnCorrectly) && UnityEngine.Resources.Load("GameControllers/CharacterManager") == null)
-            Assert.Ignore("needs a level scene's game-controller prefabs (character manager, NavMesh, zombie manager), which don't ship");
         if (TestContext.CurrentContext.Test.MethodName == nameof(UnitTest_PlaceablesSpawnCorrectly))
         {
             // Buildings are placed on the level's floor, which the level scene's game controllers hold.
