@@ -565,8 +565,8 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
     }
 
     /// <summary>
-    /// The local owner advances both cooldowns. On the host, a remote player's invulnerability is
-    /// only advanced while in None, which leaves its flags unchanged.
+    /// The local owner advances both cooldowns. The host also advances a remote player's
+    /// invulnerability, since the host is the one that triggers it.
     /// </summary>
     protected virtual void Update()
     {
@@ -580,7 +580,7 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
                 UpdateInvulnerAbility();
 
         }
-        else if(PlatformIntegrationBase.Matchmaking.AreWeHost && invulnerableCooldown.CurrentState == SkillCooldown.EState.None)
+        else if(PlatformIntegrationBase.Matchmaking.AreWeHost && invulnerableCooldown.CurrentState != SkillCooldown.EState.None)
         {
             UpdateInvulnerAbility();
         }

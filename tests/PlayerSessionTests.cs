@@ -130,4 +130,21 @@ public class PlayerSessionTests
         player.Health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
         Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth - 30));
     }
+
+    [Test]
+    public void TheHostRunsARemotePlayersInvulnerabilityOutToItsCooldown()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        // Another peer's player, as the host sees it, whose invulnerability the host triggered.
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        typeof(ZS_NetworkedMonoBehaviour).GetField("owner", flags).SetValue(player.CharacterControl, new PlayerIdentity(987654321));
+        Assert.That(player.CharacterControl.Owner.IsCurrent, Is.False);
+        player.gameObject.AddComponent<ZS_CharacterMaterialBlink>(); // the shipped player has no blink to switch off
+        var cooldown = new ZS_PlayerControl.SkillCooldown();
+        cooldown.Enable(true, Time.time, 0.05f, 0.05f);
+        typeof(ZS_PlayerControl).GetField("invulnerableCooldown", flags).SetValue(player, cooldown);
+        Assert.That(player.InvulnerableCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
+        EngineLoop.RunFrames(5);
+        Assert.That(player.InvulnerableCooldown.CurrentState, Is.Not.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled), "the run time is over");
+    }
 }
