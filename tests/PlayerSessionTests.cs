@@ -139,12 +139,46 @@ public class PlayerSessionTests
         var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
         typeof(ZS_NetworkedMonoBehaviour).GetField("owner", flags).SetValue(player.CharacterControl, new PlayerIdentity(987654321));
         Assert.That(player.CharacterControl.Owner.IsCurrent, Is.False);
-        player.gameObject.AddComponent<ZS_CharacterMaterialBlink>(); // the shipped player has no blink to switch off
         var cooldown = new ZS_PlayerControl.SkillCooldown();
         cooldown.Enable(true, Time.time, 0.05f, 0.05f);
         typeof(ZS_PlayerControl).GetField("invulnerableCooldown", flags).SetValue(player, cooldown);
         Assert.That(player.InvulnerableCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
         EngineLoop.RunFrames(5);
         Assert.That(player.InvulnerableCooldown.CurrentState, Is.Not.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled), "the run time is over");
+    }
+
+    [Test]
+    public void InvulnerabilitySavesFromAFatalHitForItsTimeThenBerserkTakesOverAtLowHealth()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        var skills = ZS_ServerManagment.Instance.GetSkillContainer(player.CharacterControl.Owner).Container;
+        skills.Upgrade(player.InvulnerabilitySkill);
+        skills.Upgrade(player.BerserkSkill);
+        // The health only hands hits to the player's modifier while the player wears armour.
+        new GameObject("Armour").AddComponent<ZS_BuyableEquipmentArmour>().Buy(player);
+        try
+        {
+            // Down to 28, above berserk's limit of 25, then a fatal hit.
+            player.Health.TakeDamage(null, 72, ZS_Vector3.zero, EDamageType.Unknown);
+            player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
+            Assert.That(player.Health.IsDead, Is.False);
+            Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit), "healed to the life limit");
+            Assert.That(player.InvulnerableCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
+            player.Health.TakeDamage(null, 10, ZS_Vector3.zero, EDamageType.Unknown);
+            Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit), "no damage while invulnerable");
+            Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.None));
+
+            TestGame.RunUntil(() => player.InvulnerableCooldown.CurrentState == ZS_PlayerControl.SkillCooldown.EState.Cooldown, "the invulnerable time over");
+            // Berserk starts once a hit brings health to its limit (30 - 10 <= 25).
+            player.Health.TakeDamage(null, 10, ZS_Vector3.zero, EDamageType.Unknown);
+            Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit - 10));
+            Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
+            EngineLoop.Step();
+            Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        }
+        finally
+        {
+            ZS_SkillManager.Reset();
+        }
     }
 }
