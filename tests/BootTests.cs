@@ -8,14 +8,6 @@ using UnityEngine.SceneManagement;
 
 public class BootTests
 {
-    /// <summary>TestGame.Boot, without the errors that earlier tests left queued for the boot's error reporting.</summary>
-    public static void Boot(int frames)
-    {
-        ((System.Collections.Generic.List<string>)typeof(ZS_GlobalInitialiser)
-            .GetField("sPost", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-        TestGame.Boot(frames);
-    }
-
     static string RunHost(string data, int frames)
     {
         var info = new ProcessStartInfo("dotnet", $"Host.dll {frames} --data \"{data}\"")
@@ -58,7 +50,7 @@ public class BootTests
     [Test]
     public void BootStartsEverySystem()
     {
-        Boot(1);
+        TestGame.Boot(1);
         Assert.That(TestGame.Errors, Is.Empty);
         Assert.That(ZS_GlobalInitialiser.Instance, Is.Not.Null);
         Assert.That(ZS_GlobalStatsManager.Instance, Is.Not.Null, "stats");
@@ -77,7 +69,7 @@ public class BootTests
     [Test]
     public void TheIntroChangesLevelToTheMainMenuBehindTheLoadingScreen()
     {
-        Boot(5);
+        TestGame.Boot(5);
         // The new scene waits for the loading screen to fade in; the boot scene is hidden meanwhile.
         Assert.That(SceneManager.GetActiveScene().name, Is.EqualTo(BootScene.kName));
         Assert.That(GameObject.Find("Intro"), Is.Null, "the old scene's objects are hidden under the loading screen");

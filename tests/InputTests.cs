@@ -4,7 +4,7 @@ using UnityEngine;
 public class InputTests
 {
     [SetUp]
-    public void SetUp() { BootTests.Boot(1); }
+    public void SetUp() { TestGame.Boot(1); }
 
     [TearDown]
     public void TearDown() { Input.ResetInputState(); }

@@ -17,7 +17,7 @@ public class OptionsTests
     [SetUp]
     public void SetUp()
     {
-        BootTests.Boot(1);
+        TestGame.Boot(1);
         Reload();
     }
 

@@ -10,8 +10,6 @@ public class PlayerTests
     public void SetUp()
     {
         TestGame.Boot();
-        // The global lists hold assets that the last engine reset destroyed: load them again, as a fresh start would.
-        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
     }
 
     static ZS_Health NewHealth(float max)

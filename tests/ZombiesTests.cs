@@ -38,8 +38,6 @@ public class ZombiesTests
     static void StartLevel()
     {
         TestGame.Boot(60);
-        // The global lists hold the assets an earlier test loaded, which that test's reset destroyed: load them afresh.
-        typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
         foreach (string name in new[] { "CharacterManager", "NavMesh", "ZombieManager" })
             Object.Instantiate(Resources.Load("GameControllers/" + name));
         var waves = new GameObject("WaveSystem");
