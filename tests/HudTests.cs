@@ -14,13 +14,7 @@ public class HudTests
     public void TearDown() => Input.ResetInputState();
 
     /// <summary>Sets a serialized field as the scene would have.</summary>
-    public static void SetField(object target, string name, object value)
-    {
-        System.Type type = target.GetType();
-        while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
-            type = type.BaseType;
-        type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).SetValue(target, value);
-    }
+    public static void SetField(object target, string name, object value) => WorldTests.Set(target, name, value);
 
     static Text NewText(Transform parent, string text)
     {

@@ -46,12 +46,7 @@ public class PlayerItemsTests
 
     bool Drawn(ZS_WeaponBase weapon) => player.ItemSelection.GetCurrentWeapon() == weapon && weapon.gameObject.activeInHierarchy && player.ItemSelection.IsCurrentWeaponEquipped();
 
-    static T Get<T>(object target, string name)
-    {
-        System.Type type = target.GetType();
-        while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null) type = type.BaseType;
-        return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
+    static T Get<T>(object target, string name) => (T)WorldTests.Get(target, name);
 
     GameObject Child(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
