@@ -23,9 +23,25 @@ public static class LevelScene
             if (level.level == scene.name)
             {
                 // The pause requester goes before the game manager: when the level unloads it hands it the unpaused state.
-                foreach (string controller in new[] { "LevelInformation", "Pause", "Spectator", "GameManager", "CharacterManager", "NavMesh", "ZombieManager", "HUD", "ServerConsole", "Shop", "BuildMode", "SupportPlane", "DamageManager", "PlayerCamera" })
-                    Add("GameControllers/" + controller, scene);
-                Add("World/DecalManager", scene);
+                foreach (string controller in new[]
+                {
+                    "GameControllers/LevelInformation",
+                    "GameControllers/Pause",
+                    "GameControllers/Spectator",
+                    "GameControllers/GameManager",
+                    "GameControllers/CharacterManager",
+                    "GameControllers/NavMesh",
+                    "GameControllers/ZombieManager",
+                    "GameControllers/HUD",
+                    "GameControllers/ServerConsole",
+                    "GameControllers/Shop",
+                    "GameControllers/BuildMode",
+                    "GameControllers/SupportPlane",
+                    "GameControllers/DamageManager",
+                    "GameControllers/PlayerCamera",
+                    "World/DecalManager",
+                })
+                    Add(controller, scene);
                 return;
             }
         }
