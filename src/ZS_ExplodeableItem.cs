@@ -33,6 +33,8 @@ public sealed class ZS_ExplodeableItem : ZS_ThrowableItem
         // ZS_ThrowableItem.FirePhysicalBullet.
         var explosive = FirePhysicalBullet(player, explosionPrefab.OnContact, from, normalizedDirection, bulletSpeed)
             .GetComponent<ZS_BulletOnContactEffectExplosion>();
-        throw new System.Exception("Old path");
+        explosive.SetExplosiveStats(blastRadius, faction, owner);
+
+        ZS_RaycastBulletManager.Instance.Create(explosionPrefab, player.PlayerIdentity, explosive, from);
     }
 }

@@ -156,10 +156,16 @@ public class PlayerItemsTests
     }
 
     [Test]
-    public void TheGrenadeIsThrownByItsAnimationAndTheWeaponComesBack()
+    public void TheGrenadeIsThrownByItsAnimationExplodesAndTheWeaponComesBack()
     {
         var grenade = ZS_GlobalList.GetAllUsableItems()[0];
         Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, grenade), Is.True);
+        var near = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        near.transform.position = player.transform.position + new Vector3(0, 0, 2);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(near, 100, 1, 1f, 1f);
+        var far = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        far.transform.position = player.transform.position + new Vector3(0, 0, 30);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(far, 100, 1, 1f, 1f);
 
         Press(KeyCode.Alpha4);
         Assert.That(rifle.gameObject.activeSelf, Is.False, "the rifle put away for the throw");
@@ -170,6 +176,9 @@ public class PlayerItemsTests
         TestGame.Errors.Clear();
         TestGame.RunUntil(() => Drawn(rifle), "the rifle back after the throw");
         Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.False);
+        // Nothing moves a body in the physics stand-in: the grenade lies where it left the hand until its fuse ends.
+        TestGame.RunUntil(() => near.Health.Health < 100f, "the zombie beside the throw hurt by the blast");
+        Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
