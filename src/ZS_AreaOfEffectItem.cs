@@ -34,5 +34,8 @@ public sealed class ZS_AreaOfEffectItem : ZS_ThrowableItem
 
         var newBullet = FirePhysicalBullet(player, explosionPrefab.OnContact, from, direction, bulletSpeed);
         var newBulletScript = newBullet.GetComponent<ZS_BulletOnContactEffectAOE>();
+        newBulletScript.SetExplosiveStats(blastRadius, duration, afterBurnDamage, burnFromContact, burnAfterContact, CharacterControl.GetFaction);
+
+        ZS_RaycastBulletManager.Instance.Create(explosionPrefab, player.PlayerIdentity, newBulletScript, from);
     }
 }

@@ -51,16 +51,16 @@ public class ZS_IncendaryEffect : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCal
 		// The whole object is scaled evenly by the blast radius.
 		transform.localScale = new ZS_Vector3 ( blastRadius );
 
-		throw new System.Exception ( "This is old path" );
+		flameContainer.Initialise ( player, damage, gameObject, new ZS_DamageModifiers ( 1f ) );
 	}
 
 	public void CollisionDetection_OnTriggerEnter ( ZS_CollisionDetection3D thisObject, Collider other )
 	{
-		throw new System.Exception ();
+		flameContainer.CollisionDetection_OnTriggerEnter ( other, PlayerIdentity.kInvalidPlayerIdentity, owningFaction, damage );
 	}
 
 	public void CollisionDetection_OnTriggerExit ( ZS_CollisionDetection3D thisObject, Collider other )
 	{
-		throw new System.Exception ();
+		flameContainer.CollisionDetection_OnTriggerExit ( other, PlayerIdentity.kInvalidPlayerIdentity );
 	}
 }

@@ -159,6 +159,7 @@ public class PlayerItemsTests
     public void TheGrenadeIsThrownByItsAnimationExplodesAndTheWeaponComesBack()
     {
         var grenade = ZS_GlobalList.GetAllUsableItems()[0];
+        // TODO after merge: buy through the shop
         Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, grenade), Is.True);
         var near = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         near.transform.position = player.transform.position + new Vector3(0, 0, 2);
@@ -179,6 +180,29 @@ public class PlayerItemsTests
         // Nothing moves a body in the physics stand-in: the grenade lies where it left the hand until its fuse ends.
         TestGame.RunUntil(() => near.Health.Health < 100f, "the zombie beside the throw hurt by the blast");
         Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheIncendiaryBurnsTheZombiesInItsAreaForItsDuration()
+    {
+        var incendiary = ZS_GlobalList.GetAllUsableItems().First(item => item is ZS_AreaOfEffectItem);
+        // TODO after merge: buy through the shop
+        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, incendiary), Is.True);
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = player.transform.position + new Vector3(0, 0, 2);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+
+        Press(KeyCode.Alpha4);
+        // The bomb lies where it left the hand (nothing moves a body in the physics stand-in) until its fuse ends.
+        TestGame.RunUntil(() => zombie.Health.Health < 1000f, "the zombie in the fire's area burning");
+        EngineLoop.RunFrames(120);
+        Assert.That(zombie.Health.Health, Is.LessThan(990f), "it keeps burning");
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_IncendaryEffect>() == null, "the fire out after its duration");
+        EngineLoop.RunFrames(150);
+        float burnt = zombie.Health.Health;
+        EngineLoop.RunFrames(60);
+        Assert.That(zombie.Health.Health, Is.EqualTo(burnt), "the after-burn worn off");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
