@@ -177,11 +177,25 @@ public class ZS_PlaneRun : ZS_MonoBehaviour
 	}
 	private IEnumerator FireOrdonnance()
 	{
-		// This stage never sets firingInfo.finished, so StageFinished can never see all three
-		// flags true while it throws.
-		yield return null;
+		yield return new WaitForSeconds(firingInfo.initDelay);
 
-		throw new NotSupportedException();
+		// The strip runs length along the target direction from this object's position and width
+		// across it; each shot comes down from the projector's height onto a random point of it.
+		Vector3 forwardOffset = target.localPosition.normalized * length;
+		Vector3 sideOffset = Vector3.Cross(target.localPosition.normalized, Vector3.up) * (width * 0.5f);
+		Vector3 start = transform.position;
+
+		for (int i = 0; i < firingInfo.count; i++)
+		{
+			Vector3 position = RandomPosition(start + forwardOffset - sideOffset, start + forwardOffset + sideOffset, start + sideOffset, start - sideOffset, out _);
+			Vector3 from = new Vector3(position.x, projector.transform.position.y, position.z);
+			weapon.Fire(owningPlayer, gameObject, ZS_EFaction.Human, from, position, ZS_WeaponTrigger.TriggerState.Pressed);
+
+			yield return new WaitForSeconds(firingInfo.spawnEverySeconds);
+		}
+
+		firingInfo.finished = true;
+		StageFinished();
 	}
 	private IEnumerator SpawnFlares()
 	{

@@ -35,13 +35,13 @@ public class ZS_PlaneWeaponBase : ZS_MonoBehaviour, ZS_IWeaponBase, IOnExternalU
 
     /// <summary>
     /// Falls back to the drone's owner only when no parent building exists; with neither present
-    /// this throws.
+    /// (a support plane's weapon) no player owns it.
     /// </summary>
     PlayerIdentity ZS_IWeaponBase.OwnerIdenty
     {
         get
         {
-            return (Building != null ? Building.Owner : Drone.Owner);
+            return (Building != null ? Building.Owner : Drone != null ? Drone.Owner : PlayerIdentity.kInvalidPlayerIdentity);
         }
     }
     int ZS_IWeaponBase.Level => 0;

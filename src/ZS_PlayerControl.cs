@@ -12,7 +12,7 @@ using UnityEngine.Rendering;
 /// berserk and invulnerability cooldowns, death, and keyboard lighting.
 /// </summary>
 [RequireComponent(typeof(ZS_CharacterControl))]
-public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager.ZS_IEffect, ZS_IOnCharacterDied, ZS_IOnPlayerBodyChanged, ZS_IEffect_Acid, ZS_IOnBerserkerThrow, ZS_IOnChangeHealth, ZS_IOnWaveStatusChanged, ZS_INunScream
+public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager.ZS_IEffect, ZS_IOnCharacterDied, ZS_IOnPlayerBodyChanged, ZS_IEffect_Acid, ZS_IOnBerserkerThrow, ZS_IOnChangeHealth, ZS_IOnWaveStatusChanged, ZS_INunScream, ZS_IOnPlayerActivateSupportAbilityPlaneRun
 {
     public static readonly Color kInvincibilityColour = Color.yellow;
     public static readonly Color kBerserkColour = Color.red;
@@ -458,6 +458,7 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
         }
 
         CharacterControl.OnPlayerBodyChanged.Register(this);
+        OnPlayerActivateSupportAbilityPlaneRun.Register(this);
 
         this.EffectsManager.RegisterReceiver<ZS_IEffect_Acid>(this);
         this.EffectsManager.RegisterReceiver<ZS_IOnBerserkerThrow>(this);
@@ -728,6 +729,17 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
         {
             ZS_IOnSupportAbilityQuantityChangedHelper.Call(this, ability, prevValue, afterValue);
         }
+    }
+
+    /// <summary>
+    /// The plane run is made at the player's aim, its strip heading the way the player faces.
+    /// </summary>
+    void ZS_IOnPlayerActivateSupportAbilityPlaneRun.OnPlayerActivateSupportAbilityPlaneRun(ZS_SupportAbilityPlaneRun supportAbility)
+    {
+        ZS_PlaneRun planeRun = Instantiate(supportAbility.PlaneRunPrefab);
+        planeRun.SetStartPosition(CharacterControl.OwningPlayer, actualTargetObjectPosition);
+        planeRun.SetTargetPosition(actualTargetObjectPosition + (ZS_Vector3)transform.forward);
+        planeRun.StartBarrage();
     }
 
     /// <summary>

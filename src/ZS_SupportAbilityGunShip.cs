@@ -11,7 +11,8 @@ public class ZS_SupportAbilityGunShip : ZS_SupportAbility
 		var plane = FindObjectOfType<ZS_SupportPlane>();
 		if (plane != null)
 		{
-			plane.Activate(owningPlayer);
+			// Read now: the player's Awake adds its abilities before its owning player is set.
+			plane.Activate(player.CharacterControl.OwningPlayer);
 		}
 		else
 		{

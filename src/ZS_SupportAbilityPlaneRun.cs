@@ -15,8 +15,8 @@ public class ZS_SupportAbilityPlaneRun : ZS_SupportAbility
 	{
 		base.OnActivate();
 
-		// The plane run is not spawned here; listeners on the player receive this ability and can
-		// read PlaneRunPrefab to do so.
+		// The plane run is not spawned here; the player, listening on itself, reads PlaneRunPrefab
+		// to do so.
 		player.OnPlayerActivateSupportAbilityPlaneRun.Call((callback) =>
 		{
 			callback.OnPlayerActivateSupportAbilityPlaneRun(this);

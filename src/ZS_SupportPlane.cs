@@ -26,14 +26,15 @@ public class ZS_SupportPlane : ZS_MonoBehaviour
 
     void FirePrimary(ZS_CharacterControl target)
     {
-        throw new System.NotSupportedException();
+        weaponPrimary.Fire(owningPlayer, gameObject, ZS_EFaction.Human, planeTransform.position, target.TargetPoint, ZS_WeaponTrigger.TriggerState.Pressed);
     }
 
     /// <summary>
-    /// The player argument is not used; the attack always lasts 10 seconds.
+    /// The player is the one the plane fires for; the attack always lasts 10 seconds.
     /// </summary>
     public void Activate(ZS_ConnectedPlayerObject player)
     {
+        owningPlayer = player;
         StartCoroutine(FiringSequence(10));
     }
 
@@ -56,7 +57,6 @@ public class ZS_SupportPlane : ZS_MonoBehaviour
 
             if (target != null)
             {
-                // FirePrimary throws, so reaching this line ends the coroutine with an exception.
                 FirePrimary(target);
             }
 

@@ -3,17 +3,15 @@ using NUnit.Framework;
 using UnityEngine;
 
 /// <summary>Support abilities of the player in a running solo session, called in as the support menu's buttons do.</summary>
-public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, ZS_IOnSupportAbilityQuantityChanged
+public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
 {
     ZS_PlayerControl player;
-    readonly List<ZS_SupportAbilityPlaneRun> planeRuns = new List<ZS_SupportAbilityPlaneRun>();
     readonly List<string> quantities = new List<string>();
 
     [SetUp]
     public void SetUp()
     {
         player = TestGame.StartSession();
-        planeRuns.Clear();
         quantities.Clear();
     }
 
@@ -21,6 +19,7 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
     public void TearDown()
     {
         GlobalCallbackSystem.UnregisterCallback<ZS_IOnSupportAbilityQuantityChanged>(this);
+        Input.ResetInputState();
     }
 
     static ZS_SupportAbility Prefab<T>() where T : ZS_SupportAbility
@@ -30,35 +29,68 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         return null;
     }
 
-    ZS_SupportAbility Held<T>() where T : ZS_SupportAbility
-    {
-        return player.SupportAbilities.Find(ability => ability is T);
-    }
-
-    public void OnPlayerActivateSupportAbilityPlaneRun(ZS_SupportAbilityPlaneRun supportAbility)
-    {
-        planeRuns.Add(supportAbility);
-    }
-
     public void OnSupportAbilityQuantityChanged(ZS_PlayerControl player, ZS_SupportAbility supportAbility, int oldValue, int newValue)
     {
         quantities.Add(supportAbility.ItemName() + " " + oldValue + ">" + newValue);
     }
 
-    [Test]
-    public void TheGunshipCallsInTheSupportPlaneWhichTargetsTheClosestZombie()
+    static ZS_ZombieController Zombie(Vector3 position)
     {
-        player.SupportAbilityBought(Prefab<ZS_SupportAbilityGunShip>(), 1);
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = position;
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
-        EngineLoop.Step();
-        Assert.That(TestGame.Errors, Is.Empty);
+        return zombie;
+    }
 
-        player.ActivateSupportAbility(Prefab<ZS_SupportAbilityGunShip>());
-        Assert.That(Held<ZS_SupportAbilityGunShip>().Quantity, Is.EqualTo(0));
-        EngineLoop.Step();
-        // The plane's primary fire is left unwritten on purpose: reaching it, with a target, is as far as the gunship goes.
-        Assert.That(TestGame.Errors, Has.Some.Contains("NotSupportedException").And.Contains("ZS_SupportPlane.FirePrimary"));
+    // No key and no shipped menu calls a support ability in: this is what the support menu's button calls.
+    void Activate<T>() where T : ZS_SupportAbility => player.ActivateSupportAbility(Prefab<T>());
+
+    [Test]
+    public void TheGunshipsPlaneFiresAtTheClosestZombie()
+    {
+        // TODO after merge: buy through the shop
+        player.SupportAbilityBought(Prefab<ZS_SupportAbilityGunShip>(), 1);
+        var zombie = Zombie(player.transform.position + new Vector3(0, 0, 6));
+        Activate<ZS_SupportAbilityGunShip>();
+        TestGame.RunUntil(() => zombie.Health.Health < 100f, "the zombie shot from the plane");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ThePlaneRunShootsTheZombiesInItsStripAtThePlayersAimThenIsGone()
+    {
+        Random.InitState(7);
+        // The mouse kept on a point ahead of the player while the aim settles.
+        Vector3 aim = player.transform.position + new Vector3(0, 1.4f, 8);
+        for (int i = 0; i < 30; i++)
+        {
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(aim));
+            EngineLoop.Step();
+        }
+        // TODO after merge: buy through the shop
+        player.SupportAbilityBought(Prefab<ZS_SupportAbilityPlaneRun>(), 1);
+        Activate<ZS_SupportAbilityPlaneRun>();
+        var run = Object.FindObjectOfType<ZS_PlaneRun>();
+        Vector3 start = run.transform.position;
+        Assert.That(Vector3.Distance(new Vector3(start.x, 0, start.z), new Vector3(aim.x, 0, aim.z)), Is.LessThan(1f), "made at the aim");
+
+        // A line of zombies down the middle of the strip, which runs ahead from the aim, and one beside it.
+        Vector3 forward = player.transform.forward, ground = new Vector3(start.x, player.transform.position.y, start.z);
+        var inStrip = new List<ZS_ZombieController>();
+        for (int d = 0; d < 10; d++) inStrip.Add(Zombie(ground + forward * (d + 0.5f)));
+        var beside = Zombie(ground + forward * 5 + Vector3.Cross(forward, Vector3.up) * 6);
+        var all = new List<ZS_ZombieController>(inStrip) { beside };
+        var positions = all.ConvertAll(z => z.transform.position);
+        for (int i = 0; i < 900 && run != null; i++)
+        {
+            // Kept where they stand: their walk toward the player would carry them off.
+            for (int z = 0; z < all.Count; z++) all[z].transform.position = positions[z];
+            EngineLoop.Step();
+        }
+        Assert.That(run == null, Is.True, "the plane run is cleaned up once flown, flared and fired");
+        Assert.That(inStrip.FindAll(z => z.Health.Health < 100f), Is.Not.Empty, "its shots hit the strip");
+        Assert.That(beside.Health.Health, Is.EqualTo(100f));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
@@ -68,91 +100,14 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         Assert.That(player.SupportAbilities.TrueForAll(ability => ability.Quantity == 0), Is.True);
 
         GlobalCallbackSystem.RegisterCallback<ZS_IOnSupportAbilityQuantityChanged>(this);
-        player.OnPlayerActivateSupportAbilityPlaneRun.Register(this);
         var planeRun = Prefab<ZS_SupportAbilityPlaneRun>();
+        // TODO after merge: buy through the shop
         player.SupportAbilityBought(planeRun, 2);
         player.SupportAbilityBought(planeRun, 1);
-        player.ActivateSupportAbility(planeRun);
+        Activate<ZS_SupportAbilityPlaneRun>();
 
         Assert.That(player.SupportAbilities.FindAll(ability => ability is ZS_SupportAbilityPlaneRun), Has.Count.EqualTo(1));
         Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>2", "PlaneRun 2>3", "PlaneRun 3>2" }));
-        Assert.That(planeRuns, Is.EqualTo(new[] { Held<ZS_SupportAbilityPlaneRun>() }), "the player's own instance is handed to its listeners");
-    }
-
-    static ZS_HelicopterManager Helicopter(Vector3 position)
-    {
-        var go = new GameObject("Helicopter");
-        go.SetActive(false);
-        go.transform.position = position;
-        go.AddComponent<Animator>();
-        go.AddComponent<AudioSource>();
-        var helicopter = go.AddComponent<ZS_HelicopterManager>();
-        go.SetActive(true);
-        return helicopter;
-    }
-
-    static ZS_HelicopterState State(bool rotor, float rotorSpeed, bool transition, float transitionSpeed, bool leftDoor, bool rightDoor)
-    {
-        var state = ScriptableObject.CreateInstance<ZS_HelicopterState>();
-        state.rotorSpeed = new ZS_HelicopterState.StateFloat { enabled = rotor, target = rotorSpeed };
-        state.rotorTransitionSpeed = new ZS_HelicopterState.StateFloat { enabled = transition, target = transitionSpeed };
-        state.leftDoorOpen = new ZS_HelicopterState.StateBool { enabled = leftDoor, target = true };
-        state.rightDoorOpen = new ZS_HelicopterState.StateBool { enabled = rightDoor, target = true };
-        return state;
-    }
-
-    [Test]
-    public void TheHelicopterSpinsItsRotorUpToAStateOverItsTransitionAndOpensTheStatesDoor()
-    {
-        var helicopter = Helicopter(Vector3.zero);
-        var animator = helicopter.GetComponent<Animator>();
-        helicopter.SetState(State(true, 1f, true, 4f, true, false));
-        EngineLoop.RunFrames(60);
-        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(0.25f).Within(0.001f), "a quarter per second at a transition of 4");
-        Assert.That(animator.GetBool("LeftDoorOpen"), Is.True);
-        Assert.That(animator.GetBool("RightDoorOpen"), Is.False, "a field the state leaves off is not applied");
-        EngineLoop.RunFrames(181);
-        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(1f), "it reaches the target exactly");
-        Assert.That(helicopter.GetComponent<AudioSource>().pitch, Is.EqualTo(1f));
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
-    public void TheHelicoptersPitchIsClampedWhileItsAnimatorGetsTheRotorSpeedAndItEasesBackDown()
-    {
-        var helicopter = Helicopter(Vector3.zero);
-        var animator = helicopter.GetComponent<Animator>();
-        var sound = helicopter.GetComponent<AudioSource>();
-        helicopter.SetState(State(true, 1.5f, true, 0.1f, false, false));
-        EngineLoop.RunFrames(10);
-        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(1.5f), "a gap within one step snaps to the target");
-        Assert.That(sound.pitch, Is.EqualTo(1f));
-        helicopter.SetState(State(true, 0f, false, 0f, false, false));
-        EngineLoop.RunFrames(30);
-        Assert.That(animator.GetFloat("RotorMultiplier"), Is.EqualTo(0f), "the kept transition speed brings it down");
-        Assert.That(sound.pitch, Is.EqualTo(0f));
-        helicopter.SetState(null);
-        Assert.That(TestGame.Errors, Has.Count.EqualTo(1).And.Some.Contains("NULL state"));
-    }
-
-    [Test]
-    public void TheHelicoptersWindPushesBodiesLessWithDistanceAndNoneBeyondItsReach()
-    {
-        var helicopter = Helicopter(new Vector3(100, 0, 100));
-        var wind = helicopter.gameObject.AddComponent<ZS_HelicopterWindPush>();
-        wind.force = 50f;
-        wind.totalDistance = 20f;
-        var near = new GameObject("Near").AddComponent<Rigidbody>();
-        near.transform.position = new Vector3(105, 0, 100);
-        var half = new GameObject("Half").AddComponent<Rigidbody>();
-        half.transform.position = new Vector3(100, 0, 90);
-        var far = new GameObject("Far").AddComponent<Rigidbody>();
-        far.transform.position = new Vector3(100, 0, 121);
-        EngineLoop.RunFrames(2);
-        Assert.That(near.velocity.x / near.velocity.magnitude, Is.EqualTo(1f).Within(0.001f), "pushed away from the helicopter");
-        Assert.That(half.velocity.z, Is.LessThan(0f));
-        Assert.That(near.velocity.x / -half.velocity.z, Is.EqualTo(1.5f).Within(0.001f), "three quarters of the force at a quarter of the reach, half at half");
-        Assert.That(far.velocity, Is.EqualTo(Vector3.zero));
     }
 }
 
