@@ -59,7 +59,6 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
     [Test]
     public void ThePlaneRunShootsTheZombiesInItsStripAtThePlayersAimThenIsGone()
     {
-        Random.InitState(7);
         // The mouse kept on a point ahead of the player while the aim settles.
         Vector3 aim = player.transform.position + new Vector3(0, 1.4f, 8);
         for (int i = 0; i < 30; i++)
@@ -77,7 +76,7 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
         // A line of zombies down the middle of the strip, which runs ahead from the aim, and one beside it.
         Vector3 forward = player.transform.forward, ground = new Vector3(start.x, player.transform.position.y, start.z);
         var inStrip = new List<ZS_ZombieController>();
-        for (int d = 0; d < 10; d++) inStrip.Add(Zombie(ground + forward * (d + 0.5f)));
+        for (int d = 0; d < 13; d++) inStrip.Add(Zombie(ground + forward * (d * 0.8f + 0.4f)));
         var beside = Zombie(ground + forward * 5 + Vector3.Cross(forward, Vector3.up) * 6);
         var all = new List<ZS_ZombieController>(inStrip) { beside };
         var positions = all.ConvertAll(z => z.transform.position);
