@@ -39,6 +39,7 @@ public class ZS_HostRoom_ReadyButton : ZS_UIElement, ZS_IOnLevelLoadingPendingCh
     private float countdownStartedTime;
     private int lastCountdownTimer;
     private bool isLevelLoadingPending;
+    private bool isStartPending;
     private bool isLevelOwned;
 
     protected override void OnInitialse()
@@ -68,7 +69,7 @@ public class ZS_HostRoom_ReadyButton : ZS_UIElement, ZS_IOnLevelLoadingPendingCh
         {
             // Every client shows the countdown, but only the host sends the start request when it
             // reaches zero.
-            if (UpdateCountdownTimer() && PlatformIntegrationBase.Matchmaking.AreWeHost)
+            if (UpdateCountdownTimer() && !isLevelLoadingPending && PlatformIntegrationBase.Matchmaking.AreWeHost)
                 CallEvent(new ZS_HostRoomEvent_RequestStartGame());
         }
     }
@@ -237,8 +238,11 @@ public class ZS_HostRoom_ReadyButton : ZS_UIElement, ZS_IOnLevelLoadingPendingCh
 
         if (currentButtonState == ButtonState.Start)
         {
-            // Start game
-            CallEvent(new ZS_HostRoomEvent_RequestStartGame());
+            // Start game; while the level loads, once it is loaded
+            if (isLevelLoadingPending)
+                isStartPending = true;
+            else
+                CallEvent(new ZS_HostRoomEvent_RequestStartGame());
         }
         else
         {
@@ -309,6 +313,11 @@ public class ZS_HostRoom_ReadyButton : ZS_UIElement, ZS_IOnLevelLoadingPendingCh
     void ZS_IOnLevelLoadingPendingChange.OnLevelLoadingPendingChange(bool isPending)
     {
         isLevelLoadingPending = isPending;
+        if (!isPending && isStartPending)
+        {
+            isStartPending = false;
+            CallEvent(new ZS_HostRoomEvent_RequestStartGame());
+        }
     }
 
     #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Starts the game for a test as the host does: a fresh data folder, the boot scene, frames.
@@ -54,18 +55,44 @@ public static class TestGame
     {
         Boot();
         RunUntil(() => UnityEngine.Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
-        UnityEngine.Object.FindObjectOfType<ZS_MenuManager>().SoloButtonPressed();
+        Click("MainMenuGroup/Solo");
         // The host room shows the chosen level behind it: the start waits until it is loaded.
         EngineLoop.RunFrames(2);
         RunUntil(() => !ZS_CCTVPending.Instance.IsPending && ZS_ServerManagment.Instance.CurrentLevel.IsLoaded() && ZS_GameManagerClient.Instance != null, "the host room's level");
-        var hostRoom = UnityEngine.Object.FindObjectOfType<ZS_MainMenu_HostRoom>();
-        hostRoom.CallEvent(new ZS_HostRoomEvent_ReadyButtonPressed());
+        // The ready button readies the player; once everyone is ready (alone, offline, at once) it starts the game.
+        Click(kReadyButton);
         RunUntil(() => ZS_ServerManagment.Instance.AllPlayersReady(), "every player ready");
-        hostRoom.CallEvent(new ZS_HostRoomEvent_RequestStartGame());
+        EngineLoop.Step();
+        Click(kReadyButton);
         RunUntil(() => ZS_GameManagerClient.Instance.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
         // The spawned player starts in the next frame.
         EngineLoop.Step();
         return ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player.control;
+    }
+
+    /// <summary>The host room's ready (then start) button, under the main menu.</summary>
+    public const string kReadyButton = "HostRoomGroup/HostRoom/Menu/Benchmark01";
+
+    /// <summary>The main menu's object at the path (under its menu manager); fails when the menu doesn't hold it.</summary>
+    public static GameObject MenuObject(string path)
+    {
+        Transform found = UnityEngine.Object.FindObjectOfType<ZS_MenuManager>().transform.Find(path);
+        if (found == null) throw new System.Exception("The main menu holds no " + path);
+        return found.gameObject;
+    }
+
+    /// <summary>A left click on the object through the event system, as the pointer gives it to whatever handles clicks there.</summary>
+    public static void Click(GameObject target, int clickCount = 1)
+    {
+        var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = clickCount };
+        if (!ExecuteEvents.Execute(target, click, ExecuteEvents.pointerClickHandler))
+            throw new System.Exception(target.name + " takes no click (inactive, or nothing there handles one)");
+    }
+
+    /// <summary>A click on the main menu's object at the path.</summary>
+    public static void Click(string menuPath)
+    {
+        Click(MenuObject(menuPath));
     }
 
     /// <summary>Frames until the condition holds; fails after ten seconds of game time.</summary>

@@ -1,0 +1,152 @@
+using System.Linq;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The main menu's host room, reached and driven through its shipped buttons and fields.</summary>
+public class HostRoomTests
+{
+    const string kRoom = "HostRoomGroup/HostRoom/Menu/";
+
+    static ZS_MenuManager Menu()
+    {
+        TestGame.Boot();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
+        return Object.FindObjectOfType<ZS_MenuManager>();
+    }
+
+    /// <summary>The main menu's Host game: the alert asks for the server's name, the player types it and presses Ok.</summary>
+    public static void HostGame(ZS_MenuManager menu, string name)
+    {
+        // TODO after merge: click the main-menu button, type the name into the alert's field and click its Ok button
+        menu.HostGameButtonPressed();
+        ((AlertCreateServer)AlertManager.Instance.Current).ServerName = name;
+        AlertManager.Instance.AcceptAlertTop();
+    }
+
+    static string Label(string path)
+    {
+        return TestGame.MenuObject(kRoom + path).GetComponent<Text>().text;
+    }
+
+    /// <summary>The shown copies of a list's template (the template itself stays hidden).</summary>
+    static GameObject[] Shown(string listPath)
+    {
+        return TestGame.MenuObject(kRoom + listPath).transform.Cast<Transform>().Select(t => t.gameObject).Where(go => go.activeSelf).ToArray();
+    }
+
+    [TearDown]
+    public void TearDown()
+    {
+        if (ZS_ServerManagment.Instance != null) ZS_ServerManagment.Instance.ClientDisconnect();
+    }
+
+    [Test]
+    public void HostedGameTakesItsNameLevelDifficultyCharacterAndChatThenReadiesAndStarts()
+    {
+        ZS_MenuManager menu = Menu();
+        HostGame(menu, "Typed server");
+        TestGame.RunUntil(() => ZS_ServerManagment.Instance != null && !ZS_CCTVPending.Instance.IsPending && TestGame.MenuObject(kRoom).activeInHierarchy, "the host room with its level");
+        ZS_ServerManagment server = ZS_ServerManagment.Instance;
+        var matchmaking = PlatformIntegrationBase.Matchmaking;
+        Assert.That(matchmaking.IsOnline && matchmaking.GetServerInfo("name") == "Typed server");
+        Assert.That(Label("PlayerList/Player/Name"), Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
+        Assert.That(Label("PlayerList/Header"), Is.EqualTo("Public"));
+
+        // The level list holds every level; the chosen one is shown with its map.
+        TestGame.Click(kRoom + "LevelSelect");
+        GameObject[] levels = Shown("LevelSelect/Dropdown");
+        Assert.That(levels, Has.Length.EqualTo(ZS_GlobalList.GetAllLevels().Length));
+        TestGame.Click(levels[0]);
+        Assert.That(server.CurrentLevel, Is.EqualTo(ZS_GlobalList.GetAllLevels()[0]));
+        Assert.That(Label("MapContent/Name"), Is.EqualTo(Label("LevelSelect/Name")).And.EqualTo((string)server.CurrentLevel.levelDisplayName));
+
+        // Difficulty: the host's choice reaches the lobby and is shown.
+        ZS_LevelInformation.Difficulty before = server.Difficulty;
+        TestGame.Click(kRoom + "DifficultySelect");
+        TestGame.Click(Shown("DifficultySelect/Dropdown")[(int)ZS_LevelInformation.Difficulty.Expert]);
+        Assert.That(server.Difficulty, Is.EqualTo(ZS_LevelInformation.Difficulty.Expert));
+        Assert.That(matchmaking.GetServerInfo(ZS_ServerManagment.kServerInfo_Difficulty), Is.EqualTo("Expert"));
+        Assert.That(Label("DifficultySelect/Name"), Is.EqualTo("${{DIFFICULTY.EXPERT}}"));
+        Assert.That(TestGame.MenuObject(kRoom + "DifficultySelect/Dropdown").activeSelf, Is.False, "a choice closes the list");
+
+        // Character: the change screen lists every character; the chosen one is the player's and can't be chosen again.
+        TestGame.Click(kRoom + "Buttons/ChangeCharacter");
+        EngineLoop.RunFrames(30);
+        GameObject[] characters = Shown("ChangeCharacter/Entries");
+        Assert.That(characters.Select(c => c.transform.Find("Name").GetComponent<Text>().text), Is.EqualTo(ZS_GlobalList.GetAllPlayerChars().Select(c => c.CharacterName)));
+        TestGame.Click(characters[1]);
+        Assert.That(server.GetCurrentPlayer(false).BodyInfo, Is.EqualTo(ZS_GlobalList.GetAllPlayerChars()[1]));
+        Assert.That(UserDataManager.Instance.UserData.lastSelectedCharacter, Is.EqualTo(1));
+        Assert.That(matchmaking.GetPlayersInfo(matchmaking.CurrentPlayerIdentity, ZS_ServerManagment.kPlayerInfo_Body), Is.EqualTo("1"));
+        Assert.That(characters[1].GetComponent<Button>().interactable, Is.False);
+        TestGame.Click(characters[0]); // user data outlives the test in this process: the first character again
+        TestGame.Click(kRoom + "ChangeCharacter/Close");
+        EngineLoop.RunFrames(30);
+        Assert.That(TestGame.MenuObject(kRoom + "ChangeCharacter").activeSelf, Is.False);
+
+        // Chat: a typed line is sent when editing ends and shown to everyone; an empty one is not sent.
+        InputField chat = TestGame.MenuObject(kRoom + "Chat/Input").GetComponent<InputField>();
+        chat.ActivateInputField();
+        chat.text = "hello";
+        chat.DeactivateInputField();
+        EngineLoop.RunFrames(1);
+        GameObject[] lines = Shown("ChatWindow");
+        Assert.That(lines, Has.Length.EqualTo(1));
+        Assert.That(lines[0].transform.Find("Text").GetComponent<Text>().text, Is.EqualTo("hello"));
+        Assert.That(lines[0].transform.Find("Name").GetComponent<Text>().text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
+        Assert.That(chat.text, Is.Empty);
+        chat.DeactivateInputField();
+        EngineLoop.RunFrames(1);
+        Assert.That(Shown("ChatWindow"), Has.Length.EqualTo(1), "nothing typed, nothing sent");
+
+        // The user data keeps the host's choice: the first difficulty again for the tests after this one.
+        TestGame.Click(kRoom + "DifficultySelect");
+        TestGame.Click(Shown("DifficultySelect/Dropdown")[(int)before]);
+
+        // Ready, then start: the level loads with the player in it.
+        Text ready = TestGame.MenuObject(TestGame.kReadyButton + "/Text").GetComponent<Text>();
+        Assert.That(ready.text, Is.EqualTo("Ready"));
+        TestGame.Click(TestGame.kReadyButton);
+        TestGame.RunUntil(() => server.AllPlayersReady(), "the host ready");
+        EngineLoop.Step();
+        Assert.That(ready.text, Is.EqualTo("Start game"));
+        TestGame.Click(TestGame.kReadyButton);
+        TestGame.RunUntil(() => ZS_GameManagerClient.Instance.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
+        Assert.That(ZS_GameManagerClient.Instance.IsGameStarted);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ReadyAndStartPressedWhileTheLevelReloadsStartTheGameOnceItIsLoaded()
+    {
+        Menu();
+        // The menu's background level is in: the solo room loads it anew.
+        EngineLoop.RunFrames(120);
+        TestGame.Click("MainMenuGroup/Solo");
+        EngineLoop.RunFrames(1);
+        Assert.That(ZS_CCTVPending.Instance.IsPending);
+        TestGame.Click(TestGame.kReadyButton);
+        EngineLoop.RunFrames(2);
+        TestGame.Click(TestGame.kReadyButton);
+        Assert.That(ZS_CCTVPending.Instance.IsPending, "pressed while the level reloads");
+        TestGame.RunUntil(() => ZS_GameManagerClient.Instance?.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void BackLeavesTheRoomForTheMainMenu()
+    {
+        Menu();
+        TestGame.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => TestGame.MenuObject(kRoom).activeInHierarchy, "the solo room");
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected);
+
+        TestGame.Click(kRoom + "Back");
+        EngineLoop.RunFrames(60);
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);
+        Assert.That(TestGame.MenuObject("HostRoomGroup").activeSelf, Is.False);
+        Assert.That(TestGame.MenuObject("MainMenuGroup").activeSelf);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+}
