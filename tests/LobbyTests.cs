@@ -3,9 +3,8 @@ using System.Linq;
 using NUnit.Framework;
 using PlatformService;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
-/// <summary>The main menu's server list: hosted games listed, sorted by its column headers; friends' games.</summary>
+/// <summary>The main menu's server list: hosted games listed, sorted by its column headers, joined; friends' games.</summary>
 public class LobbyTests
 {
     readonly List<Lobby> lobbies = new List<Lobby>();
@@ -28,12 +27,12 @@ public class LobbyTests
     }
 
     /// <summary>A public lobby as another player's host room leaves it: its settings in the lobby's data, extra players joined.</summary>
-    void Hosted(string name, string map = "Level", string difficulty = "Hard", int wave = -1, int players = 1, string region = "k_EEurope")
+    void Hosted(string name, string map = "Level", string difficulty = "Hard", int wave = -1, int players = 1, string region = "k_EEurope", string password = "")
     {
         ulong owner = 1000UL + (ulong)lobbies.Count * 10;
         Lobby lobby = PlatformLobbies.Create(owner, LobbyVisibility.Public, 4);
         foreach (var data in new Dictionary<string, string> {
-            { "name", name }, { "password", "" }, { ZS_ServerManagment.kServerInfo_Version, Application.version },
+            { "name", name }, { "password", password }, { ZS_ServerManagment.kServerInfo_Version, Application.version },
             { ZS_ServerManagment.kServerInfo_Special, DynamicContentSpecialEvents.SpecialEventMask.ToString() },
             { ZS_ServerManagment.kServerInfo_Map, map }, { ZS_ServerManagment.kServerInfo_Difficulty, difficulty },
             { ZS_ServerManagment.kServerInfo_Wave, wave.ToString() }, { ZS_ServerManagment.kServerInfo_Region, region } })
@@ -47,6 +46,7 @@ public class LobbyTests
     /// <summary>The menu's Find Game screen, once the requested list has come in.</summary>
     void OpenServerList()
     {
+        // TODO after merge: click the main-menu button
         menu.FindGameButtonPressed();
         EngineLoop.RunFrames(2);
     }
@@ -65,7 +65,15 @@ public class LobbyTests
 
     void Click(string column)
     {
-        Header(column).OnPointerClick(new PointerEventData(EventSystem.current));
+        TestGame.Click(List.Find(column).gameObject);
+    }
+
+    /// <summary>The shown alert's Ok button, with the password typed in first when it asks for one.</summary>
+    static void AlertOk(string password = null)
+    {
+        // TODO after merge: type into the alert's field and click its Ok button
+        if (password != null) ((AlertJoinServer)AlertManager.Instance.Current).Password = password;
+        AlertManager.Instance.AcceptAlertTop();
     }
 
     static bool ShowsArrows(ZS_LobbySorting header, bool up, bool down)
@@ -94,8 +102,9 @@ public class LobbyTests
         Assert.That(Rows().Select(row => row.ServerName), Is.EqualTo(new[] { "Charlie", "Bravo", "Alpha" }));
 
         // Opening the list again asks anew: the old rows go, nothing is listed twice.
-        menu.JoinRoomBackButtonPressed();
+        TestGame.Click("JoinRoomGroup/Back");
         EngineLoop.RunFrames(60);
+        Assert.That(menu.transform.Find("MainMenuGroup").gameObject.activeSelf && !menu.transform.Find("JoinRoomGroup").gameObject.activeSelf);
         OpenServerList();
         Assert.That(Rows(), Has.Length.EqualTo(3));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
@@ -174,6 +183,36 @@ public class LobbyTests
         Assert.That(Rows().Select(row => row.MapName), Is.EqualTo(new[] { "C", "B", "B", "B", "A" }));
         Assert.That(Rows().Select(row => row.ServerId).Distinct().Count(), Is.EqualTo(5), "every game still listed once");
         Assert.That(TestGame.Errors, Is.Empty);
+    }
+
+    [Test]
+    public void ALockedGameIsRefusedOnAWrongPasswordAndAnotherIsJoined()
+    {
+        Hosted("Locked", password: "secret");
+        Hosted("Open");
+        OpenServerList();
+        var matchmaking = PlatformIntegrationBase.Matchmaking;
+
+        // Select the locked game, Join, and a wrong password: an error, and still on the list.
+        ZS_LobbyEntry locked = Rows().Single(row => row.ServerName == "Locked");
+        Assert.That(locked.IsProtected);
+        TestGame.Click(locked.gameObject);
+        TestGame.Click(List.Find("Join").gameObject);
+        Assert.That(AlertManager.Instance.Current, Is.InstanceOf<AlertJoinServer>());
+        AlertOk("wrong");
+        Assert.That(AlertManager.Instance.Current.Body, Is.EqualTo(LocalisationManager.GetLocalisationParsed("UI.ERROR.INCORRECT_PASSWORD")));
+        AlertOk();
+        Assert.That(matchmaking.IsConnected, Is.False);
+        Assert.That(lobbies[0].Members, Has.Count.EqualTo(1));
+        Assert.That(menu.transform.Find("JoinRoomGroup").gameObject.activeSelf);
+
+        // A double click on the open game joins it: its host room shows.
+        TestGame.Click(Rows().Single(row => row.ServerName == "Open").gameObject, 2);
+        EngineLoop.RunFrames(2);
+        Assert.That(matchmaking.IsConnected);
+        Assert.That(lobbies[1].Members, Does.Contain(matchmaking.CurrentPlayerIdentity.id));
+        Assert.That(menu.transform.Find("HostRoomGroup").gameObject.activeSelf);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]

@@ -41,40 +41,15 @@ public class PlayerTests
         return go.AddComponent<T>();
     }
 
-    /// <summary>The shop's character preview object: a turntable, the body it builds and an item selector.</summary>
-    static ZS_CharacterPreview NewCharacterPreview()
-    {
-        var preview = NewInactive<ZS_CharacterPreview>("CharacterPreview");
-        var body = new GameObject("Body", typeof(Animator));
-        body.transform.SetParent(preview.transform, false);
-        SetField(preview, "target", body.AddComponent<ZS_CreatePlayerBody>());
-        SetField(preview, "rotationTransform", body.transform);
-        SetField(preview, "itemSelector", NewInactive<ZS_ItemSelector>("Items", preview.transform));
-        preview.gameObject.SetActive(true);
-        return preview;
-    }
-
     [Test]
     public void CharacterChosenInTheHostRoomIsSavedAndPreviewedWithItsOutfit()
     {
-        // The host room panel with its look editor's character slider, as the main menu holds them.
-        var hostRoom = NewInactive<ZS_MainMenu_HostRoom>("HostRoom");
-        SetField(hostRoom, "menuTransition", new GameObject("Menu", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
-        SetField(hostRoom, "loadAfterCreation", new GameObject("Loading", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
-        SetField(hostRoom, "mapLocked", new GameObject("MapLocked", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
-        var cctv = NewInactive<ZS_CCTVPending>("CCTV");
-        SetField(cctv, "image", new GameObject("Fade", typeof(CanvasGroup)).AddComponent<CanvasGroupTransition>());
-        cctv.gameObject.SetActive(true);
-        var editor = NewInactive<ZS_UICustomizator>("Customizator", hostRoom.transform);
-        editor.gameObject.SetActive(true);
-        SetField(editor, "togglePrefab", NewInactive<ZS_UICustomizatorElementToggle>("Toggle", editor.transform));
-        SetField(editor, "rangePrefab", NewInactive<ZS_UICustomizatorElementRange>("Range", editor.transform));
-        SetField(editor, "texturePrefab", NewInactive<ZS_UICustomizatorElementTexture>("Texture", editor.transform));
-        var selector = new GameObject("Selector").AddComponent<Slider>();
-        SetField(editor, "characterSelector", selector);
-        hostRoom.gameObject.SetActive(true);
-        hostRoom.CreateHostRoom_offline();
-        EngineLoop.RunFrames(2);
+        // The solo room's character screen, and its look editor's character slider.
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu");
+        TestGame.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => ZS_ServerManagment.Instance?.GetCurrentConnectedPlayer() != null, "the solo room");
+        TestGame.Click("HostRoomGroup/HostRoom/Menu/Buttons/ChangeCharacter");
+        var selector = TestGame.MenuObject("HostRoomGroup/HostRoom/Menu/ChangeCharacter/Customizator/Character").GetComponent<Slider>();
 
         Assert.That(selector.maxValue, Is.EqualTo(ZS_GlobalList.GetAllPlayerChars().Length - 1));
         selector.value = 1;
@@ -82,11 +57,12 @@ public class PlayerTests
         string saved = (string)typeof(UserDataManager).GetProperty("SavePathFullNew", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
         Assert.That(System.IO.File.ReadAllText(saved), Does.Contain("\"lastSelectedCharacter\": 1"), "the choice is written to the user data file");
 
-        // The shop's preview builds the chosen body, outfit parts and all.
+        // The character preview builds the chosen body, outfit parts and all, as the shop's preview has it do.
         var player = Object.FindObjectOfType<ZS_ServerManagment>().GetCurrentPlayer(false);
         Assert.That(player.BodyInfo.CharacterName, Is.EqualTo("Worker"));
-        var preview = NewCharacterPreview();
+        var preview = TestGame.MenuObject("HostRoomGroup/HostRoom/CharacterPreview").GetComponent<ZS_CharacterPreview>();
         preview.Initialise(player.BodyInfo);
+        preview.gameObject.SetActive(true);
         var outfit = preview.GetComponentInChildren<ZS_CustomizatorParent>(true);
         Assert.That(outfit.GetElements().Keys, Is.EquivalentTo(new[] { "helmet", "lamp", "hair" }));
         outfit.ChangeValue("hair", 1);
@@ -94,7 +70,6 @@ public class PlayerTests
         Assert.That(outfit.transform.Find("ShortHair").gameObject.activeSelf, Is.False);
         Assert.That(preview.ItemSelection.GunHolderTransform.parent.name, Is.EqualTo("RightHand"));
         selector.value = 0; // user data outlives the test in this process: the first character again
-        hostRoom.Disconnect();
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 

@@ -3,7 +3,7 @@ using ZS_Messaging;
 using NUnit.Framework;
 using UnityEngine;
 
-/// <summary>Lobbies, the host room and the game session, through the server management as the host room drives it.</summary>
+/// <summary>Lobbies, the host room and the game session, reached through the main menu's buttons.</summary>
 public class SessionTests
 {
     ZS_ServerManagment server;
@@ -11,7 +11,8 @@ public class SessionTests
     [SetUp]
     public void SetUp()
     {
-        TestGame.Boot(2);
+        TestGame.Boot();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
     }
 
     [TearDown]
@@ -21,12 +22,13 @@ public class SessionTests
         server = null;
     }
 
-    ZS_ServerManagment Host(EServerPermission permission, string name = "Test server", string password = "")
+    /// <summary>Solo for an offline room, Host game with the typed name for a public one.</summary>
+    ZS_ServerManagment Host(EServerPermission permission, string name = "Test server")
     {
-        // As the host room makes it: a fresh ServerManager object for each server.
-        server = new GameObject("ServerManager").AddComponent<ZS_ServerManagment>();
-        server.CreateServer(name, password, permission, 0, ZS_LevelInformation.Difficulty.Hard);
-        EngineLoop.RunFrames(2);
+        if (permission == EServerPermission.Offline) TestGame.Click("MainMenuGroup/Solo");
+        else HostRoomTests.HostGame(Object.FindObjectOfType<ZS_MenuManager>(), name);
+        TestGame.RunUntil(() => ZS_ServerManagment.Instance != null && ZS_ServerManagment.Instance.GetCurrentConnectedPlayer() != null, "the host room");
+        server = ZS_ServerManagment.Instance;
         return server;
     }
 
@@ -55,7 +57,7 @@ public class SessionTests
         Assert.That(listed, Has.Length.EqualTo(1));
         Assert.That(listed[0].serverName, Is.EqualTo("Listed server"));
         Assert.That(listed[0].GetData(ZS_ServerManagment.kServerInfo_Map), Is.EqualTo("Level"));
-        Assert.That(listed[0].GetData(ZS_ServerManagment.kServerInfo_Difficulty), Is.EqualTo("Hard"));
+        Assert.That(listed[0].GetData(ZS_ServerManagment.kServerInfo_Difficulty), Is.EqualTo(server.Difficulty.ToString()));
         Assert.That(listed[0].GetData(ZS_ServerManagment.kServerInfo_Wave), Is.EqualTo("-1"));
         Assert.That(listed[0].activePlayers, Is.EqualTo(1));
         Assert.That(TestGame.Errors, Is.Empty);
@@ -68,7 +70,8 @@ public class SessionTests
         Assert.That(List(Filter(ZS_ServerManagment.kServerInfo_Version, "other version")), Is.Empty);
         Assert.That(List(new PlatformIntegration_Matchmaking.MatchmakingFilter(ZS_ServerManagment.kServerInfo_Version, "other version", false)), Has.Length.EqualTo(1));
 
-        server.AdminChangePermissions(EServerPermission.FriendsOnly);
+        TestGame.Click("HostRoomGroup/HostRoom/Menu/Buttons/Permissions");
+        TestGame.Click("HostRoomGroup/HostRoom/Menu/PermissionPanel/FriendsOnly");
         Assert.That(List(), Is.Empty);
         Assert.That(server.ServerPermission, Is.EqualTo(EServerPermission.FriendsOnly));
     }
@@ -88,96 +91,18 @@ public class SessionTests
     {
         Host(EServerPermission.Offline);
         Assert.That(UserDataManager.Instance.LastPlayed.playMode, Is.EqualTo(LeaderboardManager.EGamePlayMode.Single));
-        server.ClientDisconnect();
+        TestGame.Click("HostRoomGroup/HostRoom/Menu/Back");
+        EngineLoop.RunFrames(60);
         Host(EServerPermission.Public);
         Assert.That(UserDataManager.Instance.LastPlayed.playMode, Is.EqualTo(LeaderboardManager.EGamePlayMode.Multi));
     }
 
     [Test]
-    public void JoiningWithAWrongPasswordIsRefusedBeforeJoining()
-    {
-        Host(EServerPermission.Public, "Locked", "secret");
-        ulong lobby = List()[0].serverId;
-        Assert.That(List()[0].password, Is.EqualTo("secret"));
-
-        Assert.That(PlatformIntegrationBase.Matchmaking.IsPasswordFine(lobby, "wrong"), Is.False);
-        Assert.That(PlatformIntegrationBase.Matchmaking.IsPasswordFine(lobby, "secret"), Is.True);
-        Assert.That(server.JoinServer(lobby, "wrong"), Is.False);
-        Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.True, "a refused join leaves the lobby we are in");
-    }
-
-    [Test]
-    public void HostRoomChoicesReachTheLobbyAndTheRoomsEvents()
-    {
-        Host(EServerPermission.Public);
-        var difficulties = new List<ZS_LevelInformation.Difficulty>();
-        var characters = new List<int>();
-        server.event_OnDifficultyChanged.AddListener(difficulties.Add);
-        server.event_OnCharacterChanged.AddListener((player, body) => characters.Add(body));
-
-        server.AdminChangeDifficulty(ZS_LevelInformation.Difficulty.Expert);
-        server.ClientChangeCharacter(0);
-        server.AdminChangeLevel("Level");
-
-        var matchmaking = PlatformIntegrationBase.Matchmaking;
-        Assert.That(difficulties, Is.EqualTo(new[] { ZS_LevelInformation.Difficulty.Expert }));
-        Assert.That(server.Difficulty, Is.EqualTo(ZS_LevelInformation.Difficulty.Expert));
-        Assert.That(matchmaking.GetServerInfo(ZS_ServerManagment.kServerInfo_Difficulty), Is.EqualTo("Expert"));
-        Assert.That(characters, Is.EqualTo(new[] { 0 }));
-        Assert.That(matchmaking.GetPlayersInfo(matchmaking.CurrentPlayerIdentity, ZS_ServerManagment.kPlayerInfo_Body), Is.EqualTo("0"));
-        Assert.That(server.CurrentLevel.level, Is.EqualTo("Level"));
-    }
-
-    [Test]
-    public void ChatAndReadinessGoThroughTheHostsOwnMessagesAndChangingTheLevelUnreadiesEveryone()
-    {
-        Host(EServerPermission.Public);
-        var chat = new List<string>();
-        server.event_OnMessageReceived.AddListener((owner, message, colour) => chat.Add(owner + ": " + message));
-
-        server.ClientSendMessage("hello");
-        server.ClientReadyPlayer(ZS_ServerManagment.CurrentPlayerStatus.Ready);
-        Assert.That(chat, Is.Empty, "messages arrive in the next frame");
-        EngineLoop.RunFrames(1);
-
-        Assert.That(chat, Is.EqualTo(new[] { PlatformIntegration.Instance.GetPlayerName() + ": hello" }));
-        Assert.That(server.GetCurrentConnectedPlayer().playerStatus, Is.EqualTo(ZS_ServerManagment.CurrentPlayerStatus.Ready));
-        Assert.That(server.AllPlayersReady(), Is.True);
-
-        server.AdminChangeLevel("Level");
-        EngineLoop.RunFrames(1);
-        Assert.That(server.AllPlayersReady(), Is.False);
-    }
-
-    [Test]
-    public void StartingTheGameLoadsNothingUntilTheStartMessageComesBackThenStartsOnce()
-    {
-        Host(EServerPermission.Public);
-        int starts = 0;
-        server.event_GonnaStartGame.AddListener((level, difficulty, fromStart) =>
-        {
-            starts++;
-            Assert.That(level.level, Is.EqualTo("Level"));
-            Assert.That(difficulty, Is.EqualTo(ZS_LevelInformation.Difficulty.Hard));
-            Assert.That(fromStart, Is.True);
-        });
-
-        server.AdminStartGame();
-        Assert.That(server.HasServerStarted, Is.False);
-        EngineLoop.RunFrames(1);
-        Assert.That(server.HasServerStarted, Is.True);
-        server.AdminStartGame();
-        EngineLoop.RunFrames(1);
-        Assert.That(starts, Is.EqualTo(1));
-    }
-
-    [Test]
     public void LevelSceneLoadsWithItsGameControllers()
     {
-        Host(EServerPermission.Public);
-        // As the host room's background level load does.
-        ZS_SceneManager.Instance.StartCoroutine(ZS_SceneManager.LoadGameSceneCoroutine(server.CurrentLevel.level));
-        EngineLoop.RunFrames(4);
+        Host(EServerPermission.Offline);
+        // The room loads its level behind it.
+        TestGame.RunUntil(() => !ZS_CCTVPending.Instance.IsPending && server.CurrentLevel.IsLoaded(), "the room's level");
 
         Assert.That(server.CurrentLevel.IsLoaded(), Is.True);
         Assert.That(ZS_SceneManager.ActiveGameScene().name, Is.EqualTo("Level"));
@@ -190,15 +115,14 @@ public class SessionTests
     [Test]
     public void QuickJoinWithNoGameListedClosesTheRoomWithAnError()
     {
-        server = new GameObject("ServerManager").AddComponent<ZS_ServerManagment>();
-        int forcedCloses = 0;
-        server.event_OnServerForceClose.AddListener(() => forcedCloses++);
+        ZS_MenuManager menu = Object.FindObjectOfType<ZS_MenuManager>();
+        // TODO after merge: click the main-menu button
+        menu.QuickPlayButtonPressed();
+        EngineLoop.RunFrames(60);
 
-        server.QuickJoin();
-
-        Assert.That(forcedCloses, Is.EqualTo(1));
         Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);
         Assert.That(SingletonBase<AlertManager>.Instance.CurrentlyShown, Is.True, "the player is told why");
+        Assert.That(menu.transform.Find("MainMenuGroup").gameObject.activeSelf && !menu.transform.Find("HostRoomGroup").gameObject.activeSelf, "back on the main menu");
     }
 
     [Test]

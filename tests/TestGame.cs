@@ -35,6 +35,8 @@ public static class TestGame
         ((List<string>)typeof(ZS_GlobalInitialiser).GetField("sPost", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
         // The global lists hold assets that the reset destroyed: the next use gathers them anew.
         typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
+        // So does the player's skill container: the next use starts it anew with the skills gathered anew.
+        typeof(ZS_SkillManager).GetField("sSkillContainer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Errors.Clear();
     }
