@@ -36,6 +36,9 @@ public static class LevelScene
                     "GameControllers/ServerConsole",
                     "GameControllers/Shop",
                     "GameControllers/BuildMode",
+                    "GameControllers/ShopScreen",
+                    "GameControllers/BuildModeScreen",
+                    "GameControllers/SupportMenu",
                     "GameControllers/SupportPlane",
                     "GameControllers/DamageManager",
                     "GameControllers/PlayerCamera",
@@ -47,8 +50,12 @@ public static class LevelScene
         }
     }
 
+    // The screens that show the local player: the level's scene holds them in the HUD's player UI, which the HUD manager gives the player.
+    static readonly string[] kPlayerScreens = { "GameControllers/ShopScreen", "GameControllers/BuildModeScreen", "GameControllers/SupportMenu" };
+
     static void Add(string prefab, Scene scene)
     {
-        SceneManager.MoveGameObjectToScene((GameObject)Object.Instantiate(Resources.Load(prefab)), scene);
+        if (System.Array.IndexOf(kPlayerScreens, prefab) >= 0) Object.Instantiate(Resources.Load(prefab), Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_PlayerUI>(true).transform);
+        else SceneManager.MoveGameObjectToScene((GameObject)Object.Instantiate(Resources.Load(prefab)), scene);
     }
 }

@@ -37,4 +37,17 @@ public class ZS_ShopSystemTabsSupportAbilitiesUI : ZS_ShopSystemTabsUI
         ZS_UIEvent_ShowEquippedItem currentEquipped = new ZS_UIEvent_ShowEquippedItem(null);
         CallEvent(currentEquipped);
     }
+
+    /// <summary>
+    /// Paid from the local player's cash, then added to that player's count of the ability.
+    /// </summary>
+    protected override void ItemBought(ZS_IItem item)
+    {
+        base.ItemBought(item);
+        if (SingletonBase<ZS_GameManagerClient>.Instance.CashRemove(SingletonBase<ZS_ServerManagment>.Instance.GetCurrentPlayer(), new ZS_ResourceCash(item.ItemPrice())))
+        {
+            ActivePlayer.SupportAbilityBought((ZS_SupportAbility)item, 1);
+            CallEvent(new ZS_UIEvent_ItemBought(item));
+        }
+    }
 }

@@ -12,7 +12,7 @@ public class ZS_UpgradeMenuButtonRepair : ZS_UpgradeMenuButton, ZS_IOnCashChange
     {
         base.OnButtonCalled();
 
-        throw new NotImplementedException();
+        SingletonBase<ZS_BuildingManager>.Instance.RepairBuilding(SingletonBase<ZS_ServerManagment>.Instance.GetCurrentPlayer(false), currentBuilding, 1f);
     }
 
     protected override void OnActivatedButton()

@@ -7,7 +7,7 @@ public class ZS_UpgradeMenuButtonSell : ZS_UpgradeMenuButton, ZS_IOnCashChanged,
     {
         base.OnButtonCalled();
 
-        throw new NotImplementedException();
+        SingletonBase<ZS_BuildingManager>.Instance.SellBuilding(SingletonBase<ZS_ServerManagment>.Instance.GetCurrentPlayer(false), currentBuilding);
     }
 
     protected override void OnActivatedButton()

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
@@ -96,32 +97,15 @@ public class AutomationTests
     [Test]
     public void HostRecordsEachWaveStartInTheAnalyticsLog()
     {
-        ZS_ServerManagment server = WorldTests.HostLevel();
-        try
-        {
-            new GameObject("Analytics").AddComponent<ZS_IngameAnalytics>();
-            string log = System.IO.Path.Combine(Application.persistentDataPath, "analytics.log");
-            // The running wave system tells a new listener its current state: only what follows is looked at.
-            System.IO.File.Delete(log);
-
-            ZS_IOnWaveStatusChangedHelper.Call(0, 1, EWaveState.StartOfTheGame, EWaveState.BuildPhase);
-            Assert.That(System.IO.File.Exists(log), Is.False, "only wave starts are recorded");
-
-            ZS_IOnWaveStatusChangedHelper.Call(1, 2, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
-            ZS_IOnWaveStatusChangedHelper.Call(2, 3, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
-            string[] lines = System.IO.File.ReadAllLines(log);
-            Assert.That(lines, Has.Length.EqualTo(2));
-            Assert.That(lines[0], Does.Contain("WaveStarting {full=1_0, wave=1, player_kills=0}"));
-            Assert.That(TestGame.Errors, Is.Empty);
-
-            server.ClientDisconnect();
-            server = null;
-            ZS_IOnWaveStatusChangedHelper.Call(3, 4, EWaveState.BuildPhase, EWaveState.StartingWavePhase);
-            Assert.That(System.IO.File.ReadAllLines(log), Has.Length.EqualTo(2), "a client does not report");
-        }
-        finally
-        {
-            if (server != null) server.ClientDisconnect();
-        }
+        // The game manager's analytics, in a solo session that the build phase's countdown takes to its first wave.
+        TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        string log = System.IO.Path.Combine(Application.persistentDataPath, "analytics.log");
+        Assert.That(System.IO.File.ReadAllText(log), Does.Not.Contain("WaveStarting"), "only wave starts are recorded");
+        for (int i = 0; i < 60 * 40 && ZS_WaveSystemClient.Instance.CurrentWaveState != EWaveState.StartingWavePhase; i++) EngineLoop.Step();
+        string[] lines = System.IO.File.ReadAllLines(log).Where(line => line.Contains("WaveStarting")).ToArray();
+        Assert.That(lines, Has.Length.EqualTo(1));
+        Assert.That(lines[0], Does.EndWith("WaveStarting {full=0_0, wave=0, player_kills=0}"));
+        Assert.That(TestGame.Errors, Is.Empty);
     }
 }

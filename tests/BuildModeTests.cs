@@ -30,7 +30,7 @@ public class BuildModeTests
     static KeyCode Key(ControlsSettings.ControlType control) => (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
 
     /// <summary>A key pressed for a frame and released in the next.</summary>
-    static void Press(ControlsSettings.ControlType control)
+    public static void Press(ControlsSettings.ControlType control)
     {
         Input.SetKey(Key(control), true);
         EngineLoop.Step();
@@ -39,12 +39,23 @@ public class BuildModeTests
     }
 
     /// <summary>The level's starting zombies killed: the build phase follows.</summary>
-    static void ToBuildPhase()
+    public static void ToBuildPhase()
     {
         TestGame.RunUntil(() => Object.FindObjectsOfType<ZS_ZombieController>().Count(z => !z.Health.IsDead) == 2, "the starting zombies");
         foreach (var z in Object.FindObjectsOfType<ZS_ZombieController>()) z.Health.Remove();
         TestGame.RunUntil(() => ZS_WaveSystemClient.Instance.CurrentWaveState == EWaveState.BuildPhase, "the build phase");
         EngineLoop.Step();
+    }
+
+    /// <summary>The build mode's screen in the HUD's player UI.</summary>
+    public static Transform Screen => Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_BuildModeManagerUI>(true).transform;
+
+    /// <summary>A click on the placeable's icon in the build mode's list.</summary>
+    static void ClickIcon(ZS_Placement placement)
+    {
+        // The icons are made in the screen's first frame.
+        EngineLoop.Step();
+        ShopSessionTests.Click(Screen.Find("Build/Items/Item_" + placement.PlacementName));
     }
 
     /// <summary>The mouse on the screen point where the build camera sees the given ground point.</summary>
@@ -54,29 +65,53 @@ public class BuildModeTests
     }
 
     [Test]
-    public void TheKeyOpensBuildModeTheMousePlacesTheChosenWallAndCancelLeaves()
+    public void TheKeyOpensBuildModeItsIconAndTheMousePlaceWallsAndTheUpgradeMenuRepairsAndSellsOne()
     {
         ToBuildPhase();
         Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(buildMode.IsTop, Is.True, "build mode takes the input");
-        ZS_IOnBuildingIconPressedHelper.Call(wall);
+        ClickIcon(wall);
+        Assert.That(Screen.Find("Build/Items").GetComponentsInChildren<ZS_BuildModeItemListElementUI>(), Has.Length.EqualTo(ZS_GlobalList.GetAllPlaceables().Length), "an icon for each placeable");
         EngineLoop.RunFrames(30);
-        var target = new Vector3(4.5f, 0, 6.5f);
-        Aim(target);
+        var first = new Vector3(4.5f, 0, 6.5f);
+        ClickAt(first);
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)first), Is.Not.Null, TestGame.Errors.FirstOrDefault());
+        // The rotate key turns the held wall a quarter before the second is placed.
+        Aim(new Vector3(10.5f, 0, 6.5f));
         EngineLoop.Step();
-        Press(ControlsSettings.ControlType.InteractBuildingMode);
-        var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)target);
-        Assert.That(building, Is.Not.Null, TestGame.Errors.FirstOrDefault());
-        Press(ControlsSettings.ControlType.CancelUI);
-        Assert.That(buildMode.IsTop, Is.False);
+        Press(ControlsSettings.ControlType.RotateBuilding);
+        EngineLoop.RunFrames(30);
+        ClickAt(new Vector3(10.5f, 0, 6.5f));
+        var second = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(10.5f, 0, 6.5f));
+        Assert.That(second.transform.eulerAngles.y - ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)first).transform.eulerAngles.y, Is.EqualTo(90).Within(0.01f).Or.EqualTo(-270).Within(0.01f));
+
+        // The cancel mouse button puts the wall away; a click then picks a building for the upgrade menu.
+        Press(ControlsSettings.ControlType.CancelBuildingMode);
+        ClickAt(new Vector3(10.5f, 0, 6.5f));
+        var menu = Screen.Find("Build/UpgradeMenu/Panel");
+        Assert.That(menu.gameObject.activeInHierarchy, Is.True, "the upgrade menu shows the building");
+        Assert.That(menu.Find("Move").GetComponent<Button>().interactable, Is.False, "its move button stays off");
+        second.Health.Unheal(50);
+        float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+        ShopSessionTests.Click(menu.Find("Repair"));
+        Assert.That(second.Health.Health, Is.EqualTo(second.Health.MaxHealth));
+        Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.LessThan(cash));
+        cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+        ShopSessionTests.Click(menu.Find("Sell"));
+        EngineLoop.Step();
+        Assert.That(second == null, Is.True, "the sold wall is gone");
+        Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.GreaterThan(cash));
+
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        Assert.That(buildMode.IsTop, Is.False, "the key leaves build mode");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    /// <summary>Build mode opened with its key and the wall chosen as its icon does.</summary>
+    /// <summary>Build mode opened with its key and the wall's icon clicked.</summary>
     void OpenWithWall()
     {
         Press(ControlsSettings.ControlType.ToggleBuildMode);
-        ZS_IOnBuildingIconPressedHelper.Call(wall);
+        ClickIcon(wall);
         // The camera moves over to the build rig.
         EngineLoop.RunFrames(30);
     }
@@ -146,7 +181,7 @@ public class BuildModeTests
         var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         building.Health.Unheal(50);
 
-        var repairAll = Object.FindObjectOfType<ZS_BuildModeExtraRepair>();
+        var repairAll = Screen.Find("Build/RepairAll").GetComponent<ZS_BuildModeExtraRepair>();
         var data = new PointerEventData(EventSystem.current);
         ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerEnterHandler);
         var tooltip = Object.FindObjectOfType<ZS_TooltipManager>().GetComponentInChildren<Text>(true);
@@ -160,6 +195,79 @@ public class BuildModeTests
         ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerExitHandler);
         ExecuteEvents.Execute(repairAll.gameObject, data, ExecuteEvents.pointerEnterHandler);
         Assert.That(tooltip.text, Is.EqualTo("Repair all: $0"));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheSellButtonShowsTheHealthShareOfTheSpendInFullOnlyOnTheWaveBuiltAndAClickSells()
+    {
+        ToBuildPhase();
+        OpenWithWall();
+        var position = new Vector3(2.5f, 0, 2.5f);
+        ClickAt(position);
+        var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        building.Health.Unheal(50);
+
+        ShopSessionTests.Click(Screen.Find("Build/Sell"));
+        Aim(position);
+        EngineLoop.Step();
+        var tooltip = buildMode.GetComponentInChildren<ZS_FloatingTooltip>(true).GetComponentInChildren<Text>(true);
+        Assert.That(tooltip.text, Is.EqualTo("$75"), "the health's share of the 100 spent");
+        // As if it had stood since wave 5: three quarters, rounded up.
+        typeof(ZS_PlaceableObject).GetProperty("WaveBuiltOn").SetValue(building, 5);
+        EngineLoop.Step();
+        Assert.That(tooltip.text, Is.EqualTo("$57"));
+        float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+        Press(ControlsSettings.ControlType.InteractBuildingMode);
+        EngineLoop.Step();
+        Assert.That(building == null, Is.True, "the sold wall is gone");
+        Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.EqualTo(cash + 57));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void AWallTurnedAcrossAnotherUpgradesItIntoACorner()
+    {
+        ToBuildPhase();
+        OpenWithWall();
+        var position = new Vector3(2.5f, 0, 2.5f);
+        ClickAt(position);
+        var old = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        ClickAt(position);
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position), Is.SameAs(old), "a parallel wall makes no corner");
+
+        Press(ControlsSettings.ControlType.RotateBuilding);
+        EngineLoop.RunFrames(30);
+        ClickAt(position);
+        EngineLoop.Step();
+        var corner = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        Assert.That(old == null, Is.True);
+        Assert.That(corner.name, Does.StartWith("WallCorner"));
+        Assert.That(corner.Health.Health, Is.EqualTo(300));
+        Assert.That(ZS_BuildingManager.Instance.BuildingCount(), Is.EqualTo(1));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void AGateStartsClosedAndOpensAndClosesWhenUsed()
+    {
+        ToBuildPhase();
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        ClickIcon(Resources.Load<ZS_Placement>("Buildings/GatePlacement"));
+        EngineLoop.RunFrames(30);
+        var position = new Vector3(4.5f, 0, 4.5f);
+        ClickAt(position);
+        var gate = (ZS_BuildingGate)ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        var open = gate.transform.Find("Open").gameObject;
+        var closed = gate.transform.Find("Closed").gameObject;
+        Assert.That(open.activeSelf || !closed.activeSelf, Is.False, "a new gate is closed");
+        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Closed"));
+
+        gate.Interactible.Interact(null);
+        Assert.That(open.activeSelf && !closed.activeSelf, Is.True);
+        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Open"));
+        gate.Interactible.Interact(null);
+        Assert.That(open.activeSelf || !closed.activeSelf, Is.False);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

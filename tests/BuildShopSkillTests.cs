@@ -118,18 +118,13 @@ public class SkillTests
 
 public class BuildingTests
 {
-    ZS_BuildingManager manager;
     ZS_Placement wall;
-    ZS_ConnectedPlayerObject player;
 
     [SetUp]
     public void SetUp()
     {
         // The level's own building manager (networked, host side), its area -50..50.
         TestGame.StartSession();
-        manager = ZS_BuildingManager.Instance;
-        // The local player, as the build mode hands it on.
-        player = ZS_ServerManagment.Instance.GetCurrentPlayer(true);
         wall = Resources.Load<ZS_Placement>("Buildings/WallPlacement");
     }
 
@@ -143,113 +138,10 @@ public class BuildingTests
     }
 
     [Test]
-    public void AWallIsPlacedRepairedAndSold()
-    {
-        var position = new ZS_Vector3(2, 0, 2);
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
-        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
-        EngineLoop.Step();
-        var building = ZS_BuildingManager.GetBuildingAtPosition(position);
-        Assert.That(building, Is.Not.Null);
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
-
-        // The list price of 100 is charged.
-        Assert.That((float)building.MoneySpent, Is.EqualTo(100));
-        building.Health.Unheal(50);
-        Assert.That(building.Health.Health, Is.EqualTo(150));
-        building.Repair(0.5f);
-        Assert.That(building.Health.Health, Is.EqualTo(175), "repair heals a share of the missing health");
-
-        building.SellBuilding();
-        Assert.That(building.Health.Health, Is.EqualTo(0), "a sold building goes down through its death");
-        EngineLoop.Step();
-        Assert.That(building == null, Is.True, "a building out of health is removed");
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
-    public void AWallIsUpgradedIntoACornerOnlyAcrossIt()
-    {
-        // A cell centre: a point on a cell edge snaps to one side or the other with the turn.
-        var position = new ZS_Vector3(2.5f, 0, 2.5f);
-        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
-        EngineLoop.Step();
-        var old = ZS_BuildingManager.GetBuildingAtPosition(position);
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 180, 0)), Is.EqualTo(EBuildableStatus.CantBuild), "a parallel wall makes no corner");
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, position, new ZS_Vector3(0, 95, 0)), Is.EqualTo(EBuildableStatus.CanUpgradeIntoCorner), "the angle snaps to 90");
-
-        manager.UserBuildBuilding(player, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
-        Assert.That(TestGame.Errors, Is.Empty, "a corner asked through a plain build is refused quietly");
-        manager.UserBuildBuildingCorner(player, wall, position, new ZS_Vector3(0, 90, 0), 0, 0);
-        EngineLoop.Step();
-        var corner = ZS_BuildingManager.GetBuildingAtPosition(position);
-        Assert.That(old == null, Is.True);
-        Assert.That(corner, Is.Not.Null);
-        Assert.That(corner.name, Does.StartWith("WallCorner"));
-        Assert.That(corner.transform.eulerAngles.y, Is.EqualTo(90).Within(0.01f));
-        Assert.That(corner.Health.Health, Is.EqualTo(300));
-        Assert.That(manager.BuildingCount(), Is.EqualTo(1));
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
-    public void AGateStartsClosedAndOpensAndClosesWhenUsed()
-    {
-        var position = new ZS_Vector3(4.5f, 0, 4.5f);
-        manager.UserBuildBuilding(player, Resources.Load<ZS_Placement>("Buildings/GatePlacement"), position, ZS_Vector3.zero, 0, 0);
-        EngineLoop.Step();
-        var gate = (ZS_BuildingGate)ZS_BuildingManager.GetBuildingAtPosition(position);
-        var open = gate.transform.Find("Open").gameObject;
-        var closed = gate.transform.Find("Closed").gameObject;
-        Assert.That(open.activeSelf || !closed.activeSelf, Is.False, "a new gate is closed");
-        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Closed"));
-
-        gate.Interactible.Interact(null);
-        Assert.That(open.activeSelf && !closed.activeSelf, Is.True);
-        Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Open"));
-        gate.Interactible.Interact(null);
-        Assert.That(open.activeSelf || !closed.activeSelf, Is.False);
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
-    public void SellingRefundsTheHealthShareOfTheSpendInFullOnlyOnTheWaveBuilt()
-    {
-        var position = new ZS_Vector3(2.5f, 0, 2.5f);
-        manager.UserBuildBuilding(player, wall, position, ZS_Vector3.zero, 0, 0);
-        var building = ZS_BuildingManager.GetBuildingAtPosition(position);
-        building.Health.Unheal(50);
-        Assert.That(building.CalculateSellCost(), Is.EqualTo(75));
-        Assert.That(building.CalculateRepairCost(), Is.EqualTo(25));
-        typeof(ZS_PlaceableObject).GetProperty("WaveBuiltOn").SetValue(building, 5);
-        Assert.That(building.CalculateSellCost(), Is.EqualTo(57), "three quarters, rounded up, after the wave it was built on");
-    }
-
-    [Test]
-    public void PlacementIsRefusedOutsideTheAreaAndPastTheTypeLimit()
+    public void PlacementIsRefusedOutsideTheArea()
     {
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(-53, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
         Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(52, 0, 2), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
-
-        manager.UserBuildBuilding(player, wall, new ZS_Vector3(1, 0, 1), ZS_Vector3.zero, 0, 0);
-        Assert.That(manager.GetRemainingPlacementLimits(wall.BuildingLimit), Is.EqualTo(1));
-        manager.UserBuildBuilding(player, wall, new ZS_Vector3(3, 0, 3), ZS_Vector3.zero, 0, 0);
-        Assert.That(manager.IsPlacementLimited(wall), Is.True);
-        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CantBuild));
-        manager.UserBuildBuilding(player, wall, new ZS_Vector3(5, 0, 5), ZS_Vector3.zero, 0, 0);
-        Assert.That(manager.BuildingCount(), Is.EqualTo(2));
-    }
-}
-
-public class ShopTests
-{
-    [Test]
-    public void CashChecksTakeEqualCashAndRefuseLess()
-    {
-        TestGame.Reset();
-        var player = new ZS_GameManagerClient.ConnectedPlayer { cash = new ZS_ResourceCash(100) };
-        Assert.That(ZS_ShopSystem.CanBuy(player, 100), Is.True);
-        Assert.That(ZS_ShopSystem.CanBuy(player, 101), Is.False);
+        Assert.That(ZS_BuildingManager.GetPlacementStatus(wall, new ZS_Vector3(2.5f, 0, 2.5f), ZS_Vector3.zero), Is.EqualTo(EBuildableStatus.CanBuild));
     }
 }

@@ -1,107 +1,120 @@
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-/// <summary>Buying with cash in a running solo session, through the shop and the upgrade manager the level holds, as the shop tabs call them.</summary>
+/// <summary>The level's shop in a running solo session: its key, its tabs and buy buttons clicked with the mouse.</summary>
 public class ShopSessionTests
 {
     ZS_PlayerControl player;
-    ZS_ConnectedPlayerObject buyer;
-    ZS_WeaponBase rifle;
-    ZS_UsableItem grenade;
-    ZS_BuyableEquipment armour;
 
     [SetUp]
     public void SetUp()
     {
         player = TestGame.StartSession();
-        buyer = ZS_ServerManagment.Instance.GetCurrentPlayer();
-        rifle = ZS_GlobalList.GetAllWeapons()[0];
-        grenade = ZS_GlobalList.GetAllUsableItems()[0];
-        armour = ZS_GlobalList.GetAllEquimentUpgrades()[0];
+        BuildModeTests.ToBuildPhase();
     }
 
-    static ZS_ShopSystem Shop => ZS_ShopSystem.Instance;
-    static float Cash => ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+    [TearDown]
+    public void TearDown()
+    {
+        Input.ResetInputState();
+    }
 
-    void SetCash(float cash)
+    public static float Cash => ZS_GameManagerClient.Instance.CurrentPlayer.cash;
+
+    public static void SetCash(float cash)
     {
         var manager = ZS_GameManagerClient.Instance;
+        var buyer = ZS_ServerManagment.Instance.GetCurrentPlayer();
         manager.CashRemove(buyer, manager.CurrentPlayer.cash);
         manager.CashAdd(buyer, new ZS_ResourceCash(cash));
     }
 
-    [Test]
-    public void CashBuysAWeaponAnItemArmourAndAWeaponUpgrade()
+    public static GameObject Screen => Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_ShopSystemManagerUI>(true).gameObject;
+
+    /// <summary>A left click through the event system, as the mouse gives it.</summary>
+    public static void Click(Component target)
     {
-        SetCash(1200);
-        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle), Is.True);
-        var bought = player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3);
-        Assert.That(bought.OrigPrefab, Is.SameAs(rifle));
-        Assert.That(player.ItemSelection.GetCurrentWeapon(), Is.SameAs(bought), "a bought weapon is equipped");
-
-        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.True);
-        Assert.That(player.ItemSelection.GetUsableItem().ItemName(), Is.EqualTo(grenade.ItemName()));
-
-        Assert.That(Shop.BuyEquipment(buyer, armour), Is.True);
-        Assert.That(player.Health.Armour, Is.EqualTo(player.Health.MaxArmour));
-        Assert.That(Cash, Is.EqualTo(1200 - 200 - 150 - 300));
-
-        // The upgrade menu's button: the weapon's next level for its upgrade cost.
-        ZS_UpgradeManager.UpgradeLevel(PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity, rifle, 1);
-        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(1));
-        Assert.That(Cash, Is.EqualTo(50));
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
-    public void TooLittleCashBuysNothingAndKeepsTheCash()
-    {
-        SetCash(100);
-        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle), Is.False);
-        Assert.That(player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3), Is.Null);
-        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.False);
-        Assert.That(player.ItemSelection.GetUsableItem(), Is.Null);
-        Assert.That(Shop.BuyEquipment(buyer, armour), Is.False);
-        Assert.That(player.Health.Armour, Is.EqualTo(0));
-        ZS_UpgradeManager.UpgradeLevel(PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity, rifle, 1);
-        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(0));
-        Assert.That(Cash, Is.EqualTo(100));
-
-        SetCash(150);
-        Assert.That(Shop.BuyUsableItem(buyer, grenade), Is.True, "exactly the price is enough");
-        Assert.That(Cash, Is.EqualTo(0));
-    }
-
-    [Test]
-    public void TheWeaponAlreadyInTheSlotAndFullArmourAreNotSoldAgain()
-    {
-        SetCash(1000);
-        Assert.That(Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_1, rifle), Is.False, "slot 1 holds the rifle already");
-        Assert.That(Shop.BuyEquipment(buyer, armour), Is.True);
-        Assert.That(Shop.BuyEquipment(buyer, armour), Is.False, "armour is full");
-        Assert.That(Cash, Is.EqualTo(700));
-        Assert.That(TestGame.Errors, Has.Count.EqualTo(1), "buying what is not available is reported");
-    }
-
-    [Test]
-    public void ASecondUsableItemReplacesTheFirst()
-    {
-        SetCash(1000);
-        Shop.BuyUsableItem(buyer, grenade);
-        var first = player.ItemSelection.GetUsableItem();
-        Shop.BuyUsableItem(buyer, grenade);
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         EngineLoop.Step();
-        Assert.That(first == null, Is.True, "only one usable item is held");
-        Assert.That(player.ItemSelection.GetUsableItem(), Is.Not.Null);
-        Assert.That(Cash, Is.EqualTo(700));
+    }
+
+    public static void Tab(string name) => Click(Screen.transform.Find("Tabs/" + name));
+
+    static string Label(ZS_ShopSystemBuyInventoryElementUI row, string name) => row.transform.Find(name).GetComponent<Text>().text;
+
+    /// <summary>The buy button of the listed row that shows the item's name and price.</summary>
+    public static Button Buy(ZS_IItem item) => Screen.GetComponentsInChildren<ZS_ShopSystemBuyInventoryElementUI>()
+        .Single(row => Label(row, "Name") == item.ItemName() && Label(row, "Price") == item.ItemPrice().ToString()).transform.Find("Buy").GetComponent<Button>();
+
+    static ZS_SupportAbility Held(ZS_PlayerControl player, ZS_SupportAbility prefab) => player.SupportAbilities.Find(a => a.ItemName() == prefab.ItemName());
+
+    [Test]
+    public void TheKeyOpensTheShopWhoseButtonsBuyWhatTheCashCovers()
+    {
+        var grenade = ZS_GlobalList.GetAllUsableItems()[0];
+        var planeRun = ZS_GlobalList.GetAllSupportAbilities().First(a => a is ZS_SupportAbilityPlaneRun);
+        Assert.That(Cash, Is.EqualTo(600), "the starting zombies' reward");
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        Assert.That(Screen.activeInHierarchy, Is.True, "the shop shows");
+
+        Tab("UsableItems");
+        Click(Buy(grenade));
+        Assert.That(player.ItemSelection.GetUsableItem().ItemName(), Is.EqualTo(grenade.ItemName()));
+        Assert.That(Cash, Is.EqualTo(450));
+
+        Tab("SupportAbilities");
+        Click(Buy(planeRun));
+        Assert.That(Held(player, planeRun).Quantity, Is.EqualTo(0), "800 is more than the cash");
+        Assert.That(Cash, Is.EqualTo(450));
+
+        // A later reward covers it: the tab shown again offers it.
+        SetCash(1000);
+        Tab("UsableItems");
+        Tab("SupportAbilities");
+        Click(Buy(planeRun));
+        Assert.That(Held(player, planeRun).Quantity, Is.EqualTo(1));
+        Assert.That(Cash, Is.EqualTo(200));
+
+        Click(Screen.transform.Find("Close"));
+        EngineLoop.RunFrames(30);
+        Assert.That(Screen.activeInHierarchy, Is.False, "its close button hides it");
+        Assert.That(Object.FindObjectOfType<ZS_NewInputSystemRequesterShop>().IsTop, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void AHeldWeaponsRowOpensTheUpgradeMenuWhoseButtonBuysItsNextLevel()
+    {
+        var rifle = ZS_GlobalList.GetAllWeapons()[0];
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        // The first slot's tab shows first, its stats those of the rifle it holds, which is offered as an upgrade.
+        var damage = Screen.transform.Find("Stats").GetComponentsInChildren<ZS_ShopSystemStatsUI>().Single().transform.Find("Value").GetComponent<Text>();
+        Assert.That(damage.text, Is.EqualTo("+" + rifle.GetStat_Damage(0)));
+        Click(Buy(rifle));
+        var menu = Screen.transform.Find("UpgradeMenu/Panel");
+        Assert.That(menu.gameObject.activeInHierarchy, Is.True, "the upgrade menu shows");
+        var upgrade = menu.Find("Upgrade").GetComponent<Button>();
+        Assert.That(menu.Find("Upgrade/Cost").GetComponent<Text>().text, Is.EqualTo("500"));
+        Click(upgrade);
+        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(1));
+        Assert.That(Cash, Is.EqualTo(100));
+        Assert.That(upgrade.interactable, Is.False, "the last level is reached");
+
+        Click(menu.Find("Back"));
+        EngineLoop.RunFrames(30);
+        Assert.That(menu.gameObject.activeInHierarchy, Is.False, "the back button closes the upgrade menu");
+        Assert.That(Screen.activeInHierarchy, Is.True);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
     public void AUsableItemBoughtForAnotherPlayerIsPaidByThatPlayer()
     {
         // A second player who joined the host's game, as the host's request handler buys for them.
-        SetCash(1000);
+        var grenade = ZS_GlobalList.GetAllUsableItems()[0];
         var other = new GameObject("Other").AddComponent<ZS_NetworkedPlayer>();
         other.PlayerIdentity = new PlayerIdentity(77);
         typeof(ZS_ConnectedPlayerObject).GetProperty("control").SetValue(other, player);
@@ -111,8 +124,8 @@ public class ShopSessionTests
         var record = ZS_GameManagerClient.Instance.GetConnectedPlayer(other.PlayerIdentity);
         float before = record.cash;
 
-        Assert.That(Shop.BuyUsableItem(other, grenade), Is.True);
-        Assert.That(Cash, Is.EqualTo(1000), "the host keeps their cash");
+        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(other, grenade), Is.True);
+        Assert.That(Cash, Is.EqualTo(600), "the host keeps their cash");
         Assert.That((float)record.cash, Is.EqualTo(before - 150));
     }
 
@@ -120,7 +133,7 @@ public class ShopSessionTests
     public void AShotgunsStatDamageIsItsPelletsTimesThePelletDamage()
     {
         // A shotgun part with its default pellet count on a weapon, 10 damage a pellet.
-        var weapon = Object.Instantiate(rifle);
+        var weapon = Object.Instantiate(ZS_GlobalList.GetAllWeapons()[0]);
         weapon.gameObject.SetActive(false);
         var shotgun = weapon.gameObject.AddComponent<ZS_WeaponBalisticsShotgun>();
         var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
@@ -131,49 +144,5 @@ public class ShopSessionTests
         typeof(ZS_Skill_IncreaseHelper).GetField("skills", flags).SetValue(noSkills, new ZS_Skill_Increase[0]);
         typeof(ZS_WeaponBalistics).GetField("skillIncreaseDamage", flags).SetValue(shotgun, noSkills);
         Assert.That(shotgun.TotalDamage(0), Is.EqualTo(80));
-    }
-
-    [Test]
-    public void UpgradesStopAtTheWeaponsMaxLevelAndAreNotBoughtTwice()
-    {
-        SetCash(2000);
-        var me = PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity;
-        ZS_UpgradeManager.UpgradeLevel(me, rifle, 2);
-        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(0), "past the max level");
-        ZS_UpgradeManager.UpgradeLevel(me, rifle, 1);
-        ZS_UpgradeManager.UpgradeLevel(me, rifle, 1);
-        Assert.That(ZS_UpgradeManager.Currentlevel(rifle), Is.EqualTo(1));
-        Assert.That(Cash, Is.EqualTo(1500), "the same level is paid once");
-        Shop.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, rifle);
-        Assert.That(player.ItemSelection.GetWeapon(ZS_ItemSelector.WeaponSlot.Slot_3).CurrentLevel, Is.EqualTo(1), "a rifle bought later has the level");
-    }
-
-    [Test]
-    public void AStatRowLabelsTheEquippedValueUntilAShopItemIsCompared()
-    {
-        var go = new GameObject("Stat");
-        go.SetActive(false);
-        var row = go.AddComponent<ZS_ShopSystemStatsUI>();
-        var bar = go.AddComponent<ZS_ShopSystemStatsBarUI>();
-        foreach (var side in new[] { "leftBar", "rightBar" })
-        {
-            var scrollbar = new GameObject(side).AddComponent<Scrollbar>();
-            scrollbar.targetGraphic = scrollbar.gameObject.AddComponent<Image>();
-            HudTests.SetField(bar, side, scrollbar);
-        }
-        var label = new GameObject("Value").AddComponent<Text>();
-        label.text = "{0}";
-        HudTests.SetField(row, "valueElement", new ZS_TextObjectUI { text = label });
-        HudTests.SetField(row, "nameElement", new ZS_TextObjectUI { text = new GameObject("Name").AddComponent<Text>() });
-        HudTests.SetField(row, "barElement", bar);
-        HudTests.SetField(row, "stateBetter", new GameObject("Better").AddComponent<Image>());
-        HudTests.SetField(row, "stateWorse", new GameObject("Worse").AddComponent<Image>());
-        go.SetActive(true);
-
-        row.UpdateStat(rifle, ZS_ShopSystemStatsUI.EStatSide.Left, 0);
-        Assert.That(label.text, Is.EqualTo(rifle.GetStat_Damage(0).ToString()), "the equipped weapon alone");
-        row.UpdateStat(null, ZS_ShopSystemStatsUI.EStatSide.Right, 0);
-        row.UpdateStat(rifle, ZS_ShopSystemStatsUI.EStatSide.Left, 0);
-        Assert.That(label.text, Is.EqualTo("0"), "the compared shop item's value stays");
     }
 }

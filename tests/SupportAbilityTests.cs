@@ -1,8 +1,9 @@
+using System.Linq;
 using System.Collections.Generic;
 using NUnit.Framework;
 using UnityEngine;
 
-/// <summary>Support abilities of the player in a running solo session, called in as the support menu's buttons do.</summary>
+/// <summary>Support abilities of the player in a running solo session, bought in the shop and called in with the support menu's buttons.</summary>
 public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, ZS_IOnSupportAbilityQuantityChanged
 {
     ZS_PlayerControl player;
@@ -45,16 +46,32 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         quantities.Add(supportAbility.ItemName() + " " + oldValue + ">" + newValue);
     }
 
+    /// <summary>Abilities bought with the shop's buttons in the build phase, the shop closed again.</summary>
+    static void BuyInShop(ZS_SupportAbility ability, int count)
+    {
+        BuildModeTests.ToBuildPhase();
+        ShopSessionTests.SetCash(ability.ItemPrice() * count);
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        ShopSessionTests.Tab("SupportAbilities");
+        for (int i = 0; i < count; i++) ShopSessionTests.Click(ShopSessionTests.Buy(ability));
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+    }
+
+    /// <summary>The support menu's button for the ability.</summary>
+    static UnityEngine.UI.Button MenuItem(ZS_SupportAbility ability) =>
+        Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_SupportMenuUI>().GetComponentsInChildren<ZS_SupportMenuItemUI>()
+            .Single(item => item.supportAbility.ItemName() == ability.ItemName()).GetComponent<UnityEngine.UI.Button>();
+
     [Test]
     public void TheGunshipCallsInTheSupportPlaneWhichTargetsTheClosestZombie()
     {
-        player.SupportAbilityBought(Prefab<ZS_SupportAbilityGunShip>(), 1);
+        BuyInShop(Prefab<ZS_SupportAbilityGunShip>(), 1);
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
         EngineLoop.Step();
-        Assert.That(TestGame.Errors, Is.Empty);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
 
-        player.ActivateSupportAbility(Prefab<ZS_SupportAbilityGunShip>());
+        ShopSessionTests.Click(MenuItem(Prefab<ZS_SupportAbilityGunShip>()));
         Assert.That(Held<ZS_SupportAbilityGunShip>().Quantity, Is.EqualTo(0));
         EngineLoop.Step();
         // The plane's primary fire is left unwritten on purpose: reaching it, with a target, is as far as the gunship goes.
@@ -62,7 +79,7 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
     }
 
     [Test]
-    public void EachAbilityIsHeldOnceAndCountsWhatIsBoughtAndUsed()
+    public void EachAbilityIsHeldOnceCountsWhatTheShopSellsAndTheSupportMenuUses()
     {
         Assert.That(player.SupportAbilities, Has.Count.EqualTo(ZS_GlobalList.GetAllSupportAbilities().Length), "every ability is held from the start");
         Assert.That(player.SupportAbilities.TrueForAll(ability => ability.Quantity == 0), Is.True);
@@ -70,12 +87,16 @@ public class SupportAbilityTests : ZS_IOnPlayerActivateSupportAbilityPlaneRun, Z
         GlobalCallbackSystem.RegisterCallback<ZS_IOnSupportAbilityQuantityChanged>(this);
         player.OnPlayerActivateSupportAbilityPlaneRun.Register(this);
         var planeRun = Prefab<ZS_SupportAbilityPlaneRun>();
-        player.SupportAbilityBought(planeRun, 2);
-        player.SupportAbilityBought(planeRun, 1);
-        player.ActivateSupportAbility(planeRun);
+        var button = MenuItem(planeRun);
+        Assert.That(button.interactable, Is.False, "none to use yet");
+        BuyInShop(planeRun, 2);
+        Assert.That(ShopSessionTests.Cash, Is.EqualTo(0), "each paid with cash");
+        Assert.That(button.interactable, Is.True);
+        ShopSessionTests.Click(button);
 
         Assert.That(player.SupportAbilities.FindAll(ability => ability is ZS_SupportAbilityPlaneRun), Has.Count.EqualTo(1));
-        Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>2", "PlaneRun 2>3", "PlaneRun 3>2" }));
+        Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>1", "PlaneRun 1>2", "PlaneRun 2>1" }));
+        Assert.That(button.GetComponentInChildren<UnityEngine.UI.Text>().text, Is.EqualTo("1"));
         Assert.That(planeRuns, Is.EqualTo(new[] { Held<ZS_SupportAbilityPlaneRun>() }), "the player's own instance is handed to its listeners");
     }
 
