@@ -72,6 +72,8 @@ public class BuildModeTests
         Assert.That(buildMode.IsTop, Is.True, "build mode takes the input");
         ClickIcon(wall);
         Assert.That(Screen.Find("Build/Items").GetComponentsInChildren<ZS_BuildModeItemListElementUI>(), Has.Length.EqualTo(ZS_GlobalList.GetAllPlaceables().Length), "an icon for each placeable");
+        ExecuteEvents.Execute(Screen.Find("Build/Items/Item_" + wall.PlacementName).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+        Assert.That(Screen.Find("Build/Tooltip/Price").GetComponent<Text>().text, Is.EqualTo("$100"), "the hovered icon's tooltip");
         EngineLoop.RunFrames(30);
         var first = new Vector3(4.5f, 0, 6.5f);
         ClickAt(first);
@@ -90,7 +92,7 @@ public class BuildModeTests
         ClickAt(new Vector3(10.5f, 0, 6.5f));
         var menu = Screen.Find("Build/UpgradeMenu/Panel");
         Assert.That(menu.gameObject.activeInHierarchy, Is.True, "the upgrade menu shows the building");
-        Assert.That(menu.Find("Move").GetComponent<Button>().interactable, Is.False, "its move button stays off");
+        Assert.That(menu.Find("Move").GetComponent<Button>().interactable || menu.Find("Rotate").GetComponent<Button>().interactable, Is.False, "its move and rotate buttons stay off, as their code sets");
         second.Health.Unheal(50);
         float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
         ShopSessionTests.Click(menu.Find("Repair"));
