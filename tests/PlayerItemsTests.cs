@@ -50,6 +50,18 @@ public class PlayerItemsTests
 
     GameObject Child(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
+    /// <summary>A usable item bought with the shop's button in the build phase, the shop closed again.</summary>
+    static void BuyInShop(ZS_IItem item)
+    {
+        BuildModeTests.ToBuildPhase();
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        ShopSessionTests.Tab("UsableItems");
+        ShopSessionTests.Click(ShopSessionTests.Buy(item));
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        // Past the build phase's clearing of the zombies left over, two seconds in.
+        EngineLoop.RunFrames(150);
+    }
+
     /// <summary>The minigun bought into the empty third slot as the shop does, drawn.</summary>
     ZS_WeaponBase BuyMinigun()
     {
@@ -159,8 +171,7 @@ public class PlayerItemsTests
     public void TheGrenadeIsThrownByItsAnimationExplodesAndTheWeaponComesBack()
     {
         var grenade = ZS_GlobalList.GetAllUsableItems()[0];
-        // TODO after merge: buy through the shop
-        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, grenade), Is.True);
+        BuyInShop(grenade);
         var near = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         near.transform.position = player.transform.position + new Vector3(0, 0, 2);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(near, 100, 1, 1f, 1f);
@@ -187,8 +198,7 @@ public class PlayerItemsTests
     public void TheIncendiaryBurnsTheZombiesInItsAreaForItsDuration()
     {
         var incendiary = ZS_GlobalList.GetAllUsableItems().First(item => item is ZS_AreaOfEffectItem);
-        // TODO after merge: buy through the shop
-        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(buyer, incendiary), Is.True);
+        BuyInShop(incendiary);
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         zombie.transform.position = player.transform.position + new Vector3(0, 0, 2);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);

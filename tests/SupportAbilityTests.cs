@@ -1,8 +1,9 @@
+using System.Linq;
 using System.Collections.Generic;
 using NUnit.Framework;
 using UnityEngine;
 
-/// <summary>Support abilities of the player in a running solo session, called in as the support menu's buttons do.</summary>
+/// <summary>Support abilities of the player in a running solo session, bought in the shop and called in with the support menu's buttons.</summary>
 public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
 {
     ZS_PlayerControl player;
@@ -42,14 +43,30 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
         return zombie;
     }
 
-    // No key and no shipped menu calls a support ability in: this is what the support menu's button calls.
-    void Activate<T>() where T : ZS_SupportAbility => player.ActivateSupportAbility(Prefab<T>());
+    /// <summary>Abilities bought with the shop's buttons in the build phase, the shop closed again.</summary>
+    static void BuyInShop(ZS_SupportAbility ability, int count)
+    {
+        BuildModeTests.ToBuildPhase();
+        ShopSessionTests.SetCash(ability.ItemPrice() * count);
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        ShopSessionTests.Tab("SupportAbilities");
+        for (int i = 0; i < count; i++) ShopSessionTests.Click(ShopSessionTests.Buy(ability));
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        // Past the build phase's clearing of the zombies left over, two seconds in.
+        EngineLoop.RunFrames(150);
+    }
+
+    /// <summary>The support menu's button for the ability.</summary>
+    static UnityEngine.UI.Button MenuItem(ZS_SupportAbility ability) =>
+        Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_SupportMenuUI>().GetComponentsInChildren<ZS_SupportMenuItemUI>()
+            .Single(item => item.supportAbility.ItemName() == ability.ItemName()).GetComponent<UnityEngine.UI.Button>();
+
+    static void Activate<T>() where T : ZS_SupportAbility => ShopSessionTests.Click(MenuItem(Prefab<T>()));
 
     [Test]
     public void TheGunshipsPlaneFiresAtTheClosestZombie()
     {
-        // TODO after merge: buy through the shop
-        player.SupportAbilityBought(Prefab<ZS_SupportAbilityGunShip>(), 1);
+        BuyInShop(Prefab<ZS_SupportAbilityGunShip>(), 1);
         var zombie = Zombie(player.transform.position + new Vector3(0, 0, 6));
         Activate<ZS_SupportAbilityGunShip>();
         TestGame.RunUntil(() => zombie.Health.Health < 100f, "the zombie shot from the plane");
@@ -59,6 +76,7 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
     [Test]
     public void ThePlaneRunShootsTheZombiesInItsStripAtThePlayersAimThenIsGone()
     {
+        BuyInShop(Prefab<ZS_SupportAbilityPlaneRun>(), 1);
         // The mouse kept on a point ahead of the player while the aim settles.
         Vector3 aim = player.transform.position + new Vector3(0, 1.4f, 8);
         for (int i = 0; i < 30; i++)
@@ -66,8 +84,6 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
             Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(aim));
             EngineLoop.Step();
         }
-        // TODO after merge: buy through the shop
-        player.SupportAbilityBought(Prefab<ZS_SupportAbilityPlaneRun>(), 1);
         Activate<ZS_SupportAbilityPlaneRun>();
         var run = Object.FindObjectOfType<ZS_PlaneRun>();
         Vector3 start = run.transform.position;
@@ -100,13 +116,16 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
 
         GlobalCallbackSystem.RegisterCallback<ZS_IOnSupportAbilityQuantityChanged>(this);
         var planeRun = Prefab<ZS_SupportAbilityPlaneRun>();
-        // TODO after merge: buy through the shop
-        player.SupportAbilityBought(planeRun, 2);
-        player.SupportAbilityBought(planeRun, 1);
-        Activate<ZS_SupportAbilityPlaneRun>();
+        var button = MenuItem(planeRun);
+        Assert.That(button.interactable, Is.False, "none to use yet");
+        BuyInShop(planeRun, 2);
+        Assert.That(ShopSessionTests.Cash, Is.EqualTo(0), "each paid with cash");
+        Assert.That(button.interactable, Is.True);
+        ShopSessionTests.Click(button);
 
         Assert.That(player.SupportAbilities.FindAll(ability => ability is ZS_SupportAbilityPlaneRun), Has.Count.EqualTo(1));
-        Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>2", "PlaneRun 2>3", "PlaneRun 3>2" }));
+        Assert.That(quantities, Is.EqualTo(new[] { "PlaneRun 0>1", "PlaneRun 1>2", "PlaneRun 2>1" }));
+        Assert.That(button.GetComponentInChildren<UnityEngine.UI.Text>().text, Is.EqualTo("1"));
     }
 }
 
