@@ -40,6 +40,12 @@ public static class LevelScene
                     "GameControllers/DamageManager",
                     "GameControllers/PlayerCamera",
                     "World/DecalManager",
+                    "World/WeatherSystem",
+                    "World/Lights",
+                    "World/Elevator",
+                    "World/Carousel",
+                    "World/Crate",
+                    "World/Building",
                 })
                     Add(controller, scene);
                 return;

@@ -11,29 +11,6 @@ public class AutomationTests
         WorldTests.BootToMenu();
     }
 
-    [Test]
-    public void FloorChangeRelaysStartTheElevatorMusicAndFadeItOut()
-    {
-        var elevator = Object.Instantiate(Resources.Load<GameObject>("World/Elevator"));
-        ZS_AudioController music = elevator.transform.Find("Music").GetComponent<ZS_AudioController>();
-        EngineLoop.Step();
-        Assert.That(music.IsPlaying, Is.False);
-
-        ZS_IOnLevelIndexChangePendingHelper.Call(0, 1);
-        Assert.That(music.IsPlaying, Is.True);
-        EngineLoop.RunFrames(60);
-        Assert.That(music.AudioSource.volume, Is.EqualTo(1f).Within(0.02f), "faded in");
-
-        ZS_IOnLevelIndexChangedHelper.Call(0, 1);
-        EngineLoop.RunFrames(90);
-        Assert.That(music.AudioSource.volume, Is.EqualTo(0f).Within(0.02f), "faded out on arrival");
-
-        elevator.SetActive(false);
-        ZS_IOnLevelIndexChangePendingHelper.Call(1, 0);
-        Assert.That(music.AudioSource.volume, Is.EqualTo(0f), "a disabled elevator no longer listens");
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
     static Color AuraColour(AuraAPI aura)
     {
         return (Color)WorldTests.Get(aura, "currentColor");

@@ -52,4 +52,56 @@ public class SpecialEventsTests
         Assert.That(winter.End(new DateTime(2026, 12, 25)), Is.EqualTo(new DateTime(2027, 1, 5)));
         Assert.That(winter.End(new DateTime(2027, 1, 2)), Is.EqualTo(new DateTime(2027, 1, 5)));
     }
+
+    /// <summary>Moves every event's dates in the dynamic content's data so that it runs today or not.</summary>
+    static void EventsRunning(bool running)
+    {
+        int mask = DynamicContentSpecialEvents.SpecialEventMask;
+        var events = (DynamicContentSpecialEvents.SpecialEventData[])typeof(DynamicContentSpecialEvents)
+            .GetField("sAllEvents", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        DateTime day = DateTime.UtcNow.Date.AddDays(running ? 0 : 10);
+        foreach (var eventData in events)
+        {
+            eventData.startMonth = eventData.endMonth = day.Month;
+            eventData.startDay = eventData.endDay = day.Day;
+        }
+    }
+
+    static EZombieType[] WaveZombies(int wave)
+    {
+        SessionConsole<InputField>("ChangeWave").onEndEdit.Invoke(wave.ToString());
+        return ((System.Collections.Generic.List<EZombieType>)WorldTests.Get(ZS_WaveSystemServer.Instance, "spawnb")).ToArray();
+    }
+
+    static GameObject ServerConsole =>
+        System.Linq.Enumerable.Single(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "ServerConsole(Clone)");
+
+    static T SessionConsole<T>(string path) where T : Component => ServerConsole.transform.Find(path).GetComponent<T>();
+
+    [Test]
+    public void DogWaveBringsTheHalloweenBarkrexWhileAnEventRunsAndTheBarkrexOtherwise()
+    {
+        try
+        {
+            EventsRunning(true);
+            TestGame.StartSession();
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Length == 2, "the starting zombies");
+            foreach (var z in UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>()) z.Health.Remove();
+            EngineLoop.Step();
+            Assert.That(ZS_WaveSystemServer.Instance.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
+            // The server console, opened as the pause menu's server controls open it, changes the wave.
+            ServerConsole.SetActive(true);
+            Assert.That(WaveZombies(4), Has.Length.GreaterThan(1), "no dog wave on the fourth");
+            Assert.That(WaveZombies(5), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }), "the fifth wave is one Halloween barkrex");
+
+            EventsRunning(false);
+            Assert.That(WaveZombies(15), Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "with no event running, the plain barkrex");
+            Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        }
+        finally
+        {
+            // The next use reads the shipped dates again.
+            typeof(DynamicContentSpecialEvents).GetField("sAllEvents", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        }
+    }
 }

@@ -32,7 +32,7 @@ public abstract class DatabaseScriptableValue<T> : DatabaseScriptableValueBase
     [SerializeField]
     private T value;
 
-    public T Value
+    public virtual T Value
     {
         get { return value; }
         set { this.value = value; }

@@ -106,3 +106,18 @@ public static class DynamicContentSpecialEvents
         }
     }
 }
+
+/// <summary>
+/// A database entry that is true while the special event of its bit runs, so a value such as the dog
+/// wave's isHalloween follows the events that the dynamic content reports running.
+/// </summary>
+public class DatabaseScriptableValueSpecialEvent : DatabaseScriptableValueBool
+{
+    [SerializeField]
+    private int bit;
+
+    public override bool Value
+    {
+        get { return (DynamicContentSpecialEvents.SpecialEventMask & (1 << bit)) != 0; }
+    }
+}
