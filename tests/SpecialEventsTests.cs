@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,19 +84,26 @@ public class SpecialEventsTests
     {
         try
         {
-            EventsRunning(true);
+            EventsRunning(false);
             TestGame.StartSession();
+            var waves = ZS_WaveSystemServer.Instance;
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Length == 2, "the starting zombies");
             foreach (var z in UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>()) z.Health.Remove();
             EngineLoop.Step();
-            Assert.That(ZS_WaveSystemServer.Instance.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
+            Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
             // The server console, opened as the pause menu's server controls open it, changes the wave.
             ServerConsole.SetActive(true);
             Assert.That(WaveZombies(4), Has.Length.GreaterThan(1), "no dog wave on the fourth");
-            Assert.That(WaveZombies(5), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }), "the fifth wave is one Halloween barkrex");
+            Assert.That(WaveZombies(15), Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "with no event running, the fifteenth wave is one barkrex");
 
-            EventsRunning(false);
-            Assert.That(WaveZombies(15), Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "with no event running, the plain barkrex");
+            EventsRunning(true);
+            Assert.That(WaveZombies(5), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }), "with the event, a Halloween barkrex");
+            // Every player ready starts the wave: its one zombie comes.
+            ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Any(z => !z.Health.IsDead), "the wave's zombie");
+            EngineLoop.RunFrames(60);
+            var alive = UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();
+            Assert.That(alive.Select(z => z.ZombieType), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }));
             Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
         }
         finally
