@@ -43,6 +43,12 @@ public static class LevelScene
                     "GameControllers/DamageManager",
                     "GameControllers/PlayerCamera",
                     "World/DecalManager",
+                    "World/WeatherSystem",
+                    "World/Lights",
+                    "World/Elevator",
+                    "World/Carousel",
+                    "World/Crate",
+                    "World/Building",
                 })
                     Add(controller, scene);
                 return;
