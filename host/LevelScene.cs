@@ -33,7 +33,6 @@ public static class LevelScene
                     "GameControllers/NavMesh",
                     "GameControllers/ZombieManager",
                     "GameControllers/HUD",
-                    "GameControllers/ServerConsole",
                     "GameControllers/Shop",
                     "GameControllers/BuildMode",
                     "GameControllers/SupportPlane",

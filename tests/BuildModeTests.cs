@@ -104,8 +104,7 @@ public class BuildModeTests
 
         OpenWithWall();
         var preview = Object.FindObjectsOfType<ZS_Placement>().Single(p => p.gameObject.activeInHierarchy);
-        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
-        EngineLoop.RunFrames(2);
+        Press(ControlsSettings.ControlType.ReadyPlayer);
         Assert.That(ZS_WaveSystemClient.Instance.CurrentWaveState, Is.EqualTo(EWaveState.StartingWavePhase));
         Assert.That(buildMode.IsTop, Is.False, "the countdown ends build mode");
         Assert.That(preview.gameObject.activeInHierarchy, Is.False, "and puts its preview away");

@@ -1,12 +1,23 @@
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>The game session and the game server console, from the host room's start to the return to the main menu.</summary>
 public class GameSessionTests
 {
+    static Transform Find(string root, string path) => GameObject.Find(root + "(Clone)").transform.Find(path);
+
+    /// <summary>A pointer click on a shipped button, through the event system.</summary>
+    static void Click(Transform button)
+    {
+        Assert.That(button.gameObject.activeInHierarchy, button.name + " is on the screen");
+        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        EngineLoop.RunFrames(30);
+    }
+
     [Test]
     public void StartedGameSpawnsThePlayerAndItsDeathEndsTheGameBackInTheMainMenu()
     {
@@ -16,9 +27,22 @@ public class GameSessionTests
         Assert.That(player.CharacterControl.Owner.IsCurrent, "the host's own player");
         Assert.That(SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded, Is.False, "the host room's scene is gone");
 
+        // Alone, the death is the game over: its screen with the waves survived and the XP, and an entry on the level's
+        // leaderboard.
+        string board = new LeaderboardManager.LeaderboardEntryType(ZS_LevelInformationObject.Instance.LevelInformation,
+            ZS_LevelInformationObject.Instance.Difficulty, UnityUtilities.BuildType(), LeaderboardManager.EGamePlayMode.Single).GetName();
+        Assert.That(PlatformService.PlatformStats.GetRows(board, 0, 10), Is.Empty);
+        float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash.Value;
         player.Health.Remove();
         EngineLoop.RunFrames(60);
         Assert.That(ZS_ServerManagment.Instance, Is.Not.Null, "the game over shows for a while");
+        Transform gameOver = Find("HUD", "GameOver/Panel");
+        Assert.That(gameOver.gameObject.activeInHierarchy && gameOver.GetComponent<CanvasGroup>().alpha == 1f, "the game over screen shows");
+        Assert.That(gameOver.Find("SurvivedFor").GetComponent<Text>().text, Is.EqualTo("You survived 0 waves"));
+        Assert.That(gameOver.Find("XP/Gained").GetComponent<Text>().text, Is.EqualTo("+0 XP"));
+        var rows = PlatformService.PlatformStats.GetRows(board, 0, 10);
+        Assert.That(rows.Length, Is.EqualTo(1));
+        Assert.That(rows[0].Details, Is.EqualTo(new[] { 0, Mathf.FloorToInt(cash), 0, 0 }), "kills, cash, class and wave");
         TestGame.RunUntil(() => SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded, "the main menu");
 
         Assert.That(ZS_ServerManagment.Instance, Is.Null, "the game's lobby is left");
@@ -26,11 +50,11 @@ public class GameSessionTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    static GameObject ServerConsole => SceneManager.GetActiveScene().GetRootGameObjects().Single(g => g.name == "ServerConsole(Clone)");
+    static Transform ServerConsole => Find("Pause", "Menu/Window/ServerControls");
 
     static T Console<T>(string path) where T : Component
     {
-        return ServerConsole.transform.Find(path).GetComponent<T>();
+        return ServerConsole.Find(path).GetComponent<T>();
     }
 
     [Test]
@@ -38,8 +62,11 @@ public class GameSessionTests
     {
         TestGame.StartSession();
         var waves = ZS_WaveSystemServer.Instance;
-        // The console starts hidden, as the pause menu's server controls do, and is opened from there.
-        ServerConsole.SetActive(true);
+        // The console is the pause menu's server controls: the pause key, then its button.
+        Assert.That(ServerConsole.gameObject.activeInHierarchy, Is.False);
+        Press(ControlsSettings.ControlType.PauseGame);
+        Click(Find("Pause", "Menu/Window/Pause/Server"));
+        Assert.That(ServerConsole.gameObject.activeInHierarchy);
 
         // Change wave: a number typed in sets the next wave; anything else is put back.
         var wave = Console<InputField>("ChangeWave");
@@ -123,7 +150,7 @@ public class GameSessionTests
         Assert.That(TestGame.Errors, Is.Empty, "a valid position was found without searching");
     }
 
-    static void Press(ControlsSettings.ControlType control)
+    internal static void Press(ControlsSettings.ControlType control)
     {
         var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
         Input.SetKey(key, true);
@@ -145,12 +172,16 @@ public class GameSessionTests
             Assert.That(Time.timeScale, Is.Zero, "offline, time stops");
             Assert.That(mixer.GetFloat("PausedPitch", out float pitch) && pitch == 0f, "the pausing mixer groups' pitch drops");
             Assert.That(PlayerCameraObject.sStack.Last().Key, Is.SameAs(pauseCamera), "the pause camera holds the player camera");
+            EngineLoop.RunFrames(30);
+            Assert.That(Find("Pause", "Menu/Window/Pause").GetComponent<CanvasGroup>().alpha, Is.EqualTo(1f), "the pause menu shows, time stopped or not");
 
             Press(ControlsSettings.ControlType.PauseGame);
             Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False);
             Assert.That(Time.timeScale, Is.EqualTo(1f));
             Assert.That(mixer.GetFloat("PausedPitch", out pitch) && pitch == 1f);
             Assert.That(PlayerCameraObject.sStack.Any(l => l.Key == pauseCamera), Is.False, "the pause camera lets go");
+            EngineLoop.RunFrames(30);
+            Assert.That(Find("Pause", "Menu/Window").gameObject.activeSelf, Is.False, "the pause menu is put away");
             Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
         }
         finally
@@ -173,6 +204,8 @@ public class GameSessionTests
         Assert.That(spectator.IsTop, "spectating takes the input");
         Assert.That(camera.TargetTransform, Is.SameAs(player.transform));
         Assert.That(camera.gameObject.activeInHierarchy, "the spectator camera holds the player camera");
+        Assert.That(Find("HUD", "Spectating/Text").GetComponent<Text>().text, Is.EqualTo("Spectating"), "the HUD tells of the spectating");
+        Assert.That(Find("HUD", "Spectating/Text").gameObject.activeSelf);
         player.transform.position = new Vector3(5f, 0f, 5f);
         EngineLoop.Step();
         Assert.That(camera.transform.position, Is.EqualTo(player.transform.position), "the camera follows its target");

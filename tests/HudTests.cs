@@ -5,6 +5,32 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
+[assembly: FreshLeaderboards]
+
+/// <summary>
+/// The leaderboards are keyed by the level assets, which TestGame.Reset makes anew while the leaderboards made at an
+/// earlier boot stay: each main menu a test reaches makes them anew from the levels of its boot, as a fresh program
+/// has them.
+/// </summary>
+[System.AttributeUsage(System.AttributeTargets.Assembly)]
+public class FreshLeaderboardsAttribute : System.Attribute, ITestAction
+{
+    static bool sListening;
+    public ActionTargets Targets => ActionTargets.Test;
+    public void BeforeTest(NUnit.Framework.Interfaces.ITest test)
+    {
+        if (sListening) return;
+        sListening = true;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != BootScene.kMainMenu) return;
+            typeof(SimpleSingleton<LeaderboardManager>).GetProperty("Instance").SetValue(null, null);
+            SimpleSingleton<LeaderboardManager>.Initialise();
+        };
+    }
+    public void AfterTest(NUnit.Framework.Interfaces.ITest test) { }
+}
+
 public class HudTests
 {
     [SetUp]
@@ -24,82 +50,71 @@ public class HudTests
         return t;
     }
 
-    [Test]
-    public void ScoreAndCashShowWhatTheCallbacksReport()
-    {
-        var hud = new GameObject("Resources");
-        hud.SetActive(false);
-        var ui = hud.AddComponent<ZS_ResourceUI>();
-        Text score = NewText(hud.transform, "pts"), cash = NewText(hud.transform, "$");
-        SetField(ui, "targetTextScore", score);
-        SetField(ui, "targetTextResources", cash);
-        hud.SetActive(true);
-        Assert.That(score.text, Is.EqualTo("0pts"));
+    /// <summary>The level's HUD.</summary>
+    internal static Transform Hud(string path) => GameObject.Find("HUD(Clone)").transform.Find(path);
 
-        ZS_IOnScoreChangedHelper.Call(null, 0f, 120.9f);
-        ZS_IOnCashChangedHelper.Call(null, new ZS_ResourceCash(0), new ZS_ResourceCash(75));
-        Assert.That(score.text, Is.EqualTo("120pts"));
-        Assert.That(cash.text, Is.EqualTo("75$"));
+    /// <summary>The texts under a part of the HUD that show, the digits' fading copies left out.</summary>
+    static string Shown(string path) => string.Concat(Hud(path).GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy && t.color.a == 1f).Select(t => t.text));
 
-        hud.SetActive(false);
-        ZS_IOnScoreChangedHelper.Call(null, 120.9f, 300f);
-        Assert.That(score.text, Is.EqualTo("120pts"), "a disabled HUD takes no callbacks");
-    }
+    static string[] Tasks() => Hud("TaskList").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+
+    static KeyCode Key(ControlsSettings.ControlType control) => (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
 
     [Test]
-    public void HealthBarFollowsItsOwnHealthOnly()
+    public void HudShowsTheLocalPlayersHealthAmmoCashAndTasksAsItIsHitFiresAndEarns()
     {
-        var player = new GameObject("Player");
-        player.SetActive(false);
-        var health = player.AddComponent<ZS_Health>();
-        var bar = new GameObject("HealthBar");
-        bar.transform.SetParent(player.transform, false);
-        var ui = bar.AddComponent<ZS_HealthUI>();
-        var scrollbar = new GameObject("Bar").AddComponent<Scrollbar>();
-        scrollbar.transform.SetParent(bar.transform, false);
-        player.SetActive(true);
-        health.SetMaxHealth(100, 100);
-
-        health.SetCurrentHealth(25);
-        Assert.That(scrollbar.size, Is.EqualTo(0.25f).Within(1e-5f));
-
-        var other = new GameObject("Other").AddComponent<ZS_Health>();
-        other.SetMaxHealth(100, 100);
-        other.OnHealthChanged.Register(ui);
-        other.SetCurrentHealth(90);
-        Assert.That(scrollbar.size, Is.EqualTo(0.25f).Within(1e-5f), "another character's health must not move the bar");
-    }
-
-    [Test]
-    public void TaskListStacksByPriorityAndCloses()
-    {
-        var root = new GameObject("TaskList", typeof(RectTransform));
-        root.SetActive(false);
-        var tasks = root.AddComponent<ZS_UITaskListManager>();
-        var row = new GameObject("Row", typeof(RectTransform)).AddComponent<Animation>();
-        row.transform.SetParent(root.transform, false);
-        NewText(row.transform, "").rectTransform.sizeDelta = new Vector2(100, 30);
-        SetField(tasks, "prefab", row);
-        SetField(tasks, "parent", root.transform as RectTransform);
-        SetField(tasks, "spacing", 5f);
-        SetField(tasks, "speedY", 100000f);
-        root.SetActive(true);
-
-        ZS_IUITaskListCallback kill = tasks.Add();
-        kill.SetText("Kill the zombies");
-        ZS_IUITaskListCallback heal = tasks.Add(priority: -100);
-        heal.SetText("Heal up");
-        EngineLoop.Step();
-        RectTransform[] rows = root.GetComponentsInChildren<Text>().Where(t => t.text.Length > 0).Select(t => (RectTransform)t.transform.parent).ToArray();
-        Assert.That(rows.Select(r => r.GetComponentInChildren<Text>().text), Is.EquivalentTo(new[] { "•Kill the zombies", "•Heal up" }));
-        float Y(string text) => rows.First(r => r.GetComponentInChildren<Text>().text == text).anchoredPosition.y;
-        Assert.That(Y("•Heal up"), Is.EqualTo(0f));
-        Assert.That(Y("•Kill the zombies"), Is.EqualTo(-25f));
-
-        heal.Dismiss();
+        ZS_PlayerControl player = TestGame.StartSession();
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
         EngineLoop.RunFrames(2);
-        Assert.That(rows.First(r => r != null).anchoredPosition.y, Is.EqualTo(0f), "the rows below a closed task move up");
-        Assert.That(root.GetComponentsInChildren<Text>(true).Count(t => t.text == "•Heal up"), Is.EqualTo(0), "a closed task is destroyed");
+        ZS_GameManagerClient.ConnectedPlayer local = ZS_GameManagerClient.Instance.CurrentPlayer;
+        Assert.That(Shown("PlayerUI/Health/HealthDigits"), Is.EqualTo("100"));
+        Assert.That(Shown("PlayerUI/Ammo/MinMax"), Is.EqualTo("30090"), "a full magazine and the stored ammo");
+        Assert.That(Tasks(), Is.EqualTo(new[] { "•Get ready for the first wave" }));
+
+        // Hit by a zombie: the health digits and the red flash.
+        player.Health.TakeDamage(null, 25, ZS_Vector3.zero, EDamageType.Unknown);
+        EngineLoop.Step();
+        Assert.That(Shown("PlayerUI/Health/HealthDigits"), Is.EqualTo("075"));
+        Assert.That(Hud("PlayerUI/GettingHit/Indicator").gameObject.activeSelf, "the hit flashes");
+
+        // Firing at the starting zombies until they die: ammo goes, the kills earn cash and score.
+        ZS_ZombieController[] zombies = Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();
+        Assert.That(zombies.Length, Is.EqualTo(2));
+        float cash = local.cash.Value;
+        try
+        {
+            Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), true);
+            foreach (ZS_ZombieController zombie in zombies)
+            {
+                for (int i = 0; i < 300 && !zombie.Health.IsDead; i++)
+                {
+                    Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(zombie.transform.position + Vector3.up));
+                    EngineLoop.Step();
+                }
+            }
+        }
+        finally
+        {
+            Input.ResetInputState();
+        }
+        EngineLoop.Step();
+        Assert.That(zombies.All(z => z.Health.IsDead), "both shot dead");
+        var rifle = player.ItemSelection.GetCurrentWeapon().Magazine;
+        Assert.That(Shown("PlayerUI/Ammo/MinMax"), Is.EqualTo(rifle.CurrentAmmo.ToString("00") + rifle.StoredAmmo.ToString("000")));
+        Assert.That(rifle.CurrentAmmo + rifle.StoredAmmo, Is.LessThan(120), "shots were fired");
+        Assert.That(local.cash.Value, Is.GreaterThan(cash));
+        Assert.That(Shown("Resources/Cash"), Is.EqualTo(Mathf.FloorToInt(local.cash.Value).ToString()));
+        Assert.That(Shown("Resources/Score"), Is.EqualTo(Mathf.FloorToInt((float)local.score).ToString()));
+        Assert.That((float)local.score, Is.GreaterThan(0f));
+
+        // The starting zombies dead, the build phase's tasks: the countdown, the ready key the options bind, build and buy.
+        Assert.That(ZS_WaveSystemClient.Instance.CurrentWaveState, Is.EqualTo(EWaveState.BuildPhase));
+        string[] tasks = Tasks();
+        Assert.That(tasks.Skip(1), Is.EqualTo(new[] { "•Press [Y] when ready", "•Build up your base", "•Buy upgrades in the shop" }));
+        Assert.That(tasks[0], Does.StartWith("•Next wave in 0:"));
+        EngineLoop.RunFrames(61);
+        Assert.That(Tasks()[0], Is.Not.EqualTo(tasks[0]), "the countdown runs");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     static CanvasGroupTransition NewPanel(Transform parent)
@@ -358,90 +373,56 @@ public class HudTests
         Assert.That(crosshair.transform.localScale.x, Is.EqualTo(0.1f).Within(1e-6f), "and never below its smallest");
     }
 
-    [Test]
-    public void ScoreTabShowsWhileTheScoreKeyIsHeld()
-    {
-        // The boot's input, without its intro's change to the main menu.
-        ZS_Input.Initialise();
-        new GameObject("InputSystem", typeof(ZS_NewInputSystem));
-        var hud = new GameObject("ScoreTab", typeof(RectTransform));
-        hud.SetActive(false);
-        var tab = hud.AddComponent<ZS_ShowStatsTabUI>();
-        CanvasGroupTransition panel = NewPanel(hud.transform);
-        SetField(tab, "transition", panel);
-        hud.SetActive(true);
-        new GameObject("ScoreBoardInput").AddComponent<ZS_NewInputSystemRequesterScoreBoard>();
-        EngineLoop.RunFrames(30);
-        Assert.That(panel.gameObject.activeSelf, Is.False, "hidden until asked for");
-
-        var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[ControlsSettings.ControlType.ShowScore].primary.key;
-        Input.SetKey(key, true);
-        EngineLoop.RunFrames(30);
-        Assert.That(panel.Alpha, Is.EqualTo(1f));
-        Input.SetKey(key, false);
-        EngineLoop.RunFrames(30);
-        Assert.That(panel.gameObject.activeSelf, Is.False, "released, it fades out");
-        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
-    }
-
-    static ZS_TextObjectUI Field(Transform row, string format) => new ZS_TextObjectUI { text = NewText(row, format) };
-
-    /// <summary>The scoreboard with its row, as the level's HUD holds it.</summary>
-    static ZS_StatsTabUI NewScoreboard()
-    {
-        var board = new GameObject("Scoreboard", typeof(RectTransform));
-        board.SetActive(false);
-        var tab = board.AddComponent<ZS_StatsTabUI>();
-        var rowObject = new GameObject("Row", typeof(RectTransform));
-        rowObject.transform.SetParent(board.transform, false);
-        var row = rowObject.AddComponent<ZS_StatsTabElementUI>();
-        SetField(row, "valueTexts", new Text[0]);
-        SetField(row, "backgroundImages", new Image[0]);
-        SetField(row, "characterImage", row.gameObject.AddComponent<Image>());
-        foreach (string name in new[] { "nameElement", "levelElement", "killsElement", "xpElement", "deathsElement", "pingElement" })
-            SetField(row, name, Field(row.transform, "{0}"));
-        SetField(row, "cashElement", Field(row.transform, "${0}"));
-        var kick = new GameObject("Kick", typeof(RectTransform)).AddComponent<Button>();
-        kick.transform.SetParent(row.transform, false);
-        SetField(row, "kickButton", kick);
-        SetField(tab, "playerRowPrefab", row);
-        board.SetActive(true);
-        return tab;
-    }
-
-    static string[] Row(ZS_StatsTabUI tab, int index, string element) => new[] { element }
-        .Select(e => ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(tab.GetComponentsInChildren<ZS_StatsTabElementUI>()[index])).text.text).ToArray();
+    static string Row(ZS_StatsTabUI tab, int index, string element) =>
+        ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField(element, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tab.GetComponentsInChildren<ZS_StatsTabElementUI>()[index])).text.text;
 
     [Test]
-    public void ScoreboardRowsFillInJoinOrderCloseUpOnLeavingAndColourThePing()
+    public void ScoreKeyHoldsTheScoreboardOpenWithThePlayersInJoinOrderAndTheirPing()
     {
         TestGame.StartSession();
         ZS_GameManagerClient.ConnectedPlayer local = ZS_GameManagerClient.Instance.CurrentPlayer;
-        ZS_StatsTabUI tab = NewScoreboard();
-        ZS_StatsTabElementUI[] rows = tab.GetComponentsInChildren<ZS_StatsTabElementUI>();
-        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
-        Assert.That(rows.Length, Is.EqualTo(4));
-        Assert.That(rows[0].TargetPlayer, Is.SameAs(local), "a player already in the game gets the first row");
-        Assert.That(Row(tab, 0, "nameElement")[0], Is.EqualTo(local.connectedPlayer.player.PlayerName));
-        Assert.That(Row(tab, 0, "cashElement")[0], Is.EqualTo("$" + local.cash.Value));
-        Assert.That(rows[0].GetComponentInChildren<Button>(true).gameObject.activeSelf, Is.False, "no kick button on our own row");
-        Assert.That(Row(tab, 1, "killsElement")[0], Is.EqualTo("-"));
-
-        var second = new ZS_GameManagerClient.ConnectedPlayer { connectedPlayer = local.connectedPlayer, killCount = 7 };
-        tab.OnPlayerConnectionChanged(second, EPlayerStatus.Connected);
-        tab.OnPlayerConnectionChanged(local, EPlayerStatus.Disconnected);
-        Assert.That(rows.Select(r => r.TargetPlayer), Is.EqualTo(new[] { second, null, null, null }), "the rows below a leaver move up");
-        Assert.That(Row(tab, 0, "killsElement")[0], Is.EqualTo("7"));
-        Assert.That(Row(tab, 1, "nameElement")[0], Is.EqualTo("-"));
-
-        var ping = PlatformIntegrationBase.Matchmaking.GetPlayer(local.connectedPlayer.identity);
-        Text pingText = ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField("pingElement", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rows[0])).text;
-        foreach (var (seconds, shown, colour) in new[] { (0.085f, "85.0ms", Color.green), (0.15f, "150ms", Color.yellow), (0.2f, "200ms", Color.red) })
+        Transform panel = Hud("ScoreTab/Panel");
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "hidden until asked for");
+        try
         {
-            ping.pingInfo.lastPing = seconds;
-            EngineLoop.RunFrames(3);
-            Assert.That((pingText.text, pingText.color), Is.EqualTo((shown, colour)));
+            Input.SetKey(Key(ControlsSettings.ControlType.ShowScore), true);
+            EngineLoop.RunFrames(30);
+            Assert.That(panel.GetComponent<CanvasGroup>().alpha, Is.EqualTo(1f), "shown while the key is held");
+            var tab = panel.GetComponentInChildren<ZS_StatsTabUI>();
+            ZS_StatsTabElementUI[] rows = tab.GetComponentsInChildren<ZS_StatsTabElementUI>();
+            Assert.That(rows.Length, Is.EqualTo(4));
+            Assert.That(rows[0].TargetPlayer, Is.SameAs(local), "a player already in the game gets the first row");
+            Assert.That(Row(tab, 0, "nameElement"), Is.EqualTo(local.connectedPlayer.player.PlayerName));
+            Assert.That(Row(tab, 0, "cashElement"), Is.EqualTo(local.cash.Value.ToString()));
+            Assert.That(rows[0].GetComponentInChildren<Button>(true).gameObject.activeSelf, Is.False, "no kick button on our own row");
+            Assert.That(Row(tab, 1, "killsElement"), Is.EqualTo("-"));
+
+            // A second player joining and the first leaving, as the game manager reports them.
+            var second = new ZS_GameManagerClient.ConnectedPlayer { connectedPlayer = local.connectedPlayer, killCount = 7 };
+            tab.OnPlayerConnectionChanged(second, EPlayerStatus.Connected);
+            tab.OnPlayerConnectionChanged(local, EPlayerStatus.Disconnected);
+            Assert.That(rows.Select(r => r.TargetPlayer), Is.EqualTo(new[] { second, null, null, null }), "the rows below a leaver move up");
+            Assert.That(Row(tab, 0, "killsElement"), Is.EqualTo("7"));
+            Assert.That(Row(tab, 1, "nameElement"), Is.EqualTo("-"));
+
+            var ping = PlatformIntegrationBase.Matchmaking.GetPlayer(local.connectedPlayer.identity);
+            Text pingText = ((ZS_TextObjectUI)typeof(ZS_StatsTabElementUI).GetField("pingElement", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rows[0])).text;
+            foreach (var (seconds, shown, colour) in new[] { (0.085f, "85.0ms", Color.green), (0.15f, "150ms", Color.yellow), (0.2f, "200ms", Color.red) })
+            {
+                ping.pingInfo.lastPing = seconds;
+                EngineLoop.RunFrames(3);
+                Assert.That((pingText.text, pingText.color), Is.EqualTo((shown, colour)));
+            }
+
+            Input.SetKey(Key(ControlsSettings.ControlType.ShowScore), false);
+            EngineLoop.RunFrames(30);
+            Assert.That(panel.gameObject.activeSelf, Is.False, "released, it fades out");
         }
+        finally
+        {
+            Input.ResetInputState();
+        }
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

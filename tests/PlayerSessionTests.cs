@@ -28,23 +28,11 @@ public class PlayerSessionTests
 
     static string Shown(ZS_DisplayNumbers numbers) => string.Concat(HudTests.Digits((RectTransform)numbers.transform).Select(t => t.text));
 
-    /// <summary>An ammo counter on the HUD's player UI, as the level's HUD holds it.</summary>
-    static void AddAmmoCounter(out ZS_DisplayNumbers current, out ZS_DisplayNumbers stored)
+    /// <summary>The ammo counter on the level's HUD: the magazine's and the stored ammo's digits.</summary>
+    static void AmmoCounter(out ZS_DisplayNumbers current, out ZS_DisplayNumbers stored)
     {
-        GameObject ui = Object.FindObjectOfType<ZS_PlayerUI>().gameObject;
-        ui.SetActive(false);
-        var counter = ui.AddComponent<ZS_AmmoCounterUI>();
-        var minMax = new GameObject("MinMax", typeof(RectTransform)).transform;
-        var percentage = new GameObject("Percent", typeof(RectTransform)).transform;
-        minMax.SetParent(ui.transform, false);
-        percentage.SetParent(ui.transform, false);
-        HudTests.SetField(counter, "minMaxTransform", minMax);
-        HudTests.SetField(counter, "percentTransform", percentage);
-        HudTests.SetField(counter, "currentAmmoElement", current = HudTests.NewDigits(2, out _));
-        HudTests.SetField(counter, "maxAmmoElement", stored = HudTests.NewDigits(3, out _));
-        HudTests.SetField(counter, "percentageElement", HudTests.NewDigits(3, out _));
-        HudTests.SetField(counter, "grenadeCountElement", HudTests.NewDigits(1, out _));
-        ui.SetActive(true);
+        current = HudTests.Hud("PlayerUI/Ammo/MinMax/Current").GetComponent<ZS_DisplayNumbers>();
+        stored = HudTests.Hud("PlayerUI/Ammo/MinMax/Max").GetComponent<ZS_DisplayNumbers>();
     }
 
     /// <summary>A zombie's shootable body: collider on the aimable layer, faction, health and hit properties.</summary>
@@ -89,7 +77,7 @@ public class PlayerSessionTests
     public void RifleFiresWhileTheTriggerIsHeldHitsWhatTheMouseAimsAtAndReloadsByItsAnimation()
     {
         ZS_PlayerControl player = StartWithRifleDrawn(out ZS_WeaponBase rifle);
-        AddAmmoCounter(out var current, out var stored);
+        AmmoCounter(out var current, out var stored);
         ZS_Health zombie = NewZombieBody(player.transform.position + new Vector3(0, 1, 8));
         for (int i = 0; i < 30; i++)
         {

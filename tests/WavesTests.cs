@@ -21,9 +21,8 @@ public class WavesTests
         foreach (var z in Alive()) z.Health.Remove();
         EngineLoop.Step();
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
-        // Every player ready cuts the build phase short: the countdown's last seconds run.
-        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
-        EngineLoop.Step();
+        // Every player ready cuts the build phase short: the ready key the options bind, then the countdown's last seconds.
+        GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.StartingWavePhase));
         TestGame.RunUntil(() => waves.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
         // The spawning logic releases one zombie a frame up to the wave's count.

@@ -198,7 +198,7 @@ public class ZombiesTests
         foreach (var z in Living(EZombieType.ZombieWalking)) z.Health.Remove();
         // Ready cuts the build phase short.
         EngineLoop.Step();
-        ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
+        GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
         TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
         var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f), 500);
         EngineLoop.RunFrames(2);
