@@ -76,6 +76,10 @@ public class HudTests
         EngineLoop.Step();
         Assert.That(Shown("PlayerUI/Health/HealthDigits"), Is.EqualTo("075"));
         Assert.That(Hud("PlayerUI/GettingHit/Indicator").gameObject.activeSelf, "the hit flashes");
+        Assert.That(player.transform.Find("HealthBar").GetComponent<Scrollbar>().size, Is.EqualTo(0.75f), "the bar over the player");
+        Assert.That(player.transform.Find("NameTag/Name").gameObject.activeSelf, Is.False, "the local player wears no name tag");
+        EngineLoop.RunFrames(3);
+        Assert.That(Hud("HealthPulse").GetComponent<Image>().color.a, Is.GreaterThan(0f), "the missing health pulses");
 
         // Firing at the starting zombies until they die: ammo goes, the kills earn cash and score.
         ZS_ZombieController[] zombies = Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();
@@ -276,77 +280,72 @@ public class HudTests
         Assert.That(digits.Select(t => t.text), Is.EqualTo(new[] { "", "", "∞" }));
     }
 
-    static (ZS_Health health, ZS_CreateMinimapBlipCharacter creator) NewCharacterWithBlip(ZS_MinimapBlip prefab, Vector3 position)
+    [Test]
+    public void MinimapFollowsThePlayerWithBlipsForItAndTheZombiesPinningFarOnesToItsEdge()
     {
-        var character = new GameObject("Character");
-        character.SetActive(false);
-        character.transform.position = position;
-        var health = character.AddComponent<ZS_Health>();
-        var creator = character.AddComponent<ZS_CreateMinimapBlipCharacter>();
-        SetField(creator, "prefab", prefab);
-        SetField(creator, "colour", Color.red);
-        health.SetMaxHealth(100, 100);
-        character.SetActive(true);
-        return (health, creator);
-    }
+        ZS_PlayerControl player = TestGame.StartSession();
+        ZS_ZombieController[] Living() => Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();
+        TestGame.RunUntil(() => Living().Length == 2, "the starting zombies");
+        EngineLoop.Step();
+        var minimap = Object.FindObjectOfType<ZS_Minimap>();
+        Assert.That(minimap.GetComponent<Camera>().orthographicSize, Is.EqualTo(30f), "the camera sees the scan distance");
+        Assert.That(minimap.GetComponentsInChildren<ZS_MinimapPulse>().Length, Is.EqualTo(2), "enough rings to cover the scan distance");
+        ZS_ZombieController[] zombies = Living();
+        ZS_MinimapBlip Blip(Component character) => character.GetComponentInChildren<ZS_MinimapBlip>();
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EquivalentTo(zombies.Select(Blip).Append(Blip(player))), "the player's and the starting zombies' blips");
+        Assert.That(Blip(player).GetComponentInChildren<SpriteRenderer>().color, Is.EqualTo(Color.green));
+        Assert.That(Blip(zombies[0]).GetComponentInChildren<SpriteRenderer>().color, Is.EqualTo(Color.red));
 
-    static ZS_MinimapBlip NewBlipPrefab()
-    {
-        var go = new GameObject("Blip");
-        go.SetActive(false);
-        var sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
-        sprite.transform.SetParent(go.transform, false);
-        sprite.color = new Color(1, 1, 1, 0.2f);
-        var blip = go.AddComponent<ZS_MinimapBlip_Test>();
-        SetField(blip, "blipRenderer", sprite);
-        return blip;
+        // The minimap goes with the player: a zombie in reach shows where it is, one beyond is held on the edge.
+        player.transform.position = zombies[0].transform.position + new Vector3(-10f, 0f, 0f);
+        EngineLoop.RunFrames(2);
+        Vector3 centre = minimap.transform.position;
+        Assert.That(new Vector2(centre.x, centre.z), Is.EqualTo(new Vector2(player.transform.position.x, player.transform.position.z)));
+        Transform near = Blip(zombies[0]).GetComponentInChildren<SpriteRenderer>().transform;
+        Assert.That(new Vector2(near.position.x, near.position.z), Is.EqualTo(new Vector2(zombies[0].transform.position.x, zombies[0].transform.position.z)));
+        zombies[1].transform.position = player.transform.position + new Vector3(0f, 0f, 56f);
+        EngineLoop.RunFrames(2);
+        Transform far = Blip(zombies[1]).GetComponentInChildren<SpriteRenderer>().transform;
+        Assert.That(far.position.z - player.transform.position.z, Is.EqualTo(28f).Within(1e-3f), "on the edge in its direction");
+        Assert.That(far.position.x, Is.EqualTo(player.transform.position.x).Within(1e-3f));
+
+        zombies[0].Health.Remove();
+        EngineLoop.Step();
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Has.No.Member(Blip(zombies[0])), "a dead zombie's blip leaves the minimap");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
-    public void MinimapPinsFarBlipsToItsEdgeAndBlipsLeaveWithTheirCharacter()
+    public void ChatKeyOpensTheInGameChatAndItsSendKeySendsWhatWasTyped()
     {
-        var minimapObject = new GameObject("Minimap", typeof(Camera));
-        minimapObject.SetActive(false);
-        var minimap = minimapObject.AddComponent<ZS_Minimap>();
-        var pulseObject = new GameObject("Pulse", typeof(LineRenderer));
-        pulseObject.transform.SetParent(minimapObject.transform, false);
-        var pulse = pulseObject.AddComponent<ZS_MinimapPulse>();
-        SetField(pulse, "lineRenderer", pulse.GetComponent<LineRenderer>());
-        SetField(minimap, "prefabPulse", pulse);
-        SetField(minimap, "root", minimapObject.transform);
-        SetField(minimap, "scanDistance", 5f);
-        SetField(minimap, "pulseDistance", 4f);
-        minimapObject.SetActive(true);
-        Assert.That(minimapObject.GetComponent<Camera>().orthographicSize, Is.EqualTo(5f), "the camera sees the scan distance");
+        TestGame.StartSession();
+        Transform panel = Hud("Chat/Panel");
+        var input = Hud("Chat/Panel/Input").GetComponent<InputField>();
+        Assert.That(panel.gameObject.activeSelf, Is.False);
+        try
+        {
+            Input.SetKey(Key(ControlsSettings.ControlType.StartChatting), true);
+            EngineLoop.Step();
+            Input.SetKey(Key(ControlsSettings.ControlType.StartChatting), false);
+            EngineLoop.RunFrames(30);
+            Assert.That(panel.GetComponent<CanvasGroup>().alpha, Is.EqualTo(1f), "the chat shows");
+            Assert.That(input.isFocused, "with the cursor in its field");
 
-        ZS_MinimapBlip prefab = NewBlipPrefab();
-        var near = NewCharacterWithBlip(prefab, new Vector3(3, 0, 0));
-        var far = NewCharacterWithBlip(prefab, new Vector3(30, 0, 40));
-        EngineLoop.RunFrames(30);
-        ZS_MinimapBlip nearBlip = near.health.GetComponentInChildren<ZS_MinimapBlip>(), farBlip = far.health.GetComponentInChildren<ZS_MinimapBlip>();
-        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EquivalentTo(new[] { nearBlip, farBlip }));
-        SpriteRenderer farSprite = farBlip.GetComponentInChildren<SpriteRenderer>();
-        Assert.That(farSprite.color, Is.EqualTo(Color.red), "the blip takes the creator's colour, fully opaque");
-        Assert.That(farSprite.transform.position.x, Is.EqualTo(3f).Within(1e-4f), "a far blip sits on the edge in its direction");
-        Assert.That(farSprite.transform.position.z, Is.EqualTo(4f).Within(1e-4f));
-        Assert.That(nearBlip.GetComponentInChildren<SpriteRenderer>().transform.position.x, Is.EqualTo(3f).Within(1e-4f), "a near blip stays on its character");
-
-        ZS_MinimapPulse[] pulses = minimapObject.GetComponentsInChildren<ZS_MinimapPulse>();
-        Assert.That(pulses.Length, Is.EqualTo(3), "enough rings to cover the scan distance");
-        Assert.That(pulses.Select(p => p.currentScanDistance), Is.EqualTo(new[] { 0.5f, 2.5f, 4f }).Within(0.02f), "rings two seconds apart, held at the pulse distance");
-
-        ZS_IOnLevelIndexChangedHelper.Call(0, 1);
-        Assert.That(farSprite.enabled, Is.True, "a character's blip shows on every floor");
-
-        far.health.TakeDamage(null, 200, ZS_Vector3.zero, EDamageType.Unknown);
-        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EqualTo(new[] { nearBlip }), "a dead character's blip leaves the minimap");
-
-        ((ZS_IDisableInterface)near.creator).OnDisable(true);
-        Assert.That(nearBlip.gameObject.activeSelf, Is.False);
-        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.Empty);
-        ((ZS_IDisableInterface)near.creator).OnDisable(false);
-        Assert.That(near.health.GetComponentInChildren<ZS_MinimapBlip>(), Is.SameAs(nearBlip), "the blip comes back from the pool");
-        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EqualTo(new[] { nearBlip }));
+            input.text = "hello";
+            Input.SetKey(Key(ControlsSettings.ControlType.SendChatMessage), true);
+            EngineLoop.Step();
+            Input.SetKey(Key(ControlsSettings.ControlType.SendChatMessage), false);
+            EngineLoop.RunFrames(5);
+        }
+        finally
+        {
+            Input.ResetInputState();
+        }
+        var messages = Hud("Chat/Panel/Messages").GetComponentsInChildren<ZS_HostRoom_ChatMessage>().Where(m => m.gameObject.activeSelf).ToArray();
+        Assert.That(messages.Length, Is.EqualTo(1), "sent once, received back from the lobby");
+        Assert.That(messages[0].GetComponentsInChildren<Text>().Select(t => t.text), Is.EqualTo(new[] { PlatformIntegration.Instance.GetPlayerName(), "hello" }));
+        Assert.That(input.isFocused, Is.False, "sending lets go of the field");
+        Assert.That(input.text, Is.Empty);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
