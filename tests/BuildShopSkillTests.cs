@@ -94,26 +94,6 @@ public class SkillTests
         Assert.That(((ZS_Skill_IncreaseHelper)helper).Value(owner), Is.EqualTo(110f), "level 1 adds the first entry");
         ZS_SkillManager.Reset();
     }
-
-    [Test]
-    public void TheEndOfGameXPBarMeasuresTheCurrentLevel()
-    {
-        // 150 XP: level 2 shown (100 for the first), 50 of the 200 the second level needs.
-        var go = new GameObject("XPGained");
-        go.SetActive(false);
-        var panel = go.AddComponent<ZS_UIXPGainedFromGame>();
-        var bar = new GameObject("Bar").AddComponent<UnityEngine.UI.Scrollbar>();
-        var text = new GameObject("XP").AddComponent<UnityEngine.UI.Text>();
-        HudTests.SetField(panel, "xpBar", bar);
-        HudTests.SetField(panel, "xpText", new ZS_TextObjectUI { format = "{0}/{1}", text = text });
-        HudTests.SetField(panel, "levelTextPrefab", new GameObject("Level").AddComponent<UnityEngine.UI.Text>());
-        HudTests.SetField(panel, "xpStarted", 150f);
-        HudTests.SetField(panel, "activeLevel", int.MinValue);
-        typeof(ZS_UIXPGainedFromGame).GetMethod("UpdateStuff", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(panel, new object[] { 0f });
-        Assert.That(text.text, Is.EqualTo("50/200"));
-        Assert.That(bar.size, Is.EqualTo(0.25f).Within(1e-5f));
-    }
 }
 
 public class BuildingTests

@@ -350,13 +350,35 @@ public class HudTests
     }
 
     [Test]
+    public void GameOverShowsTheXPBarOfTheClassesCurrentLevel()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        // 150 XP from earlier games: level 2 shown (100 for the first), 50 of the 200 the second level needs.
+        ZS_SkillContainerInterface skills = ZS_ServerManagment.Instance.GetSkillContainer(PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity, true);
+        skills.Container.XPGained(skills.ClassID, 150f);
+        player.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Transform xp = Hud("GameOver/Panel/XP");
+        Assert.That(xp.gameObject.activeInHierarchy, "the game over screen holds the XP panel");
+        Assert.That(xp.Find("XP").GetComponent<Text>().text, Is.EqualTo("50/200"));
+        Assert.That(xp.Find("Bar").GetComponent<Scrollbar>().size, Is.EqualTo(0.25f).Within(1e-5f));
+        Assert.That(xp.GetComponentsInChildren<Text>().Where(t => t.name.StartsWith("Level")).Select(t => t.text), Is.EqualTo(new[] { "2" }));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void CrosshairTakesTheCursorOptionsClampedAndFallsBackToRed()
     {
-        TestGame.Boot();
-        var crosshair = new GameObject("Crosshair", typeof(RectTransform)).AddComponent<ZS_UICrosshair2>();
-        var image = new GameObject("Image", typeof(RectTransform)).AddComponent<Image>();
-        image.transform.SetParent(crosshair.transform, false);
-        SetField(crosshair, "targetImage", image);
+        ZS_PlayerControl player = TestGame.StartSession();
+        // The aiming crosshair of the player's requester, shown while the mouse is on something to aim at.
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_ZombieController>() != null, "a starting zombie");
+        for (int i = 0; i < 10; i++)
+        {
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(Object.FindObjectOfType<ZS_ZombieController>().transform.position + Vector3.up));
+            EngineLoop.Step();
+        }
+        var crosshair = Object.FindObjectOfType<ZS_UICrosshair2>();
+        var image = crosshair.GetComponent<Image>();
         OptionsContainer options = GlobalOptionsManager.CurrentOptions;
 
         options.gameSettings.cursorColour = GameSettings.ECursorColour.Blue;
