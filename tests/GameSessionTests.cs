@@ -160,7 +160,7 @@ public class GameSessionTests
     }
 
     [Test]
-    public void PauseKeyPausesTheSoloGameAndPressedAgainResumesIt()
+    public void PauseKeyPausesTheSoloGameItsMenuResumesAndLeavesIt()
     {
         TestGame.StartSession();
         var mixer = SoundMixerContainer.Instance().Pausing[0].audioMixer;
@@ -182,6 +182,17 @@ public class GameSessionTests
             Assert.That(PlayerCameraObject.sStack.Any(l => l.Key == pauseCamera), Is.False, "the pause camera lets go");
             EngineLoop.RunFrames(30);
             Assert.That(Find("Pause", "Menu/Window").gameObject.activeSelf, Is.False, "the pause menu is put away");
+
+            // Its resume button unpauses as the key does; its leave button ends the game back in the main menu.
+            Press(ControlsSettings.ControlType.PauseGame);
+            Click(Find("Pause", "Menu/Window/Pause/Resume"));
+            Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False);
+            Assert.That(Time.timeScale, Is.EqualTo(1f));
+            Press(ControlsSettings.ControlType.PauseGame);
+            Click(Find("Pause", "Menu/Window/Pause/Leave"));
+            TestGame.RunUntil(() => SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded, "the main menu");
+            Assert.That(ZS_ServerManagment.Instance, Is.Null, "the game's lobby is left");
+            Assert.That(Time.timeScale, Is.EqualTo(1f), "the menu runs in time");
             Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
         }
         finally
