@@ -74,10 +74,9 @@ public class SpecialEventsTests
         return ((System.Collections.Generic.List<EZombieType>)WorldTests.Get(ZS_WaveSystemServer.Instance, "spawnb")).ToArray();
     }
 
-    static GameObject ServerConsole =>
-        System.Linq.Enumerable.Single(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "ServerConsole(Clone)");
+    static Transform Pause(string path) => GameObject.Find("Pause(Clone)").transform.Find(path);
 
-    static T SessionConsole<T>(string path) where T : Component => ServerConsole.transform.Find(path).GetComponent<T>();
+    static T SessionConsole<T>(string path) where T : Component => Pause("Menu/Window/ServerControls/" + path).GetComponent<T>();
 
     [Test]
     public void DogWaveBringsTheHalloweenBarkrexWhileAnEventRunsAndTheBarkrexOtherwise()
@@ -92,14 +91,16 @@ public class SpecialEventsTests
             EngineLoop.Step();
             Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
             // The server console, opened as the pause menu's server controls open it, changes the wave.
-            ServerConsole.SetActive(true);
+            GameSessionTests.Press(ControlsSettings.ControlType.PauseGame);
+            ShopSessionTests.Click(Pause("Menu/Window/Pause/Server"));
             Assert.That(WaveZombies(4), Has.Length.GreaterThan(1), "no dog wave on the fourth");
             Assert.That(WaveZombies(15), Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "with no event running, the fifteenth wave is one barkrex");
 
             EventsRunning(true);
             Assert.That(WaveZombies(5), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }), "with the event, a Halloween barkrex");
-            // Every player ready starts the wave: its one zombie comes.
-            ZS_GameManagerClient.Instance.ToggleReady(ZS_ServerManagment.Instance.GetCurrentPlayer(true));
+            // The pause key closes the menu; every player ready starts the wave: its one zombie comes.
+            GameSessionTests.Press(ControlsSettings.ControlType.PauseGame);
+            GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Any(z => !z.Health.IsDead), "the wave's zombie");
             EngineLoop.RunFrames(60);
             var alive = UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();

@@ -17,6 +17,7 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
+        public int cullingMask { get; set; } = -1;
         public float orthographicSize { get; set; } = 5f;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
@@ -41,14 +42,14 @@ namespace UnityEngine
         // The camera that is drawing, while the frame loop renders.
         public static Camera current { get { return s_Current; } }
 
-        // Each enabled camera renders after LateUpdate: the behaviours beside every visible renderer in its view
+        // Each enabled camera renders after LateUpdate: the behaviours beside every visible renderer in its view and its culling mask
         // get OnWillRenderObject with that camera as current. Nothing is drawn.
         internal static void RenderAll()
         {
             foreach (Camera camera in allCameras)
             {
                 s_Current = camera;
-                foreach (Renderer renderer in FindObjectsOfType<Renderer>().Where(r => r.isVisible && camera.InView(r.bounds.center)))
+                foreach (Renderer renderer in FindObjectsOfType<Renderer>().Where(r => r.isVisible && (camera.cullingMask & (1 << r.gameObject.layer)) != 0 && camera.InView(r.bounds.center)))
                     foreach (MonoBehaviour mb in renderer.GetComponents<MonoBehaviour>())
                         if (mb.isActiveAndEnabled) MessageDispatch.Call(mb, "OnWillRenderObject", null);
             }
