@@ -36,7 +36,8 @@ public class ZS_OptionsSelectCategory : ZS_UIElement, IPointerEnterHandler, IPoi
         base.OnInitialse();
 
         GetComponent(out transition);
-        GetComponentInChildren(ref buttonText);
+        // The buttons are clones of a hidden template, so they are still inactive here.
+        GetComponentInChildren(ref buttonText, true);
 
         ListenForEvent<ZS_OptionsMenuEvent_SelectCategory>(OnEvent_SelectCategory);
     }

@@ -1,5 +1,7 @@
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class SkillTests
 {
@@ -13,24 +15,31 @@ public class SkillTests
     static ZS_SkillBase Health => ZS_SkillManager.GetSkill(0, 1);
 
     [Test]
-    public void XPGainedUnlocksASkillThatSavesAndLoadsBack()
+    public void TheSkillTreeScreenShowsEverySkillAndLearnsOneWithXPThatIsSavedOnBack()
     {
-        var container = ZS_SkillManager.InitDefault();
-        Assert.That(container.GetLevel(Base), Is.EqualTo(1), "the default skill starts unlocked");
-        Assert.That(Health.CanBeUpgraded(container), Is.False, "no points without XP");
+        MainMenuTests.BootToMenu();
+        MainMenuTests.Click("MainMenuGroup/SkillTree");
+        EngineLoop.Step();
+        Transform grid = MainMenuTests.Menu("SkillTreeGroup/Section/Grid").transform;
+        var shown = grid.GetComponentsInChildren<ZS_SkillTreeGridElement>().Select(e => e.Skill).ToArray();
+        Assert.That(shown, Is.EquivalentTo(ZS_SkillManager.GetClassSkills(0)));
+        Assert.That(shown.Select(skill => skill.name), Is.EquivalentTo(new[] { "Base", "Health", "Berserk", "Drone", "Invulnerability" }));
 
-        container.XPGained(0, 150);
-        Assert.That(container.GetLevel(0), Is.EqualTo(1));
-        Assert.That(Health.CanBeUpgraded(container), Is.True);
-        container.Upgrade(Health);
-        Assert.That(container.GetFreePoints(0), Is.EqualTo(0));
-        container.Save();
+        // Rows count from the top: Health, at (1, 1), is the element one row under the base skill's.
+        MainMenuTests.Click(grid.Find("element_1_4").gameObject);
+        Assert.That(MainMenuTests.Menu("SkillTreeGroup/Description/BuyActive").activeSelf, Is.False, "no points without XP");
+        MainMenuTests.Click("SkillTreeGroup/Section/GiveXP");
+        Assert.That(MainMenuTests.Menu("SkillTreeGroup/Section/Points").GetComponent<Text>().text, Is.EqualTo("1"));
+        MainMenuTests.Click("SkillTreeGroup/Description/BuyActive/Buy");
+        Assert.That(ZS_SkillManager.GetPlayerSkillContainer().GetLevel(Health), Is.EqualTo(1));
+        Assert.That(grid.Find("element_1_4/Level/Text").GetComponent<Text>().text, Is.EqualTo("1/3"));
+        MainMenuTests.Click("SkillTreeGroup/Back");
 
         var loaded = new ZS_SkillContainer();
         Assert.That(loaded.Load(), Is.True);
         Assert.That(loaded.GetLevel(Health), Is.EqualTo(1));
-        Assert.That(loaded.GetTotalXP(0), Is.EqualTo(150));
-        Assert.That(TestGame.Errors, Is.Empty);
+        Assert.That(loaded.GetTotalXP(0), Is.EqualTo(100));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
@@ -41,12 +50,12 @@ public class SkillTests
         Assert.That(ZS_SkillContainer.GetLevelForXP(300), Is.EqualTo(2));
         Assert.That(ZS_SkillContainer.GetXPLeft(350), Is.EqualTo(50));
 
-        // Base skill: 1 buyable level, Health: 3, so 4 levels = 1000 XP at most.
+        // Base skill: 1 buyable level, Health 3, Berserk 2, Drone 1, Invulnerability 2, so 9 levels = 4500 XP at most.
         var container = ZS_SkillManager.InitDefault();
         container.XPGained(0, 5000);
-        Assert.That(container.GetTotalXP(0), Is.EqualTo(1000));
+        Assert.That(container.GetTotalXP(0), Is.EqualTo(4500));
         container.XPGained(10, 50);
-        Assert.That(container.GetTotalXP(), Is.EqualTo(1000), "an out-of-range class gains nothing");
+        Assert.That(container.GetTotalXP(), Is.EqualTo(4500), "an out-of-range class gains nothing");
     }
 
     [Test]

@@ -12,13 +12,12 @@ public class InputTests
     [Test]
     public void AnAlertTakesTheInputFromTheMainMenuAndItsCancelKeyClosesIt()
     {
-        // The main menu's requester, as the main menu scene holds it.
-        var menu = new GameObject("MainMenu").AddComponent<ZS_NewInputSystemRequesterMainMenu>();
-        EngineLoop.Step();
+        MainMenuTests.BootToMenu();
+        var menu = Object.FindObjectOfType<ZS_NewInputSystemRequesterMainMenu>();
         Assert.That(menu.IsTop);
 
-        bool cancelled = false;
-        AlertManager.Show("Title", "Body", AlertBase.ButtonsToShow.OkCancel, () => cancelled = true);
+        // Host game asks for the server's name in an alert.
+        MainMenuTests.Click("MainMenuGroup/HostGame");
         EngineLoop.Step();
         Assert.That(menu.IsTop, Is.False, "the alert ranks above the main menu");
 
@@ -26,8 +25,8 @@ public class InputTests
         Input.SetKey((KeyCode)cancel, true);
         EngineLoop.Step();
         EngineLoop.Step();
-        Assert.That(cancelled);
         Assert.That(AlertManager.Instance.CurrentlyShown, Is.False);
+        Assert.That(ZS_ServerManagment.Instance, Is.Null, "cancelled: no game hosted");
         Assert.That(menu.IsTop, "back to the main menu once the alert is gone");
         Assert.That(TestGame.Errors, Is.Empty);
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NUnit.Framework;
 using PlatformIntegration_Stats;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloaded, IPlatformIntegration_OnLeaderboardEntryDownloaded
 {
@@ -41,20 +42,37 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
 
     static string Board(ZS_LevelInformation level) => new LeaderboardManager.LeaderboardEntryType(level, kEasy, kBuild, kSingle).GetName();
 
-    [Test]
-    public void ScoreUploadedAtGameOverDownloadsWithItsDetails()
-    {
-        manager.SetLeaderboard(level, kEasy, kBuild, kSingle, 5, 40, 100, 2);
-        manager.GetLeaderboardEntries(level, kEasy, kBuild, kSingle, 0, 10);
-        manager.GetLeaderboardEntry(level, kEasy, kBuild, kSingle, PlatformIntegration.Instance.GetPlayerID());
-        Assert.That(rows, Is.Empty, "downloads arrive in a later frame");
-        EngineLoop.Step();
+    static Text Field(ZS_LeaderboardEntry entry, string name) => entry.transform.Find(name).GetComponent<Text>();
 
-        Assert.That(rows.Count, Is.EqualTo(1));
-        Assert.That(rows[0].score, Is.EqualTo((5 << 24) | 40));
-        Assert.That(rows[0].values, Is.EqualTo(new[] { 40, 100, 2, 5 }));
-        Assert.That(own.rank, Is.EqualTo(0));
-        Assert.That(TestGame.Errors, Is.Empty);
+    [Test]
+    public void TheLeaderboardScreenShowsTheScoreAFinishedGameWroteUnderItsFilters()
+    {
+        MainMenuTests.BootToMenu();
+        // What the game over writes for a solo game on the last played level and difficulty: wave 3, 12 kills, class 0.
+        UserDataLast last = UserDataManager.Instance.LastPlayed;
+        LeaderboardManager.Instance.SetLeaderboard(ZS_ServerManagment.GetLevelByIndex(last.map), last.difficulty, UnityUtilities.BuildType(), last.playMode, 3, 12, 500, 0);
+        MainMenuTests.Click("MainMenuGroup/Leaderboard");
+        EngineLoop.RunFrames(3);
+
+        // The screen opens on the last game's level, difficulty and play mode.
+        ZS_LeaderboardEntry[] rows = MainMenuTests.Menu("LeaderboardGroup/List/Entries").GetComponentsInChildren<ZS_LeaderboardEntry>();
+        Assert.That(rows.Length, Is.EqualTo(10));
+        Assert.That(Field(rows[0], "Name").enabled, Is.True);
+        Assert.That(Field(rows[0], "Name").text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
+        Assert.That(Field(rows[0], "Wave").text, Is.EqualTo("3"));
+        Assert.That(Field(rows[0], "Kills").text, Is.EqualTo("12"));
+        Assert.That(Field(rows[0], "Class").text, Is.EqualTo("Soldier"));
+        Assert.That(Field(rows[1], "Name").enabled, Is.False, "one score, one row");
+        Assert.That(Field(MainMenuTests.Menu("LeaderboardGroup/LocalPlayer").GetComponent<ZS_LeaderboardEntry>(), "Rank").text, Is.EqualTo("1"));
+
+        // The other play mode's board holds nothing.
+        MainMenuTests.Click("LeaderboardGroup/PlayMode");
+        MainMenuTests.Click(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Window").GetComponentsInChildren<MainMenuButton>()[1].gameObject);
+        EngineLoop.RunFrames(3);
+        Assert.That(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Current").GetComponent<Text>().text, Is.EqualTo("${{PLAY_MODE.MULTI}}"));
+        Assert.That(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Window").activeSelf, Is.False, "the choice closes the list");
+        Assert.That(Field(rows[0], "Name").enabled, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]

@@ -1,7 +1,9 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class OptionsTests
 {
@@ -33,6 +35,68 @@ public class OptionsTests
     {
         typeof(GlobalOptionsManager).GetField("sInitialised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         GlobalOptionsManager.Initialise();
+    }
+
+    /// <summary>The options screen's shown row with this label.</summary>
+    static ZS_OptionsEntry Row(string id)
+    {
+        ZS_OptionsEntry row = Object.FindObjectsOfType<ZS_OptionsEntry>().SingleOrDefault(e => e.Id == "${{" + id + "}}");
+        Assert.That(row, Is.Not.Null, id + " shown\n" + string.Join("\n", TestGame.Errors));
+        return row;
+    }
+
+    static void Category(string type) => MainMenuTests.Click("OptionsGroup/Categories/Button_" + type);
+
+    static void SetNumber(string id, float value)
+    {
+        Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
+        slider.value = value;
+        MainMenuTests.Click(slider.gameObject);
+    }
+
+    [Test]
+    public void SettingsChangedAndAKeyReboundOnTheOptionsScreenAreAppliedAndReadBackOnTheNextStart()
+    {
+        MainMenuTests.BootToMenu();
+        MainMenuTests.Click("MainMenuGroup/Options");
+        EngineLoop.RunFrames(30);
+        MainMenuTests.Click(Row("UI.OPTIONS.GRAPHICS.TEXTURE_QUALITY").transform.Find("Left").gameObject);
+        MainMenuTests.Click(Row("UI.OPTIONS.WINDOW.WINDOWED").transform.Find("Button").gameObject);
+        Category("Sound");
+        SetNumber("UI.OPTIONS.SOUND.MAX_VOLUME", 0.25f);
+        Category("Game");
+        Assert.That(Object.FindObjectsOfType<ZS_OptionsEntry>().Any(e => e.Id == "${{UI.OPTIONS.GAME.CUSTOM_FPS_TARGET}}"), Is.False, "a custom target only with the target Custom");
+        // From 30 past 60, 90, 120, 240 and unlimited to Custom.
+        for (int i = 0; i < 6; i++) MainMenuTests.Click(Row("UI.OPTIONS.GAME.TARGET_FPS").transform.Find("Right").gameObject);
+        // A number past the slider's range is put back to its end.
+        SetNumber("UI.OPTIONS.GAME.CUSTOM_FPS_TARGET", 1000f);
+        Assert.That(Row("UI.OPTIONS.GAME.CUSTOM_FPS_TARGET").transform.Find("Bottom/Value").GetComponent<Text>().text, Is.EqualTo("240"));
+        Category("Controls");
+        MainMenuTests.Click(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary").gameObject);
+        Input.SetKey(KeyCode.F9, true);
+        EngineLoop.Step();
+        Input.SetKey(KeyCode.F9, false);
+        Assert.That(AlertManager.Instance.transform.Find("Body").GetComponent<Text>().text, Is.EqualTo("F9"));
+        MainMenuTests.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
+        Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F9"));
+        MainMenuTests.Click("OptionsGroup/Apply");
+        Assert.That(Application.targetFrameRate, Is.EqualTo(240));
+
+        // The next start reads them back from the data folder.
+        string folder = Application.persistentDataPath;
+        TestGame.Reset();
+        Application.SetDataFolder(folder);
+        typeof(GlobalOptionsManager).GetField("sInitialised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        BootScene.Create();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu");
+        OptionsContainer options = GlobalOptionsManager.CurrentOptions;
+        Assert.That(options.graphicsSettings.textureQuality, Is.EqualTo(TextureQualitySetting.Medium));
+        Assert.That(options.windowSettings.windowed, Is.True);
+        Assert.That(options.soundSettings.masterVolume, Is.EqualTo(0.25f));
+        Assert.That(options.gameSettings.targetFPS, Is.EqualTo(GameSettings.FPSTarget.Custom));
+        Assert.That(options.gameSettings.customTargetFPS, Is.EqualTo(240));
+        Assert.That((KeyCode)options.controlsSettings[ControlsSettings.ControlType.Reload].primary.key, Is.EqualTo(KeyCode.F9));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]

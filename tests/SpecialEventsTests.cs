@@ -8,23 +8,37 @@ public class SpecialEventsTests
     [SetUp]
     public void SetUp() => TestGame.Boot();
 
-    [Test]
-    public void MainMenuShowsTheEventsRunningTodayAndTheServerMaskFollows()
-    {
-        var menu = new GameObject("SpecialEvents");
-        menu.SetActive(false);
-        var show = menu.AddComponent<ZS_MainMenuUIShowCurrentSpecialEvents>();
-        var text = new GameObject("Text").AddComponent<Text>();
-        text.transform.SetParent(menu.transform, false);
-        HudTests.SetField(show, "text", text);
-        menu.SetActive(true);
+    static void SetEvents(params DynamicContentSpecialEvents.SpecialEventData[] events) =>
+        typeof(DynamicContentSpecialEvents).GetField("sAllEvents", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, events);
 
-        DateTime today = DateTime.UtcNow.Date;
-        bool halloween = today >= new DateTime(today.Year, 10, 24) && today <= new DateTime(today.Year, 11, 7);
-        Assert.That(text.gameObject.activeSelf, Is.EqualTo(halloween));
-        Assert.That(DynamicContentSpecialEvents.SpecialEventMask, Is.EqualTo(halloween ? 1 : 0));
-        if (halloween)
-            Assert.That(text.text, Is.EqualTo("The Halloween event runs until 7 November!"));
+    [TearDown]
+    public void TearDown() => SetEvents(null);
+
+    [Test]
+    public void MainMenuNamesTheEventRunningTodayAndNoneWhenNoneRuns()
+    {
+        // The Halloween event of SpecialEvents.json, its dates moved to run today, and one that ran yesterday only.
+        DateTime today = DateTime.UtcNow.Date, yesterday = today.AddDays(-1);
+        var running = Event(today.Month, today.Day, today.Month, today.Day);
+        running.bit = 0;
+        running.message = "SPECIAL_EVENT.HALLOWEEN.MESSAGE";
+        var over = Event(yesterday.Month, yesterday.Day, yesterday.Month, yesterday.Day);
+        over.bit = 1;
+        over.message = "SPECIAL_EVENT.HALLOWEEN.MESSAGE";
+        SetEvents(running, over);
+        MainMenuTests.BootToMenu();
+        Text text = MainMenuTests.Menu("MainMenuGroup/SpecialEvents/Text").GetComponent<Text>();
+        Assert.That(text.gameObject.activeSelf, Is.True);
+        Assert.That(text.text, Is.EqualTo("The Halloween event runs until " + today.ToString("d MMMM") + "!"));
+        Assert.That(DynamicContentSpecialEvents.SpecialEventMask, Is.EqualTo(1));
+
+        // The main menu reads the events again each time it shows.
+        SetEvents(over);
+        MainMenuTests.Click("MainMenuGroup/Options");
+        EngineLoop.RunFrames(90);
+        MainMenuTests.Click("OptionsGroup/Back");
+        Assert.That(text.gameObject.activeSelf, Is.False);
+        Assert.That(DynamicContentSpecialEvents.SpecialEventMask, Is.Zero);
     }
 
     static DynamicContentSpecialEvents.SpecialEventData Event(int startMonth, int startDay, int endMonth, int endDay) =>

@@ -6,13 +6,19 @@ using UnityEngine.UI;
 /// <summary>
 /// Shows alerts to the player, one at a time: a new alert goes on top of the ones already shown,
 /// and closing it shows the one below. Its input requester (on the same object) takes all input
-/// while an alert is shown and cancels the top alert on CancelUI.
+/// while an alert is shown and cancels the top alert on CancelUI. The top alert shows the buttons it
+/// asks for (Ok or Yes, Cancel or No, Reset) and the fields it reads (server name, password).
 /// </summary>
 public class AlertManager : PersistentSingleton<AlertManager>
 {
     private readonly List<AlertBase> alerts = new List<AlertBase>();
     private Text titleText;
     private Text bodyText;
+    private Button okButton;
+    private Button cancelButton;
+    private Button resetButton;
+    private InputField serverNameField;
+    private InputField passwordField;
 
     public static void Initialise()
     {
@@ -27,6 +33,19 @@ public class AlertManager : PersistentSingleton<AlertManager>
         base.OnAwake();
         titleText = CreateText("Title");
         bodyText = CreateText("Body");
+        okButton = CreateButton("Ok", AcceptAlertTop);
+        cancelButton = CreateButton("Cancel", CancelAlertTop);
+        resetButton = CreateButton("Reset", ResetAlertTop);
+        serverNameField = CreateInputField("ServerName", InputField.ContentType.Standard, value =>
+        {
+            if (Current is AlertCreateServer create) create.ServerName = value;
+        });
+        passwordField = CreateInputField("Password", InputField.ContentType.Password, value =>
+        {
+            if (Current is AlertCreateServer create) create.Password = value;
+            if (Current is AlertJoinServer join) join.Password = value;
+        });
+        ShowTop();
     }
 
     private Text CreateText(string objectName)
@@ -34,6 +53,23 @@ public class AlertManager : PersistentSingleton<AlertManager>
         GameObject child = new GameObject(objectName);
         child.transform.SetParent(transform, false);
         return child.AddComponent<Text>();
+    }
+
+    private Button CreateButton(string objectName, UnityAction onClick)
+    {
+        Button button = CreateText(objectName).gameObject.AddComponent<Button>();
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    private InputField CreateInputField(string objectName, InputField.ContentType contentType, UnityAction<string> onValueChanged)
+    {
+        Text text = CreateText(objectName);
+        InputField field = text.gameObject.AddComponent<InputField>();
+        field.textComponent = text;
+        field.contentType = contentType;
+        field.onValueChanged.AddListener(onValueChanged);
+        return field;
     }
 
     public bool CurrentlyShown { get { return alerts.Count > 0; } }
@@ -68,6 +104,20 @@ public class AlertManager : PersistentSingleton<AlertManager>
         AlertBase top = Current;
         titleText.text = top != null ? top.Title : "";
         bodyText.text = top != null ? top.Body : "";
+        okButton.gameObject.SetActive(top != null);
+        cancelButton.gameObject.SetActive(top != null && top.Buttons != AlertBase.ButtonsToShow.Ok);
+        resetButton.gameObject.SetActive(top != null && top.Buttons == AlertBase.ButtonsToShow.OK_Cancel_Reset);
+        serverNameField.gameObject.SetActive(top is AlertCreateServer);
+        passwordField.gameObject.SetActive(top is AlertCreateServer || top is AlertJoinServer);
+        if (top is AlertCreateServer create)
+        {
+            serverNameField.SetTextWithoutNotify(create.ServerName);
+            passwordField.SetTextWithoutNotify(create.Password);
+        }
+        if (top is AlertJoinServer join)
+        {
+            passwordField.SetTextWithoutNotify(join.Password);
+        }
     }
 
     private AlertBase Pop()

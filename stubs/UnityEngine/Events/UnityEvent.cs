@@ -2,6 +2,7 @@
 // joins to it, then the listeners added at run time, invoked in order.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -22,13 +23,25 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { m_Listeners?.Clear(); }
 
-        /// <summary>The calls joined in the scene or prefab: a target object's public method, with no arguments or the event's.</summary>
+        /// <summary>The calls joined in the scene or prefab: a target object's public method, with no arguments, the event's,
+        /// or the one given with the call (m_Mode 2: m_Arguments.m_ObjectArgument, 5: m_Arguments.m_StringArgument).</summary>
         [Serializable]
         public class PersistentCall
         {
             public Object m_Target;
             public string m_MethodName;
+            public int m_Mode;
+            public ArgumentCache m_Arguments;
         }
+
+        [Serializable]
+        public class ArgumentCache
+        {
+            public Object m_ObjectArgument;
+            public string m_StringArgument;
+        }
+
+        const int kObjectMode = 2, kStringMode = 5;
 
         // Serialized: a copy calls the copy's own targets; RemoveAllListeners leaves them, as in the engine.
         List<PersistentCall> m_PersistentCalls;
@@ -39,6 +52,14 @@ namespace UnityEngine.Events
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
                 if (call.m_Target == null) continue;
+                if (call.m_Mode == kObjectMode || call.m_Mode == kStringMode)
+                {
+                    object argument = call.m_Mode == kObjectMode ? call.m_Arguments.m_ObjectArgument : call.m_Arguments.m_StringArgument;
+                    call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                        .First(m => m.Name == call.m_MethodName && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(argument))
+                        .Invoke(call.m_Target, new[] { argument });
+                    continue;
+                }
                 MethodInfo method = call.m_Target.GetType().GetMethod(call.m_MethodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
                 if (method != null) method.Invoke(call.m_Target, null);
                 else call.m_Target.GetType().GetMethod(call.m_MethodName, BindingFlags.Instance | BindingFlags.Public).Invoke(call.m_Target, args);
