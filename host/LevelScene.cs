@@ -33,6 +33,7 @@ public static class LevelScene
                     "GameControllers/NavMesh",
                     "GameControllers/ZombieManager",
                     "GameControllers/HUD",
+                    "GameControllers/GameOver",
                     "GameControllers/ServerConsole",
                     "GameControllers/Shop",
                     "GameControllers/BuildMode",

@@ -47,10 +47,11 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
     [Test]
     public void TheLeaderboardScreenShowsTheScoreAFinishedGameWroteUnderItsFilters()
     {
-        MainMenuTests.BootToMenu();
-        // What the game over writes for a solo game on the last played level and difficulty: wave 3, 12 kills, class 0.
-        UserDataLast last = UserDataManager.Instance.LastPlayed;
-        LeaderboardManager.Instance.SetLeaderboard(ZS_ServerManagment.GetLevelByIndex(last.map), last.difficulty, UnityUtilities.BuildType(), last.playMode, 3, 12, 500, 0);
+        MainMenuTests.NewProcess();
+        var player = TestGame.StartSession();
+        int wave = ZS_WaveSystemClient.Instance.CurrentWave;
+        player.Health.Remove();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu after the game over");
         MainMenuTests.Click("MainMenuGroup/Leaderboard");
         EngineLoop.RunFrames(3);
 
@@ -59,10 +60,10 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
         Assert.That(rows.Length, Is.EqualTo(10));
         Assert.That(Field(rows[0], "Name").enabled, Is.True);
         Assert.That(Field(rows[0], "Name").text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
-        Assert.That(Field(rows[0], "Wave").text, Is.EqualTo("3"));
-        Assert.That(Field(rows[0], "Kills").text, Is.EqualTo("12"));
+        Assert.That(Field(rows[0], "Wave").text, Is.EqualTo(wave.ToString()));
+        Assert.That(Field(rows[0], "Kills").text, Is.EqualTo("0"));
         Assert.That(Field(rows[0], "Class").text, Is.EqualTo("Soldier"));
-        Assert.That(Field(rows[1], "Name").enabled, Is.False, "one score, one row");
+        Assert.That(Field(rows[1], "Name").enabled, Is.False, "one game, one row");
         Assert.That(Field(MainMenuTests.Menu("LeaderboardGroup/LocalPlayer").GetComponent<ZS_LeaderboardEntry>(), "Rank").text, Is.EqualTo("1"));
 
         // The other play mode's board holds nothing.

@@ -1,11 +1,27 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
+using NUnit.Framework.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+
+[assembly: NewProcessEachTest]
+
+/// <summary>
+/// Before every test, as before a new process: see MainMenuTests.NewProcess. (TestGame.Reset is the place for it; it
+/// stands here until that file takes it.)
+/// </summary>
+[AttributeUsage(AttributeTargets.Assembly)]
+public class NewProcessEachTestAttribute : Attribute, ITestAction
+{
+    public ActionTargets Targets => ActionTargets.Test;
+    public void BeforeTest(ITest test) => MainMenuTests.NewProcess();
+    public void AfterTest(ITest test) { }
+}
 
 /// <summary>The main menu's screens, reached by clicking the buttons that the menu's data holds.</summary>
 public class MainMenuTests

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class OptionsTests
@@ -62,6 +63,8 @@ public class OptionsTests
         EngineLoop.RunFrames(30);
         MainMenuTests.Click(Row("UI.OPTIONS.GRAPHICS.TEXTURE_QUALITY").transform.Find("Left").gameObject);
         MainMenuTests.Click(Row("UI.OPTIONS.WINDOW.WINDOWED").transform.Find("Button").gameObject);
+        ExecuteEvents.Execute(Row("UI.OPTIONS.WINDOW.WINDOWED").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+        Assert.That(MainMenuTests.Menu("OptionsGroup/Tooltip/Body").GetComponent<Text>().text, Is.EqualTo("${{UI.OPTIONS.WINDOW.WINDOWED_TOOLTIP}}"), "the row under the pointer tells of itself");
         Category("Sound");
         SetNumber("UI.OPTIONS.SOUND.MAX_VOLUME", 0.25f);
         Category("Game");

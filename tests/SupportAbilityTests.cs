@@ -172,6 +172,7 @@ public class DroneTests : ZS_IOnPlayerSpawned
     {
         learnDrone = drone;
         GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerSpawned>(this);
+        MainMenuTests.NewProcess();
         player = TestGame.StartSession();
         GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerSpawned>(this);
     }
