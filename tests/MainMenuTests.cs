@@ -88,25 +88,38 @@ public class MainMenuTests
             Assert.That(Vector3.Distance(camera.position, Menu("MenuCamera/Main").transform.position), Is.LessThan(0.01f), group + "'s Back: the camera moves back");
         }
 
-        // The paid map's tile stays locked: the platform owns no paid package.
+        // The paid map's tile stays locked: the platform owns no paid package. The store tiles and the achievements
+        // open the platform's pages.
         Assert.That(Menu("MainMenuGroup/DLCMap/Tile").activeSelf);
+        Click("MainMenuGroup/DLCMap");
+        Click("MainMenuGroup/UpcomingGame");
+        Click("MainMenuGroup/Achievements");
         Click("MainMenuGroup/Quit");
         Assert.That(Application.isQuitting);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
-    public void HostGameAsksForTheServerNameAndPasswordAndCancelHostsNothing()
+    public void HostGameAsksForTheServerNameAndPasswordThatOkHostsWithAndCancelHostsNothing()
     {
         BootToMenu();
         Click("MainMenuGroup/HostGame");
         Transform alert = AlertManager.Instance.transform;
         Assert.That(alert.Find("ServerName").GetComponent<InputField>().text, Is.EqualTo(ZS_MainMenu_HostRoom.GetDefaultServerName()));
-        Assert.That(alert.Find("Password").gameObject.activeSelf);
         Assert.That(alert.Find("Reset").gameObject.activeSelf, Is.False);
         Click(alert.Find("Cancel").gameObject);
         Assert.That(AlertManager.Instance.CurrentlyShown, Is.False);
         Assert.That(ZS_ServerManagment.Instance, Is.Null);
         Assert.That(alert.Find("Ok").gameObject.activeSelf, Is.False, "no alert, no buttons");
+
+        Click("MainMenuGroup/HostGame");
+        alert.Find("ServerName").GetComponent<InputField>().text = "Night shift";
+        alert.Find("Password").GetComponent<InputField>().text = "brains";
+        Click(alert.Find("Ok").gameObject);
+        EngineLoop.Step();
+        PlatformService.Lobby lobby = PlatformService.PlatformLobbies.List().Single();
+        Assert.That(lobby.GetData("name"), Is.EqualTo("Night shift"));
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsPasswordFine(lobby.Id, "brains"));
+        Assert.That(PlatformIntegrationBase.Matchmaking.IsPasswordFine(lobby.Id, "guess"), Is.False);
     }
 }
