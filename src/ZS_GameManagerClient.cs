@@ -797,6 +797,13 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
 		{
 			introPoliceCar.gameObject.SetActive(true);
 		}
+
+		// A server made after this level loaded (the benchmark list's) has not heard that the host has it loaded.
+		PlatformIntegration_Matchmaking matchMaking = PlatformIntegrationInstance.Matchmaking;
+		if (matchMaking.AreWeHost && ZS_ServerManagment.Instance.GetConnectedPlayer(matchMaking.CurrentPlayerIdentity).isLoaded == false)
+		{
+			ZS_ServerManagment.Instance.PlayerLoaded(matchMaking.CurrentPlayerIdentity, ZS_SceneManager.ActiveGameScene().name);
+		}
         
         InitialiseGameStuff(fromStart);
 	}

@@ -548,6 +548,13 @@ public class ZS_ServerManagment : PersistentSingleton<ZS_ServerManagment>
     /// <param name="name"></param>
     public void                                     CreateServer( string name, string password, EServerPermission permission, ZS_LevelInformation level, ZS_LevelInformation.Difficulty difficulty )
     {
+        // A server made again on this object (the benchmark list's, over the solo room's) drops the first one's listeners and players.
+        PlatformIntegrationBase.Networking.     UnegisterOnMessages( PlatformIntegration_OnMessage );
+        PlatformIntegrationBase.Matchmaking.    OnAssignCurrentHost.RemoveListener( PlatformIntegration_OnAssignCurrentHost );
+        foreach( ConnectedPlayerInformation info in connectedPlayers )
+        {
+            DestroyImmediate( info.player.gameObject );
+        }
         PlatformIntegrationBase.Networking.     RegisterOnMessages( PlatformIntegration_OnMessage );
         PlatformIntegrationBase.Matchmaking.    OnAssignCurrentHost.AddListener( PlatformIntegration_OnAssignCurrentHost );
 

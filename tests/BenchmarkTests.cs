@@ -34,13 +34,30 @@ public class BenchmarkTests
         Assert.That(output, Does.Contain("Benchmark:Loaded into the main menu"));
         Assert.That(output, Does.Contain("Benchmark:Successfully pressed the solo button"));
         Assert.That(output, Does.Contain("Benchmark:Gonna wait 60 seconds"));
-        int frames = int.Parse(Regex.Match(output, @"Ran (\d+) frames").Groups[1].Value);
-        Assert.That(frames, Is.LessThan(5000), "the benchmark quits the game at its end");
+        Assert.That(File.ReadAllText(Path.Combine(data, "analytics.log")), Does.Contain("game_started {level=Level, difficulty=Medium, permissions=Public}"),
+            "the benchmark button starts its level's game");
+        Match ran = Regex.Match(output, @"Ran (\d+) frames; active scene (\w+)");
+        Assert.That(int.Parse(ran.Groups[1].Value), Is.LessThan(5000), "the benchmark quits the game at its end");
+        Assert.That(ran.Groups[2].Value, Is.EqualTo("Level"));
         byte[] png = File.ReadAllBytes(kShots + "/fixed/screenshot_1.png");
         Assert.That(png[1..4], Is.EqualTo(new byte[] { 80, 78, 71 }));
         Assert.That(File.Exists(kShots + "/fixed/screenshot_8.png"), Is.True, "one before each of the six waits and one after");
         Assert.That(File.Exists(kShots + "/fixed/screenshot_9.png"), Is.False);
         Assert.That(File.Exists(kShots + "/periodic/screenshot_6.png"), Is.True);
         Assert.That(output, Does.Not.Contain("[Error]").And.Not.Contain("[Exception]"));
+    }
+
+    [Test]
+    public void TheBenchmarkButtonAfterSoloStartsItsLevelWithThePlayerInIt()
+    {
+        // The script's two clicks, in the game started as host/ starts it.
+        MainMenuTests.BootToMenu();
+        MainMenuTests.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => !ZS_CCTVPending.Instance.IsPending && ZS_ServerManagment.Instance.CurrentLevel.IsLoaded(), "the solo room's level");
+        MainMenuTests.Click(GameObject.Find("Benchmark01"));
+        TestGame.RunUntil(() => ZS_PlayerManagerClient.Instance != null && ZS_PlayerManagerClient.GetAllPlayers().Count == 1, "the player spawned");
+        Assert.That(ZS_GameManagerClient.Instance.IsGameStarted);
+        Assert.That(ZS_ServerManagment.Instance.GetConnectedPlayerCount(), Is.EqualTo(1), "one player, not the solo room's as well");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
