@@ -18,10 +18,9 @@ public class HostRoomTests
     /// <summary>The main menu's Host game: the alert asks for the server's name, the player types it and presses Ok.</summary>
     public static void HostGame(ZS_MenuManager menu, string name)
     {
-        // TODO after merge: click the main-menu button, type the name into the alert's field and click its Ok button
-        menu.HostGameButtonPressed();
-        ((AlertCreateServer)AlertManager.Instance.Current).ServerName = name;
-        AlertManager.Instance.AcceptAlertTop();
+        TestGame.Click("MainMenuGroup/HostGame");
+        AlertManager.Instance.transform.Find("ServerName").GetComponent<InputField>().text = name;
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
     }
 
     static string Label(string path)

@@ -3,6 +3,7 @@ using System.Linq;
 using NUnit.Framework;
 using PlatformService;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>The main menu's server list: hosted games listed, sorted by its column headers, joined; friends' games.</summary>
 public class LobbyTests
@@ -46,8 +47,7 @@ public class LobbyTests
     /// <summary>The menu's Find Game screen, once the requested list has come in.</summary>
     void OpenServerList()
     {
-        // TODO after merge: click the main-menu button
-        menu.FindGameButtonPressed();
+        TestGame.Click("MainMenuGroup/FindGame");
         EngineLoop.RunFrames(2);
     }
 
@@ -71,9 +71,8 @@ public class LobbyTests
     /// <summary>The shown alert's Ok button, with the password typed in first when it asks for one.</summary>
     static void AlertOk(string password = null)
     {
-        // TODO after merge: type into the alert's field and click its Ok button
-        if (password != null) ((AlertJoinServer)AlertManager.Instance.Current).Password = password;
-        AlertManager.Instance.AcceptAlertTop();
+        if (password != null) AlertManager.Instance.transform.Find("Password").GetComponent<InputField>().text = password;
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
     }
 
     static bool ShowsArrows(ZS_LobbySorting header, bool up, bool down)

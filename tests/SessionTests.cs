@@ -116,8 +116,7 @@ public class SessionTests
     public void QuickJoinWithNoGameListedClosesTheRoomWithAnError()
     {
         ZS_MenuManager menu = Object.FindObjectOfType<ZS_MenuManager>();
-        // TODO after merge: click the main-menu button
-        menu.QuickPlayButtonPressed();
+        TestGame.Click("MainMenuGroup/QuickPlay");
         EngineLoop.RunFrames(60);
 
         Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);

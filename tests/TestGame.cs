@@ -37,8 +37,13 @@ public static class TestGame
         typeof(SimpleSingleton<ZS_GlobalList>).GetProperty("Instance").SetValue(null, null);
         // The leaderboards are keyed by those level assets: the boot makes them anew.
         typeof(SimpleSingleton<LeaderboardManager>).GetProperty("Instance").SetValue(null, null);
-        // So does the player's skill container: the next use starts it anew with the skills gathered anew.
-        typeof(ZS_SkillManager).GetField("sSkillContainer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        // So do the player's skills and their file, made again at the next boot for its data folder, as in a new process.
+        const System.Reflection.BindingFlags kStatic = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+        typeof(ZS_SkillManager).GetField("sManager", kStatic).SetValue(null, null);
+        typeof(ZS_SkillManager).GetField("sSkillContainer", kStatic).SetValue(null, null);
+        typeof(ZS_SkillManager).GetField("sPlayerInitialised", kStatic).SetValue(null, false);
+        typeof(ZS_SkillContainer).GetField("sSavePathFullNew", kStatic).SetValue(null, null);
+        typeof(ZS_SkillContainer).GetField("sSavePathFullOld", kStatic).SetValue(null, null);
         Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Errors.Clear();
     }
@@ -75,7 +80,7 @@ public static class TestGame
     }
 
     /// <summary>The host room's ready (then start) button, under the main menu.</summary>
-    public const string kReadyButton = "HostRoomGroup/HostRoom/Menu/Benchmark01";
+    public const string kReadyButton = "HostRoomGroup/HostRoom/Menu/Ready";
 
     /// <summary>The main menu's object at the path (under its menu manager); fails when the menu doesn't hold it.</summary>
     public static GameObject MenuObject(string path)
