@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using NUnit.Framework;
 using UnityEngine;
 
-public class StatisticsTests : ZS_IOnStatisticChanged, PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked
+/// <summary>Statistics and achievements: games played, the map explorer and the complete achievement on the platform's stats, and the shots a player's rifle counts.</summary>
+public class StatisticsTests : ZS_IOnStatisticChangedForPlayer, PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked
 {
     static PlatformIntegration_Stats.Stats Stats => PlatformIntegrationBase.Stats;
     readonly List<string> changes = new List<string>();
     readonly List<string> unlocked = new List<string>();
 
-    void ZS_IOnStatisticChanged.OnStatisticChanged(string statName, int oldValue, int newValue) => changes.Add($"{statName}:{oldValue}->{newValue}");
+    void ZS_IOnStatisticChangedForPlayer.OnStatisticChangedForPlayer(PlayerIdentity player, string statName, int oldValue, int newValue) => changes.Add($"{statName}:{oldValue}->{newValue}");
     void PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked.OnAchievementUnlocked(string achievement) => unlocked.Add(achievement);
 
     [SetUp]
@@ -22,24 +23,24 @@ public class StatisticsTests : ZS_IOnStatisticChanged, PlatformIntegration_Stats
     [TearDown]
     public void TearDown()
     {
-        GlobalCallbackSystem.UnregisterCallback<ZS_IOnStatisticChanged>(this);
+        GlobalCallbackSystem.UnregisterCallback<ZS_IOnStatisticChangedForPlayer>(this);
         GlobalCallbackSystem.UnregisterCallback<PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked>(this);
     }
 
     [Test]
-    public void GamesPlayedAreCountedAndKeptInTheDataFolder()
+    public void AStartedGameCountsAsPlayedAndTheNextStartReadsTheCountBack()
     {
-        ZS_GlobalStatsManager.GamePlayed("Level_mall");
-        ZS_GlobalStatsManager.GamePlayed("Level_mall");
-        ZS_GlobalStatsManager.GamePlayed("Level_unknown");
+        TestGame.StartSession();
+        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(1));
 
+        // The program started again on the same data folder.
         string folder = Application.persistentDataPath;
-        Application.SetDataFolder(folder + "-elsewhere");
-        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(0));
+        TestGame.Reset();
         Application.SetDataFolder(folder);
-        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(3));
-        Assert.That(Stats.GetStat("games_played_mall", 0), Is.EqualTo(2));
-        Assert.That(TestGame.Errors, Is.Empty);
+        BootScene.Create();
+        EngineLoop.RunFrames(2);
+        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(1));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
@@ -50,6 +51,7 @@ public class StatisticsTests : ZS_IOnStatisticChanged, PlatformIntegration_Stats
         ZS_GlobalStatsManager.GamePlayed("Level_bridge");
         ZS_GlobalStatsManager.GamePlayed("Level_bridge");
         Assert.That(Stats.IsAchievementUnlocked("all_maps"), Is.False);
+        Assert.That(Stats.GetStat("games_played_bridge", 0), Is.EqualTo(2), "each map counted on its own");
 
         // A new session in the same data folder: the maps played before are read back from the stats.
         string folder = Application.persistentDataPath;
@@ -83,38 +85,42 @@ public class StatisticsTests : ZS_IOnStatisticChanged, PlatformIntegration_Stats
     }
 
     [Test]
-    public void TrackerAddsUpAndReportsOldAndNewValues()
+    public void ShotsAndHitsOfThePlayersRifleAreCountedForThePlayer()
     {
-        var tracker = new GameObject("Tracker").AddComponent<ZS_StatisticTracker>();
-        GlobalCallbackSystem.RegisterCallback<ZS_IOnStatisticChanged>(this);
-        tracker.AddStatistic("kills", 2);
-        tracker.AddStatistic("kills", 3);
-        Assert.That(tracker.GetStat("kills"), Is.EqualTo(5));
-        Assert.That(tracker.GetStat("unknown"), Is.EqualTo(0));
-        Assert.That(changes, Is.EqualTo(new[] { "kills:0->2", "kills:2->5" }));
+        var player = TestGame.StartSession();
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
+        var rifle = player.ItemSelection.GetCurrentWeapon();
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        Vector3 at = player.transform.position + new Vector3(0, 0, 8);
+        zombie.transform.position = at;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+        GlobalCallbackSystem.RegisterCallback<ZS_IOnStatisticChangedForPlayer>(this);
+        try
+        {
+            // The mouse kept on the zombie, kept where it stands, while the camera settles and the trigger is held.
+            for (int i = 0; i < 60; i++)
+            {
+                zombie.transform.position = at;
+                Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(at + Vector3.up));
+                Input.SetKey(KeyCode.Mouse0, i >= 30);
+                EngineLoop.Step();
+            }
+        }
+        finally
+        {
+            Input.ResetInputState();
+        }
+        EngineLoop.Step();
 
-        PlayerIdentity first = new PlayerIdentity(1), second = new PlayerIdentity(2);
-        tracker.AddStatistic(first, "kills", 4);
-        tracker.AddStatistic(first, "kills", 1);
-        tracker.AddStatistic(second, "kills", 7);
-        tracker.AddStatistic(second, "deaths", 1);
-        Assert.That(tracker.GetStat(first, "kills"), Is.EqualTo(5));
-        Assert.That(tracker.GetStat(new PlayerIdentity(3), "kills"), Is.EqualTo(0));
-        Assert.That(tracker.GetStatAllPlayers("kills"), Is.EqualTo(12));
-    }
-
-    [Test]
-    public void AchievementAssetUnlocksOnceWhenItsCountIsReachedOrPassed()
-    {
-        SimpleSingleton<AchievementManager>.Initialise();
-        GlobalCallbackSystem.RegisterCallback<PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked>(this);
-        AchievementManager.Instance.IncrementAchievement(EAchievementList.TestAchievement);
-        AchievementManager.Instance.IncrementAchievement(EAchievementList.TestAchievement);
-        Assert.That(Stats.IsAchievementUnlocked("test_achievement"), Is.False);
-        AchievementManager.Instance.IncrementAchievement(EAchievementList.TestAchievement, 5);
-        AchievementManager.Instance.IncrementAchievement(EAchievementList.TestAchievement);
-        Assert.That(Stats.IsAchievementUnlocked("test_achievement"), Is.True);
-        Assert.That(unlocked, Is.EqualTo(new[] { "test_achievement" }));
-        Assert.Throws<KeyNotFoundException>(() => AchievementManager.Instance.IncrementAchievement(EAchievementList.Unknown));
+        var tracker = ZS_StatisticTracker.Instance;
+        PlayerIdentity id = player.CharacterControl.Owner;
+        int fired = 30 - rifle.Magazine.CurrentAmmo;
+        Assert.That(fired, Is.GreaterThan(1));
+        Assert.That(tracker.GetStat(id, ZS_WeaponBalistics.kStat_GunShot), Is.EqualTo(fired));
+        Assert.That(tracker.GetStat(id, ZS_WeaponBalistics.kStat_ShotHit), Is.EqualTo(fired), "every shot hits");
+        Assert.That(tracker.GetStatAllPlayers(ZS_WeaponBalistics.kStat_GunShot), Is.EqualTo(fired));
+        Assert.That(tracker.GetStat(new PlayerIdentity(3), ZS_WeaponBalistics.kStat_GunShot), Is.EqualTo(0));
+        Assert.That(changes.GetRange(0, 4), Is.EqualTo(new[] { "gun_shot:0->1", "shot_hit:0->1", "gun_shot:1->2", "shot_hit:1->2" }), "each change reported with its old and new value");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

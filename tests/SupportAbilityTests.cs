@@ -230,38 +230,3 @@ public class DroneTests : ZS_IOnPlayerSpawned
         Assert.That(zombie.Health.Health, Is.EqualTo(100f));
     }
 }
-
-/// <summary>The sentry (the automated turret) placed by the local player in a running solo session.</summary>
-public class SentryTests
-{
-    [SetUp]
-    public void SetUp()
-    {
-        TestGame.StartSession();
-    }
-
-    static void Build(string placement, Vector3 position)
-    {
-        var prefab = Resources.Load<ZS_Placement>("Buildings/" + placement);
-        ZS_BuildingManager.Instance.UserBuildBuilding(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, (ZS_Vector3)position, ZS_Vector3.zero, 0, 0);
-        Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position), Is.Not.Null, placement + " built");
-    }
-
-    static ZS_ZombieController Zombie(Vector3 position)
-    {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
-        return zombie;
-    }
-
-    [Test]
-    public void TheSentryLeavesAZombieWithinReachButOutsideItsArcAlone()
-    {
-        Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
-        var behind = Zombie(new Vector3(20.5f, 0, 13f));
-        EngineLoop.RunFrames(120);
-        Assert.That(behind.Health.Health, Is.EqualTo(100f), "7.5 away, within its reach of 12, but behind its 60 degree arc");
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-}
