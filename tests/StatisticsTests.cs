@@ -27,18 +27,22 @@ public class StatisticsTests : ZS_IOnStatisticChangedForPlayer, PlatformIntegrat
         GlobalCallbackSystem.UnregisterCallback<PlatformIntegration_Stats.IPlatformIntegration_OnAchievementUnlocked>(this);
     }
 
-    [Test]
-    public void AStartedGameCountsAsPlayedAndTheNextStartReadsTheCountBack()
+    /// <summary>The program started again on the same data folder.</summary>
+    static void Restart()
     {
-        TestGame.StartSession();
-        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(1));
-
-        // The program started again on the same data folder.
         string folder = Application.persistentDataPath;
         TestGame.Reset();
         Application.SetDataFolder(folder);
         BootScene.Create();
         EngineLoop.RunFrames(2);
+    }
+
+    [Test]
+    public void AStartedGameCountsAsPlayedAndTheNextStartReadsTheCountBack()
+    {
+        TestGame.StartSession();
+        Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(1));
+        Restart();
         Assert.That(Stats.GetStat("games_played", 0), Is.EqualTo(1));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -54,11 +58,7 @@ public class StatisticsTests : ZS_IOnStatisticChangedForPlayer, PlatformIntegrat
         Assert.That(Stats.GetStat("games_played_bridge", 0), Is.EqualTo(2), "each map counted on its own");
 
         // A new session in the same data folder: the maps played before are read back from the stats.
-        string folder = Application.persistentDataPath;
-        TestGame.Reset();
-        Application.SetDataFolder(folder);
-        BootScene.Create();
-        EngineLoop.RunFrames(2);
+        Restart();
         ZS_GlobalStatsManager.GamePlayed("Level_city");
         Assert.That(Stats.IsAchievementUnlocked("all_maps"), Is.True);
         Assert.That(unlocked, Is.EqualTo(new[] { "all_maps" }));
