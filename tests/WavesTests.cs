@@ -3,7 +3,7 @@ using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Waves: the wave system through a running session, the spawning logic, spawn areas, wave filters and the wave HUD.</summary>
+/// <summary>Waves: the wave system through a running session, the spawning logic, spawn areas, the wave data's filter and the wave HUD.</summary>
 public class WavesTests
 {
     static string Hud(string path) => GameObject.Find("HUD(Clone)").transform.Find(path).GetComponent<Text>().text;
@@ -49,44 +49,30 @@ public class WavesTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    static T Filter<T>(params (string field, object value)[] fields) where T : ZS_WaveZombieFilter
-    {
-        var filter = ScriptableObject.CreateInstance<T>();
-        foreach (var (field, value) in fields) HudTests.SetField(filter, field, value);
-        return filter;
-    }
-
     [Test]
-    public void SingleZombieFilterCutsAWaveHoldingItsTypeDownToOneAndLeavesOthers()
+    public void DogWaveTurnsOddFifthWavesIntoOneBarkrexWorthTheWholeWave()
     {
-        var filter = Filter<ZS_WaveZombieFilterSingleZombie>(("zombieType", EZombieType.ZombieWalking));
-        var info = new ZS_WaveZombieFilter.AdditionalInfo();
-        var holding = new System.Collections.Generic.List<EZombieType> { EZombieType.ZombieWalking, EZombieType.ZombieSpecialHellDog, EZombieType.ZombieWalking };
-        Assert.That(filter.Process(3, holding, ref info), Is.False, "later filters still run");
-        Assert.That(holding, Is.EqualTo(new[] { EZombieType.ZombieWalking }));
-        var without = new System.Collections.Generic.List<EZombieType> { EZombieType.ZombieSpecialHellDog, EZombieType.ZombieSpecialHellDog };
-        filter.Process(3, without, ref info);
-        Assert.That(without.Count, Is.EqualTo(2));
-    }
-
-    [Test]
-    public void DogWaveRunsOnlyOnOddFifthWavesAndTricklesItsDogs()
-    {
-        TestGame.Boot();
-        var always = Filter<ZS_WaveZombieDogWave>(("spawnChance_dog_barkrex", 1f), ("spawnDogsPercentage", 0.1f), ("spawnDogsDelay", 5f));
-        var info = new ZS_WaveZombieFilter.AdditionalInfo();
+        TestGame.StartSession();
+        var waves = ZS_WaveSystemServer.Instance;
+        // The wave data's filter, as the wave server runs it on the list of each coming wave.
+        var dogWave = ((ZS_WaveZombieFilter[])WorldTests.Get(waves, "zombieFilters")).OfType<ZS_WaveZombieDogWave>().Single();
         foreach (int wave in new[] { 4, 10, 20 })
         {
+            var info = new ZS_WaveZombieFilter.AdditionalInfo();
             var list = Enumerable.Repeat(EZombieType.ZombieWalking, 23).ToList();
-            always.Process(wave, list, ref info);
-            Assert.That(list.Distinct(), Is.EqualTo(new[] { EZombieType.ZombieWalking }), "wave " + wave + " untouched");
+            dogWave.Process(wave, list, ref info);
+            Assert.That(list, Has.Count.EqualTo(23).And.All.EqualTo(EZombieType.ZombieWalking), "wave " + wave + " untouched");
         }
-        var dogs = Enumerable.Repeat(EZombieType.ZombieWalking, 23).ToList();
-        always.Process(15, dogs, ref info);
-        Assert.That(dogs.Count, Is.EqualTo(23));
-        Assert.That(dogs.Distinct(), Is.EqualTo(new[] { EZombieType.ZombieSpecialHellDog }));
-        Assert.That(info.spawnCount, Is.EqualTo(3), "ceil(23 * 0.1) released at a time");
-        Assert.That(info.spawnDelay, Is.EqualTo(5f));
+        foreach (int wave in new[] { 5, 15 })
+        {
+            var info = new ZS_WaveZombieFilter.AdditionalInfo();
+            var list = Enumerable.Repeat(EZombieType.ZombieWalking, 23).ToList();
+            dogWave.Process(wave, list, ref info);
+            Assert.That(list, Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "wave " + wave);
+            Assert.That(info.cashWorthOverrides.Single().Value.Value, Is.EqualTo(waves.GetCashWorth(EZombieType.ZombieSpecialHellDog).Value * 23).Within(1e-3), "it pays what the wave's dogs would");
+            Assert.That(info.cashWorthOverrides.Single().Key, Is.EqualTo(EZombieType.ZombieSpecialBarkrex));
+        }
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
