@@ -2,14 +2,25 @@ using System.Linq;
 using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>Automation relays, analytics and the RGB-lighting effects with no lighting device.</summary>
 public class AutomationTests
 {
-    [SetUp]
-    public void SetUp()
+    /// <summary>
+    /// The start as host/Program.cs makes it: the boot scene, then the game's methods marked to run once the first scene
+    /// loaded (the lighting effects make their own object there), then frames until the main menu shows.
+    /// </summary>
+    static void BootAsTheHost()
     {
-        WorldTests.BootToMenu();
+        TestGame.Reset();
+        BootScene.Create();
+        foreach (MethodInfo method in typeof(AuraAPI).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+        {
+            var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+            if (attribute != null && attribute.loadType == RuntimeInitializeLoadType.AfterSceneLoad) method.Invoke(null, null);
+        }
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu");
     }
 
     static Color AuraColour(AuraAPI aura)
@@ -17,25 +28,36 @@ public class AutomationTests
         return (Color)WorldTests.Get(aura, "currentColor");
     }
 
-    static void AuraOptions(bool enabled)
+    static ZS_OptionsEntry Row(string id)
     {
-        OptionsContainer options = GlobalOptionsManager.CurrentOptions;
-        options.gameSettings.auraEnableSupport = enabled;
-        options.gameSettings.auraDefaultR = 0f;
-        options.gameSettings.auraDefaultG = 0f;
-        options.gameSettings.auraDefaultB = 1f;
-        options.gameSettings.auraMaxAlpha = 1f;
-        GlobalOptionsManager.OnOptionsChanged(options, false, false);
+        return Object.FindObjectsOfType<ZS_OptionsEntry>().Single(e => e.Id == "${{" + id + "}}");
+    }
+
+    static void Slide(string id, float value)
+    {
+        Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
+        slider.value = value;
+        MainMenuTests.Click(slider.gameObject);
     }
 
     [Test]
-    public void LightingEffectsPulseByPriorityWithNoDevice()
+    public void LightingEffectsSetOnTheOptionsScreenPulseByPriorityWithNoDevice()
     {
-        typeof(AuraAPI).GetMethod("Initialise", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        BootAsTheHost();
         AuraAPI aura = Object.FindObjectOfType<AuraAPI>();
+        GameSettings before = GlobalOptionsManager.CurrentOptions.gameSettings;
+        bool enabled = before.auraEnableSupport;
+        float r = before.auraDefaultR, g = before.auraDefaultG, b = before.auraDefaultB;
         try
         {
-            AuraOptions(true);
+            // The options screen's game settings: support on, a blue default colour, applied.
+            MainMenuTests.Click("MainMenuGroup/Options");
+            EngineLoop.RunFrames(30);
+            MainMenuTests.Click("OptionsGroup/Categories/Button_Game");
+            MainMenuTests.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            Slide("UI.OPTIONS.GAME.AURA_ENABLE_RED", 0f);
+            Slide("UI.OPTIONS.GAME.AURA_ENABLE_BLUE", 1f);
+            MainMenuTests.Click("OptionsGroup/Apply");
             EngineLoop.Step();
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "the default colour");
 
@@ -59,15 +81,22 @@ public class AutomationTests
             EngineLoop.RunFrames(40);
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "a hit flash ends by itself");
 
-            AuraOptions(false);
+            MainMenuTests.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            MainMenuTests.Click("OptionsGroup/Apply");
             AuraAPI.Effect_Berserk(true);
             EngineLoop.RunFrames(15);
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "no effects while support is off");
-            Assert.That(TestGame.Errors, Is.Empty);
+            Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
         }
         finally
         {
-            AuraOptions(false);
+            // The options outlive the test in this process: they go back to what they were.
+            OptionsContainer options = GlobalOptionsManager.CurrentOptions;
+            options.gameSettings.auraEnableSupport = enabled;
+            options.gameSettings.auraDefaultR = r;
+            options.gameSettings.auraDefaultG = g;
+            options.gameSettings.auraDefaultB = b;
+            GlobalOptionsManager.OnOptionsChanged(options, false, false);
         }
     }
 
