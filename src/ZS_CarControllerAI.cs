@@ -52,8 +52,9 @@ public class ZS_CarControllerAI : ZS_MonoBehaviour
         // Height is ignored so slopes and target elevation do not affect steering.
         direction.y = 0f;
         direction = direction.normalized;
-        // Unsigned angle 0 to 180 degrees; the cross product's y sign picks left or right.
-        float steerToAngle = Mathf.Acos(Vector3.Dot(direction, current)) * Mathf.Rad2Deg;
+        // Unsigned angle 0 to 180 degrees; the cross product's y sign picks left or right. The dot is
+        // clamped: rounding can take it past 1 when aimed straight at the target.
+        float steerToAngle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(direction, current), -1f, 1f)) * Mathf.Rad2Deg;
         float forwardness = Vector3.Cross(current, direction).y;
         steerToAngle *= Mathf.Sign(forwardness);
 

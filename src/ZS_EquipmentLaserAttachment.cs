@@ -11,11 +11,11 @@ public class ZS_EquipmentLaserAttachment : ZS_EquipmentToggle
     {
         base.OnInitialise();
 
-        // Only a character with an item selector gets a visible laser, reparented onto the gun
-        // barrel constraint.
+        // Only a character with an item selector gets a laser, shown as its state says and
+        // reparented onto the gun barrel constraint.
         if (ItemSelector != null)
         {
-            laserObject.SetActive(true);
+            laserObject.SetActive(Active);
 
             // Local transform is reset after reparenting so the laser sits exactly on the barrel's
             // origin, orientation and scale.

@@ -780,10 +780,10 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
             {
                 this.SpawnDeadPlayers();
             }
-
-            // This assumes a music controller exists in the scene.
-            FindObjectOfType<ZS_IngameMusicController>().StartPlayer();
         }
+
+        // This assumes a music controller exists in the scene.
+        FindObjectOfType<ZS_IngameMusicController>().StartPlayer();
     }
 
 	public void StartFromMainMenu(bool fromStart)

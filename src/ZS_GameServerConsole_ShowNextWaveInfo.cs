@@ -38,10 +38,10 @@ public class ZS_GameServerConsole_ShowNextWaveInfo : ZS_MonoBehaviour, ZS_IOnWav
     void ZS_IOnWaveStatusChanged.OnWaveStatusChanged(int currentWave, int nextWave, EWaveState previousWaveStatus, EWaveState waveStatus)
     {
         ZS_WaveSystemServer server = SingletonBase<ZS_WaveSystemServer>.Instance;
-        int baseHealth = ZS_WaveSystemClient.GetBaseZombieHealth(currentWave);
+        int baseHealth = ZS_WaveSystemClient.GetBaseZombieHealth(nextWave);
 
-        // The title labels the current wave number as next and derives health from it.
-        this.title.text = string.Format("NextWave: wave-{0}, basehealth-{1}", currentWave, baseHealth);
+        // The title labels the next wave and derives health from it.
+        this.title.text = string.Format("NextWave: wave-{0}, basehealth-{1}", nextWave, baseHealth);
 
         // All previous rows are destroyed first so each change rebuilds the list from scratch.
         foreach (Text entry in this.entries)

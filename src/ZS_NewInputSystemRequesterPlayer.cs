@@ -294,7 +294,7 @@ public class ZS_NewInputSystemRequesterPlayer : ZS_NewInputSystemRequester, ZS_I
 
 				InteractionLogic(container);
 
-				float mouseWheel = 0;
+				float mouseWheel = Input.mouseScrollDelta.y;
 
 				returnValue |= ControlsSettings.ControlType.PreviousWeapon.BitShift();
 				returnValue |= ControlsSettings.ControlType.NextWeapon.BitShift();

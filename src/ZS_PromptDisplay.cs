@@ -59,7 +59,7 @@ public class ZS_PromptDisplay : ZS_MonoBehaviour
         {
             Component parent = bottomParents[i];
             parent.gameObject.SetActive(true);
-            parent.GetComponentInChildren<Text>().text = bottomTexts[i];
+            parent.GetComponentInChildren<Text>(true).text = bottomTexts[i];
         }
     }
     public void SetActive(bool isActive)

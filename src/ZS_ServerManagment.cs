@@ -1403,6 +1403,7 @@ public class ZS_ServerManagment : PersistentSingleton<ZS_ServerManagment>
         PlatformIntegrationBase.Matchmaking.    OnPlayerConnected.RemoveListener( PlatformIntegration_OnPlayerConnected );
         PlatformIntegrationBase.Matchmaking.    OnPlayerDisconnected.RemoveListener( PlatformIntegration_OnPlayerDisconnected );
         PlatformIntegrationBase.Matchmaking.    OnPlayerDataChanged.RemoveListener( PlatformIntegration_OnPlayerDataChanged );
+        PlatformIntegrationBase.Matchmaking.    OnLobbyDataChanged.RemoveListener( PlatformIntegration_OnLobbyDataChanged );
         PlatformIntegrationBase.Networking.     UnegisterOnMessages( PlatformIntegration_OnMessage );
 
         //removal might have destroyed some player's objects

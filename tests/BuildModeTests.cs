@@ -109,6 +109,17 @@ public class BuildModeTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    [Test]
+    public void TheDragBuiltLaserFenceCanBeChosen()
+    {
+        ToBuildPhase();
+        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        ClickIcon(Resources.Load<ZS_Placement>("Buildings/LaserPlacement"));
+        Aim(new Vector3(4.5f, 0, 6.5f));
+        EngineLoop.RunFrames(30);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
     /// <summary>Build mode opened with its key and the wall's icon clicked.</summary>
     void OpenWithWall()
     {
@@ -264,10 +275,11 @@ public class BuildModeTests
         Assert.That(open.activeSelf || !closed.activeSelf, Is.False, "a new gate is closed");
         Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Closed"));
 
-        gate.Interactible.Interact(null);
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        BuildingsTests.AimAndInteract(position + Vector3.up);
         Assert.That(open.activeSelf && !closed.activeSelf, Is.True);
         Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Open"));
-        gate.Interactible.Interact(null);
+        BuildingsTests.AimAndInteract(position + Vector3.up);
         Assert.That(open.activeSelf || !closed.activeSelf, Is.False);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }

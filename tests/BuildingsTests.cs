@@ -117,15 +117,37 @@ public class BuildingsTests
         Assert.That(TestGame.Errors, Is.Empty);
     }
 
-    [Test]
-    public void AnAmmoBoxRefillsThePlayersStoredAmmo()
+    /// <summary>The mouse kept on a point of a building near the player while the camera settles (it comes back from the
+    /// intro's police car over half a second), then the interact key the options bind pressed for a frame.</summary>
+    internal static void AimAndInteract(Vector3 point)
     {
-        var box = Build("AmmoBoxPlacement", new Vector3(2.5f, 0, 2.5f));
+        var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[ControlsSettings.ControlType.Interact].primary.key;
+        try
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(point));
+                EngineLoop.Step();
+            }
+            Input.SetKey(key, true);
+            EngineLoop.Step();
+        }
+        finally
+        {
+            Input.ResetInputState();
+        }
+        EngineLoop.Step();
+    }
+
+    [Test]
+    public void TheInteractKeyAimedAtAnAmmoBoxRefillsThePlayersStoredAmmo()
+    {
+        var box = Build("AmmoBoxPlacement", new Vector3(1.5f, 0, 2.5f));
         var magazine = System.Array.Find(player.ItemSelection.GetWeaponList(), w => w != null).Magazine;
         // The reserve spent, as reloads spend it.
         typeof(ZS_WeaponMagazine).GetProperty("StoredAmmo").SetValue(magazine, 0);
         Assert.That(box.Interactible.OnVerify(player), Is.True, "offered while the reserve is short");
-        box.Interactible.Interact(player);
+        AimAndInteract(new Vector3(1.5f, 0.5f, 2.5f));
         Assert.That(magazine.StoredAmmo, Is.EqualTo(magazine.StoredAmmoMax));
         Assert.That(box.Interactible.OnVerify(player), Is.False, "nothing to refill on a full reserve");
         Assert.That(TestGame.Errors, Is.Empty);

@@ -77,7 +77,7 @@ public class GameSessionTests
         // The wave panels: the current wave's state and health each frame, the next wave's groups on the change.
         EngineLoop.Step();
         Assert.That(Console<Text>("CurrentWave").text, Is.EqualTo("CurrentWave: wave-0, state-StartOfTheGame, basehealth-150"));
-        Assert.That(Console<Text>("NextWave").text, Is.EqualTo("NextWave: wave-0, basehealth-150"));
+        Assert.That(Console<Text>("NextWave").text, Is.EqualTo("NextWave: wave-2, basehealth-350"));
         var groups = waves.GetWaveInformation(2).toSpawn;
         var rows = Console<RectTransform>("NextWave/Entries").GetComponentsInChildren<Text>().Where(t => t.gameObject.activeSelf).ToArray();
         Assert.That(rows.Length, Is.EqualTo(groups.Length));
@@ -95,7 +95,7 @@ public class GameSessionTests
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
         EngineLoop.RunFrames(2);
-        var row = Object.FindObjectsOfType<ZS_GameServerConsole_ZombieListEntry>().Single(e => e.gameObject.activeSelf);
+        var row = Object.FindObjectsOfType<ZS_GameServerConsole_ZombieListEntry>().Single(e => e.gameObject.activeSelf && e.Zombie == zombie);
         Assert.That(row.transform.Find("Health").GetComponent<Text>().text, Is.EqualTo("100/100"));
         Console<Button>("ZombieList/KillAll").onClick.Invoke();
         EngineLoop.RunFrames(2);

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>The main menu's host room, reached and driven through its shipped buttons and fields.</summary>
 public class HostRoomTests
 {
-    const string kRoom = "HostRoomGroup/HostRoom/Menu/";
+    internal const string kRoom = "HostRoomGroup/HostRoom/Menu/";
 
     static ZS_MenuManager Menu()
     {

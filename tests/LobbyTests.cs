@@ -227,4 +227,20 @@ public class LobbyTests
         Assert.That(friends.Cast<Transform>().Count(entry => entry.gameObject.activeSelf), Is.Zero);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void AfterLeavingAJoinedGameANewHostedGameKeepsItsOwnLevel()
+    {
+        Hosted("Other");
+        OpenServerList();
+        TestGame.Click(Rows()[0].gameObject, 2);
+        EngineLoop.RunFrames(60);
+        Assert.That(PlatformIntegrationBase.Matchmaking.AreWeHost, Is.False, "joined the listed game");
+        TestGame.Click(HostRoomTests.kRoom + "Back");
+        EngineLoop.RunFrames(60);
+        TestGame.Click("MainMenuGroup/Solo");
+        EngineLoop.RunFrames(60);
+        Assert.That(ZS_ServerManagment.Instance.CurrentLevel.level, Is.EqualTo("Level"));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }

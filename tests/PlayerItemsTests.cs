@@ -87,6 +87,7 @@ public class PlayerItemsTests
     {
         GameObject flashlight = Child("Flashlight"), laser = Child("Laser");
         var unique = ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
+        Assert.That(laser.activeSelf, Is.False, "not shown before it is bought");
         Assert.That(ZS_ShopSystem.Instance.BuyEquipment(buyer, unique), Is.True);
         player.EquipmentSelector.UnlockUnique("Laser");
         player.EquipmentSelector.UnlockUnique("Nightvision");
@@ -141,6 +142,27 @@ public class PlayerItemsTests
         TestGame.RunUntil(() => Drawn(Weapon(ZS_ItemSelector.WeaponSlot.Slot_1)), "the first weapon drawn");
         Press(KeyCode.X);
         Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_3));
+    }
+
+    [Test]
+    public void TheMouseWheelStepsToTheNextAndThePreviousWeapon()
+    {
+        BuyMinigun();
+        Input.SetMouseScrollDelta(new Vector2(0f, 1f));
+        EngineLoop.Step();
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
+        TestGame.RunUntil(() => Drawn(Weapon(ZS_ItemSelector.WeaponSlot.Slot_1)), "the first weapon drawn");
+        Input.SetMouseScrollDelta(new Vector2(0f, -1f));
+        EngineLoop.Step();
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_3));
+    }
+
+    [Test]
+    public void TheShopOffersTheMinigunBesideTheHeldRifleButNotTheRifleAgain()
+    {
+        var weapons = ZS_GlobalList.GetAllWeapons();
+        Assert.That(weapons.First(w => w.name == "Minigun").IsAvailable(player), Is.True);
+        Assert.That(weapons.First(w => w.name == "Rifle").IsAvailable(player), Is.False, "held already");
     }
 
     [Test]

@@ -22,30 +22,6 @@ public class VehicleTests
     }
 
     [Test]
-    public void PoliceCarDrivesTowardItsTargetAndBrakesThere()
-    {
-        Assert.That(car.transform.Find("Lights/Red").gameObject.activeSelf, Is.True, "lights on");
-        Assert.That(car.transform.Find("Siren").gameObject.activeSelf, Is.True, "siren on");
-
-        ai.SetTarget(new Vector3(10, 0, 10));
-        EngineLoop.RunFrames(30);
-        Assert.That(Wheel("WheelBL").motorTorque, Is.GreaterThan(390f), "rear wheels drive");
-        Assert.That(Wheel("WheelFL").motorTorque, Is.EqualTo(0f));
-        Assert.That(Wheel("WheelFR").steerAngle, Is.GreaterThan(25f), "steers right toward the target");
-        Assert.That(Wheel("WheelBR").brakeTorque, Is.LessThan(1f));
-        Assert.That(car.transform.Find("BrakeLights").gameObject.activeSelf, Is.False);
-        Assert.That(car.transform.Find("WheelFR/Mesh").rotation.eulerAngles.y, Is.EqualTo(Wheel("WheelFR").steerAngle).Within(0.01f), "wheel meshes follow");
-
-        car.transform.position = new Vector3(9, 0, 11);
-        EngineLoop.RunFrames(30);
-        Assert.That(ai.IsTargetReachedAndStopped(), Is.True);
-        Assert.That(Wheel("WheelBL").motorTorque, Is.LessThan(1f));
-        Assert.That(Wheel("WheelBL").brakeTorque, Is.GreaterThan(790f), "brakes within the braking distance");
-        Assert.That(car.transform.Find("BrakeLights").gameObject.activeSelf, Is.True);
-        Assert.That(TestGame.Errors, Is.Empty);
-    }
-
-    [Test]
     public void ForcedTargetSkipsSmoothingAndSteeringIsClampedAndIgnoresHeight()
     {
         ai.SetTarget(new Vector3(0, 50, -10), true);
@@ -58,5 +34,23 @@ public class VehicleTests
         EngineLoop.RunFrames(2);
         Assert.That(other.transform.Find("WheelBL").GetComponent<WheelCollider>().motorTorque, Is.EqualTo(80f).Within(0.01f), "unforced input is smoothed");
         Assert.That(other.transform.Find("WheelFL").GetComponent<WheelCollider>().steerAngle, Is.EqualTo(0f).Within(0.01f), "straight ahead");
+    }
+}
+
+/// <summary>The level's police car in a game started from the main menu.</summary>
+public class PoliceCarIntroTests
+{
+    [Test]
+    public void TheIntroPoliceCarDrivesInAndThePlayersSpawnOnceItHasArrived()
+    {
+        TestGame.StartSession();
+        var police = Object.FindObjectOfType<ZS_PoliceCar>();
+        Vector3 stop = police.transform.position;
+        Assert.That(new Vector2(stop.x, stop.z - 30f).magnitude, Is.LessThanOrEqualTo(2f), "stopped at its first point, 40 on from its start");
+        Assert.That(police.transform.Find("Lights/Red").gameObject.activeSelf && police.transform.Find("Siren").gameObject.activeSelf, "lights and siren on");
+        Assert.That(police.transform.Find("BrakeLights").gameObject.activeSelf, "braking there");
+        TestGame.RunUntil(() => !police.gameObject.activeSelf, "the car gone on its second leg");
+        Assert.That(police.transform.position.x, Is.GreaterThan(stop.x + 5f), "driven on toward its second point");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

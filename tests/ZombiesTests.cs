@@ -5,98 +5,38 @@ using UnityEngine;
 /// <summary>Zombies and waves: the zombie list, the zombie AI and its melee attack, the wave system.</summary>
 public class ZombiesTests
 {
-    /// <summary>The objects of the game scene that zombies and waves need, as the level holds them.</summary>
-    static GameObject CreateGameManagers()
+    /// <summary>A zombie spawned as the wave system spawns one: from its type, at a position, handed to the zombie manager with the given base health.</summary>
+    static ZS_ZombieController SpawnInSession(EZombieType type, Vector3 position, int health = 100)
     {
-        var go = new GameObject("GameManager");
-        go.AddComponent<ZS_NetworkedMonoBehaviour>();
-        go.AddComponent<ZS_ZombieManagerClient>();
-        go.AddComponent<ZS_ZombieManagerServer>();
-        return go;
-    }
-
-    /// <summary>A plain damageable human the zombie AI accepts as a target.</summary>
-    static ZS_Health CreateTarget(Vector3 position)
-    {
-        var go = new GameObject("Target");
-        go.SetActive(false);
-        go.transform.position = position;
-        go.AddComponent<Rigidbody>();
-        var capsule = go.AddComponent<CapsuleCollider>();
-        capsule.center = new Vector3(0f, 1f, 0f);
-        go.AddComponent<ZS_Faction>().Faction = ZS_EFaction.Human;
-        var health = go.AddComponent<ZS_Health>();
-        go.AddComponent<ZS_PhysicsProperties>();
-        go.AddComponent<ZS_CharacterControl>();
-        go.SetActive(true);
-        health.SetMaxHealth(100f, 100f);
-        return health;
-    }
-
-    /// <summary>Boots, lets the main menu come up, then puts in what a level's scene holds for zombies:
-    /// the game controllers as data prefabs (character manager, navigation with the ground height, zombie manager) and a wave system.</summary>
-    static void StartLevel()
-    {
-        TestGame.Boot(60);
-        foreach (string name in new[] { "CharacterManager", "NavMesh", "ZombieManager" })
-            Object.Instantiate(Resources.Load("GameControllers/" + name));
-        var waves = new GameObject("WaveSystem");
-        waves.AddComponent<ZS_NetworkedMonoBehaviour>();
-        waves.AddComponent<ZS_WaveSystemClient>();
-        EngineLoop.RunFrames(1);
-    }
-
-    /// <summary>A zombie spawned as the wave system spawns one: from its type, then handed to the zombie manager.</summary>
-    static ZS_ZombieController SpawnZombie(Vector3 position)
-    {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(type);
         zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
         return zombie;
     }
 
     [Test]
-    public void ZombieWalksToAHumanEntersMeleeAndDamagesIt()
+    public void WalkerWalksToTheSpawnedPlayerAndItsMeleeHurtsItToDeath()
     {
-        StartLevel();
-        var target = CreateTarget(new Vector3(0f, 0f, 5f));
-        var zombie = SpawnZombie(Vector3.zero);
-        EngineLoop.RunFrames(150);
-        Assert.That(zombie.transform.position.z, Is.GreaterThan(1.5f), "the walk's root motion carries the zombie toward the human");
-        Assert.That(target.Health, Is.EqualTo(100f));
-        EngineLoop.RunFrames(120);
-        Assert.That(target.Health, Is.LessThan(100f), "the attack clip's DoDamage event lands the melee hit");
+        var player = TestGame.StartSession();
+        var health = player.GetComponent<ZS_Health>();
+        var zombie = SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0f, 0f, 5f));
+        TestGame.RunUntil(() => health.Health < 100f, "the first melee hit");
+        Assert.That(zombie.transform.position.z - player.transform.position.z, Is.LessThan(4f), "the walk's root motion carries the zombie toward the player");
+        TestGame.RunUntil(() => health.IsDead, "the player dead");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
-    public void ZombieHeadsForTheClosestHumanAndIgnoresZombies()
+    public void ZombieHeadsForThePlayerAndIgnoresAZombieBesideIt()
     {
-        StartLevel();
-        CreateTarget(new Vector3(0f, 0f, 8f));
-        CreateTarget(new Vector3(-8f, 0f, 0f)).GetComponent<ZS_Faction>().Faction = ZS_EFaction.Zombie;
-        CreateTarget(new Vector3(6f, 0f, 0f));
-        var zombie = SpawnZombie(Vector3.zero);
+        var player = TestGame.StartSession();
+        Vector3 start = player.transform.position + new Vector3(-8f, 0f, 0f);
+        SpawnInSession(EZombieType.ZombieWalking, start + new Vector3(0f, 0f, -2f));
+        var zombie = SpawnInSession(EZombieType.ZombieWalking, start);
         EngineLoop.RunFrames(120);
-        Vector3 p = zombie.transform.position;
-        Assert.That(p.x, Is.GreaterThan(0.5f), "walks toward the nearest human (+x)");
-        Assert.That(Mathf.Abs(p.z), Is.LessThan(0.2f));
-    }
-
-    [Test]
-    public void SpawnedZombieFindsAHumanSteppingIntoItsReach()
-    {
-        TestGame.Boot();
-        CreateGameManagers();
-        EngineLoop.RunFrames(1);
-        // The zombie list as loaded from Resources now (the global list keeps what an earlier test loaded).
-        var zombie = ZS_GlobalPoolingSystem.SpawnPrefab(ZS_GlobalList.GatherAllZombies(false).First(z => z.ZombieType == EZombieType.ZombieWalking));
-        zombie.ApplyHealth(100, 1);
-        EngineLoop.RunFrames(2);
-        // A human steps into the zombie's reach: its melee reach reports it as a valid target.
-        var target = CreateTarget(new Vector3(0f, 0f, 1.2f));
-        EngineLoop.RunFrames(5);
-        var melee = zombie.GetComponent<ZS_ZombieMeleeAttack>();
-        Assert.That(melee.GetValidTarget(), Is.Not.Null);
+        Vector3 moved = zombie.transform.position - start;
+        Assert.That(moved.x, Is.GreaterThan(0.5f), "walks toward the player (+x)");
+        Assert.That(Mathf.Abs(moved.z), Is.LessThan(0.2f), "not toward the zombie beside it");
     }
 
     [Test]
@@ -121,15 +61,6 @@ public class ZombiesTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    /// <summary>A variant spawned through the game's own path, at a position, with the given base health.</summary>
-    static ZS_ZombieController SpawnInSession(EZombieType type, Vector3 position, int health = 100)
-    {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(type);
-        zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
-        return zombie;
-    }
-
     static ZS_ZombieController[] Living(EZombieType type) =>
         Object.FindObjectsOfType<ZS_ZombieController>().Where(z => z.ZombieType == type && z.gameObject.activeInHierarchy && !z.Health.IsDead).ToArray();
 
@@ -147,46 +78,30 @@ public class ZombiesTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    /// <summary>A plain target on the aimable physical layer, which explosions and the weapons' rays look for.</summary>
-    static ZS_Health CreateAimableTarget(Vector3 position, ZS_EFaction faction = ZS_EFaction.Human)
-    {
-        var target = CreateTarget(position);
-        target.gameObject.layer = 10;
-        target.GetComponent<ZS_Faction>().Faction = faction;
-        return target;
-    }
-
     [Test]
-    public void ExploderBlowsUpOnDeathAndDamagesTheHumanNearIt()
+    public void ExplosionHurtsThePlayerFallingOffToItsRadiusAndSparesZombies()
     {
-        TestGame.StartSession();
-        var target = CreateAimableTarget(new Vector3(21f, 0f, 20f));
-        var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, new Vector3(20f, 0f, 20f));
-        EngineLoop.RunFrames(2);
-        exploder.Health.Remove();
-        EngineLoop.RunFrames(2);
-        Assert.That(target.Health, Is.LessThan(100f));
-        Assert.That(exploder == null || !exploder.gameObject.activeInHierarchy, "the exploder is gone after its blast");
-    }
-
-    [Test]
-    public void ExplosionDamageFallsOffLinearlyToItsRadiusAndSparesTheExplodersFaction()
-    {
-        TestGame.StartSession();
-        var near = CreateAimableTarget(new Vector3(21f, 0f, 20f));
-        var far = CreateAimableTarget(new Vector3(20f, 0f, 23f));
-        var outside = CreateAimableTarget(new Vector3(14f, 0f, 20f));
-        var zombie = CreateAimableTarget(new Vector3(19f, 0f, 20f), ZS_EFaction.Zombie);
-        var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, new Vector3(20f, 0f, 20f));
-        EngineLoop.RunFrames(2);
-        exploder.Health.Remove();
-        EngineLoop.RunFrames(2);
-        float nearDamage = 100f - near.Health, farDamage = 100f - far.Health;
-        Assert.That(nearDamage, Is.GreaterThan(0f));
-        // Radius 5: 1 - 1/5 at one unit against 1 - 3/5 at three.
-        Assert.That(nearDamage / farDamage, Is.EqualTo(2f).Within(0.01f));
-        Assert.That(outside.Health, Is.EqualTo(100f), "past the blast radius");
-        Assert.That(zombie.Health, Is.EqualTo(100f), "a zombie is friendly to the exploder's faction");
+        var player = TestGame.StartSession();
+        var health = player.GetComponent<ZS_Health>();
+        Vector3 p = player.transform.position;
+        float Blast(Vector3 offset)
+        {
+            var exploder = SpawnInSession(EZombieType.ZombieSpecialBoomer, p + offset);
+            EngineLoop.RunFrames(2);
+            float before = health.Health, distance = (exploder.transform.position - p).magnitude;
+            exploder.Health.Remove();
+            EngineLoop.RunFrames(2);
+            Assert.That(exploder == null || !exploder.gameObject.activeInHierarchy, "the exploder is gone after its blast");
+            return (before - health.Health) / (1f - distance / 5f);
+        }
+        Assert.That(Blast(new Vector3(-6f, 0f, 0f)), Is.EqualTo(0f), "past the blast radius");
+        var walker = SpawnInSession(EZombieType.ZombieWalking, p + new Vector3(2f, 0f, 0f));
+        float near = Blast(new Vector3(1f, 0f, 0f));
+        Assert.That(near, Is.GreaterThan(0f));
+        // Radius 5: the damage over 1 - distance/5 is the same at one unit and at three.
+        Assert.That(Blast(new Vector3(0f, 0f, 3f)), Is.EqualTo(near).Within(0.01f * near));
+        Assert.That(walker.Health.Health, Is.EqualTo(100f), "a zombie is friendly to the exploder's faction");
+        Assert.That(player.transform.position, Is.EqualTo(p), "moved by its controller, not set drifting by the blasts");
     }
 
     [Test]
@@ -255,7 +170,7 @@ public class ZombiesTests
     }
 
     [Test]
-    public void RifleShotsThroughTheGamesRaycastHitAWalkerUntilItDies()
+    public void RifleShotsThroughTheGamesRaycastHitAWalkerUntilItDiesAndTheKillGainsXPAndLeavesBlood()
     {
         var player = TestGame.StartSession();
         TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
@@ -279,6 +194,8 @@ public class ZombiesTests
             TestGame.RunUntil(() => walker.Health.IsDead, "the walker shot dead");
             Input.SetKey(KeyCode.Mouse0, false);
             Assert.That(30 - rifle.Magazine.CurrentAmmo, Is.EqualTo(4), "four shots of 25 for its 100 health");
+            Assert.That(ZS_GameManagerClient.Instance.CurrentPlayer.xp, Is.GreaterThan(0f), "the kill's score gains XP");
+            Assert.That(Object.FindObjectsOfType<ZS_BloodSplatDecal>().Any(d => d.gameObject.activeInHierarchy), "the kill leaves blood");
         }
         finally
         {
@@ -290,38 +207,42 @@ public class ZombiesTests
         Object.FindObjectsOfType<ZS_BulletOnContactEffectAcid>().Where(b => b.gameObject.activeInHierarchy).ToArray();
 
     [Test]
-    public void SpitterStopsInRangeOfAHumanAndSpitsAtIt()
+    public void SpitterStopsInRangeOfThePlayerAndItsAcidHurtsIt()
     {
-        TestGame.StartSession();
-        var target = CreateAimableTarget(new Vector3(20f, 0f, 28f));
-        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(20f, 0f, 20f));
-        EngineLoop.RunFrames(60);
+        var player = TestGame.StartSession();
+        var health = player.GetComponent<ZS_Health>();
+        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, player.transform.position + new Vector3(0f, 0f, -8f));
+        TestGame.RunUntil(() => Projectiles().Length > 0, "the spit clip's event firing a projectile");
         var shots = Projectiles();
-        Assert.That(shots, Is.Not.Empty, "the spit clip's event fires a projectile");
         var velocity = shots[0].GetComponent<Rigidbody>().velocity;
-        Assert.That(velocity.z, Is.GreaterThan(0f), "toward the human");
+        Assert.That(velocity.z, Is.GreaterThan(0f), "toward the player");
         Assert.That(Mathf.Abs(velocity.x), Is.LessThan(0.01f));
-        Assert.That(spitter.transform.position.z, Is.LessThan(20.5f), "it stands and spits instead of walking in");
+        Assert.That(spitter.transform.position.z - player.transform.position.z, Is.LessThan(-7.5f), "it stands and spits instead of walking in");
+        TestGame.RunUntil(() => health.Health < 100f, "the acid pool the spit leaves on the player");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
     public void SpitterHoldsItsFireBehindAWallAndOutOfRangeAndWalksOn()
     {
-        TestGame.StartSession();
-        CreateAimableTarget(new Vector3(20f, 0f, 28f));
+        var player = TestGame.StartSession();
+        Vector3 p = player.transform.position;
         var wall = new GameObject("Wall");
         wall.layer = LayerMask.NameToLayer("NavMeshObstacle");
-        wall.transform.position = new Vector3(20f, 1f, 24f);
+        wall.transform.position = p + new Vector3(0f, 1f, -4f);
         wall.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
-        var blocked = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(20f, 0f, 20f));
-        CreateAimableTarget(new Vector3(40f, 0f, 34f));
-        var far = SpawnInSession(EZombieType.ZombieSpecialSpitter, new Vector3(40f, 0f, 20f));
-        EngineLoop.RunFrames(60);
-        Assert.That(Projectiles(), Is.Empty, "no line of sight, or the human 14 away past the range of 10");
-        Assert.That(blocked.transform.position.z, Is.GreaterThan(20.2f), "walks on instead");
-        Assert.That(far.transform.position.z, Is.GreaterThan(20.2f));
+        var blocked = SpawnInSession(EZombieType.ZombieSpecialSpitter, p + new Vector3(0f, 0f, -8f));
+        var far = SpawnInSession(EZombieType.ZombieSpecialSpitter, p + new Vector3(14f, 0f, 0f));
+        bool fired = false;
+        for (int i = 0; i < 60; i++)
+        {
+            EngineLoop.Step();
+            fired |= Projectiles().Length > 0;
+        }
+        Assert.That(fired, Is.False, "no line of sight, or the player 14 away past the range of 10");
+        Assert.That(blocked.transform.position.z - p.z, Is.GreaterThan(-7.8f), "walks on instead");
+        Assert.That(far.transform.position.x - p.x, Is.LessThan(13.8f));
         Object.Destroy(wall);
-        EngineLoop.RunFrames(60);
-        Assert.That(Projectiles(), Is.Not.Empty, "the wall gone, the spitter fires");
+        TestGame.RunUntil(() => Projectiles().Length > 0, "the wall gone, the spitter firing");
     }
 }

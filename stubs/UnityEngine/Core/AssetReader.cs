@@ -4,6 +4,8 @@
 // A field's value may be {"$ref": "child/path:TypeName"} (an object inside the prefab; "" is the root,
 // "GameObject" the object itself) or {"$asset": "resources/path"} (another asset; "resources/path:TypeName" is
 // a component of that prefab). Another asset type (e.g. a Material) is a JSON of its fields with "$type".
+// A child {"$prefab": "resources/path", ...} is a copy of that prefab (a nested prefab), with the child's own values
+// (name, active, position, ...) over its own; the "$ref"s inside it name objects inside it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +44,15 @@ namespace UnityEngine
 
         static GameObject Build(JObject json, Transform parent, List<(object, JObject)> pending)
         {
+            if (json["$prefab"] != null)
+            {
+                JObject nested = Resources.ReadPrefabJson((string)json["$prefab"]);
+                foreach (JProperty value in json.Properties().Where(p => p.Name != "$prefab")) nested[value.Name] = value.Value;
+                var nestedPending = new List<(object, JObject)>();
+                GameObject copy = Build(nested, parent, nestedPending);
+                foreach (var (target, fields) in nestedPending) Fill(target, fields, copy);
+                return copy;
+            }
             var go = new GameObject((string)json["name"] ?? "GameObject");
             if (parent == null)
             {

@@ -63,6 +63,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.inFixedTimeStep = true;
                 CallAll("FixedUpdate");
+                Rigidbody.Step();
                 PhysicsTriggers.Step();
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);

@@ -38,6 +38,13 @@ namespace UnityEngine
             return Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
         }
 
+        /// <summary>The JSON of the prefab at the path, for a prefab that another one nests.</summary>
+        internal static JObject ReadPrefabJson(string path)
+        {
+            string file = FindFile(path) ?? throw new ArgumentException("A prefab nests the missing prefab " + path);
+            return JObject.Parse(File.ReadAllText(file));
+        }
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
