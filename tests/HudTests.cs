@@ -280,8 +280,11 @@ public class HudTests
         zombies[1].transform.position = player.transform.position + new Vector3(0f, 0f, 56f);
         EngineLoop.RunFrames(2);
         Transform far = Blip(zombies[1]).GetComponentInChildren<SpriteRenderer>().transform;
-        Assert.That(far.position.z - player.transform.position.z, Is.EqualTo(28f).Within(1e-3f), "on the edge in its direction");
-        Assert.That(far.position.x, Is.EqualTo(player.transform.position.x).Within(1e-3f));
+        // The zombie walks on meanwhile: its blip is on the edge in the direction it is in now.
+        Vector3 away = zombies[1].transform.position - player.transform.position;
+        Vector2 edge = new Vector2(away.x, away.z).normalized * 28f;
+        Assert.That(far.position.z - player.transform.position.z, Is.EqualTo(edge.y).Within(1e-3f), "on the edge in its direction");
+        Assert.That(far.position.x - player.transform.position.x, Is.EqualTo(edge.x).Within(1e-3f));
 
         zombies[0].Health.Remove();
         EngineLoop.Step();
