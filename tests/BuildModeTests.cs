@@ -267,7 +267,7 @@ public class BuildModeTests
         Press(ControlsSettings.ControlType.ToggleBuildMode);
         ClickIcon(Resources.Load<ZS_Placement>("Buildings/GatePlacement"));
         EngineLoop.RunFrames(30);
-        var position = new Vector3(4.5f, 0, 4.5f);
+        var position = new Vector3(1.5f, 0, 2.5f);
         ClickAt(position);
         var gate = (ZS_BuildingGate)ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         var open = gate.transform.Find("Open").gameObject;
