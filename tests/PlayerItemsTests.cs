@@ -189,6 +189,26 @@ public class PlayerItemsTests
         Assert.That(first.gameObject.activeSelf, Is.False);
     }
 
+    /// <summary>
+    /// Follows the thrown body until it goes off, keeping the zombie 1.5 beside it (and the other, if any, 20 beyond it);
+    /// returns where it went off.
+    /// </summary>
+    static Vector3 FollowThrown(ZS_ZombieController beside, ZS_ZombieController beyond = null)
+    {
+        ZS_BulletOnContact thrown = null;
+        TestGame.RunUntil(() => (thrown = Object.FindObjectsOfType<ZS_BulletOnContact>().FirstOrDefault(b => b.gameObject.activeInHierarchy)) != null, "the thrown body");
+        Vector3 at = thrown.transform.position;
+        TestGame.RunUntil(() =>
+        {
+            if (!thrown.gameObject.activeInHierarchy) return true;
+            at = thrown.transform.position;
+            beside.transform.position = at + new Vector3(1.5f, -1f, 0f);
+            if (beyond != null) beyond.transform.position = at + new Vector3(20f, -1f, 0f);
+            return false;
+        }, "the thrown body going off");
+        return at;
+    }
+
     [Test]
     public void TheGrenadeIsThrownByItsAnimationExplodesAndTheWeaponComesBack()
     {
@@ -210,8 +230,10 @@ public class PlayerItemsTests
         TestGame.Errors.Clear();
         TestGame.RunUntil(() => Drawn(rifle), "the rifle back after the throw");
         Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.False);
-        // Nothing moves a body in the physics stand-in: the grenade lies where it left the hand until its fuse ends.
-        TestGame.RunUntil(() => near.Health.Health < 100f, "the zombie beside the throw hurt by the blast");
+        // The thrown grenade flies on by its velocity (the physics stand-in has no gravity) until its fuse ends: one zombie
+        // kept within its blast radius of 5, one beyond it.
+        FollowThrown(near, far);
+        TestGame.RunUntil(() => near.Health.Health < 100f, "the zombie beside the blast hurt by it");
         Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -226,11 +248,22 @@ public class PlayerItemsTests
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
 
         Press(KeyCode.Alpha4);
-        // The bomb lies where it left the hand (nothing moves a body in the physics stand-in) until its fuse ends.
-        TestGame.RunUntil(() => zombie.Health.Health < 1000f, "the zombie in the fire's area burning");
-        EngineLoop.RunFrames(120);
+        // The bomb flies on by its velocity (the physics stand-in has no gravity) until its fuse ends and the fire stays
+        // where it went off, up in the air: the zombie, whose walk keeps it on the ground, is held in the fire's area.
+        Vector3 fire = FollowThrown(zombie);
+        bool Held(bool until)
+        {
+            zombie.transform.position = fire + new Vector3(1.5f, -1f, 0f);
+            return until;
+        }
+        TestGame.RunUntil(() => Held(zombie.Health.Health < 1000f), "the zombie in the fire's area burning");
+        for (int i = 0; i < 120; i++)
+        {
+            Held(true);
+            EngineLoop.Step();
+        }
         Assert.That(zombie.Health.Health, Is.LessThan(990f), "it keeps burning");
-        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_IncendaryEffect>() == null, "the fire out after its duration");
+        TestGame.RunUntil(() => Held(Object.FindObjectOfType<ZS_IncendaryEffect>() == null), "the fire out after its duration");
         EngineLoop.RunFrames(150);
         float burnt = zombie.Health.Health;
         EngineLoop.RunFrames(60);
