@@ -189,23 +189,16 @@ public class PlayerItemsTests
         Assert.That(first.gameObject.activeSelf, Is.False);
     }
 
-    /// <summary>
-    /// Follows the thrown body until it goes off, keeping the zombie 1.5 beside it (and the other, if any, 20 beyond it);
-    /// returns where it went off.
-    /// </summary>
-    static Vector3 FollowThrown(ZS_ZombieController beside, ZS_ZombieController beyond = null)
+    /// <summary>Where the thrown body comes to lie, ahead of the player on the floor, still unexploded.</summary>
+    Vector3 Landed()
     {
         ZS_BulletOnContact thrown = null;
         TestGame.RunUntil(() => (thrown = Object.FindObjectsOfType<ZS_BulletOnContact>().FirstOrDefault(b => b.gameObject.activeInHierarchy)) != null, "the thrown body");
+        TestGame.RunUntil(() => !thrown.gameObject.activeInHierarchy || thrown.GetComponent<Rigidbody>().velocity == Vector3.zero, "the thrown body landing");
+        Assert.That(thrown.gameObject.activeInHierarchy, "it lands before it goes off");
         Vector3 at = thrown.transform.position;
-        TestGame.RunUntil(() =>
-        {
-            if (!thrown.gameObject.activeInHierarchy) return true;
-            at = thrown.transform.position;
-            beside.transform.position = at + new Vector3(1.5f, -1f, 0f);
-            if (beyond != null) beyond.transform.position = at + new Vector3(20f, -1f, 0f);
-            return false;
-        }, "the thrown body going off");
+        Assert.That(at.y, Is.EqualTo(0f));
+        Assert.That(at.z - player.transform.position.z, Is.GreaterThan(2f), "thrown ahead, where the player aims");
         return at;
     }
 
@@ -230,9 +223,10 @@ public class PlayerItemsTests
         TestGame.Errors.Clear();
         TestGame.RunUntil(() => Drawn(rifle), "the rifle back after the throw");
         Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.False);
-        // The thrown grenade flies on by its velocity (the physics stand-in has no gravity) until its fuse ends: one zombie
-        // kept within its blast radius of 5, one beyond it.
-        FollowThrown(near, far);
+        // Zombies beside where it lands, within its blast radius of 5, and beyond it.
+        Vector3 landed = Landed();
+        near.transform.position = landed + new Vector3(1.5f, 0f, 0f);
+        far.transform.position = landed + new Vector3(20f, 0f, 0f);
         TestGame.RunUntil(() => near.Health.Health < 100f, "the zombie beside the blast hurt by it");
         Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
@@ -248,12 +242,11 @@ public class PlayerItemsTests
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
 
         Press(KeyCode.Alpha4);
-        // The bomb flies on by its velocity (the physics stand-in has no gravity) until its fuse ends and the fire stays
-        // where it went off, up in the air: the zombie, whose walk keeps it on the ground, is held in the fire's area.
-        Vector3 fire = FollowThrown(zombie);
+        // The fire stays where the bomb lands: the zombie, whose walk would take it to the player, is held in its area.
+        Vector3 fire = Landed();
         bool Held(bool until)
         {
-            zombie.transform.position = fire + new Vector3(1.5f, -1f, 0f);
+            zombie.transform.position = fire + new Vector3(1.5f, 0f, 0f);
             return until;
         }
         TestGame.RunUntil(() => Held(zombie.Health.Health < 1000f), "the zombie in the fire's area burning");

@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.Rigidbody: forces change the kept velocity by the engine's rules for each force mode; after each fixed step a body that is not kinematic moves by its velocity (gravity is not applied: there is no ground to stand on), and a body on wheel colliders is driven by its wheels.
+// Stand-in for the engine's UnityEngine.Rigidbody: forces change the kept velocity by the engine's rules for each force mode; after each fixed step a body that is not kinematic moves by its velocity, a body with gravity falling until it lies on the level's floor at height 0, and a body on wheel colliders is driven by its wheels.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,7 +50,14 @@ namespace UnityEngine
             {
                 WheelCollider[] wheels = body.GetComponentsInChildren<WheelCollider>();
                 if (wheels.Length > 0) body.Drive(wheels, Time.fixedDeltaTime);
+                else if (body.useGravity) body.velocity += Physics.gravity * Time.fixedDeltaTime;
                 body.transform.position += body.velocity * Time.fixedDeltaTime;
+                // The level's floor, at height 0, stops a falling body: it lies where it lands.
+                if (body.useGravity && wheels.Length == 0 && body.transform.position.y < 0f)
+                {
+                    body.transform.position = new Vector3(body.transform.position.x, 0f, body.transform.position.z);
+                    body.velocity = Vector3.zero;
+                }
             }
         }
 
