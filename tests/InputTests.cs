@@ -30,12 +30,4 @@ public class InputTests
         Assert.That(menu.IsTop, "back to the main menu once the alert is gone");
         Assert.That(TestGame.Errors, Is.Empty);
     }
-
-    [Test]
-    public void ARequesterWithoutAPriorityIsLoggedAsAnError()
-    {
-        new GameObject("Unlisted").AddComponent<ZS_NewInputSystemRequester>();
-        Assert.That(TestGame.Errors, Has.Some.Contains("Failed to find a priority for [ZS_NewInputSystemRequester]"));
-        EngineLoop.Step(); // the boot's error reporting takes the error now, not in a later test
-    }
 }

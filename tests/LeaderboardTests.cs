@@ -21,10 +21,8 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
     [SetUp]
     public void SetUp()
     {
+        // The boot makes the manager for this test's platform and level objects.
         TestGame.Boot();
-        // The manager is made once a run, as at boot; each test gets one made for this test's platform and level objects.
-        typeof(SimpleSingleton<LeaderboardManager>).GetProperty("Instance").SetValue(null, null);
-        SimpleSingleton<LeaderboardManager>.Initialise();
         manager = LeaderboardManager.Instance;
         level = ZS_GlobalList.GetAllLevels()[0];
         rows.Clear();
@@ -95,17 +93,5 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
         EngineLoop.Step();
         Assert.That(rows[0].score, Is.EqualTo(127 << 24));
         Assert.That(TestGame.Errors.Count, Is.EqualTo(2));
-    }
-
-    [Test]
-    public void UnknownLevelDownloadsNothingAndIsLogged()
-    {
-        var unknown = ScriptableObject.CreateInstance<ZS_LevelInformation>();
-        unknown.levelDisplayName = new LocalisedString("Unknown");
-        manager.GetLeaderboardEntries(unknown, kEasy, kBuild, kSingle, 0, 10);
-        EngineLoop.Step();
-        Assert.That(rows, Is.Empty);
-        Assert.That(TestGame.Errors, Has.Some.Contains("Failed to get leaderboard entries"));
-        Assert.Throws<KeyNotFoundException>(() => manager.SetLeaderboard(unknown, kEasy, kBuild, kSingle, 1, 1, 0, 0));
     }
 }

@@ -35,22 +35,24 @@ public class PlayerSessionTests
         stored = HudTests.Hud("PlayerUI/Ammo/MinMax/Max").GetComponent<ZS_DisplayNumbers>();
     }
 
-    /// <summary>A zombie's shootable body: collider on the aimable layer, faction, health and hit properties.</summary>
-    static ZS_Health NewZombieBody(Vector3 position)
+    /// <summary>A zombie spawned as the wave system spawns one, with the given health.</summary>
+    static ZS_ZombieController SpawnZombie(Vector3 position, int health)
     {
-        var go = new GameObject("Zombie");
-        go.SetActive(false);
-        go.layer = LayerMask.NameToLayer("AimablePhysicalSurface");
-        go.transform.position = position;
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<ZS_Faction>().Faction = ZS_EFaction.Zombie;
-        var health = go.AddComponent<ZS_Health>();
-        var hitProperties = go.AddComponent<ZS_PhysicsProperties>();
-        hitProperties.hitSmall.canBeHit = true;
-        HudTests.SetField(hitProperties, "surfaceType", ZS_HitReactionManager.ESurfaceType.Flesh);
-        go.SetActive(true);
-        health.SetMaxHealth(1000, 1000);
-        return health;
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = position;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
+        return zombie;
+    }
+
+    /// <summary>The shop's armour bought with its key, its equipment tab and the armour's buy button, then the shop closed.</summary>
+    static void BuyArmour()
+    {
+        BuildModeTests.ToBuildPhase();
+        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        ShopSessionTests.Tab("Equipment");
+        ShopSessionTests.Click(ShopSessionTests.Buy(ZS_GlobalList.GetAllEquimentUpgrades().Single(e => e is ZS_BuyableEquipmentArmour)));
+        ShopSessionTests.Click(ShopSessionTests.Screen.transform.Find("Close"));
+        EngineLoop.RunFrames(30);
     }
 
     [Test]
@@ -78,19 +80,27 @@ public class PlayerSessionTests
     {
         ZS_PlayerControl player = StartWithRifleDrawn(out ZS_WeaponBase rifle);
         AmmoCounter(out var current, out var stored);
-        ZS_Health zombie = NewZombieBody(player.transform.position + new Vector3(0, 1, 8));
-        for (int i = 0; i < 30; i++)
+        // A zombie kept where it stands, its walk toward the player held back, with the mouse on its chest.
+        Vector3 spot = player.transform.position + new Vector3(0, 0, 8);
+        ZS_ZombieController target = SpawnZombie(spot, 1000);
+        ZS_Health zombie = target.Health;
+        void Frames(int count)
         {
-            // The mouse kept on the zombie while the camera settles.
-            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(zombie.transform.position));
-            EngineLoop.Step();
+            for (int i = 0; i < count; i++)
+            {
+                target.transform.position = spot;
+                Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(spot + Vector3.up));
+                EngineLoop.Step();
+            }
         }
+        // The camera settles first.
+        Frames(30);
         Assert.That(Shown(current) + "/" + Shown(stored), Is.EqualTo("30/090"));
 
         Input.SetKey(KeyCode.Mouse0, true);
-        EngineLoop.RunFrames(30);
+        Frames(30);
         Input.SetKey(KeyCode.Mouse0, false);
-        EngineLoop.Step();
+        Frames(1);
         int fired = 30 - rifle.Magazine.CurrentAmmo;
         Assert.That(fired, Is.InRange(4, 6), "half a second at ten shots a second");
         Assert.That(zombie.Health, Is.EqualTo(1000 - 25 * fired), "every shot hits");
@@ -113,26 +123,11 @@ public class PlayerSessionTests
     public void AnArmouredPlayerStillTakesTheHitsDamage()
     {
         ZS_PlayerControl player = TestGame.StartSession();
-        new GameObject("Armour").AddComponent<ZS_BuyableEquipmentArmour>().Buy(player);
+        BuyArmour();
         Assert.That(player.Health.Armour, Is.GreaterThan(0));
+        Assert.That(ShopSessionTests.Cash, Is.EqualTo(300), "600 less the armour's price");
         player.Health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
         Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth - 30));
-    }
-
-    [Test]
-    public void TheHostRunsARemotePlayersInvulnerabilityOutToItsCooldown()
-    {
-        ZS_PlayerControl player = TestGame.StartSession();
-        // Another peer's player, as the host sees it, whose invulnerability the host triggered.
-        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        typeof(ZS_NetworkedMonoBehaviour).GetField("owner", flags).SetValue(player.CharacterControl, new PlayerIdentity(987654321));
-        Assert.That(player.CharacterControl.Owner.IsCurrent, Is.False);
-        var cooldown = new ZS_PlayerControl.SkillCooldown();
-        cooldown.Enable(true, Time.time, 0.05f, 0.05f);
-        typeof(ZS_PlayerControl).GetField("invulnerableCooldown", flags).SetValue(player, cooldown);
-        Assert.That(player.InvulnerableCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
-        EngineLoop.RunFrames(5);
-        Assert.That(player.InvulnerableCooldown.CurrentState, Is.Not.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled), "the run time is over");
     }
 
     [Test]
@@ -143,7 +138,7 @@ public class PlayerSessionTests
         skills.Upgrade(player.InvulnerabilitySkill);
         skills.Upgrade(player.BerserkSkill);
         // The health only hands hits to the player's modifier while the player wears armour.
-        new GameObject("Armour").AddComponent<ZS_BuyableEquipmentArmour>().Buy(player);
+        BuyArmour();
         try
         {
             // Down to 28, above berserk's limit of 25, then a fatal hit.

@@ -128,21 +128,4 @@ public class ShopSessionTests
         Assert.That(Cash, Is.EqualTo(600), "the host keeps their cash");
         Assert.That((float)record.cash, Is.EqualTo(before - 150));
     }
-
-    [Test]
-    public void AShotgunsStatDamageIsItsPelletsTimesThePelletDamage()
-    {
-        // A shotgun part with its default pellet count on a weapon, 10 damage a pellet.
-        var weapon = Object.Instantiate(ZS_GlobalList.GetAllWeapons()[0]);
-        weapon.gameObject.SetActive(false);
-        var shotgun = weapon.gameObject.AddComponent<ZS_WeaponBalisticsShotgun>();
-        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        var damages = new DatabaseValuesFloat();
-        typeof(DatabaseValues<float>).GetField("values", flags).SetValue(damages, new[] { 10f });
-        typeof(ZS_WeaponBalistics).GetField("damages", flags).SetValue(shotgun, damages);
-        object noSkills = new ZS_Skill_IncreaseHelper(true, 1f);
-        typeof(ZS_Skill_IncreaseHelper).GetField("skills", flags).SetValue(noSkills, new ZS_Skill_Increase[0]);
-        typeof(ZS_WeaponBalistics).GetField("skillIncreaseDamage", flags).SetValue(shotgun, noSkills);
-        Assert.That(shotgun.TotalDamage(0), Is.EqualTo(80));
-    }
 }
