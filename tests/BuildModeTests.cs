@@ -51,7 +51,7 @@ public class BuildModeTests
     public static Transform Screen => Object.FindObjectOfType<ZS_HUDManager>().GetComponentInChildren<ZS_BuildModeManagerUI>(true).transform;
 
     /// <summary>A click on the placeable's icon in the build mode's list.</summary>
-    static void ClickIcon(ZS_Placement placement)
+    public static void ClickIcon(ZS_Placement placement)
     {
         // The icons are made in the screen's first frame.
         EngineLoop.Step();
@@ -59,7 +59,7 @@ public class BuildModeTests
     }
 
     /// <summary>The mouse on the screen point where the build camera sees the given ground point.</summary>
-    static void Aim(Vector3 ground)
+    public static void Aim(Vector3 ground)
     {
         Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(ground));
     }
@@ -119,7 +119,7 @@ public class BuildModeTests
     }
 
     /// <summary>The mouse on a ground point, then the interact key.</summary>
-    static void ClickAt(Vector3 ground)
+    public static void ClickAt(Vector3 ground)
     {
         Aim(ground);
         EngineLoop.Step();

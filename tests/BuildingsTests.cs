@@ -1,7 +1,7 @@
 using NUnit.Framework;
 using UnityEngine;
 
-/// <summary>The buildings in a running solo game: each placed through the level's building manager and run by its own logic.</summary>
+/// <summary>The buildings in a running solo game: each placed with the build mode's key, its icon and the mouse, and run by its own logic.</summary>
 public class BuildingsTests
 {
     ZS_PlayerControl player;
@@ -10,17 +10,52 @@ public class BuildingsTests
     public void SetUp()
     {
         player = TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        // The build phase clears what is left of the wave two seconds in: the zombies below come after that.
+        EngineLoop.RunFrames(125);
         ZS_GameManagerClient.Instance.CashAdd(ZS_ServerManagment.Instance.GetCurrentPlayer(), new ZS_ResourceCash(10000));
     }
 
-    /// <summary>Builds as the build mode does, for the local player, and returns the building at the spot.</summary>
+    [TearDown]
+    public void TearDown()
+    {
+        Input.ResetInputState();
+    }
+
+    /// <summary>Build mode opened with its key and the placeable's icon clicked, the camera over at the build rig.</summary>
+    static void OpenWith(string placement)
+    {
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/" + placement));
+        EngineLoop.RunFrames(30);
+    }
+
+    /// <summary>Builds with the mouse on the spot and the interact key, then leaves build mode; returns the building there.</summary>
     static ZS_BuildingBase Build(string placement, Vector3 position)
     {
-        var prefab = Resources.Load<ZS_Placement>("Buildings/" + placement);
-        ZS_BuildingManager.Instance.UserBuildBuilding(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, (ZS_Vector3)position, ZS_Vector3.zero, 0, 0);
+        OpenWith(placement);
+        BuildModeTests.ClickAt(position);
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
         var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         Assert.That(building, Is.Not.Null, placement + " built");
         return building;
+    }
+
+    /// <summary>A laser fence dragged with the interact key held from one ground point to another, then build mode left.</summary>
+    static ZS_BuildingBase BuildLaser(Vector3 from, Vector3 to)
+    {
+        OpenWith("LaserPlacement");
+        var interact = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[ControlsSettings.ControlType.InteractBuildingMode].primary.key;
+        BuildModeTests.Aim(from);
+        EngineLoop.Step();
+        Input.SetKey(interact, true);
+        EngineLoop.Step();
+        BuildModeTests.Aim(to);
+        EngineLoop.RunFrames(2);
+        Input.SetKey(interact, false);
+        EngineLoop.Step();
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        return ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)((from + to) / 2));
     }
 
     /// <summary>A zombie spawned as the wave system spawns one.</summary>
@@ -105,10 +140,8 @@ public class BuildingsTests
     [Test]
     public void ALaserFenceSpendsItsHealthOnAZombieCrossingIt()
     {
-        var prefab = Resources.Load<ZS_Placement>("Buildings/LaserPlacement");
-        // Dragged over five cells, as the build mode places a special building.
-        ZS_BuildingManager.Instance.UserBuildSpecial(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, ZS_Vector3.zero, new ZS_Vector3(18.5f, 0, 20.5f), new ZS_Vector3(22.5f, 0, 20.5f), 5, 0, 0);
-        var laser = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(20.5f, 0, 20.5f));
+        // Dragged over five cells.
+        var laser = BuildLaser(new Vector3(18.5f, 0, 20.5f), new Vector3(22.5f, 0, 20.5f));
         Assert.That(laser, Is.Not.Null);
         var zombie = SpawnZombie(new Vector3(21.5f, 0, 20.5f));
         EngineLoop.RunFrames(2);
@@ -166,13 +199,13 @@ public class BuildingsTests
     public void ATurretLetsGoOfItsTargetOnceAWallComesBetween()
     {
         var turret = (ZS_BuildingAutomatedTurret)Build("TurretPlacement", new Vector3(20.5f, 0, 20.5f));
-        var zombie = SpawnZombie(new Vector3(20.5f, 0, 28f), 100000);
+        var spot = new Vector3(20.5f, 0, 28f);
+        var zombie = SpawnZombie(spot, 100000);
         Hold(120, zombie);
         Assert.That(zombie.Health.Health, Is.LessThan(100000f), "shot at first");
-        var wall = new GameObject("Wall") { layer = LayerMask.NameToLayer("PhysicalSurface") };
-        wall.transform.position = new Vector3(20.5f, 1f, 24f);
-        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.5f);
-        wall.AddComponent<ZS_PhysicsProperties>();
+        Build("WallPlacement", new Vector3(20.5f, 0, 24.5f));
+        // Back where it stood: the walk toward the player went on while the wall was built.
+        zombie.transform.position = spot;
         Hold(30, zombie);
         int ammo = turret.Weapon.Magazine.CurrentAmmo;
         Hold(60, zombie);
@@ -267,9 +300,7 @@ public class BuildingsTests
     [Test]
     public void ALaserFenceOutOfHealthGoesDownHavingDealtAllItHad()
     {
-        var prefab = Resources.Load<ZS_Placement>("Buildings/LaserPlacement");
-        ZS_BuildingManager.Instance.UserBuildSpecial(ZS_ServerManagment.Instance.GetCurrentPlayer(true), prefab, ZS_Vector3.zero, new ZS_Vector3(18.5f, 0, 20.5f), new ZS_Vector3(22.5f, 0, 20.5f), 5, 0, 0);
-        var laser = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(20.5f, 0, 20.5f));
+        var laser = BuildLaser(new Vector3(18.5f, 0, 20.5f), new Vector3(22.5f, 0, 20.5f));
         var zombie = SpawnZombie(new Vector3(21.5f, 0, 20.5f), 1500);
         Hold(2, zombie);
         Assert.That(zombie.Health.Health, Is.EqualTo(500f).Within(0.01f), "200 health x 5 cells");
