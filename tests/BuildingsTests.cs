@@ -58,6 +58,22 @@ public class BuildingsTests
         return ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)((from + to) / 2));
     }
 
+    /// <summary>An ammo box built in the player's reach, the camera back on the player.</summary>
+    ZS_BuildingBase BuildAmmoBoxByThePlayer()
+    {
+        var box = Build("AmmoBoxPlacement", (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f));
+        EngineLoop.RunFrames(30);
+        return box;
+    }
+
+    /// <summary>The mouse on the box and the interact key.</summary>
+    static void UseAmmoBox(ZS_BuildingBase box)
+    {
+        BuildModeTests.Aim(box.transform.position + new Vector3(0, 0.5f, 0));
+        EngineLoop.Step();
+        BuildModeTests.Press(ControlsSettings.ControlType.Interact);
+    }
+
     /// <summary>A zombie spawned as the wave system spawns one.</summary>
     static ZS_ZombieController SpawnZombie(Vector3 position, int health = 100)
     {
@@ -151,15 +167,21 @@ public class BuildingsTests
     }
 
     [Test]
-    public void AnAmmoBoxRefillsThePlayersStoredAmmo()
+    public void AnAmmoBoxRefillsThePlayersStoredAmmoWhenAimedAtWithTheInteractKey()
     {
-        var box = Build("AmmoBoxPlacement", new Vector3(2.5f, 0, 2.5f));
-        var magazine = System.Array.Find(player.ItemSelection.GetWeaponList(), w => w != null).Magazine;
-        // The reserve spent, as reloads spend it.
-        typeof(ZS_WeaponMagazine).GetProperty("StoredAmmo").SetValue(magazine, 0);
-        Assert.That(box.Interactible.OnVerify(player), Is.True, "offered while the reserve is short");
-        box.Interactible.Interact(player);
-        Assert.That(magazine.StoredAmmo, Is.EqualTo(magazine.StoredAmmoMax));
+        // A magazine fired off at the ground ahead and the reload key: the reserve is a magazine short.
+        var rifle = player.ItemSelection.GetCurrentWeapon();
+        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, 6));
+        Input.SetKey(KeyCode.Mouse0, true);
+        TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
+        Input.SetKey(KeyCode.Mouse0, false);
+        BuildModeTests.Press(ControlsSettings.ControlType.Reload);
+        TestGame.RunUntil(() => !rifle.Magazine.IsReloading, "the reload");
+        Assert.That(rifle.Magazine.StoredAmmo, Is.EqualTo(rifle.Magazine.StoredAmmoMax - 30));
+
+        var box = BuildAmmoBoxByThePlayer();
+        UseAmmoBox(box);
+        Assert.That(rifle.Magazine.StoredAmmo, Is.EqualTo(rifle.Magazine.StoredAmmoMax));
         Assert.That(box.Interactible.OnVerify(player), Is.False, "nothing to refill on a full reserve");
         Assert.That(TestGame.Errors, Is.Empty);
     }
@@ -247,16 +269,16 @@ public class BuildingsTests
     [Test]
     public void AnAmmoBoxGivesAtMostItsMagazinesThenBreaks()
     {
-        var box = Build("AmmoBoxPlacement", new Vector3(2.5f, 0, 2.5f));
+        var box = BuildAmmoBoxByThePlayer();
         var magazines = System.Array.ConvertAll(System.Array.FindAll(player.ItemSelection.GetWeaponList(), w => w != null), w => w.Magazine);
         Assert.That(magazines.Length, Is.EqualTo(2), "the player carries two rifles");
         var stored = typeof(ZS_WeaponMagazine).GetProperty("StoredAmmo");
         // 10 magazines in the box; each rifle misses 3 (90 of 30 a magazine) with its reserve spent.
         foreach (var m in magazines) stored.SetValue(m, 0);
-        box.Interactible.Interact(player);
+        UseAmmoBox(box);
         Assert.That(magazines[0].StoredAmmo + magazines[1].StoredAmmo, Is.EqualTo(180), "6 of 10 given in full");
         foreach (var m in magazines) stored.SetValue(m, 0);
-        box.Interactible.Interact(player);
+        UseAmmoBox(box);
         Assert.That(magazines[0].StoredAmmo + magazines[1].StoredAmmo, Is.EqualTo(120), "the 4 left shared out: 2 each");
         EngineLoop.Step();
         Assert.That(box == null, Is.True, "an overdrawn box is gone");
