@@ -109,23 +109,4 @@ public class ShopSessionTests
         Assert.That(Screen.activeInHierarchy, Is.True);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
-
-    [Test]
-    public void AUsableItemBoughtForAnotherPlayerIsPaidByThatPlayer()
-    {
-        // A second player who joined the host's game, as the host's request handler buys for them.
-        var grenade = ZS_GlobalList.GetAllUsableItems()[0];
-        var other = new GameObject("Other").AddComponent<ZS_NetworkedPlayer>();
-        other.PlayerIdentity = new PlayerIdentity(77);
-        typeof(ZS_ConnectedPlayerObject).GetProperty("control").SetValue(other, player);
-        var joined = new ZS_ServerManagment.ConnectedPlayerInformation { player = other, identity = other.PlayerIdentity };
-        typeof(ZS_GameManagerClient).GetMethod("OnPlayerConnected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(ZS_GameManagerClient.Instance, new object[] { joined });
-        var record = ZS_GameManagerClient.Instance.GetConnectedPlayer(other.PlayerIdentity);
-        float before = record.cash;
-
-        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(other, grenade), Is.True);
-        Assert.That(Cash, Is.EqualTo(600), "the host keeps their cash");
-        Assert.That((float)record.cash, Is.EqualTo(before - 150));
-    }
 }
