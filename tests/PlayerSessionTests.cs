@@ -120,7 +120,7 @@ public class PlayerSessionTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
     [Test]
-    public void AnArmouredPlayerStillTakesTheHitsDamage()
+    public void ArmourBoughtInTheShopsEquipmentTabStillLetsTheHitsDamageThrough()
     {
         ZS_PlayerControl player = TestGame.StartSession();
         BuyArmour();
@@ -128,6 +128,7 @@ public class PlayerSessionTests
         Assert.That(ShopSessionTests.Cash, Is.EqualTo(300), "600 less the armour's price");
         player.Health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
         Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth - 30));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
