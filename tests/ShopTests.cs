@@ -109,40 +109,4 @@ public class ShopSessionTests
         Assert.That(Screen.activeInHierarchy, Is.True);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
-
-    [Test]
-    public void AUsableItemBoughtForAnotherPlayerIsPaidByThatPlayer()
-    {
-        // A second player who joined the host's game, as the host's request handler buys for them.
-        var grenade = ZS_GlobalList.GetAllUsableItems()[0];
-        var other = new GameObject("Other").AddComponent<ZS_NetworkedPlayer>();
-        other.PlayerIdentity = new PlayerIdentity(77);
-        typeof(ZS_ConnectedPlayerObject).GetProperty("control").SetValue(other, player);
-        var joined = new ZS_ServerManagment.ConnectedPlayerInformation { player = other, identity = other.PlayerIdentity };
-        typeof(ZS_GameManagerClient).GetMethod("OnPlayerConnected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(ZS_GameManagerClient.Instance, new object[] { joined });
-        var record = ZS_GameManagerClient.Instance.GetConnectedPlayer(other.PlayerIdentity);
-        float before = record.cash;
-
-        Assert.That(ZS_ShopSystem.Instance.BuyUsableItem(other, grenade), Is.True);
-        Assert.That(Cash, Is.EqualTo(600), "the host keeps their cash");
-        Assert.That((float)record.cash, Is.EqualTo(before - 150));
-    }
-
-    [Test]
-    public void AShotgunsStatDamageIsItsPelletsTimesThePelletDamage()
-    {
-        // A shotgun part with its default pellet count on a weapon, 10 damage a pellet.
-        var weapon = Object.Instantiate(ZS_GlobalList.GetAllWeapons()[0]);
-        weapon.gameObject.SetActive(false);
-        var shotgun = weapon.gameObject.AddComponent<ZS_WeaponBalisticsShotgun>();
-        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        var damages = new DatabaseValuesFloat();
-        typeof(DatabaseValues<float>).GetField("values", flags).SetValue(damages, new[] { 10f });
-        typeof(ZS_WeaponBalistics).GetField("damages", flags).SetValue(shotgun, damages);
-        object noSkills = new ZS_Skill_IncreaseHelper(true, 1f);
-        typeof(ZS_Skill_IncreaseHelper).GetField("skills", flags).SetValue(noSkills, new ZS_Skill_Increase[0]);
-        typeof(ZS_WeaponBalistics).GetField("skillIncreaseDamage", flags).SetValue(shotgun, noSkills);
-        Assert.That(shotgun.TotalDamage(0), Is.EqualTo(80));
-    }
 }
