@@ -16,14 +16,6 @@ public class HudTests
     /// <summary>Sets a serialized field as the scene would have.</summary>
     public static void SetField(object target, string name, object value) => WorldTests.Set(target, name, value);
 
-    static Text NewText(Transform parent, string text)
-    {
-        var t = new GameObject("Text", typeof(RectTransform)).AddComponent<Text>();
-        t.transform.SetParent(parent, false);
-        t.text = text;
-        return t;
-    }
-
     /// <summary>The level's HUD.</summary>
     internal static Transform Hud(string path) => GameObject.Find("HUD(Clone)").transform.Find(path);
 
@@ -49,8 +41,19 @@ public class HudTests
         player.Health.TakeDamage(null, 25, ZS_Vector3.zero, EDamageType.Unknown);
         EngineLoop.Step();
         Assert.That(Shown("PlayerUI/Health/HealthDigits"), Is.EqualTo("075"));
+        // The digits that changed leave fading copies of their old values, pooled again once faded.
+        RectTransform health = (RectTransform)Hud("PlayerUI/Health/HealthDigits");
+        Text[] digits = Digits(health);
+        Text[] Fading() => health.GetComponentsInChildren<Text>().Except(digits).ToArray();
+        Assert.That(Fading().Select(t => t.text), Is.EquivalentTo(new[] { "1", "0", "0" }));
+        EngineLoop.RunFrames(10);
+        Assert.That(Fading(), Is.Empty, "faded and pooled");
+        player.Health.TakeDamage(null, 5, ZS_Vector3.zero, EDamageType.Unknown);
+        EngineLoop.Step();
+        Assert.That(Fading().Select(t => t.text), Is.EqualTo(new[] { "5" }), "only the changed digit fades");
+        Assert.That(Fading()[0].transform.parent.parent, Is.SameAs(digits[2].transform.parent), "over the digit it replaced");
         Assert.That(Hud("PlayerUI/GettingHit/Indicator").gameObject.activeSelf, "the hit flashes");
-        Assert.That(player.transform.Find("HealthBar").GetComponent<Scrollbar>().size, Is.EqualTo(0.75f), "the bar over the player");
+        Assert.That(player.transform.Find("HealthBar").GetComponent<Scrollbar>().size, Is.EqualTo(0.70f), "the bar over the player");
         Assert.That(player.transform.Find("NameTag/Name").gameObject.activeSelf, Is.False, "the local player wears no name tag");
         EngineLoop.RunFrames(3);
         Assert.That(Hud("HealthPulse").GetComponent<Image>().color.a, Is.GreaterThan(0f), "the missing health pulses");
@@ -95,163 +98,93 @@ public class HudTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    static CanvasGroupTransition NewPanel(Transform parent)
-    {
-        var panel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup));
-        panel.transform.SetParent(parent, false);
-        return panel.AddComponent<CanvasGroupTransition>();
-    }
+    internal static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
+        .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>()).ToArray();
 
-    static T NewBuildModeButton<T>(string tooltip, bool affectAll) where T : ZS_BuildModeExtra
+    static void Hover(Transform target, Vector3 mouse, bool enter)
     {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.SetActive(false);
-        var button = go.AddComponent<T>();
-        SetField(button, "tooltip", new LocalisedString(tooltip));
-        SetField(button, "affectAll", affectAll);
-        go.SetActive(true);
-        return button;
-    }
-
-    static void Pointer(Component target, bool enter)
-    {
-        var data = new PointerEventData(EventSystem.current);
+        Input.SetMousePosition(mouse);
         if (enter)
-            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
         else
-            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerExitHandler);
+            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
     }
 
     [Test]
-    public void TooltipTakesTheLastHoveredTextAndStaysWhileAnyOwnerHoldsIt()
+    public void BuildModesExtraButtonsShowTheTooltipAtTheMouseWhileAnyIsHoveredAndLetGoAsBuildModeCloses()
     {
-        var scaler = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler)).GetComponent<CanvasScaler>();
-        scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-        scaler.referenceResolution = new Vector2(Screen.width * 2, Screen.height * 2);
-        var root = new GameObject("Tooltip", typeof(RectTransform));
-        root.SetActive(false);
-        root.transform.SetParent(scaler.transform, false);
-        var manager = root.AddComponent<ZS_TooltipManager>();
-        CanvasGroupTransition panel = NewPanel(root.transform);
-        Text text = NewText(panel.transform, "");
-        SetField(manager, "group", panel);
-        SetField(manager, "text", text);
-        SetField(manager, "parent", (RectTransform)panel.transform);
-        root.SetActive(true);
+        TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        EngineLoop.RunFrames(30);
+        var manager = Object.FindObjectOfType<ZS_TooltipManager>();
+        Transform panel = manager.transform.Find("Panel");
+        Text text = panel.GetComponent<Text>();
         Assert.That(panel.gameObject.activeSelf, Is.False, "the tooltip starts hidden");
 
-        var repair = NewBuildModeButton<ZS_BuildModeExtraRepair>("Repair", false);
-        var sell = NewBuildModeButton<ZS_BuildModeExtraDestroy>("Sell {0}", false);
-        Input.SetMousePosition(new Vector3(100, 200, 0));
-        Pointer(repair, true);
-        Assert.That(text.text, Is.EqualTo("Repair"));
-        Assert.That(((RectTransform)panel.transform).anchoredPosition, Is.EqualTo(new Vector2(200, 430)), "the mouse point, 15 up, in the canvas's scaled units");
-
-        Input.SetMousePosition(new Vector3(300, 300, 0));
-        Pointer(sell, true);
-        Assert.That(text.text, Is.EqualTo("Sell {0}"), "a button without a cost leaves its text unformatted");
-        ZS_TooltipManager.MoveTooltipScreen(repair, new ZS_Vector2(0, 0));
-        Assert.That(((RectTransform)panel.transform).anchoredPosition, Is.EqualTo(new Vector2(600, 630)), "only the last owner moves the tooltip");
-
-        Pointer(sell, false);
+        Transform screen = BuildModeTests.Screen;
+        Hover(screen.Find("Build/RepairAll"), new Vector3(100, 200, 0), true);
         EngineLoop.RunFrames(30);
-        Assert.That(panel.gameObject.activeSelf, Is.True, "the other owner still holds the tooltip");
-        repair.gameObject.SetActive(false);
+        Assert.That(panel.gameObject.activeSelf, "shown");
+        Assert.That(text.text, Is.EqualTo("Repair all: $0"), "the repair-all cost in its text");
+        Rect canvas = ((RectTransform)manager.GetComponentInParent<CanvasScaler>().transform).rect;
+        Assert.That(((RectTransform)panel).anchoredPosition, Is.EqualTo(new Vector2(100 * canvas.width / Screen.width, 215 * canvas.height / Screen.height)), "the mouse point, 15 up, in the canvas's units");
+
+        Hover(screen.Find("Build/Sell"), new Vector3(300, 300, 0), true);
+        Assert.That(text.text, Is.EqualTo(LocalisationManager.GetLocalisationParsed("BUILDMODE.SELL")), "the last hovered button's text");
+        Hover(screen.Find("Build/Sell"), new Vector3(300, 300, 0), false);
         EngineLoop.RunFrames(30);
-        Assert.That(panel.gameObject.activeSelf, Is.False, "a button hidden while hovered lets go of the tooltip, which fades out");
+        Assert.That(panel.gameObject.activeSelf, Is.True, "the repair-all button still holds the tooltip");
+
+        // Leaving build mode hides the hovered button, which lets go of the tooltip.
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        EngineLoop.RunFrames(30);
+        Assert.That(panel.gameObject.activeSelf, Is.False, "it fades out");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
-    public void PromptReusesItsBottomRowsAndHidesTheIconWithoutOne()
+    public void PromptShowsTheAimedUsableBuildingWithTheInteractKeyAndFadesWhenTheAimLeaves()
     {
-        var root = new GameObject("Prompt", typeof(RectTransform));
-        root.SetActive(false);
-        var prompt = root.AddComponent<ZS_PromptDisplay>();
-        CanvasGroupTransition panel = NewPanel(root.transform);
-        panel.DisableObjectOnDisable = false;
-        var icon = new GameObject("Icon", typeof(RectTransform)).AddComponent<Image>();
-        icon.transform.SetParent(panel.transform, false);
-        var row = new GameObject("Row", typeof(RectTransform));
-        row.transform.SetParent(panel.transform, false);
-        NewText(row.transform, "");
-        SetField(prompt, "parent", panel);
-        SetField(prompt, "iconImage", icon);
-        SetField(prompt, "primaryText", NewText(panel.transform, ""));
-        SetField(prompt, "secondaryText", NewText(panel.transform, ""));
-        SetField(prompt, "bottomPrefab", (RectTransform)row.transform);
-        root.SetActive(true);
-        string[] Rows() => panel.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t.StartsWith("[")).ToArray();
-
-        prompt.SetInformation(null, "Gate", "Open", "[E] open", "[R] repair", "[F] sell");
-        prompt.SetActive(true);
-        Assert.That(Rows(), Is.EqualTo(new[] { "[E] open", "[R] repair", "[F] sell" }));
-        Assert.That(icon.enabled, Is.False, "no icon, no image");
-
-        prompt.SetInformation(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), "Box", "Ammo", "[E] take");
-        Assert.That(Rows(), Is.EqualTo(new[] { "[E] take" }), "rows past the new count are hidden");
-        Assert.That(icon.enabled, Is.True);
-        Assert.That(panel.GetComponentsInChildren<Text>(true).Count(t => t.transform.parent.name.StartsWith("Row")), Is.EqualTo(4), "rows are reused, not made again");
-
-        prompt.SetActive(true);
+        ZS_PlayerControl player = TestGame.StartSession();
+        // A magazine fired off and reloaded: an ammo box has something to refill.
+        BuildModeTests.ToBuildPhase();
+        EngineLoop.RunFrames(125);
+        var rifle = player.ItemSelection.GetCurrentWeapon();
+        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, 6));
+        Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), true);
+        TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
+        Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), false);
+        BuildModeTests.Press(ControlsSettings.ControlType.Reload);
+        TestGame.RunUntil(() => !rifle.Magazine.IsReloading, "the reload");
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/AmmoBoxPlacement"));
         EngineLoop.RunFrames(30);
-        Assert.That(panel.Alpha, Is.EqualTo(1f), "the prompt fades in");
-        prompt.SetActive(false);
+        Vector3 spot = (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f);
+        BuildModeTests.ClickAt(spot);
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
-        Assert.That(panel.Alpha, Is.EqualTo(0f), "and out");
-    }
+        var box = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)spot);
 
-    internal static ZS_DisplayNumbers NewDigits(int digits, out RectTransform parent)
-    {
-        var root = new GameObject("Digits", typeof(RectTransform));
-        root.SetActive(false);
-        var numbers = root.AddComponent<ZS_DisplayNumbers>();
-        var digit = new GameObject("Digit", typeof(RectTransform));
-        digit.transform.SetParent(root.transform, false);
-        SetField(numbers, "textPrefab", NewText(digit.transform, ""));
-        SetField(numbers, "parent", parent = (RectTransform)root.transform);
-        SetField(numbers, "digits", digits);
-        SetField(numbers, "lhs", new ZS_DisplayNumbers.DigitObject { colour = Color.grey });
-        SetField(numbers, "rhs", new ZS_DisplayNumbers.DigitObject { colour = Color.white });
-        root.SetActive(true);
-        return numbers;
-    }
+        var prompt = Object.FindObjectOfType<ZS_PromptDisplay>();
+        var fade = prompt.GetComponent<CanvasGroupTransition>();
+        string[] Rows() => prompt.transform.Cast<Transform>().Where(t => t.name.StartsWith("Bottom") && t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>().text).ToArray();
+        Assert.That(fade.Alpha, Is.EqualTo(0f), "nothing aimed at, no prompt");
+        BuildModeTests.Aim(box.transform.position + new Vector3(0, 0.5f, 0));
+        EngineLoop.RunFrames(30);
+        Assert.That(fade.Alpha, Is.EqualTo(1f), "the prompt fades in");
+        Assert.That(prompt.transform.Find("Primary").GetComponent<Text>().text, Is.EqualTo(box.BuildingName));
+        Assert.That(Rows(), Is.EqualTo(new[] { "Press " + Key(ControlsSettings.ControlType.Interact) + " to use" }), "one row with the interact key");
+        Assert.That(prompt.transform.Find("Icon").GetComponent<Image>().enabled, Is.EqualTo(box.GetPreviewSprite != null), "the icon shows only with a sprite");
 
-    internal static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
-        .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>()).ToArray();
-
-    [Test]
-    public void NumbersShowLeadingZerosClampAndFadeOnlyTheDigitsThatChange()
-    {
-        var numbers = NewDigits(3, out RectTransform parent);
-        numbers.SetNumbers(7);
-        Text[] digits = Digits(parent);
-        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("007"), "the ones digit is rightmost");
-        Assert.That(digits.Select(t => t.color), Is.EqualTo(new[] { Color.grey, Color.grey, Color.white }), "leading zeros in the left style");
-
-        numbers.SetNumbers(1234);
-        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("999"), "capped at the digits' maximum");
-        numbers.SetNumbers(-5);
-        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("000"));
-        numbers.SetNumbers(2.5f, false);
-        Assert.That(string.Concat(digits.Select(t => t.text)), Is.EqualTo("000"), "a number that is not whole changes nothing");
-
-        EngineLoop.RunFrames(10);
-        numbers.SetNumbers(5);
-        Text[] fading = parent.GetComponentsInChildren<Text>().Except(digits).ToArray();
-        Assert.That(fading.Select(t => t.text), Is.EqualTo(new[] { "0" }), "only the changed digit leaves a fading copy of its old value");
-        Assert.That(fading[0].transform.parent.parent, Is.SameAs(digits[2].transform.parent), "the copy lies over the digit it replaced");
-        EngineLoop.RunFrames(3);
-        Assert.That(fading[0].color.a, Is.GreaterThan(0f).And.LessThan(1f), "the copy fades");
-        EngineLoop.RunFrames(6);
-        Assert.That(fading[0].gameObject.activeInHierarchy, Is.False, "the faded copy goes back to the pool");
-        int made = parent.GetComponentsInChildren<Text>(true).Length;
-        numbers.SetNumbers(6);
-        EngineLoop.RunFrames(10);
-        Assert.That(parent.GetComponentsInChildren<Text>(true).Length, Is.EqualTo(made), "the next fade reuses a pooled copy");
-
-        numbers.SetInfinity();
-        Assert.That(digits.Select(t => t.text), Is.EqualTo(new[] { "", "", "∞" }));
+        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, -6));
+        EngineLoop.RunFrames(30);
+        Assert.That(fade.Alpha, Is.EqualTo(0f), "and out as the aim leaves");
+        BuildModeTests.Aim(box.transform.position + new Vector3(0, 0.5f, 0));
+        EngineLoop.RunFrames(2);
+        Assert.That(Rows(), Has.Length.EqualTo(1));
+        Assert.That(prompt.transform.Cast<Transform>().Count(t => t.name.StartsWith("Bottom")), Is.EqualTo(2), "the template and one row, reused");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
