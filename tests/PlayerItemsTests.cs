@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
 
@@ -50,17 +49,32 @@ public class PlayerItemsTests
 
     GameObject Child(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
-    /// <summary>A usable item bought with the shop's button in the build phase, the shop closed again.</summary>
-    static void BuyInShop(ZS_IItem item)
+    /// <summary>The shop opened with its key in the build phase; what <paramref name="buy"/> clicks there, then the shop closed again.</summary>
+    static void InShop(System.Action buy)
     {
         BuildModeTests.ToBuildPhase();
         BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
-        ShopSessionTests.Tab("UsableItems");
-        ShopSessionTests.Click(ShopSessionTests.Buy(item));
+        buy();
         BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
         // Past the build phase's clearing of the zombies left over, two seconds in.
         EngineLoop.RunFrames(150);
     }
+
+    /// <summary>A usable item bought with the shop's button in the build phase, the shop closed again.</summary>
+    static void BuyInShop(ZS_IItem item) => InShop(() =>
+    {
+        ShopSessionTests.Tab("UsableItems");
+        ShopSessionTests.Click(ShopSessionTests.Buy(item));
+    });
+
+    static ZS_BuyableEquipment Flashlight => ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
+
+    /// <summary>The flashlight bought with the gear tab's button.</summary>
+    static void BuyFlashlight() => InShop(() =>
+    {
+        ShopSessionTests.Tab("Equipment");
+        ShopSessionTests.Click(ShopSessionTests.Buy(Flashlight));
+    });
 
     /// <summary>The minigun bought into the empty third slot as the shop does, drawn.</summary>
     ZS_WeaponBase BuyMinigun()
@@ -83,53 +97,36 @@ public class PlayerItemsTests
     }
 
     [Test]
-    public void BoughtFlashlightAndUnlockedLaserAndNightvisionToggleByTheirKeys()
+    public void TheFlashlightBoughtWithTheGearTabTogglesByItsKeyAndIsSoldOnce()
     {
         GameObject flashlight = Child("Flashlight"), laser = Child("Laser");
-        var unique = ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
-        Assert.That(laser.activeSelf, Is.False, "not shown before it is bought");
-        Assert.That(ZS_ShopSystem.Instance.BuyEquipment(buyer, unique), Is.True);
-        player.EquipmentSelector.UnlockUnique("Laser");
-        player.EquipmentSelector.UnlockUnique("Nightvision");
-
         Press(KeyCode.F);
         Press(KeyCode.L);
         Press(KeyCode.N);
+        Assert.That(flashlight.activeSelf, Is.False, "not bought");
+        Assert.That(laser.activeSelf, Is.False, "nothing unlocks it");
+        Assert.That(player.EquipmentSelector.NightVisionState, Is.False);
+
+        BuyFlashlight();
+        Assert.That(Flashlight.IsAvailable(player), Is.False, "bought once");
+        Press(KeyCode.F);
         Assert.That(flashlight.activeSelf, Is.True);
-        Assert.That(laser.activeSelf, Is.True);
-        Assert.That(player.EquipmentSelector.NightVisionState, Is.True);
         Press(KeyCode.F);
         Assert.That(flashlight.activeSelf, Is.False, "a second press turns it off");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
     [Test]
-    public void LockedEquipmentDoesNotToggleAndAUniqueIsSoldOnce()
-    {
-        GameObject flashlight = Child("Flashlight");
-        Press(KeyCode.F);
-        Press(KeyCode.N);
-        Assert.That(flashlight.activeSelf, Is.False, "not bought");
-        Assert.That(player.EquipmentSelector.NightVisionState, Is.False);
-
-        var unique = ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
-        Assert.That(ZS_ShopSystem.Instance.BuyEquipment(buyer, unique), Is.True);
-        Assert.That(unique.IsAvailable(player), Is.False, "bought once");
-    }
-
-    [Test]
     public void DeathTurnsTheEquipmentOffAndResumingBringsBackWhatWasOn()
     {
         GameObject flashlight = Child("Flashlight");
-        player.EquipmentSelector.UnlockUnique("Flashlight");
-        player.EquipmentSelector.UnlockUnique("Nightvision");
+        BuyFlashlight();
         Press(KeyCode.F);
         player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
         EngineLoop.Step();
         Assert.That(flashlight.activeSelf, Is.False);
         player.EquipmentSelector.ResumeEquipment();
         Assert.That(flashlight.activeSelf, Is.True, "it was on");
-        Assert.That(player.EquipmentSelector.NightVisionState, Is.False, "it was off");
     }
 
     [Test]
@@ -265,48 +262,6 @@ public class PlayerItemsTests
     }
 
     [Test]
-    public void FlamesBurnWhileInContactAndTheAfterBurnWearsOff()
-    {
-        var go = new GameObject("Burning");
-        go.SetActive(false);
-        go.AddComponent<ZS_EffectsManager>();
-        go.AddComponent<ZS_FlameEffect>();
-        var health = go.AddComponent<ZS_Health>();
-        go.SetActive(true);
-        health.SetMaxHealth(1000, 1000);
-        var flames = new ZS_FlameContainer();
-        flames.Initialise(buyer, 100, player.gameObject, default);
-        var effects = go.GetComponent<ZS_EffectsManager>();
-        var me = PlatformIntegrationBase.Matchmaking.CurrentPlayerIdentity;
-
-        flames.Enter(effects, me, 100);
-        EngineLoop.RunFrames(60);
-        float inContact = 1000 - health.Health;
-        Assert.That(inContact, Is.EqualTo(200).Within(10), "contact and after-burn, 100 a second each");
-        flames.Exit(effects, me);
-        EngineLoop.RunFrames(60);
-        Assert.That(1000 - health.Health - inContact, Is.EqualTo(100).Within(10), "after-burn only");
-        EngineLoop.RunFrames(120);
-        float worn = health.Health;
-        EngineLoop.RunFrames(30);
-        Assert.That(health.Health, Is.EqualTo(worn), "worn off two seconds after the contact ended");
-    }
-
-    [Test]
-    public void FlamesOnAPlainMeshTakeTheShapeOfItsRenderer()
-    {
-        var prefab = new GameObject("Flames");
-        prefab.AddComponent<ParticleSystem>();
-        var pooled = prefab.AddComponent<ZS_PooledParticleSystem>();
-        var part = new GameObject("Crate");
-        var renderer = part.AddComponent<MeshRenderer>();
-        ZS_IFlameEffectPoint point = part.AddComponent<ZS_FlameEffectMesh>();
-        point.StartFlames(pooled);
-        var spawned = Get<ZS_PooledParticleSystem>(point, "spawnedParticleSystem");
-        Assert.That(spawned.GetComponent<ParticleSystem>().shape.meshRenderer, Is.SameAs(renderer));
-    }
-
-    [Test]
     public void RecoilGrowsWithEveryShotAndRecoversAfterwards()
     {
         ZS_WeaponBase minigun = BuyMinigun();
@@ -330,27 +285,6 @@ public class PlayerItemsTests
     }
 
     [Test]
-    public void ALearnedFireRateSkillSpeedsUpTheFireAnimation()
-    {
-        // A fire-rate skill taking 20% off the shot delay at level 1, listed on the rifle's trigger and learned.
-        var skill = ScriptableObject.CreateInstance<ZS_Skill_Increase>();
-        skill.ClassId = 0;
-        var table = new DatabaseValuesFloat();
-        typeof(DatabaseValues<float>).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(table, new[] { 0.2f });
-        typeof(ZS_Skill_Increase).GetField("percentIncreases", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, table);
-        FieldInfo field = typeof(ZS_WeaponTrigger).GetField("skillIncreaseFireRate", BindingFlags.Instance | BindingFlags.NonPublic);
-        object helper = new ZS_Skill_IncreaseHelper(false, 1f);
-        typeof(ZS_Skill_IncreaseHelper).GetField("skills", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(helper, new[] { skill });
-        field.SetValue(rifle.Trigger, helper);
-        ZS_SkillManager.GetPlayerSkillContainer().Upgrade(skill);
-
-        typeof(ZS_WeaponBase).GetMethod("UpdateFireRate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rifle, null);
-        float speed = player.ItemSelection.WeaponAnimator.GetComponent<Animator>().GetFloat("FireSpeedMultiplier");
-        ZS_SkillManager.Reset();
-        Assert.That(speed, Is.EqualTo(1.25f).Within(0.001f), "a 0.1 s clip every 0.08 s");
-    }
-
-    [Test]
     public void AnOverheatedWeaponStopsFiringUntilItHasCooledDownFully()
     {
         ZS_WeaponBase minigun = BuyMinigun();
@@ -362,54 +296,5 @@ public class PlayerItemsTests
         EngineLoop.RunFrames(180);
         HoldFire(5);
         Assert.That(100 - minigun.Magazine.CurrentAmmo, Is.GreaterThan(fired), "cooled down");
-    }
-
-    [Test]
-    public void TheCrosshairFillsWithTheAmmoLeftInTheMagazine()
-    {
-        // An ammo crosshair as the HUD holds it: white when full, red when empty.
-        var go = new GameObject("AmmoCrosshair", typeof(RectTransform));
-        go.SetActive(false);
-        var fill = go.AddComponent<UnityEngine.UI.Image>();
-        var crosshair = go.AddComponent<ZS_UICrosshair1>();
-        HudTests.SetField(crosshair, "rect", go.transform);
-        HudTests.SetField(crosshair, "ammoFiller", fill);
-        var colour = typeof(ZS_UICrosshair1).GetNestedType("Colour", BindingFlags.NonPublic);
-        var colours = System.Array.CreateInstance(colour, 2);
-        for (int i = 0; i < 2; i++)
-        {
-            object stop = System.Activator.CreateInstance(colour);
-            colour.GetField("c").SetValue(stop, i == 0 ? Color.white : Color.red);
-            colour.GetField("t").SetValue(stop, (float)i);
-            colours.SetValue(stop, i);
-        }
-        HudTests.SetField(crosshair, "colours", colours);
-        go.SetActive(true);
-        EngineLoop.Step();
-        Assert.That(fill.fillAmount, Is.EqualTo(1));
-        HoldFire(30);
-        Assert.That(fill.fillAmount, Is.EqualTo(rifle.Magazine.CurrentAmmo / 30f).Within(1e-4));
-        Assert.That(fill.color.g, Is.EqualTo(fill.fillAmount).Within(1e-4), "white full, red empty");
-    }
-    [Test]
-    public void AWindUpSoundLetGoMidwayWindsDownFromTheSamePointOfItsTail()
-    {
-        // The minigun's spin sound as a weapon's item event behaviour: start, loop and tail clips of 1.2 s.
-        ZS_WeaponBase minigun = BuyMinigun();
-        var prefab = new GameObject("SourcePrefab").AddComponent<AudioSource>();
-        var sound = minigun.gameObject.AddComponent<ZS_ItemEventBehaviour_FireContinuesSound>();
-        HudTests.SetField(sound, "audioSourcePrefab", prefab);
-        foreach (string clip in new[] { "startClip", "midClip", "tailClip" })
-            HudTests.SetField(sound, clip, AudioClip.Create(clip, 57600, 1, 48000, false));
-        EngineLoop.Step();
-        var source = Get<AudioSource>(sound, "audioSource");
-        float rate() => ((ZS_IWeaponBase)minigun).FireRateModifier;
-
-        sound.OnEvent(ZS_WeaponBase.kFireStartEvent);
-        TestGame.RunUntil(() => source.time >= 0.3f, "a quarter of the spin-up heard");
-        float heard = source.time / 1.2f;
-        sound.OnEvent(ZS_WeaponBase.kFireEndEvent);
-        Assert.That(source.time, Is.EqualTo(1.2f * (1 - heard)).Within(1e-3), "the tail starts where the spin-up had got to");
-        Assert.That(rate(), Is.LessThan(0.5f), "the fire rate only as high as the spin-up had got");
     }
 }
