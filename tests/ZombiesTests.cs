@@ -222,16 +222,33 @@ public class ZombiesTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    /// <summary>A wall built as the player builds one in the build phase: the build mode's key, its icon, the mouse on the spot and the interact key.</summary>
+    static ZS_BuildingBase BuildWall(Vector3 position)
+    {
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/WallPlacement"));
+        EngineLoop.RunFrames(30);
+        BuildModeTests.ClickAt(position);
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        var wall = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
+        Assert.That(wall, Is.Not.Null, "the wall built");
+        return wall;
+    }
+
     [Test]
     public void SpitterHoldsItsFireBehindAWallAndOutOfRangeAndWalksOn()
     {
         var player = TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        // Past the build phase's clearing of the zombies left over, two seconds in.
+        EngineLoop.RunFrames(125);
         Vector3 p = player.transform.position;
-        var wall = new GameObject("Wall");
-        wall.layer = LayerMask.NameToLayer("NavMeshObstacle");
-        wall.transform.position = p + new Vector3(0f, 1f, -4f);
-        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.5f);
-        var blocked = SpawnInSession(EZombieType.ZombieSpecialSpitter, p + new Vector3(0f, 0f, -8f));
+        // A wall on the build grid four metres behind the player, the spitter four metres behind it.
+        var wall = BuildWall(new Vector3(Mathf.Floor(p.x) + 0.5f, 0f, Mathf.Floor(p.z - 4f) + 0.5f));
+        EngineLoop.RunFrames(30);
+        p = player.transform.position;
+        Vector3 behind = wall.transform.position + new Vector3(0f, 0f, -4f);
+        var blocked = SpawnInSession(EZombieType.ZombieSpecialSpitter, behind);
         var far = SpawnInSession(EZombieType.ZombieSpecialSpitter, p + new Vector3(14f, 0f, 0f));
         bool fired = false;
         for (int i = 0; i < 60; i++)
@@ -240,9 +257,17 @@ public class ZombiesTests
             fired |= Projectiles().Length > 0;
         }
         Assert.That(fired, Is.False, "no line of sight, or the player 14 away past the range of 10");
-        Assert.That(blocked.transform.position.z - p.z, Is.GreaterThan(-7.8f), "walks on instead");
+        Assert.That(blocked.transform.position.z - behind.z, Is.GreaterThan(0.2f), "walks on instead");
         Assert.That(far.transform.position.x - p.x, Is.LessThan(13.8f));
-        Object.Destroy(wall);
+        // Sold with the build mode's upgrade menu: the building clicked, then its sell button.
+        Vector3 at = wall.transform.position;
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        EngineLoop.RunFrames(30);
+        BuildModeTests.ClickAt(at);
+        ShopSessionTests.Click(BuildModeTests.Screen.Find("Build/UpgradeMenu/Panel/Sell"));
+        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)at), Is.Null, "the wall sold");
         TestGame.RunUntil(() => Projectiles().Length > 0, "the wall gone, the spitter firing");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
