@@ -76,12 +76,18 @@ public class PlayerItemsTests
         ShopSessionTests.Click(ShopSessionTests.Buy(Flashlight));
     });
 
-    /// <summary>The minigun bought into the empty third slot as the shop does, drawn.</summary>
+    /// <summary>The minigun bought with the first slot's tab in place of the weapon held there (the alert's Ok), drawn.</summary>
     ZS_WeaponBase BuyMinigun()
     {
         var minigun = ZS_GlobalList.GetAllWeapons().First(w => w.name == "Minigun");
-        Assert.That(ZS_ShopSystem.Instance.BuyWeapon(buyer, ZS_ItemSelector.WeaponSlot.Slot_3, minigun), Is.True);
-        var bought = Weapon(ZS_ItemSelector.WeaponSlot.Slot_3);
+        InShop(() =>
+        {
+            ShopSessionTests.Tab("Slot1");
+            ShopSessionTests.Click(ShopSessionTests.Buy(minigun));
+            ShopSessionTests.Click(AlertManager.Instance.transform.Find("Ok"));
+        });
+        var bought = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
+        Assert.That(bought.name, Does.StartWith("Minigun"));
         TestGame.RunUntil(() => Drawn(bought), "the minigun drawn");
         // The draw animation plays to its end before the fire.
         EngineLoop.RunFrames(30);
@@ -132,13 +138,13 @@ public class PlayerItemsTests
     [Test]
     public void TheNextWeaponKeyGoesToTheNextSlotAndThePreviousKeyBack()
     {
-        // Slots 1, 2 (the rifle) and 3 (the minigun, drawn): next wraps round to slot 1, previous from there is slot 3.
+        // Slots 1 (the minigun, drawn), 2 (the rifle) and 3 (empty): next goes to slot 2, previous from there back to slot 1.
         BuyMinigun();
         Press(KeyCode.Q);
-        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
-        TestGame.RunUntil(() => Drawn(Weapon(ZS_ItemSelector.WeaponSlot.Slot_1)), "the first weapon drawn");
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_2));
+        TestGame.RunUntil(() => Drawn(rifle), "the rifle drawn");
         Press(KeyCode.X);
-        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_3));
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
     }
 
     [Test]
@@ -147,11 +153,11 @@ public class PlayerItemsTests
         BuyMinigun();
         Input.SetMouseScrollDelta(new Vector2(0f, 1f));
         EngineLoop.Step();
-        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
-        TestGame.RunUntil(() => Drawn(Weapon(ZS_ItemSelector.WeaponSlot.Slot_1)), "the first weapon drawn");
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_2));
+        TestGame.RunUntil(() => Drawn(rifle), "the rifle drawn");
         Input.SetMouseScrollDelta(new Vector2(0f, -1f));
         EngineLoop.Step();
-        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_3));
+        Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
     }
 
     [Test]

@@ -24,7 +24,8 @@ public class AlertManager : PersistentSingleton<AlertManager>
     {
         if (Instance == null)
         {
-            new GameObject("AlertManager", typeof(AlertManager), typeof(ZS_NewInputSystemRequesterAlertManager));
+            // An alert shows over the screen that asked for it: its requester leaves the HUD's elements as they are.
+            Instantiate(Resources.Load<AlertManager>("Helpers/AlertManager"));
         }
     }
 
