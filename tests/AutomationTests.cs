@@ -37,7 +37,7 @@ public class AutomationTests
     {
         Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
         slider.value = value;
-        MainMenuTests.Click(slider.gameObject);
+        TestGame.Click(slider.gameObject);
     }
 
     [Test]
@@ -51,13 +51,13 @@ public class AutomationTests
         try
         {
             // The options screen's game settings: support on, a blue default colour, applied.
-            MainMenuTests.Click("MainMenuGroup/Options");
+            TestGame.Click("MainMenuGroup/Options");
             EngineLoop.RunFrames(30);
-            MainMenuTests.Click("OptionsGroup/Categories/Button_Game");
-            MainMenuTests.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            TestGame.Click("OptionsGroup/Categories/Button_Game");
+            TestGame.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
             Slide("UI.OPTIONS.GAME.AURA_ENABLE_RED", 0f);
             Slide("UI.OPTIONS.GAME.AURA_ENABLE_BLUE", 1f);
-            MainMenuTests.Click("OptionsGroup/Apply");
+            TestGame.Click("OptionsGroup/Apply");
             EngineLoop.Step();
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "the default colour");
 
@@ -81,8 +81,8 @@ public class AutomationTests
             EngineLoop.RunFrames(40);
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "a hit flash ends by itself");
 
-            MainMenuTests.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
-            MainMenuTests.Click("OptionsGroup/Apply");
+            TestGame.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            TestGame.Click("OptionsGroup/Apply");
             AuraAPI.Effect_Berserk(true);
             EngineLoop.RunFrames(15);
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "no effects while support is off");

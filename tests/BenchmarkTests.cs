@@ -52,9 +52,9 @@ public class BenchmarkTests
     {
         // The script's two clicks, in the game started as host/ starts it.
         MainMenuTests.BootToMenu();
-        MainMenuTests.Click("MainMenuGroup/Solo");
+        TestGame.Click("MainMenuGroup/Solo");
         TestGame.RunUntil(() => !ZS_CCTVPending.Instance.IsPending && ZS_ServerManagment.Instance.CurrentLevel.IsLoaded(), "the solo room's level");
-        MainMenuTests.Click(GameObject.Find("Benchmark01"));
+        TestGame.Click(GameObject.Find("Benchmark01"));
         TestGame.RunUntil(() => ZS_PlayerManagerClient.Instance != null && ZS_PlayerManagerClient.GetAllPlayers().Count == 1, "the player spawned");
         Assert.That(ZS_GameManagerClient.Instance.IsGameStarted);
         Assert.That(ZS_ServerManagment.Instance.GetConnectedPlayerCount(), Is.EqualTo(1), "one player, not the solo room's as well");

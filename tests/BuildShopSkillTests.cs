@@ -18,22 +18,22 @@ public class SkillTests
     public void TheSkillTreeScreenShowsEverySkillAndLearnsOneWithXPThatIsSavedOnBack()
     {
         MainMenuTests.BootToMenu();
-        MainMenuTests.Click("MainMenuGroup/SkillTree");
+        TestGame.Click("MainMenuGroup/SkillTree");
         EngineLoop.Step();
-        Transform grid = MainMenuTests.Menu("SkillTreeGroup/Section/Grid").transform;
+        Transform grid = TestGame.MenuObject("SkillTreeGroup/Section/Grid").transform;
         var shown = grid.GetComponentsInChildren<ZS_SkillTreeGridElement>().Select(e => e.Skill).ToArray();
         Assert.That(shown, Is.EquivalentTo(ZS_SkillManager.GetClassSkills(0)));
         Assert.That(shown.Select(skill => skill.name), Is.EquivalentTo(new[] { "Base", "Health", "Berserk", "Drone", "Invulnerability" }));
 
         // Rows count from the top: Health, at (1, 1), is the element one row under the base skill's.
-        MainMenuTests.Click(grid.Find("element_1_4").gameObject);
-        Assert.That(MainMenuTests.Menu("SkillTreeGroup/Description/BuyActive").activeSelf, Is.False, "no points without XP");
-        MainMenuTests.Click("SkillTreeGroup/Section/GiveXP");
-        Assert.That(MainMenuTests.Menu("SkillTreeGroup/Section/Points").GetComponent<Text>().text, Is.EqualTo("1"));
-        MainMenuTests.Click("SkillTreeGroup/Description/BuyActive/Buy");
+        TestGame.Click(grid.Find("element_1_4").gameObject);
+        Assert.That(TestGame.MenuObject("SkillTreeGroup/Description/BuyActive").activeSelf, Is.False, "no points without XP");
+        TestGame.Click("SkillTreeGroup/Section/GiveXP");
+        Assert.That(TestGame.MenuObject("SkillTreeGroup/Section/Points").GetComponent<Text>().text, Is.EqualTo("1"));
+        TestGame.Click("SkillTreeGroup/Description/BuyActive/Buy");
         Assert.That(ZS_SkillManager.GetPlayerSkillContainer().GetLevel(Health), Is.EqualTo(1));
         Assert.That(grid.Find("element_1_4/Level/Text").GetComponent<Text>().text, Is.EqualTo("1/3"));
-        MainMenuTests.Click("SkillTreeGroup/Back");
+        TestGame.Click("SkillTreeGroup/Back");
 
         var loaded = new ZS_SkillContainer();
         Assert.That(loaded.Load(), Is.True);

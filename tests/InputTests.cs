@@ -17,7 +17,7 @@ public class InputTests
         Assert.That(menu.IsTop);
 
         // Host game asks for the server's name in an alert.
-        MainMenuTests.Click("MainMenuGroup/HostGame");
+        TestGame.Click("MainMenuGroup/HostGame");
         EngineLoop.Step();
         Assert.That(menu.IsTop, Is.False, "the alert ranks above the main menu");
 

@@ -49,11 +49,11 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
         int wave = ZS_WaveSystemClient.Instance.CurrentWave;
         player.Health.Remove();
         TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu after the game over");
-        MainMenuTests.Click("MainMenuGroup/Leaderboard");
+        TestGame.Click("MainMenuGroup/Leaderboard");
         EngineLoop.RunFrames(3);
 
         // The screen opens on the last game's level, difficulty and play mode.
-        ZS_LeaderboardEntry[] rows = MainMenuTests.Menu("LeaderboardGroup/List/Entries").GetComponentsInChildren<ZS_LeaderboardEntry>();
+        ZS_LeaderboardEntry[] rows = TestGame.MenuObject("LeaderboardGroup/List/Entries").GetComponentsInChildren<ZS_LeaderboardEntry>();
         Assert.That(rows.Length, Is.EqualTo(10));
         Assert.That(Field(rows[0], "Name").enabled, Is.True);
         Assert.That(Field(rows[0], "Name").text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
@@ -61,14 +61,14 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
         Assert.That(Field(rows[0], "Kills").text, Is.EqualTo("0"));
         Assert.That(Field(rows[0], "Class").text, Is.EqualTo("Soldier"));
         Assert.That(Field(rows[1], "Name").enabled, Is.False, "one game, one row");
-        Assert.That(Field(MainMenuTests.Menu("LeaderboardGroup/LocalPlayer").GetComponent<ZS_LeaderboardEntry>(), "Rank").text, Is.EqualTo("1"));
+        Assert.That(Field(TestGame.MenuObject("LeaderboardGroup/LocalPlayer").GetComponent<ZS_LeaderboardEntry>(), "Rank").text, Is.EqualTo("1"));
 
         // The other play mode's board holds nothing.
-        MainMenuTests.Click("LeaderboardGroup/PlayMode");
-        MainMenuTests.Click(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Window").GetComponentsInChildren<MainMenuButton>()[1].gameObject);
+        TestGame.Click("LeaderboardGroup/PlayMode");
+        TestGame.Click(TestGame.MenuObject("LeaderboardGroup/PlayMode/Window").GetComponentsInChildren<MainMenuButton>()[1].gameObject);
         EngineLoop.RunFrames(3);
-        Assert.That(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Current").GetComponent<Text>().text, Is.EqualTo("${{PLAY_MODE.MULTI}}"));
-        Assert.That(MainMenuTests.Menu("LeaderboardGroup/PlayMode/Window").activeSelf, Is.False, "the choice closes the list");
+        Assert.That(TestGame.MenuObject("LeaderboardGroup/PlayMode/Current").GetComponent<Text>().text, Is.EqualTo("${{PLAY_MODE.MULTI}}"));
+        Assert.That(TestGame.MenuObject("LeaderboardGroup/PlayMode/Window").activeSelf, Is.False, "the choice closes the list");
         Assert.That(Field(rows[0], "Name").enabled, Is.False);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }

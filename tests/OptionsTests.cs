@@ -46,43 +46,43 @@ public class OptionsTests
         return row;
     }
 
-    static void Category(string type) => MainMenuTests.Click("OptionsGroup/Categories/Button_" + type);
+    static void Category(string type) => TestGame.Click("OptionsGroup/Categories/Button_" + type);
 
     static void SetNumber(string id, float value)
     {
         Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
         slider.value = value;
-        MainMenuTests.Click(slider.gameObject);
+        TestGame.Click(slider.gameObject);
     }
 
     [Test]
     public void SettingsChangedAndAKeyReboundOnTheOptionsScreenAreAppliedAndReadBackOnTheNextStart()
     {
         MainMenuTests.BootToMenu();
-        MainMenuTests.Click("MainMenuGroup/Options");
+        TestGame.Click("MainMenuGroup/Options");
         EngineLoop.RunFrames(30);
-        MainMenuTests.Click(Row("UI.OPTIONS.GRAPHICS.TEXTURE_QUALITY").transform.Find("Left").gameObject);
-        MainMenuTests.Click(Row("UI.OPTIONS.WINDOW.WINDOWED").transform.Find("Button").gameObject);
+        TestGame.Click(Row("UI.OPTIONS.GRAPHICS.TEXTURE_QUALITY").transform.Find("Left").gameObject);
+        TestGame.Click(Row("UI.OPTIONS.WINDOW.WINDOWED").transform.Find("Button").gameObject);
         ExecuteEvents.Execute(Row("UI.OPTIONS.WINDOW.WINDOWED").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
-        Assert.That(MainMenuTests.Menu("OptionsGroup/Tooltip/Body").GetComponent<Text>().text, Is.EqualTo("${{UI.OPTIONS.WINDOW.WINDOWED_TOOLTIP}}"), "the row under the pointer tells of itself");
+        Assert.That(TestGame.MenuObject("OptionsGroup/Tooltip/Body").GetComponent<Text>().text, Is.EqualTo("${{UI.OPTIONS.WINDOW.WINDOWED_TOOLTIP}}"), "the row under the pointer tells of itself");
         Category("Sound");
         SetNumber("UI.OPTIONS.SOUND.MAX_VOLUME", 0.25f);
         Category("Game");
         Assert.That(Object.FindObjectsOfType<ZS_OptionsEntry>().Any(e => e.Id == "${{UI.OPTIONS.GAME.CUSTOM_FPS_TARGET}}"), Is.False, "a custom target only with the target Custom");
         // From 30 past 60, 90, 120, 240 and unlimited to Custom.
-        for (int i = 0; i < 6; i++) MainMenuTests.Click(Row("UI.OPTIONS.GAME.TARGET_FPS").transform.Find("Right").gameObject);
+        for (int i = 0; i < 6; i++) TestGame.Click(Row("UI.OPTIONS.GAME.TARGET_FPS").transform.Find("Right").gameObject);
         // A number past the slider's range is put back to its end.
         SetNumber("UI.OPTIONS.GAME.CUSTOM_FPS_TARGET", 1000f);
         Assert.That(Row("UI.OPTIONS.GAME.CUSTOM_FPS_TARGET").transform.Find("Bottom/Value").GetComponent<Text>().text, Is.EqualTo("240"));
         Category("Controls");
-        MainMenuTests.Click(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary").gameObject);
+        TestGame.Click(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary").gameObject);
         Input.SetKey(KeyCode.F9, true);
         EngineLoop.Step();
         Input.SetKey(KeyCode.F9, false);
         Assert.That(AlertManager.Instance.transform.Find("Body").GetComponent<Text>().text, Is.EqualTo("F9"));
-        MainMenuTests.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
         Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F9"));
-        MainMenuTests.Click("OptionsGroup/Apply");
+        TestGame.Click("OptionsGroup/Apply");
         Assert.That(Application.targetFrameRate, Is.EqualTo(240));
 
         // The next start reads them back from the data folder.

@@ -28,16 +28,16 @@ public class SpecialEventsTests
         over.message = "SPECIAL_EVENT.HALLOWEEN.MESSAGE";
         SetEvents(running, over);
         MainMenuTests.BootToMenu();
-        Text text = MainMenuTests.Menu("MainMenuGroup/SpecialEvents/Text").GetComponent<Text>();
+        Text text = TestGame.MenuObject("MainMenuGroup/SpecialEvents/Text").GetComponent<Text>();
         Assert.That(text.gameObject.activeSelf, Is.True);
         Assert.That(text.text, Is.EqualTo("The Halloween event runs until " + today.ToString("d MMMM") + "!"));
         Assert.That(DynamicContentSpecialEvents.SpecialEventMask, Is.EqualTo(1));
 
         // The main menu reads the events again each time it shows.
         SetEvents(over);
-        MainMenuTests.Click("MainMenuGroup/Options");
+        TestGame.Click("MainMenuGroup/Options");
         EngineLoop.RunFrames(90);
-        MainMenuTests.Click("OptionsGroup/Back");
+        TestGame.Click("OptionsGroup/Back");
         Assert.That(text.gameObject.activeSelf, Is.False);
         Assert.That(DynamicContentSpecialEvents.SpecialEventMask, Is.Zero);
     }
