@@ -28,18 +28,6 @@ public class AutomationTests
         return (Color)WorldTests.Get(aura, "currentColor");
     }
 
-    static ZS_OptionsEntry Row(string id)
-    {
-        return Object.FindObjectsOfType<ZS_OptionsEntry>().Single(e => e.Id == "${{" + id + "}}");
-    }
-
-    static void Slide(string id, float value)
-    {
-        Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
-        slider.value = value;
-        TestGame.Click(slider.gameObject);
-    }
-
     [Test]
     public void LightingEffectsSetOnTheOptionsScreenPulseByPriorityWithNoDevice()
     {
@@ -54,9 +42,9 @@ public class AutomationTests
             TestGame.Click("MainMenuGroup/Options");
             EngineLoop.RunFrames(30);
             TestGame.Click("OptionsGroup/Categories/Button_Game");
-            TestGame.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
-            Slide("UI.OPTIONS.GAME.AURA_ENABLE_RED", 0f);
-            Slide("UI.OPTIONS.GAME.AURA_ENABLE_BLUE", 1f);
+            TestGame.Click(OptionsTests.Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            OptionsTests.SetNumber("UI.OPTIONS.GAME.AURA_ENABLE_RED", 0f);
+            OptionsTests.SetNumber("UI.OPTIONS.GAME.AURA_ENABLE_BLUE", 1f);
             TestGame.Click("OptionsGroup/Apply");
             EngineLoop.Step();
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "the default colour");
@@ -81,7 +69,7 @@ public class AutomationTests
             EngineLoop.RunFrames(40);
             Assert.That(AuraColour(aura), Is.EqualTo(Color.blue), "a hit flash ends by itself");
 
-            TestGame.Click(Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
+            TestGame.Click(OptionsTests.Row("UI.OPTIONS.GAME.AURA_ENABLE").transform.Find("Button").gameObject);
             TestGame.Click("OptionsGroup/Apply");
             AuraAPI.Effect_Berserk(true);
             EngineLoop.RunFrames(15);

@@ -23,19 +23,8 @@ public class BuildModeTests
     public void TearDown()
     {
         // Build mode left as the player leaves it: the next test's reset would drop it without its exit.
-        if (buildMode != null && buildMode.IsTop) Press(ControlsSettings.ControlType.ToggleBuildMode);
+        if (buildMode != null && buildMode.IsTop) TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Input.ResetInputState();
-    }
-
-    static KeyCode Key(ControlsSettings.ControlType control) => (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
-
-    /// <summary>A key pressed for a frame and released in the next.</summary>
-    public static void Press(ControlsSettings.ControlType control)
-    {
-        Input.SetKey(Key(control), true);
-        EngineLoop.Step();
-        Input.SetKey(Key(control), false);
-        EngineLoop.Step();
     }
 
     /// <summary>The level's starting zombies killed: the build phase follows.</summary>
@@ -68,7 +57,7 @@ public class BuildModeTests
     public void TheKeyOpensBuildModeItsIconAndTheMousePlaceWallsAndTheUpgradeMenuRepairsAndSellsOne()
     {
         ToBuildPhase();
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(buildMode.IsTop, Is.True, "build mode takes the input");
         ClickIcon(wall);
         Assert.That(Screen.Find("Build/Items").GetComponentsInChildren<ZS_BuildModeItemListElementUI>(), Has.Length.EqualTo(ZS_GlobalList.GetAllPlaceables().Length), "an icon for each placeable");
@@ -81,14 +70,14 @@ public class BuildModeTests
         // The rotate key turns the held wall a quarter before the second is placed.
         Aim(new Vector3(10.5f, 0, 6.5f));
         EngineLoop.Step();
-        Press(ControlsSettings.ControlType.RotateBuilding);
+        TestGame.Press(ControlsSettings.ControlType.RotateBuilding);
         EngineLoop.RunFrames(30);
         ClickAt(new Vector3(10.5f, 0, 6.5f));
         var second = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(10.5f, 0, 6.5f));
         Assert.That(second.transform.eulerAngles.y - ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)first).transform.eulerAngles.y, Is.EqualTo(90).Within(0.01f).Or.EqualTo(-270).Within(0.01f));
 
         // The cancel mouse button puts the wall away; a click then picks a building for the upgrade menu.
-        Press(ControlsSettings.ControlType.CancelBuildingMode);
+        TestGame.Press(ControlsSettings.ControlType.CancelBuildingMode);
         ClickAt(new Vector3(10.5f, 0, 6.5f));
         var menu = Screen.Find("Build/UpgradeMenu/Panel");
         Assert.That(menu.gameObject.activeInHierarchy, Is.True, "the upgrade menu shows the building");
@@ -104,7 +93,7 @@ public class BuildModeTests
         Assert.That(second == null, Is.True, "the sold wall is gone");
         Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.GreaterThan(cash));
 
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(buildMode.IsTop, Is.False, "the key leaves build mode");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -113,7 +102,7 @@ public class BuildModeTests
     public void TheDragBuiltLaserFenceCanBeChosen()
     {
         ToBuildPhase();
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         ClickIcon(Resources.Load<ZS_Placement>("Buildings/LaserPlacement"));
         Aim(new Vector3(4.5f, 0, 6.5f));
         EngineLoop.RunFrames(30);
@@ -123,7 +112,7 @@ public class BuildModeTests
     /// <summary>Build mode opened with its key and the wall's icon clicked.</summary>
     void OpenWithWall()
     {
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         ClickIcon(wall);
         // The camera moves over to the build rig.
         EngineLoop.RunFrames(30);
@@ -134,25 +123,25 @@ public class BuildModeTests
     {
         Aim(ground);
         EngineLoop.Step();
-        Press(ControlsSettings.ControlType.InteractBuildingMode);
+        TestGame.Press(ControlsSettings.ControlType.InteractBuildingMode);
     }
 
     [Test]
     public void BuildModeOpensOnlyInTheBuildPhaseAndShutsWhenTheCountdownStarts()
     {
         TestGame.RunUntil(() => ZS_GameManagerClient.Instance.IsGameStarted, "the game started");
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(buildMode.IsTop, Is.False, "not while the starting zombies are about");
 
         ToBuildPhase();
         OpenWithWall();
         Assert.That(buildMode.IsTop, Is.True);
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(buildMode.IsTop, Is.False, "the key closes it again");
 
         OpenWithWall();
         var preview = Object.FindObjectsOfType<ZS_Placement>().Single(p => p.gameObject.activeInHierarchy);
-        Press(ControlsSettings.ControlType.ReadyPlayer);
+        TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
         Assert.That(ZS_WaveSystemClient.Instance.CurrentWaveState, Is.EqualTo(EWaveState.StartingWavePhase));
         Assert.That(buildMode.IsTop, Is.False, "the countdown ends build mode");
         Assert.That(preview.gameObject.activeInHierarchy, Is.False, "and puts its preview away");
@@ -183,15 +172,22 @@ public class BuildModeTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
-    [Test]
-    public void RepairAllShowsWhatTheLevelsDamagedBuildingsCostAndRepairsThem()
+    /// <summary>A wall placed in the build phase with the build mode's icon and the mouse, 50 of its health taken.</summary>
+    ZS_BuildingBase DamagedWall(Vector3 position)
     {
         ToBuildPhase();
         OpenWithWall();
-        var position = new Vector3(2.5f, 0, 2.5f);
         ClickAt(position);
         var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         building.Health.Unheal(50);
+        return building;
+    }
+
+    [Test]
+    public void RepairAllShowsWhatTheLevelsDamagedBuildingsCostAndRepairsThem()
+    {
+        var position = new Vector3(2.5f, 0, 2.5f);
+        var building = DamagedWall(position);
 
         var repairAll = Screen.Find("Build/RepairAll").GetComponent<ZS_BuildModeExtraRepair>();
         var data = new PointerEventData(EventSystem.current);
@@ -213,12 +209,8 @@ public class BuildModeTests
     [Test]
     public void TheSellButtonShowsTheHealthShareOfTheSpendInFullOnlyOnTheWaveBuiltAndAClickSells()
     {
-        ToBuildPhase();
-        OpenWithWall();
         var position = new Vector3(2.5f, 0, 2.5f);
-        ClickAt(position);
-        var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
-        building.Health.Unheal(50);
+        var building = DamagedWall(position);
 
         ShopSessionTests.Click(Screen.Find("Build/Sell"));
         Aim(position);
@@ -230,7 +222,7 @@ public class BuildModeTests
         EngineLoop.Step();
         Assert.That(tooltip.text, Is.EqualTo("$57"));
         float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
-        Press(ControlsSettings.ControlType.InteractBuildingMode);
+        TestGame.Press(ControlsSettings.ControlType.InteractBuildingMode);
         EngineLoop.Step();
         Assert.That(building == null, Is.True, "the sold wall is gone");
         Assert.That((float)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.EqualTo(cash + 57));
@@ -248,7 +240,7 @@ public class BuildModeTests
         ClickAt(position);
         Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position), Is.SameAs(old), "a parallel wall makes no corner");
 
-        Press(ControlsSettings.ControlType.RotateBuilding);
+        TestGame.Press(ControlsSettings.ControlType.RotateBuilding);
         EngineLoop.RunFrames(30);
         ClickAt(position);
         EngineLoop.Step();
@@ -264,7 +256,7 @@ public class BuildModeTests
     public void AGateStartsClosedAndOpensAndClosesWhenUsed()
     {
         ToBuildPhase();
-        Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         ClickIcon(Resources.Load<ZS_Placement>("Buildings/GatePlacement"));
         EngineLoop.RunFrames(30);
         var position = new Vector3(1.5f, 0, 2.5f);
@@ -275,7 +267,7 @@ public class BuildModeTests
         Assert.That(open.activeSelf || !closed.activeSelf, Is.False, "a new gate is closed");
         Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Closed"));
 
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         BuildingsTests.AimAndInteract(position + Vector3.up);
         Assert.That(open.activeSelf && !closed.activeSelf, Is.True);
         Assert.That(gate.GetBuildingStatus(), Is.EqualTo("Open"));

@@ -25,7 +25,7 @@ public class BuildingsTests
     /// <summary>Build mode opened with its key and the placeable's icon clicked, the camera over at the build rig.</summary>
     static void OpenWith(string placement)
     {
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/" + placement));
         EngineLoop.RunFrames(30);
     }
@@ -35,7 +35,7 @@ public class BuildingsTests
     {
         OpenWith(placement);
         BuildModeTests.ClickAt(position);
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         var building = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         Assert.That(building, Is.Not.Null, placement + " built");
         return building;
@@ -54,7 +54,7 @@ public class BuildingsTests
         EngineLoop.RunFrames(2);
         Input.SetKey(interact, false);
         EngineLoop.Step();
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         return ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)((from + to) / 2));
     }
 
@@ -74,7 +74,7 @@ public class BuildingsTests
     {
         BuildModeTests.Aim(point);
         EngineLoop.Step();
-        BuildModeTests.Press(ControlsSettings.ControlType.Interact);
+        TestGame.Press(ControlsSettings.ControlType.Interact);
     }
 
     /// <summary>A zombie spawned as the wave system spawns one.</summary>
@@ -178,7 +178,7 @@ public class BuildingsTests
         Input.SetKey(KeyCode.Mouse0, true);
         TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
         Input.SetKey(KeyCode.Mouse0, false);
-        BuildModeTests.Press(ControlsSettings.ControlType.Reload);
+        TestGame.Press(ControlsSettings.ControlType.Reload);
         TestGame.RunUntil(() => !rifle.Magazine.IsReloading, "the reload");
         Assert.That(rifle.Magazine.StoredAmmo, Is.EqualTo(rifle.Magazine.StoredAmmoMax - 30));
 

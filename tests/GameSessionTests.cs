@@ -64,7 +64,7 @@ public class GameSessionTests
         var waves = ZS_WaveSystemServer.Instance;
         // The console is the pause menu's server controls: the pause key, then its button.
         Assert.That(ServerConsole.gameObject.activeInHierarchy, Is.False);
-        Press(ControlsSettings.ControlType.PauseGame);
+        TestGame.Press(ControlsSettings.ControlType.PauseGame);
         Click(Find("Pause", "Menu/Window/Pause/Server"));
         Assert.That(ServerConsole.gameObject.activeInHierarchy);
 
@@ -150,14 +150,6 @@ public class GameSessionTests
         Assert.That(TestGame.Errors, Is.Empty, "a valid position was found without searching");
     }
 
-    internal static void Press(ControlsSettings.ControlType control)
-    {
-        var key = (KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key;
-        Input.SetKey(key, true);
-        EngineLoop.Step();
-        Input.SetKey(key, false);
-        EngineLoop.Step();
-    }
 
     [Test]
     public void PauseKeyPausesTheSoloGameItsMenuResumesAndLeavesIt()
@@ -167,7 +159,7 @@ public class GameSessionTests
         var pauseCamera = (Transform)WorldTests.Get(ZS_PauseCameraController.Instance, "cameraParent");
         try
         {
-            Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
             Assert.That(ZS_GameManagerClient.Instance.IsPaused);
             Assert.That(Time.timeScale, Is.Zero, "offline, time stops");
             Assert.That(mixer.GetFloat("PausedPitch", out float pitch) && pitch == 0f, "the pausing mixer groups' pitch drops");
@@ -175,7 +167,7 @@ public class GameSessionTests
             EngineLoop.RunFrames(30);
             Assert.That(Find("Pause", "Menu/Window/Pause").GetComponent<CanvasGroup>().alpha, Is.EqualTo(1f), "the pause menu shows, time stopped or not");
 
-            Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
             Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False);
             Assert.That(Time.timeScale, Is.EqualTo(1f));
             Assert.That(mixer.GetFloat("PausedPitch", out pitch) && pitch == 1f);
@@ -184,11 +176,11 @@ public class GameSessionTests
             Assert.That(Find("Pause", "Menu/Window").gameObject.activeSelf, Is.False, "the pause menu is put away");
 
             // Its resume button unpauses as the key does; its leave button ends the game back in the main menu.
-            Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
             Click(Find("Pause", "Menu/Window/Pause/Resume"));
             Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False);
             Assert.That(Time.timeScale, Is.EqualTo(1f));
-            Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
             Click(Find("Pause", "Menu/Window/Pause/Leave"));
             TestGame.RunUntil(() => SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded, "the main menu");
             Assert.That(ZS_ServerManagment.Instance, Is.Null, "the game's lobby is left");

@@ -115,7 +115,7 @@ public class HudTests
     {
         TestGame.StartSession();
         BuildModeTests.ToBuildPhase();
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
         var manager = Object.FindObjectOfType<ZS_TooltipManager>();
         Transform panel = manager.transform.Find("Panel");
@@ -137,7 +137,7 @@ public class HudTests
         Assert.That(panel.gameObject.activeSelf, Is.True, "the repair-all button still holds the tooltip");
 
         // Leaving build mode hides the hovered button, which lets go of the tooltip.
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
         Assert.That(panel.gameObject.activeSelf, Is.False, "it fades out");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
@@ -155,14 +155,14 @@ public class HudTests
         Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), true);
         TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
         Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), false);
-        BuildModeTests.Press(ControlsSettings.ControlType.Reload);
+        TestGame.Press(ControlsSettings.ControlType.Reload);
         TestGame.RunUntil(() => !rifle.Magazine.IsReloading, "the reload");
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/AmmoBoxPlacement"));
         EngineLoop.RunFrames(30);
         Vector3 spot = (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f);
         BuildModeTests.ClickAt(spot);
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
         var box = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)spot);
 

@@ -39,7 +39,7 @@ public class OptionsTests
     }
 
     /// <summary>The options screen's shown row with this label.</summary>
-    static ZS_OptionsEntry Row(string id)
+    internal static ZS_OptionsEntry Row(string id)
     {
         ZS_OptionsEntry row = Object.FindObjectsOfType<ZS_OptionsEntry>().SingleOrDefault(e => e.Id == "${{" + id + "}}");
         Assert.That(row, Is.Not.Null, id + " shown\n" + string.Join("\n", TestGame.Errors));
@@ -48,7 +48,8 @@ public class OptionsTests
 
     static void Category(string type) => TestGame.Click("OptionsGroup/Categories/Button_" + type);
 
-    static void SetNumber(string id, float value)
+    /// <summary>The row's slider moved to the value and let go.</summary>
+    internal static void SetNumber(string id, float value)
     {
         Slider slider = Row(id).transform.Find("Bottom/Slider").GetComponent<Slider>();
         slider.value = value;

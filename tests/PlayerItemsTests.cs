@@ -33,14 +33,6 @@ public class PlayerItemsTests
     [TearDown]
     public void TearDown() => Input.ResetInputState();
 
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        EngineLoop.Step();
-        Input.SetKey(key, false);
-        EngineLoop.Step();
-    }
-
     ZS_WeaponBase Weapon(ZS_ItemSelector.WeaponSlot slot) => player.ItemSelection.GetWeapon(slot);
 
     bool Drawn(ZS_WeaponBase weapon) => player.ItemSelection.GetCurrentWeapon() == weapon && weapon.gameObject.activeInHierarchy && player.ItemSelection.IsCurrentWeaponEquipped();
@@ -53,9 +45,9 @@ public class PlayerItemsTests
     static void InShop(System.Action buy)
     {
         BuildModeTests.ToBuildPhase();
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         buy();
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         // Past the build phase's clearing of the zombies left over, two seconds in.
         EngineLoop.RunFrames(150);
     }
@@ -106,18 +98,18 @@ public class PlayerItemsTests
     public void TheFlashlightBoughtWithTheGearTabTogglesByItsKeyAndIsSoldOnce()
     {
         GameObject flashlight = Child("Flashlight"), laser = Child("Laser");
-        Press(KeyCode.F);
-        Press(KeyCode.L);
-        Press(KeyCode.N);
+        TestGame.Press(KeyCode.F);
+        TestGame.Press(KeyCode.L);
+        TestGame.Press(KeyCode.N);
         Assert.That(flashlight.activeSelf, Is.False, "not bought");
         Assert.That(laser.activeSelf, Is.False, "nothing unlocks it");
         Assert.That(player.EquipmentSelector.NightVisionState, Is.False);
 
         BuyFlashlight();
         Assert.That(Flashlight.IsAvailable(player), Is.False, "bought once");
-        Press(KeyCode.F);
+        TestGame.Press(KeyCode.F);
         Assert.That(flashlight.activeSelf, Is.True);
-        Press(KeyCode.F);
+        TestGame.Press(KeyCode.F);
         Assert.That(flashlight.activeSelf, Is.False, "a second press turns it off");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -127,7 +119,7 @@ public class PlayerItemsTests
     {
         GameObject flashlight = Child("Flashlight");
         BuyFlashlight();
-        Press(KeyCode.F);
+        TestGame.Press(KeyCode.F);
         player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
         EngineLoop.Step();
         Assert.That(flashlight.activeSelf, Is.False);
@@ -140,10 +132,10 @@ public class PlayerItemsTests
     {
         // Slots 1 (the minigun, drawn), 2 (the rifle) and 3 (empty): next goes to slot 2, previous from there back to slot 1.
         BuyMinigun();
-        Press(KeyCode.Q);
+        TestGame.Press(KeyCode.Q);
         Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_2));
         TestGame.RunUntil(() => Drawn(rifle), "the rifle drawn");
-        Press(KeyCode.X);
+        TestGame.Press(KeyCode.X);
         Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_1));
     }
 
@@ -173,10 +165,10 @@ public class PlayerItemsTests
     {
         ZS_WeaponBase minigun = BuyMinigun();
 
-        Press(KeyCode.Alpha3);
+        TestGame.Press(KeyCode.Alpha3);
         TestGame.RunUntil(() => Drawn(rifle), "the rifle drawn again");
         Assert.That(minigun.gameObject.activeSelf, Is.False, "the minigun is put away");
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1);
         TestGame.RunUntil(() => Drawn(minigun), "the minigun drawn again");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -185,9 +177,9 @@ public class PlayerItemsTests
     public void TheKeyOfAnEmptySlotAndThePreviousWeaponKeyPassOverIt()
     {
         ZS_WeaponBase first = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1);
         TestGame.RunUntil(() => Drawn(first), "the empty third slot passes on to the first");
-        Press(KeyCode.X);
+        TestGame.Press(KeyCode.X);
         TestGame.RunUntil(() => Drawn(rifle), "the previous weapon, past the empty third slot");
         Assert.That(first.gameObject.activeSelf, Is.False);
     }
@@ -217,10 +209,10 @@ public class PlayerItemsTests
         far.transform.position = player.transform.position + new Vector3(0, 0, 30);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(far, 100, 1, 1f, 1f);
 
-        Press(KeyCode.Alpha4);
+        TestGame.Press(KeyCode.Alpha4);
         Assert.That(rifle.gameObject.activeSelf, Is.False, "the rifle put away for the throw");
         Assert.That(Get<bool>(player.ItemSelection, "isItemBeingUsed"), Is.True, "the throw animation still runs");
-        Press(KeyCode.Alpha2);
+        TestGame.Press(KeyCode.Alpha2);
         Assert.That(player.ItemSelection.GetCurrentWeaponSlot(), Is.EqualTo(ZS_ItemSelector.WeaponSlot.Slot_2), "no switching during the throw");
         Assert.That(TestGame.Errors.Single(), Does.Contain("Failed to equip"), "the refused switch is reported");
         TestGame.Errors.Clear();
@@ -244,7 +236,7 @@ public class PlayerItemsTests
         zombie.transform.position = player.transform.position + new Vector3(0, 0, 2);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
 
-        Press(KeyCode.Alpha4);
+        TestGame.Press(KeyCode.Alpha4);
         // The fire stays where the bomb lands: the zombie, whose walk would take it to the player, is held in its area.
         Vector3 fire = Landed();
         bool Held(bool until)

@@ -8,14 +8,6 @@ public class PlayerSessionTests
     [TearDown]
     public void TearDown() => Input.ResetInputState();
 
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        EngineLoop.Step();
-        Input.SetKey(key, false);
-        EngineLoop.Step();
-    }
-
     /// <summary>The spawned player with its rifle drawn by the draw animation.</summary>
     static ZS_PlayerControl StartWithRifleDrawn(out ZS_WeaponBase rifle)
     {
@@ -48,7 +40,7 @@ public class PlayerSessionTests
     static void BuyArmour()
     {
         BuildModeTests.ToBuildPhase();
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         ShopSessionTests.Tab("Equipment");
         ShopSessionTests.Click(ShopSessionTests.Buy(ZS_GlobalList.GetAllEquimentUpgrades().Single(e => e is ZS_BuyableEquipmentArmour)));
         ShopSessionTests.Click(ShopSessionTests.Screen.transform.Find("Close"));
@@ -108,7 +100,7 @@ public class PlayerSessionTests
         Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30 - fired), "releasing the trigger stops the fire");
         Assert.That(Shown(current), Is.EqualTo((30 - fired).ToString("00")));
 
-        Press(KeyCode.R);
+        TestGame.Press(KeyCode.R);
         Assert.That(rifle.Magazine.IsReloading, Is.True);
         EngineLoop.RunFrames(60);
         Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30 - fired), "the magazine goes in late in the animation");

@@ -57,7 +57,7 @@ public class ShopSessionTests
         var grenade = ZS_GlobalList.GetAllUsableItems()[0];
         var planeRun = ZS_GlobalList.GetAllSupportAbilities().First(a => a is ZS_SupportAbilityPlaneRun);
         Assert.That(Cash, Is.EqualTo(600), "the starting zombies' reward");
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         Assert.That(Screen.activeInHierarchy, Is.True, "the shop shows");
 
         Tab("UsableItems");
@@ -89,7 +89,7 @@ public class ShopSessionTests
     public void AHeldWeaponsRowOpensTheUpgradeMenuWhoseButtonBuysItsNextLevel()
     {
         var rifle = ZS_GlobalList.GetAllWeapons()[0];
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         // The first slot's tab shows first, its stats those of the rifle it holds, which is offered as an upgrade.
         var damage = Screen.transform.Find("Stats").GetComponentsInChildren<ZS_ShopSystemStatsUI>().Single().transform.Find("Value").GetComponent<Text>();
         Assert.That(damage.text, Is.EqualTo("+" + rifle.GetStat_Damage(0)));

@@ -105,7 +105,7 @@ public class SpecialEventsTests
             EngineLoop.Step();
             Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
             // The server console, opened as the pause menu's server controls open it, changes the wave.
-            GameSessionTests.Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
             ShopSessionTests.Click(Pause("Menu/Window/Pause/Server"));
             Assert.That(WaveZombies(4), Has.Length.GreaterThan(1), "no dog wave on the fourth");
             Assert.That(WaveZombies(15), Is.EqualTo(new[] { EZombieType.ZombieSpecialBarkrex }), "with no event running, the fifteenth wave is one barkrex");
@@ -113,8 +113,8 @@ public class SpecialEventsTests
             EventsRunning(true);
             Assert.That(WaveZombies(5), Is.EqualTo(new[] { EZombieType.ZombieSpecialHalloweenBarkrex }), "with the event, a Halloween barkrex");
             // The pause key closes the menu; every player ready starts the wave: its one zombie comes.
-            GameSessionTests.Press(ControlsSettings.ControlType.PauseGame);
-            GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
+            TestGame.Press(ControlsSettings.ControlType.PauseGame);
+            TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Any(z => !z.Health.IsDead), "the wave's zombie");
             EngineLoop.RunFrames(60);
             var alive = UnityEngine.Object.FindObjectsOfType<ZS_ZombieController>().Where(z => !z.Health.IsDead).ToArray();

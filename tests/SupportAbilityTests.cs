@@ -48,10 +48,10 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
     {
         BuildModeTests.ToBuildPhase();
         ShopSessionTests.SetCash(ability.ItemPrice() * count);
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         ShopSessionTests.Tab("SupportAbilities");
         for (int i = 0; i < count; i++) ShopSessionTests.Click(ShopSessionTests.Buy(ability));
-        BuildModeTests.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
         // Past the build phase's clearing of the zombies left over, two seconds in.
         EngineLoop.RunFrames(150);
     }

@@ -104,6 +104,18 @@ public static class TestGame
         Click(MenuObject(menuPath));
     }
 
+    /// <summary>A key pressed for a frame and released in the next.</summary>
+    public static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.Step();
+        Input.SetKey(key, false);
+        EngineLoop.Step();
+    }
+
+    /// <summary>The key that the options bind to the control, pressed.</summary>
+    public static void Press(ControlsSettings.ControlType control) => Press((KeyCode)GlobalOptionsManager.CurrentOptions.controlsSettings[control].primary.key);
+
     /// <summary>Frames until the condition holds; fails after ten seconds of game time.</summary>
     public static void RunUntil(System.Func<bool> condition, string what)
     {

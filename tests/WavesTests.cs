@@ -22,7 +22,7 @@ public class WavesTests
         EngineLoop.Step();
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.BuildPhase));
         // Every player ready cuts the build phase short: the ready key the options bind, then the countdown's last seconds.
-        GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
+        TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
         Assert.That(waves.CurrentWaveState(), Is.EqualTo(EWaveState.StartingWavePhase));
         TestGame.RunUntil(() => waves.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
         // The spawning logic releases one zombie a frame up to the wave's count.

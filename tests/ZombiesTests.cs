@@ -113,7 +113,7 @@ public class ZombiesTests
         foreach (var z in Living(EZombieType.ZombieWalking)) z.Health.Remove();
         // Ready cuts the build phase short.
         EngineLoop.Step();
-        GameSessionTests.Press(ControlsSettings.ControlType.ReadyPlayer);
+        TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
         TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the first wave");
         var splitter = SpawnInSession(EZombieType.ZombieSpecialSoupex, new Vector3(20f, 0f, 20f), 500);
         EngineLoop.RunFrames(2);
@@ -225,11 +225,11 @@ public class ZombiesTests
     /// <summary>A wall built as the player builds one in the build phase: the build mode's key, its icon, the mouse on the spot and the interact key.</summary>
     static ZS_BuildingBase BuildWall(Vector3 position)
     {
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/WallPlacement"));
         EngineLoop.RunFrames(30);
         BuildModeTests.ClickAt(position);
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         var wall = ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)position);
         Assert.That(wall, Is.Not.Null, "the wall built");
         return wall;
@@ -261,11 +261,11 @@ public class ZombiesTests
         Assert.That(far.transform.position.x - p.x, Is.LessThan(13.8f));
         // Sold with the build mode's upgrade menu: the building clicked, then its sell button.
         Vector3 at = wall.transform.position;
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
         BuildModeTests.ClickAt(at);
         ShopSessionTests.Click(BuildModeTests.Screen.Find("Build/UpgradeMenu/Panel/Sell"));
-        BuildModeTests.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)at), Is.Null, "the wall sold");
         TestGame.RunUntil(() => Projectiles().Length > 0, "the wall gone, the spitter firing");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
