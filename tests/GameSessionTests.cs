@@ -14,7 +14,7 @@ public class GameSessionTests
     static void Click(Transform button)
     {
         Assert.That(button.gameObject.activeInHierarchy, button.name + " is on the screen");
-        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        TestGame.Click(button.gameObject);
         EngineLoop.RunFrames(30);
     }
 

@@ -37,7 +37,7 @@ public class ShopSessionTests
     /// <summary>A left click through the event system, as the mouse gives it.</summary>
     public static void Click(Component target)
     {
-        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        TestGame.Click(target.gameObject);
         EngineLoop.Step();
     }
 
