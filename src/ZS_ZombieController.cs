@@ -240,6 +240,8 @@ public class ZS_ZombieController : ZS_PoolObject, ZS_IOnCharacterDied, ZS_IOnCha
         // its origin when reused.
         animatorEvents.transform.localPosition = Vector3.zero;
         EnableStuff(true);
+        // Its AI turned itself off at the zombie's death.
+        AIMonoBehaviourZombieManager.IsAIEnabled = true;
     }
 
     protected override void OnDisable()

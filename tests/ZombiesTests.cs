@@ -27,6 +27,21 @@ public class ZombiesTests
     }
 
     [Test]
+    public void WalkerKilledAndSpawnedAgainFromThePoolWalksToThePlayerAndHits()
+    {
+        var player = TestGame.StartSession();
+        var health = player.GetComponent<ZS_Health>();
+        TestGame.RunUntil(() => Living(EZombieType.ZombieWalking).Length == 2, "the starting zombies");
+        var killed = Living(EZombieType.ZombieWalking);
+        foreach (var z in killed) z.Health.Remove();
+        TestGame.RunUntil(() => killed.All(z => !z.gameObject.activeSelf), "the dead back in the pool after their death clip");
+        var zombie = SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0f, 0f, 5f));
+        Assert.That(killed, Does.Contain(zombie), "one of them again");
+        TestGame.RunUntil(() => health.Health < 100f, "its first melee hit");
+        Assert.That(zombie.transform.position.z - player.transform.position.z, Is.LessThan(4f), "it walked to the player");
+    }
+
+    [Test]
     public void ZombieHeadsForThePlayerAndIgnoresAZombieBesideIt()
     {
         var player = TestGame.StartSession();

@@ -256,6 +256,9 @@ namespace UnityEngine
         /// <summary>Binds again to the hierarchy: the states start over.</summary>
         public void Rebind() { m_LayerStates.Clear(); m_State = null; }
 
+        /// <summary>As the engine does when its object goes inactive: the default state and parameters again, unless kept.</summary>
+        internal void OnHierarchyDeactivated() { if (!keepAnimatorControllerStateOnDisable) { Rebind(); m_Parameters.Clear(); } }
+
         public void Update(float deltaTime) { }
 
         public void StopPlayback() { }

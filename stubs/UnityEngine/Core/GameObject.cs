@@ -83,6 +83,7 @@ namespace UnityEngine
                         if (nowActive) mb.OnHierarchyActivated();
                         else mb.OnHierarchyDeactivated();
                     }
+                    else if (c is Animator animator && !nowActive) animator.OnHierarchyDeactivated();
                 }
             }
         }
