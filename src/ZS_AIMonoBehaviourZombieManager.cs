@@ -172,7 +172,8 @@ public class ZS_AIMonoBehaviourZombieManager : ZS_AIMonoBehaviourManager<ZS_AIMo
 			}
 			// Running out of range drops to idle, but the target is still set afterward in the
 			// same call.
-			distance = (Position - target.TargetPoint).magnitude;
+			// Flat, as the walk state measures the range it switches here by.
+			distance = (Position - target.TargetPoint).XZ.magnitude;
 			if (distance > RangedAttack.AttackRange)
 			{
 				SwitchStates(EState.Idle);

@@ -226,13 +226,14 @@ public class ZombiesTests
     {
         var player = TestGame.StartSession();
         var health = player.GetComponent<ZS_Health>();
-        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, player.transform.position + new Vector3(0f, 0f, -8f));
+        // Out of its range of 10: it walks in first.
+        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, player.transform.position + new Vector3(0f, 0f, -14f));
         TestGame.RunUntil(() => Projectiles().Length > 0, "the spit clip's event firing a projectile");
         var shots = Projectiles();
         var velocity = shots[0].GetComponent<Rigidbody>().velocity;
         Assert.That(velocity.z, Is.GreaterThan(0f), "toward the player");
         Assert.That(Mathf.Abs(velocity.x), Is.LessThan(0.01f));
-        Assert.That(spitter.transform.position.z - player.transform.position.z, Is.LessThan(-7.5f), "it stands and spits instead of walking in");
+        Assert.That(spitter.transform.position.z - player.transform.position.z, Is.InRange(-10f, -9.5f), "it stops at its range and spits instead of walking in");
         TestGame.RunUntil(() => health.Health < 100f, "the acid pool the spit leaves on the player");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
