@@ -235,16 +235,21 @@ public class PlayerItemsTests
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         zombie.transform.position = player.transform.position + new Vector3(0, 0, 2);
         ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+        var dog = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieSpecialBarkrex);
+        dog.transform.position = player.transform.position + new Vector3(0, 0, 3);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(dog, 1000, 1, 1f, 1f);
 
         TestGame.Press(KeyCode.Alpha4);
-        // The fire stays where the bomb lands: the zombie, whose walk would take it to the player, is held in its area.
+        // The fire stays where the bomb lands: the zombies, whose walk would take them to the player, are held in its area.
         Vector3 fire = Landed();
         bool Held(bool until)
         {
             zombie.transform.position = fire + new Vector3(1.5f, 0f, 0f);
+            dog.transform.position = fire + new Vector3(-1.5f, 0f, 0f);
             return until;
         }
         TestGame.RunUntil(() => Held(zombie.Health.Health < 1000f), "the zombie in the fire's area burning");
+        Assert.That(dog.Health.Health, Is.LessThan(dog.Health.MaxHealth), "the dog burns too");
         for (int i = 0; i < 120; i++)
         {
             Held(true);
