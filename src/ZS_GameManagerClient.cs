@@ -853,7 +853,7 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
 
         // The host re-announces the player's totals starting from zero, so listeners and clients
         // see the restored or starting values as a change.
-        if (matchmaking.AreWeHost && matchmaking.ShouldSendMessages)
+        if (matchmaking.AreWeHost)
         {
             OnCashChanged(currentConnectedPlayer, new ZS_ResourceCash(0.0f), currentConnectedPlayer.cash, EAttackType.Direct);
             OnScoreChanged(currentConnectedPlayer, new ZS_Score(0.0f), currentConnectedPlayer.score, EAttackType.Direct);

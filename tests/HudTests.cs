@@ -36,6 +36,7 @@ public class HudTests
         Assert.That(Shown("PlayerUI/Health/HealthDigits"), Is.EqualTo("100"));
         Assert.That(Shown("PlayerUI/Ammo/MinMax"), Is.EqualTo("30090"), "a full magazine and the stored ammo");
         Assert.That(Tasks(), Is.EqualTo(new[] { "•Get ready for the first wave" }));
+        Assert.That(Shown("Resources/Cash"), Is.EqualTo("500"), "the starting cash, alone as with others");
 
         // Hit by a zombie: the health digits and the red flash.
         player.Health.TakeDamage(null, 25, ZS_Vector3.zero, EDamageType.Unknown);
