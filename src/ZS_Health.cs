@@ -121,6 +121,22 @@ public class ZS_Health : ZS_HealthDelegate, ZS_EffectsManager.ZS_IEffect, Effect
 			return false;
 		}
 
+		// Armour takes damageReduction of the hit off health, and loses damageDoneToArmour of what it takes, until it is gone.
+		if (armour > 0 && damage > 0)
+		{
+			float oldArmour = armour;
+			float absorbed = Mathf.Min(damage * damageReduction, armour / damageDoneToArmour);
+			armour = Mathf.Max(armour - absorbed * damageDoneToArmour, 0);
+			damage -= absorbed;
+			if (OnArmourChanged.ShouldCall())
+			{
+				ZS_OnChangeArmourHelper helper = ObjectPoolingSystem.GetInstance<ZS_OnChangeArmourHelper>();
+				helper.Update(this, oldArmour, armour);
+				OnArmourChanged.Call(helper);
+				helper.Release();
+			}
+		}
+
 		float oldHealth = health;
 		Health = health - damage;
 		bool killed = IsDead;

@@ -112,14 +112,22 @@ public class PlayerSessionTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
     [Test]
-    public void ArmourBoughtInTheShopsEquipmentTabStillLetsTheHitsDamageThrough()
+    public void ArmourBoughtInTheShopsEquipmentTabTakesThreeQuartersOfEachHitUntilItIsGone()
     {
         ZS_PlayerControl player = TestGame.StartSession();
         BuyArmour();
-        Assert.That(player.Health.Armour, Is.GreaterThan(0));
+        var armour = HudTests.Hud("PlayerUI/Health/ArmourDigits").GetComponent<ZS_DisplayNumbers>();
+        Assert.That(Shown(armour), Is.EqualTo("050"));
         Assert.That(ShopSessionTests.Cash, Is.EqualTo(300), "600 less the armour's price");
-        player.Health.TakeDamage(null, 30, ZS_Vector3.zero, EDamageType.Unknown);
-        Assert.That(player.Health.Health, Is.EqualTo(player.Health.MaxHealth - 30));
+        player.Health.TakeDamage(null, 40, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(player.Health.Health, Is.EqualTo(90));
+        Assert.That(Shown(armour), Is.EqualTo("020"));
+        // The last 20 of the armour takes 20 of the hit, the rest comes off health; then hits take full health.
+        player.Health.TakeDamage(null, 40, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(player.Health.Health, Is.EqualTo(70));
+        Assert.That(Shown(armour), Is.EqualTo("000"));
+        player.Health.TakeDamage(null, 10, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(player.Health.Health, Is.EqualTo(60));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
@@ -130,12 +138,12 @@ public class PlayerSessionTests
         var skills = ZS_ServerManagment.Instance.GetSkillContainer(player.CharacterControl.Owner).Container;
         skills.Upgrade(player.InvulnerabilitySkill);
         skills.Upgrade(player.BerserkSkill);
-        // The health only hands hits to the player's modifier while the player wears armour.
-        BuyArmour();
         try
         {
-            // Down to 28, above berserk's limit of 25, then a fatal hit.
+            // Down to 28, above berserk's limit of 25, then, with armour, a fatal hit: the health only hands hits to the
+            // player's modifier while the player wears armour.
             player.Health.TakeDamage(null, 72, ZS_Vector3.zero, EDamageType.Unknown);
+            BuyArmour();
             player.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
             Assert.That(player.Health.IsDead, Is.False);
             Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit), "healed to the life limit");
@@ -145,9 +153,9 @@ public class PlayerSessionTests
             Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.None));
 
             TestGame.RunUntil(() => player.InvulnerableCooldown.CurrentState == ZS_PlayerControl.SkillCooldown.EState.Cooldown, "the invulnerable time over");
-            // Berserk starts once a hit brings health to its limit (30 - 10 <= 25).
-            player.Health.TakeDamage(null, 10, ZS_Vector3.zero, EDamageType.Unknown);
-            Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit - 10));
+            // Berserk starts once a hit brings health to its limit (30 - 5 <= 25, the armour taking 15 of the 20).
+            player.Health.TakeDamage(null, 20, ZS_Vector3.zero, EDamageType.Unknown);
+            Assert.That(player.Health.Health, Is.EqualTo(player.InvulnerabilitySkill.LifeLimit - 5));
             Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
             EngineLoop.Step();
             Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
