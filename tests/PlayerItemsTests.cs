@@ -59,7 +59,9 @@ public class PlayerItemsTests
         ShopSessionTests.Click(ShopSessionTests.Buy(item));
     });
 
-    static ZS_BuyableEquipment Flashlight => ZS_GlobalList.GetAllEquimentUpgrades().First(e => e is ZS_BuyableEquipmentUnique);
+    static ZS_BuyableEquipment Equipment(string unlocks) => ZS_GlobalList.GetAllEquimentUpgrades().OfType<ZS_BuyableEquipmentUnique>().Single(e => e.Unlocks == unlocks);
+
+    static ZS_BuyableEquipment Flashlight => Equipment("Flashlight");
 
     /// <summary>The flashlight bought with the gear tab's button.</summary>
     static void BuyFlashlight() => InShop(() =>
@@ -102,7 +104,7 @@ public class PlayerItemsTests
         TestGame.Press(KeyCode.L);
         TestGame.Press(KeyCode.N);
         Assert.That(flashlight.activeSelf, Is.False, "not bought");
-        Assert.That(laser.activeSelf, Is.False, "nothing unlocks it");
+        Assert.That(laser.activeSelf, Is.False, "not bought");
         Assert.That(player.EquipmentSelector.NightVisionState, Is.False);
 
         BuyFlashlight();
@@ -111,6 +113,27 @@ public class PlayerItemsTests
         Assert.That(flashlight.activeSelf, Is.True);
         TestGame.Press(KeyCode.F);
         Assert.That(flashlight.activeSelf, Is.False, "a second press turns it off");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheLaserAndTheNightVisionBoughtWithTheGearTabToggleByTheirKeys()
+    {
+        GameObject laser = Child("Laser"), overlay = HudTests.Hud("NightVision/Overlay").gameObject;
+        var nightVision = ZS_PlayerCamera.TargetCamera.GetComponent<DeferredNightVisionEffect>();
+        InShop(() =>
+        {
+            ShopSessionTests.Tab("Equipment");
+            ShopSessionTests.Click(ShopSessionTests.Buy(Equipment("Laser")));
+            ShopSessionTests.Click(ShopSessionTests.Buy(Equipment("Nightvision")));
+        });
+        TestGame.Press(ControlsSettings.ControlType.UseLaser);
+        TestGame.Press(ControlsSettings.ControlType.UseNightvision);
+        Assert.That(laser.activeSelf, Is.True);
+        Assert.That(nightVision.enabled && overlay.activeSelf, Is.True, "the camera's effect and the HUD's overlay");
+        TestGame.Press(ControlsSettings.ControlType.UseLaser);
+        TestGame.Press(ControlsSettings.ControlType.UseNightvision);
+        Assert.That(laser.activeSelf || nightVision.enabled || overlay.activeSelf, Is.False, "a second press turns them off");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
