@@ -417,7 +417,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 		// we know exactly what the health will be, so we simly need to clamp it to the target health perc, so we don't have to worry about random losses to precision like with doing damage
 		public float healthPerc;
 
-		// to pack this with the armour perc, we don't ever reduce the armour perc, it remains a constant
+		// packed with the armour perc the hit left, clamped to like the health perc
 		public bool isArmourAffected;
 		public float armourPerc;
 
