@@ -46,6 +46,13 @@ public class OptionsTests
         return row;
     }
 
+    /// <summary>The volume that the single group's mixer holds for this sound type.</summary>
+    static float Volume(UnityEngine.Audio.AudioMixerGroup[] groups, SoundType type)
+    {
+        Assert.That(groups.Single().audioMixer.GetFloat(type.ToString(), out float volume), type + " set");
+        return volume;
+    }
+
     static void Category(string type) => TestGame.Click("OptionsGroup/Categories/Button_" + type);
 
     /// <summary>The row's slider moved to the value and let go.</summary>
@@ -85,6 +92,7 @@ public class OptionsTests
         Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F9"));
         TestGame.Click("OptionsGroup/Apply");
         Assert.That(Application.targetFrameRate, Is.EqualTo(240));
+        Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f), "a quarter, in decibels");
 
         // The next start reads them back from the data folder.
         string folder = Application.persistentDataPath;
@@ -97,6 +105,9 @@ public class OptionsTests
         Assert.That(options.graphicsSettings.textureQuality, Is.EqualTo(TextureQualitySetting.Medium));
         Assert.That(options.windowSettings.windowed, Is.True);
         Assert.That(options.soundSettings.masterVolume, Is.EqualTo(0.25f));
+        Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f));
+        Assert.That(Volume(SoundMixerContainer.Instance().Music, SoundType.MusicVolume), Is.EqualTo(-1.94f).Within(0.01f), "the default 0.8");
+        Assert.That(Volume(SoundMixerContainer.Instance().UI, SoundType.UIVolume), Is.EqualTo(0f));
         Assert.That(options.gameSettings.targetFPS, Is.EqualTo(GameSettings.FPSTarget.Custom));
         Assert.That(options.gameSettings.customTargetFPS, Is.EqualTo(240));
         Assert.That((KeyCode)options.controlsSettings[ControlsSettings.ControlType.Reload].primary.key, Is.EqualTo(KeyCode.F9));

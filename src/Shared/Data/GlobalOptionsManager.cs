@@ -119,8 +119,8 @@ public static class GlobalOptionsManager
     }
 
     /// <summary>
-    /// What the engine does itself: the window and the frame rate. The rest is applied by the
-    /// listeners of the options-changed callbacks.
+    /// What the engine does itself: the window, the frame rate and the mixers' volumes. The rest is
+    /// applied by the listeners of the options-changed callbacks.
     /// </summary>
     private static void Apply(OptionsContainer options, bool applyWindowSettings)
     {
@@ -134,6 +134,21 @@ public static class GlobalOptionsManager
             }
         }
         Application.targetFrameRate = TargetFrameRate(options.gameSettings);
+        SoundMixerContainer mixers = SoundMixerContainer.Instance();
+        SetVolume(mixers.MasterVolume, options.soundSettings, SoundType.MasterVolume);
+        SetVolume(mixers.Music, options.soundSettings, SoundType.MusicVolume);
+        SetVolume(mixers.UI, options.soundSettings, SoundType.UIVolume);
+    }
+
+    /// <summary>
+    /// The volume, in decibels, on the parameter named after its sound type of each group's mixer.
+    /// </summary>
+    private static void SetVolume(UnityEngine.Audio.AudioMixerGroup[] groups, SoundSettings settings, SoundType type)
+    {
+        foreach (UnityEngine.Audio.AudioMixerGroup group in groups)
+        {
+            group.audioMixer.SetFloat(type.ToString(), Mathf.Log10(Mathf.Max(settings[type], 0.0001f)) * 20f);
+        }
     }
 
     private static int TargetFrameRate(GameSettings settings)
