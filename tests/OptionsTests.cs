@@ -129,7 +129,7 @@ public class OptionsTests
         }
         finally { GlobalCallbackSystem.UnregisterCallback<ZS_IOnGraphicsOptionsChanged>(listener); }
 
-        Assert.That(listener.calls, Is.EqualTo(1));
+        Assert.That(listener.calls, Is.EqualTo(2), "the current settings as it registered, then the preset");
         Assert.That(Application.targetFrameRate, Is.EqualTo(30));
         Assert.That(GlobalOptionsManager.CurrentOptions.graphicsSettings.lightQuality, Is.EqualTo(LightQualitySetting.Low));
 
@@ -147,13 +147,13 @@ public class OptionsTests
         {
             OptionsContainer options = GlobalOptionsManager.CurrentOptions;
             GlobalOptionsManager.OnOptionsChanged(options, false, false);
-            Assert.That(listener.calls, Is.Zero);
+            Assert.That(listener.calls, Is.EqualTo(1), "only the current settings, as it registered");
 
             options.graphicsSettings.playZombieAnimationOnDeath = !options.graphicsSettings.playZombieAnimationOnDeath;
             GlobalOptionsManager.OnOptionsChanged(options, false, false);
         }
         finally { GlobalCallbackSystem.UnregisterCallback<ZS_IOnGraphicsOptionsChanged>(listener); }
-        Assert.That(listener.calls, Is.EqualTo(1));
+        Assert.That(listener.calls, Is.EqualTo(2));
         Assert.That(GlobalOptionsManager.CurrentOptions.graphicsPreset, Is.EqualTo(GraphicsPreset.Custom));
     }
 

@@ -25,6 +25,13 @@ public static class GlobalOptionsManager
         }
     }
 
+    static GlobalOptionsManager()
+    {
+        // A graphics listener that starts after the options loaded is given them as it registers.
+        GlobalCallbackSystem.AddInitialState<ZS_IOnGraphicsOptionsChanged>(listener =>
+            listener.OnGraphicsOptionsChanged(CurrentOptions.graphicsSettings, CurrentOptions.graphicsSettings));
+    }
+
     private static string FilePath { get { return Path.Combine(Application.persistentDataPath, kFileName); } }
 
     /// <summary>
