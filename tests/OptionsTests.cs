@@ -115,6 +115,32 @@ public class OptionsTests
     }
 
     [Test]
+    public void ThePauseMenusOptionsChangeAGraphicsSettingAndAKeyThatTheGameUses()
+    {
+        TestGame.StartSession();
+        Transform window = GameObject.Find("Pause(Clone)").transform.Find("Menu/Window");
+        MeshFilter crate = Object.FindObjectOfType<ZS_LODSystemMeshFilter>().GetComponent<MeshFilter>();
+        string mesh = crate.sharedMesh.name;
+        TestGame.Press(ControlsSettings.ControlType.PauseGame);
+        TestGame.Click(window.Find("Pause/Options").gameObject);
+        EngineLoop.RunFrames(30);
+        TestGame.Click(Row("UI.OPTIONS.GRAPHICS.MODEL_QUALITY").transform.Find("Left").gameObject);
+        EngineLoop.Step();
+        Assert.That(crate.sharedMesh.name, Is.EqualTo("Crate_LOD" + (mesh[mesh.Length - 1] - '0' + 1)), "a lower model quality: the next mesh at the same distance");
+        TestGame.Click(window.Find("Options/Categories/Button_Controls").gameObject);
+        TestGame.Click(Row("UI.OPTIONS.CONTROL.KEY_PAUSEGAME").transform.Find("Primary").gameObject);
+        TestGame.Press(KeyCode.F9);
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
+        TestGame.Press(KeyCode.Escape);
+        Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.True, "the old pause key no longer");
+        TestGame.Press(KeyCode.F9);
+        Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False, "the new one resumes the game");
+        Reload();
+        Assert.That(GlobalOptionsManager.CurrentOptions.graphicsSettings.modelQuality, Is.EqualTo(ModelQualitySetting.Medium), "saved as the game resumed");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void APresetIsAppliedToldToListenersSavedAndLoaded()
     {
         var listener = new GraphicsListener();
