@@ -46,6 +46,13 @@ public class OptionsTests
         return row;
     }
 
+    /// <summary>The volume that the single group's mixer holds for this sound type.</summary>
+    static float Volume(UnityEngine.Audio.AudioMixerGroup[] groups, SoundType type)
+    {
+        Assert.That(groups.Single().audioMixer.GetFloat(type.ToString(), out float volume), type + " set");
+        return volume;
+    }
+
     static void Category(string type) => TestGame.Click("OptionsGroup/Categories/Button_" + type);
 
     /// <summary>The row's slider moved to the value and let go.</summary>
@@ -85,6 +92,7 @@ public class OptionsTests
         Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F9"));
         TestGame.Click("OptionsGroup/Apply");
         Assert.That(Application.targetFrameRate, Is.EqualTo(240));
+        Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f), "a quarter, in decibels");
 
         // The next start reads them back from the data folder.
         string folder = Application.persistentDataPath;
@@ -97,9 +105,38 @@ public class OptionsTests
         Assert.That(options.graphicsSettings.textureQuality, Is.EqualTo(TextureQualitySetting.Medium));
         Assert.That(options.windowSettings.windowed, Is.True);
         Assert.That(options.soundSettings.masterVolume, Is.EqualTo(0.25f));
+        Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f));
+        Assert.That(Volume(SoundMixerContainer.Instance().Music, SoundType.MusicVolume), Is.EqualTo(-1.94f).Within(0.01f), "the default 0.8");
+        Assert.That(Volume(SoundMixerContainer.Instance().UI, SoundType.UIVolume), Is.EqualTo(0f));
         Assert.That(options.gameSettings.targetFPS, Is.EqualTo(GameSettings.FPSTarget.Custom));
         Assert.That(options.gameSettings.customTargetFPS, Is.EqualTo(240));
         Assert.That((KeyCode)options.controlsSettings[ControlsSettings.ControlType.Reload].primary.key, Is.EqualTo(KeyCode.F9));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ThePauseMenusOptionsChangeAGraphicsSettingAndAKeyThatTheGameUses()
+    {
+        TestGame.StartSession();
+        Transform window = GameObject.Find("Pause(Clone)").transform.Find("Menu/Window");
+        MeshFilter crate = Object.FindObjectOfType<ZS_LODSystemMeshFilter>().GetComponent<MeshFilter>();
+        string mesh = crate.sharedMesh.name;
+        TestGame.Press(ControlsSettings.ControlType.PauseGame);
+        TestGame.Click(window.Find("Pause/Options").gameObject);
+        EngineLoop.RunFrames(30);
+        TestGame.Click(Row("UI.OPTIONS.GRAPHICS.MODEL_QUALITY").transform.Find("Left").gameObject);
+        EngineLoop.Step();
+        Assert.That(crate.sharedMesh.name, Is.EqualTo("Crate_LOD" + (mesh[mesh.Length - 1] - '0' + 1)), "a lower model quality: the next mesh at the same distance");
+        TestGame.Click(window.Find("Options/Categories/Button_Controls").gameObject);
+        TestGame.Click(Row("UI.OPTIONS.CONTROL.KEY_PAUSEGAME").transform.Find("Primary").gameObject);
+        TestGame.Press(KeyCode.F9);
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
+        TestGame.Press(KeyCode.Escape);
+        Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.True, "the old pause key no longer");
+        TestGame.Press(KeyCode.F9);
+        Assert.That(ZS_GameManagerClient.Instance.IsPaused, Is.False, "the new one resumes the game");
+        Reload();
+        Assert.That(GlobalOptionsManager.CurrentOptions.graphicsSettings.modelQuality, Is.EqualTo(ModelQualitySetting.Medium), "saved as the game resumed");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
@@ -118,7 +155,7 @@ public class OptionsTests
         }
         finally { GlobalCallbackSystem.UnregisterCallback<ZS_IOnGraphicsOptionsChanged>(listener); }
 
-        Assert.That(listener.calls, Is.EqualTo(1));
+        Assert.That(listener.calls, Is.EqualTo(2), "the current settings as it registered, then the preset");
         Assert.That(Application.targetFrameRate, Is.EqualTo(30));
         Assert.That(GlobalOptionsManager.CurrentOptions.graphicsSettings.lightQuality, Is.EqualTo(LightQualitySetting.Low));
 
@@ -136,13 +173,13 @@ public class OptionsTests
         {
             OptionsContainer options = GlobalOptionsManager.CurrentOptions;
             GlobalOptionsManager.OnOptionsChanged(options, false, false);
-            Assert.That(listener.calls, Is.Zero);
+            Assert.That(listener.calls, Is.EqualTo(1), "only the current settings, as it registered");
 
             options.graphicsSettings.playZombieAnimationOnDeath = !options.graphicsSettings.playZombieAnimationOnDeath;
             GlobalOptionsManager.OnOptionsChanged(options, false, false);
         }
         finally { GlobalCallbackSystem.UnregisterCallback<ZS_IOnGraphicsOptionsChanged>(listener); }
-        Assert.That(listener.calls, Is.EqualTo(1));
+        Assert.That(listener.calls, Is.EqualTo(2));
         Assert.That(GlobalOptionsManager.CurrentOptions.graphicsPreset, Is.EqualTo(GraphicsPreset.Custom));
     }
 
