@@ -262,7 +262,7 @@ public class ZS_UIXPGainedFromGame : ZS_MonoBehaviour
 			return;
 		}
 
-		float perc				= UnityUtilities.CalculatePercentage(Time.time - timeStarted, 0f, kTime);
+		float perc				= UnityUtilities.CalculatePercentage(Time.time - timeStarted, 0f, kTime, true);
 		// Ease-out: perc 0.5 becomes 0.75, so the count slows near the end.
 		perc					= 1f - Mathf.Pow(1f - perc, 2f);
 

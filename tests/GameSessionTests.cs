@@ -33,17 +33,22 @@ public class GameSessionTests
             ZS_LevelInformationObject.Instance.Difficulty, UnityUtilities.BuildType(), LeaderboardManager.EGamePlayMode.Single).GetName();
         Assert.That(PlatformService.PlatformStats.GetRows(board, 0, 10), Is.Empty);
         float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash.Value;
+        ZS_GameManagerClient.Instance.ScoreAdd(ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player, new ZS_Score(1100f));
         player.Health.Remove();
         EngineLoop.RunFrames(60);
         Assert.That(ZS_ServerManagment.Instance, Is.Not.Null, "the game over shows for a while");
         Transform gameOver = Find("HUD", "GameOver/Panel");
         Assert.That(gameOver.gameObject.activeInHierarchy && gameOver.GetComponent<CanvasGroup>().alpha == 1f, "the game over screen shows");
         Assert.That(gameOver.Find("SurvivedFor").GetComponent<Text>().text, Is.EqualTo("You survived 0 waves"));
-        Assert.That(gameOver.Find("XP/Gained").GetComponent<Text>().text, Is.EqualTo("+0 XP"));
+        Assert.That(gameOver.Find("XP/Gained").GetComponent<Text>().text, Is.EqualTo("+1100 XP"));
         var rows = PlatformService.PlatformStats.GetRows(board, 0, 10);
         Assert.That(rows.Length, Is.EqualTo(1));
         Assert.That(rows[0].Details, Is.EqualTo(new[] { 0, Mathf.FloorToInt(cash), 0, 0 }), "kills, cash, class and wave");
-        TestGame.RunUntil(() => SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded, "the main menu");
+        // The XP panel counts the score's XP up to its end (level 5 and 100 of its 500) before the return to the menu.
+        Text xp = gameOver.Find("XP/XP").GetComponent<Text>();
+        string shown = null;
+        TestGame.RunUntil(() => { if (gameOver.gameObject.activeInHierarchy) shown = xp.text; return SceneManager.GetSceneByName(BootScene.kMainMenu).isLoaded; }, "the main menu");
+        Assert.That(shown, Is.EqualTo("100/500"));
 
         Assert.That(ZS_ServerManagment.Instance, Is.Null, "the game's lobby is left");
         Assert.That(PlatformIntegrationBase.Matchmaking.IsConnected, Is.False);
