@@ -50,9 +50,9 @@ public class ZS_OptionsSelectCategory : ZS_UIElement, IPointerEnterHandler, IPoi
 
         optionsType = i;
         gameObject.name = $"Button_{optionsType}";
-        // Produces a localisation key such as "${UI.OPTIONS.CATEGORY_AUDIO}" for an AUDIO type;
-        // the doubled braces emit literal braces.
-        buttonText.text = $"${{UI.OPTIONS.CATEGORY_{optionsType.ToString().ToUpper()}}}";
+        // Produces a localisation key such as "${{UI.OPTIONS.CATEGORY_SOUND}}" for the Sound type;
+        // each doubled brace emits one literal brace.
+        buttonText.text = $"${{{{UI.OPTIONS.CATEGORY_{optionsType.ToString().ToUpper()}}}}}";
     }
 
     private void OnEvent_SelectCategory(ZS_OptionsMenuEvent_SelectCategory selectCategory)

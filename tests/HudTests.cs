@@ -356,4 +356,44 @@ public class HudTests
         }
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    /// <summary>
+    /// The texts of the loaded screens, shown or not, that still read as a key once the keys they name (${{KEY}}) are
+    /// filled in: a key the strings lack, or a name in braces that nothing fills. A price's "${0}" is a dollar sign.
+    /// </summary>
+    static string[] RawKeys() => Resources.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.scene.IsValid())
+        .Select(t => LocalisationUIText.UpdateLocalisation(t.text))
+        .Where(text => System.Text.RegularExpressions.Regex.IsMatch(text, @"\$\{(?!\d)|\b[A-Z][A-Z0-9_]*(\.[A-Z0-9_]+)+\b")).Distinct().ToArray();
+
+    [Test]
+    public void ScreensOfTheMenuAndTheGameReadInWordsAndNoneAsAKey()
+    {
+        TestGame.Boot();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu");
+        TestGame.Click("MainMenuGroup/SkillTree");
+        EngineLoop.RunFrames(30);
+        TestGame.Click("SkillTreeGroup/Back");
+        EngineLoop.RunFrames(90);
+        TestGame.Click("MainMenuGroup/Options");
+        foreach (var category in System.Enum.GetNames(typeof(ZS_OptionsMenu.OptionsType))) TestGame.Click("OptionsGroup/Categories/Button_" + category);
+        Assert.That(RawKeys(), Is.Empty, "the main menu, its options and skill tree");
+
+        ZS_PlayerControl player = TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
+        foreach (string tab in new[] { "UsableItems", "Equipment" })
+        {
+            ShopSessionTests.Tab(tab);
+            Assert.That(RawKeys(), Is.Empty, "the HUD and the shop's " + tab);
+        }
+        TestGame.Press(ControlsSettings.ControlType.ShowShop);
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        EngineLoop.RunFrames(30);
+        Hover(BuildModeTests.Screen.Find("Build/Items").GetChild(1), new Vector3(100, 200, 0), true);
+        EngineLoop.RunFrames(30);
+        Assert.That(RawKeys(), Is.Empty, "the build mode with a building's tooltip");
+        player.Health.Remove();
+        EngineLoop.RunFrames(120);
+        Assert.That(RawKeys(), Is.Empty, "the game over");
+    }
 }
