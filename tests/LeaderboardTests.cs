@@ -48,6 +48,8 @@ public class LeaderboardTests : IPlatformIntegration_OnLeaderboardEntriesDownloa
         var player = TestGame.StartSession();
         int wave = ZS_WaveSystemClient.Instance.CurrentWave;
         player.Health.Remove();
+        // The game over shows for ten seconds.
+        EngineLoop.RunFrames(300);
         TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu after the game over");
         TestGame.Click("MainMenuGroup/Leaderboard");
         EngineLoop.RunFrames(3);
