@@ -34,7 +34,7 @@ public class BenchmarkTests
         Assert.That(output, Does.Contain("Benchmark:Loaded into the main menu"));
         Assert.That(output, Does.Contain("Benchmark:Successfully pressed the solo button"));
         Assert.That(output, Does.Contain("Benchmark:Gonna wait 60 seconds"));
-        Assert.That(File.ReadAllText(Path.Combine(data, "analytics.log")), Does.Contain("game_started {level=Level, difficulty=Medium, permissions=Public}"),
+        Assert.That(File.ReadAllText(Path.Combine(data, "analytics.log")), Does.Contain("game_started {level=LEVEL.LEVEL.NAME, difficulty=Medium, permissions=Public}"),
             "the benchmark button starts its level's game");
         Match ran = Regex.Match(output, @"Ran (\d+) frames; active scene (\w+)");
         Assert.That(int.Parse(ran.Groups[1].Value), Is.LessThan(5000), "the benchmark quits the game at its end");
