@@ -42,7 +42,7 @@ public class PlayerItemsTests
     GameObject Child(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
     /// <summary>The shop opened with its key in the build phase; what <paramref name="buy"/> clicks there, then the shop closed again.</summary>
-    static void InShop(System.Action buy)
+    public static void InShop(System.Action buy)
     {
         BuildModeTests.ToBuildPhase();
         TestGame.Press(ControlsSettings.ControlType.ShowShop);
@@ -265,7 +265,8 @@ public class PlayerItemsTests
         ZS_WeaponBase minigun = BuyMinigun();
         var recoil = minigun.GetComponent<ZS_WeaponRecoilIncreasing>();
         Assert.That(Get<float>(recoil, "currentRecoil"), Is.EqualTo(0));
-        HoldFire(20);
+        // Past its spin-up, five shots before it overheats.
+        HoldFire(60);
         float grown = Get<float>(recoil, "currentRecoil");
         Assert.That(grown, Is.GreaterThan(0.005f));
         EngineLoop.RunFrames(30);

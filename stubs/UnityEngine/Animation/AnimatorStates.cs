@@ -2,7 +2,9 @@
 // The controller asset's plain form: "m_States", the base layer's states in order; each plays while its "condition" (a bool
 // parameter; none for the default state) is set, the first one that holds wins, and a change takes effect at once; a state whose
 // condition is a trigger consumes it on entering and plays to its end before the conditions are read again. A state's
-// "motions" are one clip, or clips blended by "blendParameter" at their "threshold"s (the engine's 1D blend tree).
+// "motions" are one clip, or clips blended by "blendParameter" at their "threshold"s (the engine's 1D blend tree); it plays
+// at the speed of its float "speedParameter" where one is named and set; its "behaviours" (StateMachineBehaviour assets)
+// hear OnStateEnter and OnStateExit as the state is entered and left.
 // The engine derives root motion from the clips' bone curves; here a clip carries its root's average velocity (m_AverageSpeed),
 // so a step moves the object by the blended velocity, turned into the object's facing, times the step's time.
 using System;
@@ -27,7 +29,9 @@ namespace UnityEngine
             public string tag = "";
             public string condition = "";
             public string blendParameter = "";
+            public string speedParameter = "";
             public List<ChildMotion> motions = new List<ChildMotion>();
+            public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         }
 
         [SerializeField] internal List<State> m_States = new List<State>();
@@ -69,7 +73,9 @@ namespace UnityEngine
                 float before = m_NormalizedTime;
                 bool triggered = !held && IsTrigger(state.condition);
                 if (triggered) ResetTrigger(state.condition);
-                if (state != m_State || triggered)
+                RuntimeAnimatorController.State left = m_State;
+                bool entered = state != m_State || triggered;
+                if (entered)
                 {
                     // A state entered starts at its beginning; an event at time 0 fires in this step.
                     m_State = state;
@@ -78,19 +84,18 @@ namespace UnityEngine
                 }
                 List<(AnimationClip clip, float weight)> clips = Weights(state);
                 float length = clips.Sum(c => c.weight * c.clip.length);
-                if (length > 0f) m_NormalizedTime += deltaTime / length;
+                if (length > 0f) m_NormalizedTime += deltaTime * StateSpeed(state) / length;
+
+                // The state left hears its exit, then the state entered its enter, before the clips' events.
+                if (entered)
+                {
+                    if (left != null) foreach (StateMachineBehaviour b in left.behaviours.ToList()) b.OnStateExit(this, Layer(0).state, 0);
+                    Layer(0).state = Info(state, length, clips);
+                    foreach (StateMachineBehaviour b in state.behaviours.ToList()) b.OnStateEnter(this, Layer(0).state, 0);
+                }
                 foreach (var (clip, weight) in clips) FireEvents(clip, before, m_NormalizedTime);
                 SetCurveParameters(clips);
-
-                AnimatorStateInfo info = Layer(0).state;
-                info.m_Name = StringToHash(state.name);
-                info.m_FullPath = StringToHash(m_Controller.Layers[0] + "." + state.name);
-                info.m_Tag = StringToHash(state.tag);
-                info.m_NormalizedTime = m_NormalizedTime;
-                info.m_Length = length;
-                info.m_Speed = 1f;
-                info.m_Loop = clips.Any(c => c.clip.isLooping);
-                Layer(0).state = info;
+                Layer(0).state = Info(state, length, clips);
 
                 Vector3 local = clips.Aggregate(Vector3.zero, (sum, c) => sum + c.clip.m_AverageSpeed * c.weight);
                 m_Velocity = transform.rotation * local * speed;
@@ -106,6 +111,25 @@ namespace UnityEngine
                 if (mb.isActiveAndEnabled) MessageDispatch.Call(mb, "OnAnimatorMove", null);
             }
             if (!handled && applyRootMotion) transform.position += m_DeltaPosition;
+        }
+
+        AnimatorStateInfo Info(RuntimeAnimatorController.State state, float length, List<(AnimationClip clip, float weight)> clips)
+        {
+            AnimatorStateInfo info = Layer(0).state;
+            info.m_Name = StringToHash(state.name);
+            info.m_FullPath = StringToHash(m_Controller.Layers[0] + "." + state.name);
+            info.m_Tag = StringToHash(state.tag);
+            info.m_NormalizedTime = m_NormalizedTime;
+            info.m_Length = length;
+            info.m_Speed = StateSpeed(state);
+            info.m_Loop = clips.Any(c => c.clip.isLooping);
+            return info;
+        }
+
+        // The state's speed parameter multiplies its pace, once the game has set it.
+        float StateSpeed(RuntimeAnimatorController.State state)
+        {
+            return state.speedParameter != "" && m_Parameters.ContainsKey(StringToHash(state.speedParameter)) ? GetFloat(state.speedParameter) : 1f;
         }
 
         bool IsTrigger(string parameter)

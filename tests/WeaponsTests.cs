@@ -1,0 +1,70 @@
+using System.Linq;
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>The shop's weapons in a running solo session: bought with their tab's button, fired at zombies with the mouse.</summary>
+public class WeaponsTests
+{
+    ZS_PlayerControl player;
+
+    [SetUp]
+    public void SetUp()
+    {
+        player = TestGame.StartSession();
+        TestGame.RunUntil(() => player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn");
+        // The mouse kept on a point ahead of the player while the camera settles.
+        for (int i = 0; i < 30; i++)
+        {
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(player.transform.position + new Vector3(0, 1.4f, 8)));
+            EngineLoop.Step();
+        }
+    }
+
+    [TearDown]
+    public void TearDown() => Input.ResetInputState();
+
+    /// <summary>The weapon bought with its tab's button in the build phase, once refused for too little cash, then bought in place of the one held there (the alert's Ok) and drawn.</summary>
+    ZS_WeaponBase Buy(string name, string tab)
+    {
+        var prefab = ZS_GlobalList.GetAllWeapons().First(w => w.name == name);
+        var slot = tab == "Slot1" ? ZS_ItemSelector.WeaponSlot.Slot_1 : ZS_ItemSelector.WeaponSlot.Slot_2;
+        PlayerItemsTests.InShop(() =>
+        {
+            ShopSessionTests.SetCash(prefab.ItemPrice() - 1);
+            ShopSessionTests.Tab(tab);
+            ShopSessionTests.Click(ShopSessionTests.Buy(prefab));
+            Assert.That(player.ItemSelection.GetWeapon(slot).name, Does.Not.StartWith(name), "too little cash");
+            ShopSessionTests.SetCash(prefab.ItemPrice());
+            ShopSessionTests.Tab(tab);
+            ShopSessionTests.Click(ShopSessionTests.Buy(prefab));
+            ShopSessionTests.Click(AlertManager.Instance.transform.Find("Ok"));
+            Assert.That(ShopSessionTests.Cash, Is.EqualTo(0));
+        });
+        var bought = player.ItemSelection.GetWeapon(slot);
+        Assert.That(bought.name, Does.StartWith(name));
+        if (player.ItemSelection.GetCurrentWeapon() != bought) TestGame.Press(tab == "Slot1" ? KeyCode.Alpha1 : KeyCode.Alpha2);
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() == bought && player.ItemSelection.IsCurrentWeaponEquipped(), name + " drawn");
+        // The draw animation plays to its end before the fire.
+        EngineLoop.RunFrames(30);
+        return bought;
+    }
+
+    [Test]
+    public void TheMinigunsFireRateRisesWhileTheTriggerIsHeld()
+    {
+        ZS_WeaponBase minigun = Buy("Minigun", "Slot1");
+        // The frames between shots while the trigger is held, until it overheats.
+        var gaps = new System.Collections.Generic.List<int>();
+        Input.SetKey(KeyCode.Mouse0, true);
+        for (int frame = 0, ammo = minigun.Magazine.CurrentAmmo; frame < 90; frame++, EngineLoop.Step())
+            if (minigun.Magazine.CurrentAmmo < ammo)
+            {
+                gaps.Add(frame);
+                ammo = minigun.Magazine.CurrentAmmo;
+                frame = 0;
+            }
+        Assert.That(gaps.Count, Is.EqualTo(5));
+        Assert.That(gaps[1], Is.GreaterThan(2 * gaps[4]), "it spins up: " + string.Join(", ", gaps));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+}
