@@ -67,4 +67,63 @@ public class WeaponsTests
         Assert.That(gaps[1], Is.GreaterThan(2 * gaps[4]), "it spins up: " + string.Join(", ", gaps));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    /// <summary>A zombie of the given health at the offset from the player.</summary>
+    ZS_ZombieController Zombie(Vector3 offset, int health = 100)
+    {
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = player.transform.position + offset;
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
+        return zombie;
+    }
+
+    /// <summary>One pull of the trigger: pressed for a frame, then released.</summary>
+    void Shoot(int frames = 1)
+    {
+        Input.SetKey(KeyCode.Mouse0, true);
+        EngineLoop.RunFrames(frames);
+        Input.SetKey(KeyCode.Mouse0, false);
+        EngineLoop.Step();
+    }
+
+    [Test]
+    public void TheShotgunsSpreadHitsSeveralZombiesAndItReloadsShellByShell()
+    {
+        ZS_WeaponBase shotgun = Buy("Shotgun", "Slot1");
+        var zombies = new[] { -0.8f, 0f, 0.8f }.Select(x => Zombie(new Vector3(x, 0, 6), 1000)).ToArray();
+        Shoot();
+        Assert.That(zombies.Count(z => z.Health.Health < 1000f), Is.GreaterThan(1), "one shot's pellets spread");
+        // They fall, not to end the player while it reloads.
+        foreach (var zombie in zombies) zombie.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
+        var magazine = shotgun.Magazine;
+        for (int i = 0; i < 5; i++)
+        {
+            EngineLoop.RunFrames(50);
+            Shoot();
+        }
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(0));
+        int stored = magazine.StoredAmmo;
+
+        // A shell a half second: broken off by drawing the other weapon once two are in, it keeps the two.
+        TestGame.Press(ControlsSettings.ControlType.Reload);
+        TestGame.RunUntil(() => magazine.CurrentAmmo == 1, "the first shell in");
+        EngineLoop.RunFrames(15);
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(1), "one shell at a time");
+        TestGame.RunUntil(() => magazine.CurrentAmmo == 2, "the second shell in");
+        TestGame.Press(KeyCode.Alpha3);
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeaponSlot() == ZS_ItemSelector.WeaponSlot.Slot_2 && player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn");
+        TestGame.Press(KeyCode.Alpha1);
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() == shotgun && player.ItemSelection.IsCurrentWeaponEquipped(), "the shotgun drawn again");
+        EngineLoop.RunFrames(60);
+        Assert.That(magazine.CurrentAmmo, Is.EqualTo(2));
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(stored - 2));
+        Assert.That(magazine.IsReloading, Is.False);
+        // Reloaded again, it fills up and stops.
+        TestGame.Press(ControlsSettings.ControlType.Reload);
+        TestGame.RunUntil(() => magazine.CurrentAmmo == 6, "the magazine full");
+        EngineLoop.RunFrames(60);
+        Assert.That(magazine.IsReloading, Is.False);
+        Assert.That(magazine.StoredAmmo, Is.EqualTo(stored - 6));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
