@@ -126,4 +126,29 @@ public class WeaponsTests
         Assert.That(magazine.StoredAmmo, Is.EqualTo(stored - 6));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [TestCase("GrenadeLauncher")]
+    [TestCase("RocketLauncher")]
+    public void ALaunchersShotExplodesWhereItLandsHurtingAZombieNearItAndNotOneFarOff(string name)
+    {
+        Buy(name, "Slot1");
+        ZS_ZombieController near = Zombie(new Vector3(0, 0, 30)), far = Zombie(new Vector3(0, 0, 60));
+        Shoot();
+        ZS_BulletOnContact shot = null;
+        TestGame.RunUntil(() => (shot = Object.FindObjectsOfType<ZS_BulletOnContact>().FirstOrDefault(b => b.gameObject.activeInHierarchy)) != null, "the shot");
+        TestGame.RunUntil(() => shot.GetComponent<Rigidbody>().velocity == Vector3.zero, "the shot landing");
+        Vector3 landed = shot.transform.position;
+        Assert.That(landed.z - player.transform.position.z, Is.GreaterThan(2f), "ahead, where the player aims");
+        // Zombies beside where it lies, within its blast radius, and beyond it, held there until it goes off.
+        bool Held(bool until)
+        {
+            near.transform.position = landed + new Vector3(1.5f, 0f, 0f);
+            far.transform.position = landed + new Vector3(20f, 0f, 0f);
+            return until;
+        }
+        TestGame.RunUntil(() => Held(near.Health.Health < 100f), "the zombie beside the blast hurt by it");
+        Assert.That(shot.gameObject.activeInHierarchy, Is.False, "gone off");
+        Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
