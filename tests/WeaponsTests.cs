@@ -23,26 +23,31 @@ public class WeaponsTests
     [TearDown]
     public void TearDown() => Input.ResetInputState();
 
-    /// <summary>The weapon bought with its tab's button in the build phase, once refused for too little cash, then bought in place of the one held there (the alert's Ok) and drawn.</summary>
+    /// <summary>The weapon bought with its tab's button in the build phase, once refused for too little cash, then bought in place of the one held there and drawn.</summary>
     ZS_WeaponBase Buy(string name, string tab)
     {
         var prefab = ZS_GlobalList.GetAllWeapons().First(w => w.name == name);
         var slot = tab == "Slot1" ? ZS_ItemSelector.WeaponSlot.Slot_1 : ZS_ItemSelector.WeaponSlot.Slot_2;
+        void Click()
+        {
+            // The tab shown again offers what the cash now covers.
+            ShopSessionTests.Tab("UsableItems");
+            ShopSessionTests.Tab(tab);
+            ShopSessionTests.Click(ShopSessionTests.Buy(prefab));
+        }
         PlayerItemsTests.InShop(() =>
         {
             ShopSessionTests.SetCash(prefab.ItemPrice() - 1);
-            ShopSessionTests.Tab(tab);
-            ShopSessionTests.Click(ShopSessionTests.Buy(prefab));
+            Click();
             Assert.That(player.ItemSelection.GetWeapon(slot).name, Does.Not.StartWith(name), "too little cash");
             ShopSessionTests.SetCash(prefab.ItemPrice());
-            ShopSessionTests.Tab(tab);
-            ShopSessionTests.Click(ShopSessionTests.Buy(prefab));
+            Click();
+            // The alert asks first, the bought weapon taking the place of the one held there.
             ShopSessionTests.Click(AlertManager.Instance.transform.Find("Ok"));
             Assert.That(ShopSessionTests.Cash, Is.EqualTo(0));
         });
         var bought = player.ItemSelection.GetWeapon(slot);
         Assert.That(bought.name, Does.StartWith(name));
-        if (player.ItemSelection.GetCurrentWeapon() != bought) TestGame.Press(tab == "Slot1" ? KeyCode.Alpha1 : KeyCode.Alpha2);
         TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() == bought && player.ItemSelection.IsCurrentWeaponEquipped(), name + " drawn");
         // The draw animation plays to its end before the fire.
         EngineLoop.RunFrames(30);
@@ -149,6 +154,17 @@ public class WeaponsTests
         TestGame.RunUntil(() => Held(near.Health.Health < 100f), "the zombie beside the blast hurt by it");
         Assert.That(shot.gameObject.activeInHierarchy, Is.False, "gone off");
         Assert.That(far.Health.Health, Is.EqualTo(100f), "out of the blast's reach");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheFlamethrowerBurnsTheZombiesInFrontAndNotOneBehind()
+    {
+        Buy("Flamethrower", "Slot2");
+        ZS_ZombieController front = Zombie(new Vector3(0, 0, 3), 1000), behind = Zombie(new Vector3(0, 0, -3), 1000);
+        Shoot(60);
+        Assert.That(front.Health.Health, Is.LessThan(1000f));
+        Assert.That(behind.Health.Health, Is.EqualTo(1000f));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
