@@ -65,6 +65,8 @@ namespace UnityEngine
             bool asScriptable = typeof(ScriptableObject).IsAssignableFrom(requested) && !requested.IsAbstract;
             string key = path + (asScriptable ? "|" + requested.FullName : "");
             if (s_Loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
+            // An asset that names its type is one object, whatever type it is asked for as.
+            if (s_Loaded.TryGetValue(path, out cached) && cached != null && (cached is GameObject || requested.IsInstanceOfType(cached))) return cached;
             string file = FindFile(path);
             if (file == null) return null;
             string text = File.ReadAllText(file);
@@ -75,6 +77,7 @@ namespace UnityEngine
                 try { json = JObject.Parse(text); }
                 catch (Newtonsoft.Json.JsonReaderException) { }
             }
+            if (json != null && json["$type"] != null) key = path;
             if (json != null && (json["components"] != null || json["children"] != null))
                 asset = AssetReader.ReadPrefab(json, go => s_Loaded[key] = go);
             else if (json != null && (json["$type"] != null || asScriptable))
