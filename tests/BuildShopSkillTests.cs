@@ -23,7 +23,7 @@ public class SkillTests
         Transform grid = TestGame.MenuObject("SkillTreeGroup/Section/Grid").transform;
         var shown = grid.GetComponentsInChildren<ZS_SkillTreeGridElement>().Select(e => e.Skill).ToArray();
         Assert.That(shown, Is.EquivalentTo(ZS_SkillManager.GetClassSkills(0)));
-        Assert.That(shown.Select(skill => skill.name), Is.EquivalentTo(new[] { "Base", "Health", "Berserk", "Drone", "Invulnerability" }));
+        Assert.That(shown.Select(skill => skill.name), Is.EquivalentTo(new[] { "Base", "Health", "Berserk", "Drone", "Invulnerability", "AutoReload", "Critical" }));
 
         // Rows count from the top: Health, at (1, 1), is the element one row under the base skill's.
         TestGame.Click(grid.Find("element_1_4").gameObject);
@@ -50,12 +50,13 @@ public class SkillTests
         Assert.That(ZS_SkillContainer.GetLevelForXP(300), Is.EqualTo(2));
         Assert.That(ZS_SkillContainer.GetXPLeft(350), Is.EqualTo(50));
 
-        // Base skill: 1 buyable level, Health 3, Berserk 2, Drone 1, Invulnerability 2, so 9 levels = 4500 XP at most.
+        // Base skill: 1 buyable level, Health 3, Berserk 2, Drone 1, Invulnerability 2, AutoReload 2, Critical 3, so 14 levels
+        // = 9000 XP at most (past the table's end each level takes its last step, 900).
         var container = ZS_SkillManager.InitDefault();
-        container.XPGained(0, 5000);
-        Assert.That(container.GetTotalXP(0), Is.EqualTo(4500));
+        container.XPGained(0, 20000);
+        Assert.That(container.GetTotalXP(0), Is.EqualTo(9000));
         container.XPGained(10, 50);
-        Assert.That(container.GetTotalXP(), Is.EqualTo(4500), "an out-of-range class gains nothing");
+        Assert.That(container.GetTotalXP(), Is.EqualTo(9000), "an out-of-range class gains nothing");
     }
 
     [Test]

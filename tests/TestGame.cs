@@ -63,6 +63,12 @@ public static class TestGame
     public static ZS_PlayerControl StartSession()
     {
         Boot();
+        return Play();
+    }
+
+    /// <summary>From the main menu, as StartSession does after the boot: Solo, Ready and Start, the local player spawned.</summary>
+    public static ZS_PlayerControl Play()
+    {
         RunUntil(() => UnityEngine.Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
         Click("MainMenuGroup/Solo");
         // The host room shows the chosen level behind it: the start waits until it is loaded.

@@ -168,3 +168,73 @@ public class WeaponsTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
+
+/// <summary>The skills that act on the player's weapons: learned in the main menu's skill tree, then played.</summary>
+public class WeaponSkillTests
+{
+    [TearDown]
+    public void TearDown() => Input.ResetInputState();
+
+    /// <summary>The skill shown in the skill tree, learned there with the point of the XP given, then a game started; the local player.</summary>
+    static ZS_PlayerControl LearnAndPlay(string skill)
+    {
+        MainMenuTests.BootToMenu();
+        TestGame.Click("MainMenuGroup/SkillTree");
+        EngineLoop.Step();
+        var element = TestGame.MenuObject("SkillTreeGroup/Section/Grid").GetComponentsInChildren<ZS_SkillTreeGridElement>().Single(e => e.Skill.name == skill);
+        TestGame.Click(element.gameObject);
+        TestGame.Click("SkillTreeGroup/Section/GiveXP");
+        TestGame.Click("SkillTreeGroup/Description/BuyActive/Buy");
+        Assert.That(ZS_SkillManager.GetPlayerSkillContainer().GetLevel(element.Skill), Is.EqualTo(1));
+        TestGame.Click("SkillTreeGroup/Back");
+        var player = TestGame.Play();
+        TestGame.RunUntil(() => player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn");
+        for (int i = 0; i < 30; i++)
+        {
+            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(player.transform.position + new Vector3(0, 1.4f, 8)));
+            EngineLoop.Step();
+        }
+        return player;
+    }
+
+    [Test]
+    public void AutoReloadRefillsTheMagazineOfAWeaponPutAwayForItsTime()
+    {
+        var player = LearnAndPlay("AutoReload");
+        ZS_WeaponBase rifle = player.ItemSelection.GetCurrentWeapon();
+        Input.SetKey(KeyCode.Mouse0, true);
+        EngineLoop.RunFrames(20);
+        Input.SetKey(KeyCode.Mouse0, false);
+        int left = rifle.Magazine.CurrentAmmo;
+        Assert.That(left, Is.LessThan(30));
+        // Put away for the five seconds of its first level, then drawn again.
+        TestGame.Press(KeyCode.Alpha1);
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != rifle && player.ItemSelection.IsCurrentWeaponEquipped(), "the other weapon drawn");
+        EngineLoop.RunFrames(330);
+        TestGame.Press(KeyCode.Alpha3);
+        TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() == rifle && player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn again");
+        Assert.That(rifle.Magazine.CurrentAmmo, Is.EqualTo(30));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ACriticalHitDoesMoreDamage()
+    {
+        var player = LearnAndPlay("Critical");
+        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
+        zombie.transform.position = player.transform.position + new Vector3(0, 0, 3);
+        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+        // The rifle's hits, 25 each, one in ten of them critical at the skill's first level.
+        var hits = new System.Collections.Generic.List<float>();
+        Input.SetKey(KeyCode.Mouse0, true);
+        for (int i = 0; i < 120; i++)
+        {
+            float before = zombie.Health.Health;
+            EngineLoop.Step();
+            if (zombie.Health.Health < before) hits.Add(before - zombie.Health.Health);
+        }
+        Assert.That(hits.Count(hit => hit == 25f), Is.GreaterThan(5));
+        Assert.That(hits, Has.Some.EqualTo(37.5f), "half again as much");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+}
