@@ -10,14 +10,19 @@ public class WeaponsTests
     [SetUp]
     public void SetUp()
     {
-        player = TestGame.StartSession();
+        player = Aim(TestGame.StartSession());
+    }
+
+    /// <summary>The rifle drawn, the mouse kept on a point ahead of the player while the camera settles.</summary>
+    public static ZS_PlayerControl Aim(ZS_PlayerControl player)
+    {
         TestGame.RunUntil(() => player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn");
-        // The mouse kept on a point ahead of the player while the camera settles.
         for (int i = 0; i < 30; i++)
         {
             Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(player.transform.position + new Vector3(0, 1.4f, 8)));
             EngineLoop.Step();
         }
+        return player;
     }
 
     [TearDown]
@@ -27,6 +32,7 @@ public class WeaponsTests
     ZS_WeaponBase Buy(string name, string tab)
     {
         var prefab = ZS_GlobalList.GetAllWeapons().First(w => w.name == name);
+        Assert.That(prefab.ItemName(), Is.EqualTo(System.Text.RegularExpressions.Regex.Replace(name, "(?<=.)([A-Z])", " $1")), "its English name");
         var slot = tab == "Slot1" ? ZS_ItemSelector.WeaponSlot.Slot_1 : ZS_ItemSelector.WeaponSlot.Slot_2;
         void Click()
         {
@@ -187,14 +193,7 @@ public class WeaponSkillTests
         TestGame.Click("SkillTreeGroup/Description/BuyActive/Buy");
         Assert.That(ZS_SkillManager.GetPlayerSkillContainer().GetLevel(element.Skill), Is.EqualTo(1));
         TestGame.Click("SkillTreeGroup/Back");
-        var player = TestGame.Play();
-        TestGame.RunUntil(() => player.ItemSelection.IsCurrentWeaponEquipped(), "the rifle drawn");
-        for (int i = 0; i < 30; i++)
-        {
-            Input.SetMousePosition(ZS_PlayerCamera.TargetCamera.WorldToScreenPoint(player.transform.position + new Vector3(0, 1.4f, 8)));
-            EngineLoop.Step();
-        }
-        return player;
+        return WeaponsTests.Aim(TestGame.Play());
     }
 
     [Test]
