@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// One player's row in the cash panel: a cash counter that moves toward the server value, pooled
 /// popups for gains and losses, health and armour bars, and a ready or dead marker.
 /// </summary>
-public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCallbackSystem.GlobalCallbackInterface, GlobalCallbackSystem.LocalCallbackInterface, GlobalCallbackSystem.CallbackInterface, ZS_IOnChangeHealth, ZS_IOnPlayerDied, ZS_IOnPlayerReadinessChanged, ZS_ISpawnDeadPlayers
+public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCallbackSystem.GlobalCallbackInterface, GlobalCallbackSystem.LocalCallbackInterface, GlobalCallbackSystem.CallbackInterface, ZS_IOnChangeHealth, ZS_IOnPlayerDied, ZS_IOnPlayerReadinessChanged, ZS_ISpawnDeadPlayers, ZS_IOnPlayerSpawned
 {
     [Serializable]
     private struct PlayerState
@@ -76,6 +76,11 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
     private bool isPlayerDead;
     private bool isPlayerReady;
 
+    /// <summary>
+    /// The health of the row's player's body, whose changes move the health bar as they happen.
+    /// </summary>
+    private ZS_Health watchedHealth;
+
 	protected void Awake()
 	{
 		cashElement.Start(this);
@@ -103,6 +108,7 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
 		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerDied>(this);
 		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerReadinessChanged>(this);
 		GlobalCallbackSystem.RegisterCallback<ZS_ISpawnDeadPlayers>(this);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerSpawned>(this);
 
         // A row with no player is cleared to neither ready nor dead with a transparent background.
         if (Player == null)
@@ -123,6 +129,8 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
 		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
 		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerReadinessChanged>(this);
 		GlobalCallbackSystem.UnregisterCallback<ZS_ISpawnDeadPlayers>(this);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerSpawned>(this);
+		WatchHealth(null);
 
         // Dropping the player on disable makes the row come back cleared when it is enabled again.
         this.SetPlayerControl(null);
@@ -233,7 +241,23 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
             // A player without a control object counts as dead.
             this.isPlayerDead = (connectedPlayer.control == null || connectedPlayer.control.Health.IsDead);
         }
+        WatchHealth(connectedPlayer.control != null ? connectedPlayer.control.Health : null);
         UpdateState();
+    }
+
+    private void WatchHealth(ZS_Health health)
+    {
+        if (watchedHealth != null)
+            watchedHealth.OnHealthChanged.Unregister(this);
+        watchedHealth = health;
+        if (health != null)
+            health.OnHealthChanged.Register(this);
+    }
+
+    void ZS_IOnPlayerSpawned.OnPlayerSpawned(ZS_PlayerControl player, bool isLocal)
+    {
+        if (Player != null && player.CharacterControl.OwningPlayer == Player.connectedPlayer.player)
+            WatchHealth(player.Health);
     }
 
     public void SetColour(Color textColor)
@@ -262,10 +286,9 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
 
     void ZS_IOnChangeHealth.OnChangeHealth(ZS_ConnectedPlayerObject player, ZS_Health targetHealth, bool isDead, ZS_Vector3 direction, float damage, float healthFrom, float healthTo, EDamageType damageType, GameObject ownerObject, OnHealthChangeInfo info)
     {
-        if(Player != null && Player.connectedPlayer.player == player)
+        // player is the one who did the damage; the row follows its own player's health.
+        if(Player != null && targetHealth == watchedHealth)
         {
-            // This interface is not registered in OnEnable, so this runs only if something else
-            // registers it.
             healthBar.size = targetHealth.HealthPerc;
         }
     }

@@ -324,6 +324,9 @@ public class ZS_PlayerControlNetworked : ZS_PlayerControl, ZS_IOnRequestSync
 
 	private void OnMessage(SetBerserkStateMessage message)
 	{
+		// The owner sent this state and holds it already; its echo carries no times.
+		if(CharacterControl.Owner.IsCurrent)
+			return;
 		ApplyBerserkState(message.After, message.Damage, message.RunTime, message.Cooldown);
 	}
 

@@ -98,6 +98,96 @@ public class HudTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    static Color SlotColour(string slot) => Hud("PlayerUI/Inventory/" + slot).GetComponent<Image>().color;
+
+    /// <summary>The frames, of those run until the wave starts, in which the countdown's beep started.</summary>
+    static int BeepsUntilTheWave()
+    {
+        AudioClip beep = Resources.Load<AudioCollection>("GameControllers/WaveCountdownSound")[0];
+        int beeps = 0;
+        for (int i = 0; i < 600 && ZS_WaveSystemClient.Instance.CurrentWaveState != EWaveState.WavePhase; i++)
+        {
+            EngineLoop.Step();
+            beeps += Object.FindObjectOfType<ZS_UISoundManager>().GetComponentsInChildren<AudioSource>().Count(a => a.clip == beep && a.isPlaying);
+        }
+        return beeps;
+    }
+
+    [Test]
+    public void HudPanelsShowTheInventoryTheTeamTheWaveRewardTheCountdownAndTheClearedWave()
+    {
+        ZS_PlayerControl player = TestGame.StartSession();
+        EngineLoop.RunFrames(10);
+        // The bar's three weapon slots, numbered, the drawn second one bright; no grenade is held.
+        Assert.That(Enumerable.Range(0, 3).Select(i => Hud("PlayerUI/Inventory/Slot" + i + "/Index").GetComponent<Text>().text), Is.EqualTo(new[] { ".1", ".2", ".3" }));
+        Assert.That(Enumerable.Range(0, 3).Select(i => Hud("PlayerUI/Inventory/Slot" + i).GetComponent<Image>().enabled), Is.EqualTo(new[] { true, true, false }), "two weapons held");
+        Assert.That(Hud("PlayerUI/Inventory/Grenade").GetComponent<Image>().enabled, Is.False);
+        Assert.That(SlotColour("Slot1"), Is.EqualTo(Color.white));
+        TestGame.Press(ControlsSettings.ControlType.EquipPistol);
+        TestGame.RunUntil(() => SlotColour("Slot0") == Color.white, "the first slot marked");
+        Assert.That(SlotColour("Slot1"), Is.EqualTo(Color.grey));
+
+        // The team panel: the player's row with his cash, not ready, and his health bar falling as he is hit.
+        Transform row = Hud("CashTab/Panel/Main");
+        Assert.That(row.Find("Cash").GetComponent<Text>().text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName() + ": $500"));
+        Assert.That(row.Find("State").gameObject.activeSelf, Is.False);
+        player.Health.TakeDamage(null, 25, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(row.Find("Health").GetComponent<Scrollbar>().size, Is.EqualTo(0.75f), "at the hit");
+
+        // The wave cleared: its banner, the cash reward; ready, the countdown beeps down to the wave.
+        BuildModeTests.ToBuildPhase();
+        Assert.That(Hud("WaveCluster/WaveCleared").gameObject.activeSelf, "the wave-cleared banner");
+        Assert.That(Hud("WaveInformation/Panel").GetComponentsInChildren<Text>().Select(t => t.text), Is.EqualTo(new[] { "+$100 for surviving the wave" }));
+        TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
+        Assert.That(row.Find("State").gameObject.activeSelf, "marked ready");
+        Assert.That(ZS_WaveSystemClient.Instance.CurrentWaveState, Is.EqualTo(EWaveState.StartingWavePhase));
+        EngineLoop.RunFrames(15);
+        Assert.That(Hud("WaveStuff/Timer").GetComponent<CanvasGroup>().alpha, Is.EqualTo(1f), "the big countdown");
+        Assert.That(Hud("WaveStuff/Timer/Seconds").GetComponent<Text>().text, Is.EqualTo("4"));
+        Assert.That(BeepsUntilTheWave(), Is.EqualTo(4), "at 4, 3, 2 and 1 seconds");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void BerserkLearnedInTheSkillTreeShowsItsIconAndTintWhenUsedAndItsCooldownGreysTheIcon()
+    {
+        ZS_PlayerControl player = TestGame.StartSession(() =>
+        {
+            TestGame.Click("MainMenuGroup/SkillTree");
+            EngineLoop.Step();
+            TestGame.Click("SkillTreeGroup/Section/GiveXP");
+            TestGame.Click(TestGame.MenuObject("SkillTreeGroup/Section/Grid/element_0_4"));
+            TestGame.Click("SkillTreeGroup/Description/BuyActive/Buy");
+            TestGame.Click("SkillTreeGroup/Back");
+            // The main menu shows again before Solo is pressed.
+            EngineLoop.RunFrames(120);
+        });
+        Image icon = Hud("PlayerUI/UltiIcon/Active").GetComponent<Image>(), tint = Hud("PlayerUI/UltiTint").GetComponent<Image>();
+        try
+        {
+            EngineLoop.Step();
+            Assert.That(icon.gameObject.activeSelf && icon.fillAmount == 1f, "ready");
+            Assert.That(icon.sprite, Is.SameAs(player.BerserkSkill.SpriteUnlocked));
+            // Berserk starts as a hit takes the armoured player's health to its limit.
+            PlayerSessionTests.BuyArmour();
+            player.Health.TakeDamage(null, 80, ZS_Vector3.zero, EDamageType.Unknown);
+            Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
+            EngineLoop.RunFrames(60);
+            Assert.That(tint.color.a, Is.GreaterThan(0f), "the red tint blinks");
+            Assert.That(tint.color.r, Is.EqualTo(1f));
+            Assert.That(icon.fillAmount, Is.LessThan(1f).And.GreaterThan(0f), "draining while it lasts");
+            TestGame.RunUntil(() => player.BerserkCooldown.CurrentState == ZS_PlayerControl.SkillCooldown.EState.Cooldown, "berserk's time over");
+            EngineLoop.RunFrames(60);
+            Assert.That(icon.fillAmount, Is.LessThan(0.1f), "refilling from empty in its cooldown");
+            Assert.That(tint.color.a, Is.EqualTo(0f), "the tint gone");
+        }
+        finally
+        {
+            ZS_SkillManager.Reset();
+        }
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
     internal static Text[] Digits(RectTransform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i))
         .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentInChildren<Text>()).ToArray();
 

@@ -37,7 +37,7 @@ public class PlayerSessionTests
     }
 
     /// <summary>The shop's armour bought with its key, its equipment tab and the armour's buy button, then the shop closed.</summary>
-    static void BuyArmour()
+    internal static void BuyArmour()
     {
         BuildModeTests.ToBuildPhase();
         TestGame.Press(ControlsSettings.ControlType.ShowShop);

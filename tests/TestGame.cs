@@ -59,11 +59,13 @@ public static class TestGame
     /// <summary>
     /// What the program does to start playing: boot to the main menu, press Solo, Ready and Start in the host room,
     /// then frames until the level runs with the local player spawned. Returns the local player.
+    /// inMenu runs in the main menu before Solo is pressed.
     /// </summary>
-    public static ZS_PlayerControl StartSession()
+    public static ZS_PlayerControl StartSession(System.Action inMenu = null)
     {
         Boot();
         RunUntil(() => UnityEngine.Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
+        inMenu?.Invoke();
         Click("MainMenuGroup/Solo");
         // The host room shows the chosen level behind it: the start waits until it is loaded.
         EngineLoop.RunFrames(2);

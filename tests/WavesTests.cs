@@ -37,9 +37,9 @@ public class WavesTests
         Assert.That(Hud("ZombiesLeft"), Is.EqualTo(zombies.Length.ToString()));
 
         player.transform.position = new Vector3(0f, 0f, 22f);
-        float before = zombies[0].transform.position.z;
+        float before = Vector3.Distance(zombies[0].transform.position, player.transform.position);
         EngineLoop.RunFrames(60);
-        Assert.That(zombies[0].transform.position.z, Is.LessThan(before - 0.5f), "heading for the player");
+        Assert.That(Vector3.Distance(zombies[0].transform.position, player.transform.position), Is.LessThan(before - 0.5f), "heading for the player");
 
         foreach (var z in zombies) z.Health.Remove();
         EngineLoop.RunFrames(2);

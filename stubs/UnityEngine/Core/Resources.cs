@@ -65,6 +65,8 @@ namespace UnityEngine
             bool asScriptable = typeof(ScriptableObject).IsAssignableFrom(requested) && !requested.IsAbstract;
             string key = path + (asScriptable ? "|" + requested.FullName : "");
             if (s_Loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
+            // A file that names its own type is one asset, whatever type its loader asks for.
+            if (s_Loaded.TryGetValue(path, out cached) && cached != null && requested.IsInstanceOfType(cached)) return cached;
             string file = FindFile(path);
             if (file == null) return null;
             string text = File.ReadAllText(file);
@@ -78,7 +80,10 @@ namespace UnityEngine
             if (json != null && (json["components"] != null || json["children"] != null))
                 asset = AssetReader.ReadPrefab(json, go => s_Loaded[key] = go);
             else if (json != null && (json["$type"] != null || asScriptable))
+            {
+                if (json["$type"] != null) key = path;
                 asset = AssetReader.ReadScriptableObject(json, requested, so => { so.name = Path.GetFileNameWithoutExtension(file); s_Loaded[key] = so; });
+            }
             else asset = new TextAsset(text);
             asset.name = Path.GetFileNameWithoutExtension(file);
             s_Loaded[key] = asset;
