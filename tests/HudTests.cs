@@ -127,6 +127,9 @@ public class HudTests
         TestGame.RunUntil(() => SlotColour("Slot0") == Color.white, "the first slot marked");
         Assert.That(SlotColour("Slot1"), Is.EqualTo(Color.grey));
 
+        // Over the player, the local player's marker.
+        Assert.That(player.transform.Find("Icon/Local").gameObject.activeSelf && !player.transform.Find("Icon/Other").gameObject.activeSelf);
+
         // The team panel: the player's row with his cash, not ready, and his health bar falling as he is hit.
         Transform row = Hud("CashTab/Panel/Main");
         Assert.That(row.Find("Cash").GetComponent<Text>().text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName() + ": $500"));
