@@ -52,13 +52,9 @@ public class HostRoomTests
         Assert.That(Label("PlayerList/Player/Name"), Is.EqualTo(PlatformIntegration.Instance.GetPlayerName()));
         Assert.That(Label("PlayerList/Header"), Is.EqualTo("Public"));
 
-        // The level list holds every level; the chosen one is shown with its map.
-        TestGame.Click(kRoom + "LevelSelect");
-        GameObject[] levels = Shown("LevelSelect/Dropdown");
-        Assert.That(levels, Has.Length.EqualTo(ZS_GlobalList.GetAllLevels().Length));
-        TestGame.Click(levels[0]);
+        // The one level is the chosen one, shown with its map (no level to pick: the picker is hidden).
         Assert.That(server.CurrentLevel, Is.EqualTo(ZS_GlobalList.GetAllLevels()[0]));
-        Assert.That(Label("MapContent/Name"), Is.EqualTo(Label("LevelSelect/Name")).And.EqualTo((string)server.CurrentLevel.levelDisplayName));
+        Assert.That(Label("MapContent/Name"), Is.EqualTo((string)server.CurrentLevel.levelDisplayName));
 
         // Difficulty: the host's choice reaches the lobby and is shown.
         ZS_LevelInformation.Difficulty before = server.Difficulty;

@@ -54,6 +54,24 @@ public class MainMenuTests
     }
 
     [Test]
+    public void MainMenuShowsThePlayerTheOnlineCountAndTheVersionTakesOnlineClicksOnlineAndHidesTheLevelPickerOfOneLevel()
+    {
+        BootToMenu();
+        EngineLoop.Step();
+        Assert.That(TestGame.MenuObject("MainMenuGroup/PlayerStatus").GetComponent<Text>().text, Is.EqualTo(PlatformIntegration.Instance.GetPlayerName() + " - 1 online"));
+        Assert.That(TestGame.MenuObject("MainMenuGroup/Version/Text").GetComponent<Text>().text, Is.EqualTo("v" + Application.version));
+        Assert.That(new[] { "FindGame", "QuickPlay", "HostGame" }.All(b => TestGame.MenuObject("MainMenuGroup/" + b).GetComponent<MainMenuButton>().ClicksAccepted), "online, the online buttons take clicks");
+
+        // With one level the host room has no level to pick.
+        Assert.That(ZS_GlobalList.GetAllLevels(), Has.Length.EqualTo(1));
+        TestGame.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => TestGame.MenuObject(HostRoomTests.kRoom).activeInHierarchy, "the solo room");
+        Assert.That(TestGame.MenuObject(HostRoomTests.kRoom + "LevelSelect").activeSelf, Is.False);
+        Assert.That(TestGame.MenuObject(HostRoomTests.kRoom + "DifficultySelect").activeSelf);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void HostGameAsksForTheServerNameAndPasswordThatOkHostsWithAndCancelHostsNothing()
     {
         BootToMenu();
