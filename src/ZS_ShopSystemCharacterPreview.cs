@@ -116,7 +116,7 @@ public class ZS_ShopSystemCharacterPreview : ZS_UIElement, IDragHandler
 
 		isActivated = true;
 
-		targetCamera = characterPreviewObject.GetComponentInChildren<Camera>();
+		targetCamera = characterPreviewObject.GetComponentInChildren<Camera>(true);
 		UnityUtilities.LightAssert(targetCamera != null, "targetCamera");
 
 		characterPreviewObject.Initialise(SingletonBase<ZS_GameManagerClient>.Instance.CurrentPlayer.BodyInfo);

@@ -86,6 +86,29 @@ public class ShopSessionTests
     }
 
     [Test]
+    public void TheShopsPreviewShowsThePlayersCharacterHoldingTheHoveredWeaponAgainEachTimeTheShopOpens()
+    {
+        var weapons = ZS_GlobalList.GetAllWeapons();
+        ZS_WeaponBase rifle = weapons.First(w => w.name == "Rifle"), minigun = weapons.First(w => w.name == "Minigun");
+        var preview = Screen.GetComponentInChildren<ZS_CharacterPreview>(true);
+        for (int open = 0; open < 2; open++)
+        {
+            TestGame.Press(ControlsSettings.ControlType.ShowShop);
+            Assert.That(preview.gameObject.activeInHierarchy, "shown with the shop");
+            Assert.That(preview.ItemSelection.GetCurrentWeapon().OrigPrefab, Is.SameAs(rifle), "the held weapon of the first slot's tab");
+            var row = Screen.GetComponentsInChildren<ZS_ShopSystemBuyInventoryElementUI>().Single(r => r.transform.Find("Name").GetComponent<Text>().text == minigun.ItemName());
+            ExecuteEvents.Execute(row.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            Assert.That(preview.ItemSelection.GetCurrentWeapon().OrigPrefab, Is.SameAs(minigun), "the hovered one");
+            Assert.That(preview.ItemSelection.GetCurrentWeapon().transform.IsChildOf(preview.transform), "in the preview's hands");
+            TestGame.Press(ControlsSettings.ControlType.ShowShop);
+            EngineLoop.RunFrames(30);
+            Assert.That(preview.gameObject.activeInHierarchy, Is.False, "hidden with the shop");
+        }
+        Assert.That(preview.transform.Find("Body").childCount, Is.GreaterThan(0), "the player's character's body");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void AHeldWeaponsRowOpensTheUpgradeMenuWhoseButtonBuysItsNextLevel()
     {
         var rifle = ZS_GlobalList.GetAllWeapons()[0];
