@@ -52,5 +52,22 @@ public class ZS_HostRoom_CharacterSelection : ZS_UIElement
         }
 
         UpdateChildElementList();
+
+        ListenForEvent<ZS_HostRoomEvent_OnCharacterChange>(OnCharacterChange);
+    }
+
+    /// <summary>
+    /// The local player's character is the one shown, and the look editor is handed its body.
+    /// </summary>
+    private void OnCharacterChange(ZS_HostRoomEvent_OnCharacterChange characterChange)
+    {
+        if (!characterChange.player.PlayerIdentity.IsCurrent)
+            return;
+
+        spawnedCharacters[visibleCharacter].gameObject.SetActive(false);
+        visibleCharacter = characterChange.characterIndex;
+        spawnedCharacters[visibleCharacter].gameObject.SetActive(true);
+
+        CallEvent(new ZS_HostRoomEvent_SetCustomizatorInformation(visibleCharacter, CurrentCustomizator));
     }
 }

@@ -44,6 +44,13 @@ public class ZS_UICustomizator : ZS_UIElement
     private void OnEvent_SetCustomizatorInformation(ZS_HostRoomEvent_SetCustomizatorInformation setInformation)
     {
         characterSelector.value = setInformation.bodyType;
+
+        // The body's customisable parts become the rows; a body without any has none.
+        ZS_CustomizatorParent parts = setInformation.playerBodyInfo.GetComponentInChildren<ZS_CustomizatorParent>(true);
+        if (parts != null)
+            CreateUIForCharacter(parts);
+        else
+            DeleteLastElements();
     }
 
     private void DeleteLastElements()

@@ -112,6 +112,80 @@ public class HostRoomTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    /// <summary>The host room's shown body of the character at the index.</summary>
+    static Transform Body(int index) => TestGame.MenuObject("HostRoomGroup/HostRoom/CharacterSelection").transform.GetChild(index);
+
+    /// <summary>The look editor's rows (its templates aside).</summary>
+    static GameObject[] Rows() => TestGame.MenuObject(kRoom + "ChangeCharacter/Customizator").transform.Cast<Transform>()
+        .Where(t => t.gameObject.activeSelf && t.GetComponent<ZS_UICustomizatorElement>() != null).Select(t => t.gameObject).ToArray();
+
+    static GameObject Row(string text) => Rows().Single(row => row.transform.Find("Text").GetComponent<Text>().text == text);
+
+    /// <summary>A click on the character's entry in the change screen; the screen is redrawn in the next frame.</summary>
+    static void Choose(int character)
+    {
+        TestGame.Click(Shown("ChangeCharacter/Entries")[character]);
+        EngineLoop.Step();
+    }
+
+    static void SoloRoom()
+    {
+        TestGame.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => TestGame.MenuObject(kRoom).activeInHierarchy, "the solo room");
+    }
+
+    [Test]
+    public void TheChosenCharacterShowsWithItsLookRowsWhoseChangesShowOnItsBodyAndTheChoiceIsReadBackAfterARestart()
+    {
+        Menu();
+        SoloRoom();
+        int first = UserDataManager.Instance.UserData.lastSelectedCharacter, worker = 1;
+        Assert.That(ZS_GlobalList.GetAllPlayerChars()[worker].CharacterName, Is.EqualTo("Worker"));
+        Assert.That(Body(first).gameObject.activeSelf && !Body(1 - first).gameObject.activeSelf, "the chosen character shows");
+        try
+        {
+            TestGame.Click(kRoom + "Buttons/ChangeCharacter");
+            EngineLoop.RunFrames(30);
+            Choose(worker);
+            Transform outfit = Body(worker).Find("Outfit");
+            Assert.That(Body(worker).gameObject.activeSelf && !Body(0).gameObject.activeSelf);
+            // The worker's outfit in rows: a toggle for each of the helmet and its lamp, a range for the hair, a texture for the shirt.
+            Assert.That(Rows().Select(row => row.transform.Find("Text").GetComponent<Text>().text), Is.EquivalentTo(new[] { "Helmet", "Lamp", "Hair", "Shirt" }));
+            Assert.That(Row("Helmet").GetComponent<Toggle>().isOn, Is.False);
+            Assert.That(Row("Hair").GetComponent<Slider>().maxValue, Is.EqualTo(2));
+            Assert.That(Row("Shirt").GetComponent<Slider>().maxValue, Is.EqualTo(1));
+            TestGame.Click(Row("Helmet"));
+            Assert.That(outfit.Find("Helmet").gameObject.activeSelf, "the toggle puts the helmet on");
+            Row("Hair").GetComponent<Slider>().value = 2;
+            Assert.That(outfit.Find("Beard").gameObject.activeSelf && !outfit.Find("ShortHair").gameObject.activeSelf, "the range picks the beard");
+            Row("Shirt").GetComponent<Slider>().value = 1;
+            Assert.That(outfit.Find("Shirt").GetComponent<SkinnedMeshRenderer>().sharedMaterials[0].name, Does.StartWith("ShirtRed"));
+
+            // Another character and back: the look stays with the worker, and its rows show it.
+            Choose(0);
+            Assert.That(Rows(), Is.Empty, "the survivor has no outfit parts");
+            Choose(worker);
+            Assert.That(outfit.Find("Helmet").gameObject.activeSelf && outfit.Find("Beard").gameObject.activeSelf);
+            Assert.That(Row("Helmet").GetComponent<Toggle>().isOn && Row("Hair").GetComponent<Slider>().value == 2);
+
+            // The next start of the program reads the choice back.
+            string folder = Application.persistentDataPath;
+            TestGame.Reset();
+            Application.SetDataFolder(folder);
+            typeof(SimpleSingleton<UserDataManager>).GetProperty("Instance").SetValue(null, null);
+            BootScene.Create();
+            TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu");
+            SoloRoom();
+            Assert.That(Body(worker).gameObject.activeSelf && !Body(0).gameObject.activeSelf, "the worker again");
+            Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+        }
+        finally
+        {
+            // User data outlives the test in this process: the first character again.
+            ZS_ServerManagment.Instance.ClientChangeCharacter(first);
+        }
+    }
+
     [Test]
     public void ReadyAndStartPressedWhileTheLevelReloadsStartTheGameOnceItIsLoaded()
     {
