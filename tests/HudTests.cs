@@ -171,9 +171,9 @@ public class HudTests
             EngineLoop.Step();
             Assert.That(icon.gameObject.activeSelf && icon.fillAmount == 1f, "ready");
             Assert.That(icon.sprite, Is.SameAs(player.BerserkSkill.SpriteUnlocked));
-            // Berserk starts as a hit takes the armoured player's health to its limit.
+            // Berserk starts as a hit takes the armoured player's health to its limit (the armour takes 50 of the 130).
             PlayerSessionTests.BuyArmour();
-            player.Health.TakeDamage(null, 80, ZS_Vector3.zero, EDamageType.Unknown);
+            player.Health.TakeDamage(null, 130, ZS_Vector3.zero, EDamageType.Unknown);
             Assert.That(player.BerserkCooldown.CurrentState, Is.EqualTo(ZS_PlayerControl.SkillCooldown.EState.Enabled));
             EngineLoop.RunFrames(60);
             Assert.That(tint.color.a, Is.GreaterThan(0f), "the red tint blinks");
