@@ -1,0 +1,66 @@
+using System.Linq;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The zombie kinds of the shipped data: the level's wave categories, and each kind met in a wave that the server console queues.</summary>
+public class ZombieKindsTests
+{
+    static ZS_ZombieController[] Alive() => Object.FindObjectsOfType<ZS_ZombieController>().Where(z => z.gameObject.activeInHierarchy && !z.Health.IsDead).ToArray();
+
+    static Transform Console(string path) => GameObject.Find("Pause(Clone)").transform.Find("Menu/Window/ServerControls/" + path);
+
+    /// <summary>The server console opened from the pause menu (Escape, Server), the action done in it, the pause menu closed.</summary>
+    static void InConsole(System.Action action)
+    {
+        TestGame.Press(ControlsSettings.ControlType.PauseGame);
+        TestGame.Click(GameObject.Find("Pause(Clone)").transform.Find("Menu/Window/Pause/Server").gameObject);
+        EngineLoop.Step();
+        action();
+        TestGame.Press(ControlsSettings.ControlType.PauseGame);
+    }
+
+    /// <summary>The starting zombies killed and the next wave started with the ready key.</summary>
+    static void PlayNextWave()
+    {
+        TestGame.RunUntil(() => Alive().Length == 2, "the starting zombies");
+        foreach (var z in Alive()) z.Health.Remove();
+        EngineLoop.Step();
+        TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
+        TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the wave");
+    }
+
+    /// <summary>A session whose first wave the server console makes one zombie of the kind, met in that wave: it stands at the offset from the player.</summary>
+    static ZS_ZombieController Meet(EZombieType type, Vector3 offset, out ZS_PlayerControl player)
+    {
+        player = TestGame.StartSession();
+        InConsole(() =>
+        {
+            var row = Console("CustomWave/Zombies").Cast<Transform>().Single(r => r.gameObject.activeSelf && r.Find("Name").GetComponent<Text>().text == type.ToString());
+            row.Find("Amount").GetComponent<InputField>().text = "1";
+            TestGame.Click(Console("CustomWave/Add").gameObject);
+        });
+        PlayNextWave();
+        TestGame.RunUntil(() => Alive().Any(z => z.ZombieType == type), "the " + type + " spawned");
+        var zombie = Alive().Single(z => z.ZombieType == type);
+        zombie.transform.position = player.transform.position + offset;
+        return zombie;
+    }
+
+    [Test]
+    public void TheTenthWaveBringsExplodersSpecialsAndABossOfTheLevelsCategories()
+    {
+        TestGame.StartSession();
+        InConsole(() => Console("ChangeWave").GetComponent<InputField>().onEndEdit.Invoke("10"));
+        PlayNextWave();
+        var waves = ZS_WaveSystemServer.Instance;
+        TestGame.RunUntil(() => Alive().Length == waves.TotalZombieCount, "the wave's zombies");
+        var kinds = Alive().Select(z => z.ZombieType).ToArray();
+        EZombieType[] special = { EZombieType.ZombieSpecialArmoured, EZombieType.ZombieSpecialButcher, EZombieType.ZombieSpecialNun, EZombieType.ZombieSpecialPrisoner,
+            EZombieType.ZombieSpecialSpitter, EZombieType.ZombieSpecialSuicider, EZombieType.ZombieSpecialTentacle };
+        Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBoomer), Is.EqualTo(2), "a twentieth explodes");
+        Assert.That(kinds.Count(k => special.Contains(k)), Is.EqualTo(3), "the specials on top");
+        Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBerserker || k == EZombieType.ZombieSpecialSoupex), Is.EqualTo(1), "the tenth wave's boss");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+}
