@@ -20,12 +20,17 @@ public class ZombieKindsTests
         TestGame.Press(ControlsSettings.ControlType.PauseGame);
     }
 
-    /// <summary>The starting zombies killed and the next wave started with the ready key.</summary>
-    static void PlayNextWave()
+    /// <summary>The starting zombies killed: the build phase.</summary>
+    static void ToBuildPhase()
     {
         TestGame.RunUntil(() => Alive().Length == 2, "the starting zombies");
         foreach (var z in Alive()) z.Health.Remove();
         EngineLoop.Step();
+    }
+
+    /// <summary>The next wave started with the ready key.</summary>
+    static void PlayNextWave()
+    {
         TestGame.Press(ControlsSettings.ControlType.ReadyPlayer);
         TestGame.RunUntil(() => ZS_WaveSystemServer.Instance.CurrentWaveState() == EWaveState.WavePhase, "the wave");
     }
@@ -34,6 +39,7 @@ public class ZombieKindsTests
     static ZS_ZombieController Meet(EZombieType type, Vector3 offset, out ZS_PlayerControl player)
     {
         player = TestGame.StartSession();
+        ToBuildPhase();
         InConsole(() =>
         {
             var row = Console("CustomWave/Zombies").Cast<Transform>().Single(r => r.gameObject.activeSelf && r.Find("Name").GetComponent<Text>().text == type.ToString());
@@ -51,6 +57,7 @@ public class ZombieKindsTests
     public void TheTenthWaveBringsExplodersSpecialsAndABossOfTheLevelsCategories()
     {
         TestGame.StartSession();
+        ToBuildPhase();
         InConsole(() => Console("ChangeWave").GetComponent<InputField>().onEndEdit.Invoke("10"));
         PlayNextWave();
         var waves = ZS_WaveSystemServer.Instance;
@@ -61,6 +68,18 @@ public class ZombieKindsTests
         Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBoomer), Is.EqualTo(2), "a twentieth explodes");
         Assert.That(kinds.Count(k => special.Contains(k)), Is.EqualTo(3), "the specials on top");
         Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBerserker || k == EZombieType.ZombieSpecialSoupex), Is.EqualTo(1), "the tenth wave's boss");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void SuiciderExplodesOnReachingThePlayer()
+    {
+        var suicider = Meet(EZombieType.ZombieSpecialSuicider, new Vector3(0f, 0f, 6f), out var player);
+        var health = player.GetComponent<ZS_Health>();
+        EngineLoop.RunFrames(2);
+        Assert.That(health.Health, Is.EqualTo(100f));
+        TestGame.RunUntil(() => !suicider.gameObject.activeInHierarchy || suicider.Health.IsDead, "the suicider's blast");
+        Assert.That(health.Health, Is.LessThan(90f), "more than a melee hit: its blast");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
