@@ -82,4 +82,23 @@ public class ZombieKindsTests
         Assert.That(health.Health, Is.LessThan(90f), "more than a melee hit: its blast");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void NunsScreamSlowsAndHurtsThePlayerNearHerAndNotOneFarOff()
+    {
+        var nun = Meet(EZombieType.ZombieSpecialNun, new Vector3(0f, 0f, 12f), out var player);
+        var health = player.GetComponent<ZS_Health>();
+        EngineLoop.RunFrames(10);
+        Assert.That(player.CharacterControl.SpeedModifier(), Is.EqualTo(1f), "past her range of 8");
+        Assert.That(health.Health, Is.EqualTo(100f));
+        nun.transform.position = player.transform.position + new Vector3(0f, 0f, 4f);
+        EngineLoop.RunFrames(30);
+        Assert.That(player.CharacterControl.SpeedModifier(), Is.LessThan(1f), "slowed");
+        Assert.That(health.Health, Is.LessThan(100f), "hurt by the scream before her melee reaches him");
+        Assert.That(player.transform.Find("ScreamSound").GetComponent<AudioSource>().volume, Is.GreaterThan(0f), "he hears it");
+        nun.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(player.CharacterControl.SpeedModifier(), Is.EqualTo(1f), "her death ends the scream");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
