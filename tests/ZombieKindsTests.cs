@@ -101,4 +101,21 @@ public class ZombieKindsTests
         Assert.That(player.CharacterControl.SpeedModifier(), Is.EqualTo(1f), "her death ends the scream");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void PrisonerPinsAndBitesThePlayerAndThePinEndsWhenHeDies()
+    {
+        var prisoner = Meet(EZombieType.ZombieSpecialPrisoner, new Vector3(0f, 0f, 4f), out var player);
+        var animator = player.CharacterControl.CharacterReceiver.Animator;
+        TestGame.RunUntil(() => player.HasActiveDisabler(), "the pin");
+        Assert.That(animator.GetBool("IsPrisonerDisable"), "the pinned animation");
+        Assert.That(player.ItemSelection.GetCurrentWeapon() == null || !player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "pinned, his weapon put away");
+        float health = player.Health.Health;
+        TestGame.RunUntil(() => player.Health.Health < health, "the bite");
+        player.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(player.HasActiveDisabler() || animator.GetBool("IsPrisonerDisable"), Is.False, "his death ends the pin");
+        Assert.That(prisoner.CharacterController.CharacterReceiver.Animator.GetBool("SpecialState"), Is.False, "the prisoner lets go");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
