@@ -48,6 +48,7 @@ public static class LevelScene
                     "World/Carousel",
                     "World/Crate",
                     "World/Building",
+                    "World/BarkrexSpawnPoints",
                 })
                     Add(controller, scene);
                 return;

@@ -118,4 +118,18 @@ public class ZombieKindsTests
         Assert.That(prisoner.CharacterController.CharacterReceiver.Animator.GetBool("SpecialState"), Is.False, "the prisoner lets go");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void BarkrexOpensPortalsAndSummonsDogsThatAttack()
+    {
+        var barkrex = Meet(EZombieType.ZombieSpecialBarkrex, new Vector3(0f, 0f, 20f), out var player);
+        Assert.That(Object.FindObjectsOfType<ZS_RFX4EffectSettings>().Count(p => p.gameObject.activeInHierarchy && p.IsVisible), Is.EqualTo(2), "the level's spawn points' two portals");
+        TestGame.RunUntil(() => Alive().Any(z => z.ZombieType == EZombieType.ZombieSpecialHellDog), "a dog summoned");
+        var dog = Alive().First(z => z.ZombieType == EZombieType.ZombieSpecialHellDog);
+        Assert.That(ZS_WaveSystemServer.Instance.TotalZombieCount, Is.EqualTo(2), "the wave counts it");
+        player.transform.position = dog.transform.position + new Vector3(0f, 0f, -4f);
+        float health = player.Health.Health;
+        TestGame.RunUntil(() => player.Health.Health < health, "the dog's bite");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
