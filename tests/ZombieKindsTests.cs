@@ -132,4 +132,19 @@ public class ZombieKindsTests
         TestGame.RunUntil(() => player.Health.Health < health, "the dog's bite");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void BerserkersSlamHurtsAndItsSwingThrowsThePlayerWhoLandsAgain()
+    {
+        var berserker = Meet(EZombieType.ZombieSpecialBerserker, new Vector3(0f, 0f, 4f), out var player);
+        Vector3 start = player.transform.position;
+        TestGame.RunUntil(() => player.HasActiveDisabler(), "the throw");
+        Assert.That(player.Health.Health, Is.LessThan(80f), "the slam and the swing");
+        Assert.That(player.CharacterControl.CharacterReceiver.Animator.GetBool("IsBerserkerThrow"), "thrown");
+        EngineLoop.RunFrames(5);
+        Assert.That(player.transform.position.y, Is.GreaterThan(start.y), "in the air");
+        TestGame.RunUntil(() => !player.HasActiveDisabler(), "the landing");
+        Assert.That(player.transform.position.z, Is.LessThan(start.z - 1f), "thrown away from the berserker");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
