@@ -147,4 +147,27 @@ public class ZombieKindsTests
         Assert.That(player.transform.position.z, Is.LessThan(start.z - 1f), "thrown away from the berserker");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    [Test]
+    public void TentacleGrabsAndDragsThePlayerInAndLetsGoWhenHeGetsOutOfItsReach()
+    {
+        var tentacle = Meet(EZombieType.ZombieSpecialTentacle, new Vector3(0f, 0f, 8f), out var player);
+        float Distance() => (tentacle.transform.position - player.transform.position).magnitude;
+        TestGame.RunUntil(() => player.HasActiveDisabler(), "the grab");
+        var mesh = tentacle.GetComponentsInChildren<MeshRenderer>(true).Single(r => r.name == "Mesh").gameObject;
+        Assert.That(mesh.activeInHierarchy, "the tentacle drawn to him");
+        Assert.That(player.CharacterControl.CharacterReceiver.Animator.GetBool("IsTentacleDisable"));
+        Assert.That(player.Health.Health, Is.LessThan(100f), "the grab's damage");
+        float grabbed = Distance();
+        EngineLoop.RunFrames(30);
+        Assert.That(Distance(), Is.LessThan(grabbed - 1f), "dragged in");
+        TestGame.RunUntil(() => !player.HasActiveDisabler(), "let go once he is pulled in");
+        // Its next reach, with him standing in its range: he runs off past its reach before it gets him.
+        player.transform.position = tentacle.transform.position + new Vector3(0f, 0f, -9.5f);
+        TestGame.RunUntil(() => mesh.activeInHierarchy, "the next reach");
+        player.transform.position = tentacle.transform.position + new Vector3(0f, 0f, -14f);
+        EngineLoop.RunFrames(5);
+        Assert.That(mesh.activeInHierarchy || player.HasActiveDisabler(), Is.False, "the tentacle drawn back");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
