@@ -170,4 +170,18 @@ public class ZombieKindsTests
         Assert.That(mesh.activeInHierarchy || player.HasActiveDisabler(), Is.False, "the tentacle drawn back");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
+
+    static ZS_AcidEffect2[] AcidPools() => Object.FindObjectsOfType<ZS_AcidEffect2>().Where(a => a.gameObject.activeInHierarchy).ToArray();
+
+    [Test]
+    public void SpitterLeavesAnAcidPoolWhereItDiesThatHurtsThePlayerInIt()
+    {
+        var spitter = Meet(EZombieType.ZombieSpecialSpitter, new Vector3(0f, 0f, 2f), out var player);
+        Vector3 at = spitter.transform.position;
+        spitter.Health.Remove();
+        EngineLoop.Step();
+        Assert.That(AcidPools().Select(a => (a.transform.position - at).magnitude), Has.Some.LessThan(0.1f), "acid where it died");
+        TestGame.RunUntil(() => player.Health.Health < 100f, "the acid's damage");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
 }
