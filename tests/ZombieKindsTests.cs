@@ -72,6 +72,21 @@ public class ZombieKindsTests
     }
 
     [Test]
+    public void AWaveThatBringsTheBerserkerBringsItAlone()
+    {
+        TestGame.StartSession();
+        ToBuildPhase();
+        // The twentieth wave's two bosses: the splitter, then the berserker.
+        InConsole(() => Console("ChangeWave").GetComponent<InputField>().onEndEdit.Invoke("20"));
+        PlayNextWave();
+        TestGame.RunUntil(() => Alive().Length > 0, "the wave's zombies");
+        EngineLoop.RunFrames(30);
+        Assert.That(Alive().Select(z => z.ZombieType), Is.EqualTo(new[] { EZombieType.ZombieSpecialBerserker }));
+        Assert.That(ZS_WaveSystemServer.Instance.TotalZombieCount, Is.EqualTo(1));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void SuiciderExplodesOnReachingThePlayer()
     {
         var suicider = Meet(EZombieType.ZombieSpecialSuicider, new Vector3(0f, 0f, 6f), out var player);
