@@ -36,19 +36,19 @@ public class ZombieKindsTests
     }
 
     /// <summary>A session whose first wave the server console makes one zombie of the kind, met in that wave: it stands at the offset from the player.</summary>
-    static ZS_ZombieController Meet(EZombieType type, Vector3 offset, out ZS_PlayerControl player)
+    static ZS_ZombieController Meet(EZombieType type, Vector3 offset, out ZS_PlayerControl player, int count = 1)
     {
         player = TestGame.StartSession();
         ToBuildPhase();
         InConsole(() =>
         {
             var row = Console("CustomWave/Zombies").Cast<Transform>().Single(r => r.gameObject.activeSelf && r.Find("Name").GetComponent<Text>().text == type.ToString());
-            row.Find("Amount").GetComponent<InputField>().text = "1";
+            row.Find("Amount").GetComponent<InputField>().text = count.ToString();
             TestGame.Click(Console("CustomWave/Add").gameObject);
         });
         PlayNextWave();
-        TestGame.RunUntil(() => Alive().Any(z => z.ZombieType == type), "the " + type + " spawned");
-        var zombie = Alive().Single(z => z.ZombieType == type);
+        TestGame.RunUntil(() => Alive().Count(z => z.ZombieType == type) == count, "the " + type + " spawned");
+        var zombie = Alive().First(z => z.ZombieType == type);
         zombie.transform.position = player.transform.position + offset;
         return zombie;
     }
@@ -197,6 +197,37 @@ public class ZombieKindsTests
         EngineLoop.Step();
         Assert.That(AcidPools().Select(a => (a.transform.position - at).magnitude), Has.Some.LessThan(0.1f), "acid where it died");
         TestGame.RunUntil(() => player.Health.Health < 100f, "the acid's damage");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void PlayerSlowsWithAZombieClose()
+    {
+        var walker = Meet(EZombieType.ZombieWalking, new Vector3(0f, 0f, 8f), out var player);
+        EngineLoop.Step();
+        Assert.That(player.CharacterControl.SpeedModifier(), Is.EqualTo(1f));
+        TestGame.RunUntil(() => player.CharacterControl.SpeedModifier() == 0.5f, "the walker close");
+        Assert.That((walker.transform.position - player.transform.position).magnitude, Is.LessThanOrEqualTo(3f));
+        walker.Health.Remove();
+        EngineLoop.RunFrames(2);
+        Assert.That(player.CharacterControl.SpeedModifier(), Is.EqualTo(1f));
+    }
+
+    [Test]
+    public void ThreeQuickKillsPlayTheCalloutAndSlowTimeOffline()
+    {
+        Meet(EZombieType.ZombieWalking, new Vector3(0f, 0f, 20f), out var player, 3);
+        var callout = GameObject.Find("GameManager(Clone)").transform.Find("KillTracker").GetComponent<AudioSource>();
+        // Killed as the player's gun kills: the damage's owner is the player.
+        var walkers = Alive();
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.That(callout.isPlaying || Time.timeScale < 1f, Is.False, "not after " + i + " kills");
+            walkers[i].Health.TakeDamage(ZS_GameManagerClient.Instance.CurrentPlayer.connectedPlayer.player, 1000f, ZS_Vector3.zero, EDamageType.Physical, player.gameObject, EAttackType.Direct, false, 1f, 1f, 1f);
+            EngineLoop.RunFrames(10);
+        }
+        Assert.That(callout.isPlaying, "the callout");
+        Assert.That(Time.timeScale, Is.LessThan(1f), "slow motion");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }
