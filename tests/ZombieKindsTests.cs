@@ -201,6 +201,25 @@ public class ZombieKindsTests
     }
 
     [Test]
+    public void AcidPoolTakenAgainAsItDriesUpHurtsThePlayerInIt()
+    {
+        var first = Meet(EZombieType.ZombieSpecialSpitter, new Vector3(0f, 0f, 1f), out var player, 2);
+        var second = Alive().Single(z => z.ZombieType == EZombieType.ZombieSpecialSpitter && z != first);
+        second.transform.position = player.transform.position + new Vector3(0f, 0f, 30f);
+        first.Health.Remove();
+        EngineLoop.Step();
+        var pool = AcidPools().Single();
+        TestGame.RunUntil(() => !pool.gameObject.activeInHierarchy, "the acid dried up");
+        // The second dies at the player in the same frame: its acid is the same pooled object again.
+        second.transform.position = player.transform.position + new Vector3(0f, 0f, 1f);
+        second.Health.Remove();
+        Assert.That(pool.gameObject.activeInHierarchy, "the pool taken again");
+        float health = player.Health.Health;
+        TestGame.RunUntil(() => player.Health.Health < health, "the new acid's damage");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void PlayerSlowsWithAZombieClose()
     {
         var walker = Meet(EZombieType.ZombieWalking, new Vector3(0f, 0f, 8f), out var player);

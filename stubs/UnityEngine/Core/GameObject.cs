@@ -84,6 +84,7 @@ namespace UnityEngine
                         else mb.OnHierarchyDeactivated();
                     }
                     else if (c is Animator animator && !nowActive) animator.OnHierarchyDeactivated();
+                    else if (c is Collider collider && !nowActive) PhysicsTriggers.Forget(collider);
                 }
             }
         }

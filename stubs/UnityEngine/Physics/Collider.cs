@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public Collider() { s_All.Add(this); }
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; if (!value) PhysicsTriggers.Forget(this); } }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
@@ -46,6 +46,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             s_All.Remove(this);
+            PhysicsTriggers.Forget(this);
             base.DestroyNow();
         }
     }

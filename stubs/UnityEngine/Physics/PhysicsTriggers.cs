@@ -1,4 +1,4 @@
-// Stand-in for the engine's trigger events: after each fixed step, a trigger collider whose bounds meet another live collider's (one of them on a Rigidbody, not both on the same one) sends OnTriggerEnter when the touch begins and OnTriggerExit when it ends, to both objects.
+// Stand-in for the engine's trigger events: after each fixed step, a trigger collider whose bounds meet another live collider's (one of them on a Rigidbody, not both on the same one) sends OnTriggerEnter when the touch begins and OnTriggerExit when it ends, to both objects; a collider disabled or deactivated drops its touches with no exit, and touches anew once live again.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,6 +26,11 @@ namespace UnityEngine
             foreach (var pair in now.Where(p => !s_Touching.Contains(p)).ToList()) Send(pair, "OnTriggerEnter");
             foreach (var pair in s_Touching.Where(p => !now.Contains(p)).ToList()) Send(pair, "OnTriggerExit");
             s_Touching = now;
+        }
+
+        internal static void Forget(Collider collider)
+        {
+            s_Touching.RemoveWhere(p => p.Item1 == collider || p.Item2 == collider);
         }
 
         static void Send((Collider a, Collider b) pair, string message)
