@@ -69,19 +69,20 @@ public class ZS_CCTVPending : PersistentSingleton<ZS_CCTVPending> {
                     var loading = this.nextLevel;
                     yield return ZS_SceneManager.LoadGameSceneCoroutine (loading);
 
+                    // If a new level was requested meanwhile, it is kept and loads on a later
+                    // pass; so is this level, requested again once loaded and started.
+                    if (this.nextLevel == loading) {
+                        this.nextLevel = null;
+                    }
+
                     this.Enable (false);
                     while (!this.IsEnabled (false)) {
                         yield return null;
                     }
 
-                    // If a new level was requested meanwhile, it is kept and loads on a later
-                    // pass.
-                    if (this.nextLevel == loading) {
-                        this.nextLevel = null;
+                    if (string.IsNullOrEmpty (this.nextLevel)) {
+                        this.UpdatePendingStatus (false);
                     }
-
-
-                    this.UpdatePendingStatus (false);
                 }
             }
             yield return null;

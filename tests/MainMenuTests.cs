@@ -72,6 +72,17 @@ public class MainMenuTests
     }
 
     [Test]
+    public void SoloPressedWhileTheMenusLevelStillFadesInStartsTheSessionWithItsStartingZombies()
+    {
+        BootToMenu();
+        // The level has started behind the menu, as no host: Solo asks for it again as the host.
+        EngineLoop.Step();
+        TestGame.Play();
+        TestGame.RunUntil(() => Object.FindObjectsOfType<ZS_ZombieController>().Count(z => !z.Health.IsDead) == 2, "the starting zombies");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void HostGameAsksForTheServerNameAndPasswordThatOkHostsWithAndCancelHostsNothing()
     {
         BootToMenu();
