@@ -204,6 +204,21 @@ public class HostRoomTests
     }
 
     [Test]
+    public void TheStartingZombiesThatWalkBehindTheRoomStayForTheGameStartedAfterThem()
+    {
+        Menu();
+        TestGame.Click("MainMenuGroup/Solo");
+        TestGame.RunUntil(() => Object.FindObjectsOfType<ZS_ZombieController>().Length == 2, "the starting zombies behind the room");
+        TestGame.Click(TestGame.kReadyButton);
+        EngineLoop.Step();
+        TestGame.Click(TestGame.kReadyButton);
+        TestGame.RunUntil(() => ZS_GameManagerClient.Instance.CurrentPlayer?.connectedPlayer.player.control != null, "the local player spawned");
+        EngineLoop.RunFrames(60);
+        Assert.That(Object.FindObjectsOfType<ZS_ZombieController>().Count(z => !z.Health.IsDead), Is.EqualTo(2));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
     public void BackLeavesTheRoomForTheMainMenu()
     {
         Menu();
