@@ -54,12 +54,12 @@ public class ZS_PrisonerDisable : ZS_MonoBehaviour, ZS_IOnTriggerEnter3D, Global
 	{
 		disableDetection.callbackSystem_TriggerEnter.Register(this); 
 		disableDetection.callbackSystem_TriggerExit.Register(this);
-		GlobalCallbackSystem.CallbackSystemHelperBase<ZS_IOnPlayerDied>.Register(this);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerDied>(this);
 	}
 
 	protected void OnDisable()
     {
-		GlobalCallbackSystem.CallbackSystemHelperBase<ZS_IOnPlayerDied>.Unregister(this);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
 		if (disabledPlayer != null)
 			disabledPlayer.SetDisable(this, false, kDisablerType);
 	}
