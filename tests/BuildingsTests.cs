@@ -200,6 +200,72 @@ public class BuildingsTests
         Assert.That(TestGame.Errors, Is.Empty);
     }
 
+    [Test]
+    public void APlayerEntersAMannedTurretWithTheInteractKeyAimsItKillsAZombieAndLeaves()
+    {
+        var turret = (ZS_BuildingUsableTurret)Build("MannedTurretPlacement", (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f));
+        EngineLoop.RunFrames(30);
+        AimAndInteract(turret.transform.position + new Vector3(0, 0.75f, 0));
+        Assert.That(turret.Player, Is.EqualTo(player), "seated");
+        var zombie = SpawnZombie(turret.transform.position + new Vector3(0, 0, 8));
+        for (int i = 0; i < 240 && !zombie.Health.IsDead; i++)
+        {
+            BuildModeTests.Aim(zombie.transform.position + Vector3.up);
+            Input.SetKey(KeyCode.Mouse0, i >= 30);
+            Hold(1, zombie);
+        }
+        Input.SetKey(KeyCode.Mouse0, false);
+        Assert.That(zombie.Health.IsDead, Is.True, "shot dead from the turret");
+        TestGame.Press(ControlsSettings.ControlType.Interact);
+        Assert.That(turret.Player, Is.Null, "the interact key leaves it");
+        Assert.That(player.IsOnTurret, Is.False);
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void AnElectricFenceShocksAZombieTouchingIt()
+    {
+        Build("ElectricFencePlacement", new Vector3(20.5f, 0, 20.5f));
+        var zombie = SpawnZombie(new Vector3(20.5f, 0, 20.5f));
+        Hold(60, zombie);
+        Assert.That(zombie.Health.Health, Is.EqualTo(60f).Within(1f), "40 a second");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ABarrelIsRefusedWithoutItsPriceAndOnceBuiltExplodesOnZombiesNearItAndNotFarOff()
+    {
+        var local = ZS_ServerManagment.Instance.GetCurrentPlayer();
+        ZS_GameManagerClient.Instance.CashRemove(local, ZS_GameManagerClient.Instance.CurrentPlayer.cash - new ZS_ResourceCash(100));
+        OpenWith("BarrelPlacement");
+        BuildModeTests.ClickAt(new Vector3(20.5f, 0, 20.5f));
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(20.5f, 0, 20.5f)), Is.Null, "$100 is short of its $150");
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        ZS_GameManagerClient.Instance.CashAdd(local, new ZS_ResourceCash(100));
+        var barrel = Build("BarrelPlacement", new Vector3(20.5f, 0, 20.5f));
+        Assert.That((int)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.EqualTo(50));
+        var near = SpawnZombie(new Vector3(22f, 0, 20.5f));
+        var far = SpawnZombie(new Vector3(26f, 0, 20.5f));
+        Hold(2, near, far);
+        barrel.Health.TakeDamage(null, 50, ZS_Vector3.zero, EDamageType.Unknown, null, EAttackType.Buffered);
+        Hold(2, near, far);
+        Assert.That(barrel == null, Is.True, "blown up");
+        Assert.That(near.Health.Health, Is.LessThan(100f), "1.5 m off is in its 4 m");
+        Assert.That(far.Health.Health, Is.EqualTo(100f), "5.5 m off is not");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void ALampsLightsAreOn()
+    {
+        var lamp = Build("LampPlacement", new Vector3(20.5f, 0, 20.5f));
+        EngineLoop.RunFrames(30);
+        Light light = lamp.GetComponentInChildren<Light>();
+        Assert.That(light.enabled && light.gameObject.activeInHierarchy, Is.True);
+        Assert.That(light.intensity, Is.EqualTo(1f).Within(0.01f));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
     // Rules the buildings rest on.
 
     [Test]
