@@ -44,7 +44,7 @@ public static class BootScene
         intro.SetActive(true);
     }
 
-    static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }

@@ -50,6 +50,12 @@ public static class LevelScene
                     "World/Building",
                 })
                     Add(controller, scene);
+                // The build grid reads the building manager's limits and the level's heights, which other objects of the scene hold: set before it wakes.
+                var grid = ((GameObject)Object.Instantiate(Resources.Load("World/BuildGrid"))).GetComponent<ZS_BuildingManagerGrid>();
+                SceneManager.MoveGameObjectToScene(grid.gameObject, scene);
+                BootScene.Set(grid, "buildingManager", ZS_BuildingManager.Instance);
+                BootScene.Set(grid, "heightInformation", ZS_HeightInformation.Instance);
+                grid.gameObject.SetActive(true);
                 return;
             }
         }

@@ -109,6 +109,30 @@ public class BuildModeTests
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
+    [Test]
+    public void PlacingATurretShowsItsRangeAndTheBuildGridWhichGoWithBuildMode()
+    {
+        ToBuildPhase();
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        ClickIcon(Resources.Load<ZS_Placement>("Buildings/TurretPlacement"));
+        Aim(new Vector3(4.5f, 0, 6.5f));
+        EngineLoop.RunFrames(70);
+        var held = Object.FindObjectsOfType<ZS_PlacementBuilding>().Single(p => p.gameObject.activeInHierarchy);
+        var range = Object.FindObjectsOfType<ZS_SphereMesh>().Single(r => r.gameObject.activeInHierarchy);
+        Mesh wedge = range.GetComponent<MeshFilter>().sharedMesh;
+        Assert.That(wedge.vertices.Max(v => new Vector2(v.x, v.z).magnitude), Is.EqualTo(12f).Within(0.01f), "its 12 m search distance");
+        Assert.That(range.transform.position, Is.EqualTo(held.transform.position), "on the held turret");
+        var grid = Object.FindObjectOfType<ZS_BuildingManagerGrid>();
+        MeshFilter[] chunks() => grid.GetComponentsInChildren<MeshFilter>().Where(c => c.sharedMesh != null).ToArray();
+        Assert.That(chunks().SelectMany(c => c.sharedMesh.vertices).Distinct().Count(), Is.EqualTo(101 * 101), "the corners of the level's 100 x 100 one-metre cells");
+
+        TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
+        EngineLoop.RunFrames(70);
+        Assert.That(range.gameObject.activeInHierarchy, Is.False, "the range goes with the held turret");
+        Assert.That(grid.GetComponentsInChildren<MeshFilter>(), Is.Empty, "the grid faded out");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
     /// <summary>Build mode opened with its key and the wall's icon clicked.</summary>
     void OpenWithWall()
     {
