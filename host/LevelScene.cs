@@ -48,6 +48,9 @@ public static class LevelScene
                     "World/Carousel",
                     "World/Crate",
                     "World/Building",
+                    "World/NoBuildZone",
+                    "World/InitialBuilding",
+                    "World/Props",
                 })
                     Add(controller, scene);
                 // The build grid reads the building manager's limits and the level's heights, which other objects of the scene hold: set before it wakes.

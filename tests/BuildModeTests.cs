@@ -124,12 +124,45 @@ public class BuildModeTests
         Assert.That(range.transform.position, Is.EqualTo(held.transform.position), "on the held turret");
         var grid = Object.FindObjectOfType<ZS_BuildingManagerGrid>();
         MeshFilter[] chunks() => grid.GetComponentsInChildren<MeshFilter>().Where(c => c.sharedMesh != null).ToArray();
-        Assert.That(chunks().SelectMany(c => c.sharedMesh.vertices).Distinct().Count(), Is.EqualTo(101 * 101), "the corners of the level's 100 x 100 one-metre cells");
+        Assert.That(chunks().SelectMany(c => c.sharedMesh.vertices).Distinct().Count(), Is.EqualTo(101 * 101 - 3 * 3), "the corners of the level's 100 x 100 one-metre cells but the no-build zone's 4 x 4");
 
         TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(70);
         Assert.That(range.gameObject.activeInHierarchy, Is.False, "the range goes with the held turret");
         Assert.That(grid.GetComponentsInChildren<MeshFilter>(), Is.Empty, "the grid faded out");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void NoWallGoesUpInTheLevelsNoBuildZone()
+    {
+        ToBuildPhase();
+        OpenWithWall();
+        ClickAt(new Vector3(-10.5f, 0, 10.5f));
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(-10.5f, 0, 10.5f)), Is.Null, "inside the zone");
+        ClickAt(new Vector3(-6.5f, 0, 10.5f));
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(-6.5f, 0, 10.5f)), Is.Not.Null, "beside it");
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void TheLevelsInitialBuildingStandsWhenTheGameStarts()
+    {
+        var spikes = ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(-14.5f, 0, -14.5f));
+        Assert.That(spikes, Is.InstanceOf<ZS_BuildingDamaging>());
+        Assert.That(spikes.PlacementPrefab.PlacementName, Is.EqualTo(Resources.Load<ZS_Placement>("Buildings/SpikesPlacement").PlacementName));
+        Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void APropGivesWayToAWallBuiltOnIt()
+    {
+        ToBuildPhase();
+        GameObject bench = Object.FindObjectOfType<ZS_ReplaceableProps>().gameObject;
+        OpenWithWall();
+        ClickAt(bench.transform.position);
+        Assert.That(ZS_BuildingManager.GetBuildingAtPosition((ZS_Vector3)bench.transform.position), Is.Not.Null);
+        Assert.That(bench.activeSelf, Is.False, "the bench is cleared away");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
@@ -179,19 +212,21 @@ public class BuildModeTests
         OpenWithWall();
         var manager = ZS_BuildingManager.Instance;
         var local = ZS_ServerManagment.Instance.GetCurrentPlayer(true);
+        // The level's initial building stands already.
+        int initial = manager.BuildingCount();
         ZS_GameManagerClient.Instance.CashRemove(local, ZS_GameManagerClient.Instance.CurrentPlayer.cash - new ZS_ResourceCash(50));
         ClickAt(new Vector3(2.5f, 0, 2.5f));
-        Assert.That(manager.BuildingCount(), Is.EqualTo(0), "50 does not cover the list price of 100");
+        Assert.That(manager.BuildingCount(), Is.EqualTo(initial + 0), "50 does not cover the list price of 100");
 
         ZS_GameManagerClient.Instance.CashAdd(local, new ZS_ResourceCash(50));
         ClickAt(new Vector3(2.5f, 0, 2.5f));
-        Assert.That(manager.BuildingCount(), Is.EqualTo(1), "exactly the price is enough");
+        Assert.That(manager.BuildingCount(), Is.EqualTo(initial + 1), "exactly the price is enough");
         ClickAt(new Vector3(2.5f, 0, 2.5f));
-        Assert.That(manager.BuildingCount(), Is.EqualTo(1), "the cell is taken");
+        Assert.That(manager.BuildingCount(), Is.EqualTo(initial + 1), "the cell is taken");
         ZS_GameManagerClient.Instance.CashAdd(local, new ZS_ResourceCash(200));
         ClickAt(new Vector3(6.5f, 0, 2.5f));
         ClickAt(new Vector3(10.5f, 0, 2.5f));
-        Assert.That(manager.BuildingCount(), Is.EqualTo(2), "two walls at most");
+        Assert.That(manager.BuildingCount(), Is.EqualTo(initial + 2), "two walls at most");
         Assert.That(ZS_BuildingManager.GetBuildingAtPosition(new ZS_Vector3(10.5f, 0, 2.5f)), Is.Null);
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
@@ -272,7 +307,7 @@ public class BuildModeTests
         Assert.That(old == null, Is.True);
         Assert.That(corner.name, Does.StartWith("WallCorner"));
         Assert.That(corner.Health.Health, Is.EqualTo(300));
-        Assert.That(ZS_BuildingManager.Instance.BuildingCount(), Is.EqualTo(1));
+        Assert.That(ZS_BuildingManager.Instance.BuildingCount(), Is.EqualTo(2), "the corner and the level's initial building");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 

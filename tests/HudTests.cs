@@ -199,7 +199,8 @@ public class HudTests
         Assert.That(minimap.GetComponentsInChildren<ZS_MinimapPulse>().Length, Is.EqualTo(2), "enough rings to cover the scan distance");
         ZS_ZombieController[] zombies = Living();
         ZS_MinimapBlip Blip(Component character) => character.GetComponentInChildren<ZS_MinimapBlip>();
-        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EquivalentTo(zombies.Select(Blip).Append(Blip(player))), "the player's and the starting zombies' blips");
+        // A building's blip stands under the minimap's common parent: the level's initial building has one.
+        Assert.That(ZS_MinimapBlip.MinimapBlips, Is.EquivalentTo(zombies.Select(Blip).Append(Blip(player)).Concat(ZS_MinimapBlip.CommonParent.GetComponentsInChildren<ZS_MinimapBlip>())), "the player's, the starting zombies' and the level's initial building's blips");
         Assert.That(Blip(player).GetComponentInChildren<SpriteRenderer>().color, Is.EqualTo(Color.green));
         Assert.That(Blip(zombies[0]).GetComponentInChildren<SpriteRenderer>().color, Is.EqualTo(Color.red));
 
