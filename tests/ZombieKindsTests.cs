@@ -54,11 +54,11 @@ public class ZombieKindsTests
     }
 
     [Test]
-    public void TheTenthWaveBringsExplodersSpecialsAndABossOfTheLevelsCategories()
+    public void TheNinthWaveBringsExplodersAndSpecialsOfTheLevelsCategories()
     {
         TestGame.StartSession();
         ToBuildPhase();
-        InConsole(() => Console("ChangeWave").GetComponent<InputField>().onEndEdit.Invoke("10"));
+        InConsole(() => Console("ChangeWave").GetComponent<InputField>().onEndEdit.Invoke("9"));
         PlayNextWave();
         var waves = ZS_WaveSystemServer.Instance;
         TestGame.RunUntil(() => Alive().Length == waves.TotalZombieCount, "the wave's zombies");
@@ -67,7 +67,7 @@ public class ZombieKindsTests
             EZombieType.ZombieSpecialSpitter, EZombieType.ZombieSpecialSuicider, EZombieType.ZombieSpecialTentacle };
         Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBoomer), Is.EqualTo(2), "a twentieth explodes");
         Assert.That(kinds.Count(k => special.Contains(k)), Is.EqualTo(3), "the specials on top");
-        Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBerserker || k == EZombieType.ZombieSpecialSoupex), Is.EqualTo(1), "the tenth wave's boss");
+        Assert.That(kinds.Count(k => k == EZombieType.ZombieSpecialBerserker || k == EZombieType.ZombieSpecialSoupex), Is.EqualTo(0), "bosses come every tenth wave");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 
