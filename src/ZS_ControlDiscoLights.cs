@@ -23,7 +23,6 @@ public class ZS_ControlDiscoLights : ZS_MonoBehaviour, ZS_IOnGameOptionsChanged,
 
 	void ZS_IOnGameOptionsChanged.OnGameOptionsChanged(GameSettings before, GameSettings after)
 	{
-		// Reacts only to changes. The object's state at enable time is not synced.
 		targetObject.SetActive(after.enableDiscoLights);
 	}
 }

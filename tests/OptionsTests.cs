@@ -38,6 +38,17 @@ public class OptionsTests
         GlobalOptionsManager.Initialise();
     }
 
+    /// <summary>As a new process on the same data folder: booted again to the main menu and its level, the options read anew.</summary>
+    internal static void Restart()
+    {
+        string folder = Application.persistentDataPath;
+        TestGame.Reset();
+        Application.SetDataFolder(folder);
+        typeof(GlobalOptionsManager).GetField("sInitialised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        BootScene.Create();
+        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null && ZS_GameManagerClient.Instance != null, "the main menu with its background level");
+    }
+
     /// <summary>The options screen's shown row with this label.</summary>
     internal static ZS_OptionsEntry Row(string id)
     {
@@ -95,12 +106,7 @@ public class OptionsTests
         Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f), "a quarter, in decibels");
 
         // The next start reads them back from the data folder.
-        string folder = Application.persistentDataPath;
-        TestGame.Reset();
-        Application.SetDataFolder(folder);
-        typeof(GlobalOptionsManager).GetField("sInitialised", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        BootScene.Create();
-        TestGame.RunUntil(() => Object.FindObjectOfType<ZS_MenuManager>() != null, "the main menu");
+        Restart();
         OptionsContainer options = GlobalOptionsManager.CurrentOptions;
         Assert.That(options.graphicsSettings.textureQuality, Is.EqualTo(TextureQualitySetting.Medium));
         Assert.That(options.windowSettings.windowed, Is.True);

@@ -27,9 +27,11 @@ public static class GlobalOptionsManager
 
     static GlobalOptionsManager()
     {
-        // A graphics listener that starts after the options loaded is given them as it registers.
+        // A graphics or game listener that starts after the options loaded is given them as it registers.
         GlobalCallbackSystem.AddInitialState<ZS_IOnGraphicsOptionsChanged>(listener =>
             listener.OnGraphicsOptionsChanged(CurrentOptions.graphicsSettings, CurrentOptions.graphicsSettings));
+        GlobalCallbackSystem.AddInitialState<ZS_IOnGameOptionsChanged>(listener =>
+            listener.OnGameOptionsChanged(CurrentOptions.gameSettings, CurrentOptions.gameSettings));
     }
 
     private static string FilePath { get { return Path.Combine(Application.persistentDataPath, kFileName); } }
