@@ -81,10 +81,7 @@ namespace UnityEngine
             if (json != null && (json["components"] != null || json["children"] != null))
                 asset = AssetReader.ReadPrefab(json, go => s_Loaded[key] = go);
             else if (json != null && (json["$type"] != null || asScriptable))
-            {
-                if (json["$type"] != null) key = path;
                 asset = AssetReader.ReadScriptableObject(json, requested, so => { so.name = Path.GetFileNameWithoutExtension(file); s_Loaded[key] = so; });
-            }
             else asset = new TextAsset(text);
             asset.name = Path.GetFileNameWithoutExtension(file);
             s_Loaded[key] = asset;
