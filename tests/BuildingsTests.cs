@@ -80,10 +80,7 @@ public class BuildingsTests
     /// <summary>A zombie spawned as the wave system spawns one.</summary>
     static ZS_ZombieController SpawnZombie(Vector3 position, int health = 100)
     {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
-        return zombie;
+        return ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, position, health);
     }
 
     /// <summary>Frames with the zombies kept where they stand: their walk toward the player would carry them off.</summary>

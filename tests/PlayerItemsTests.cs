@@ -88,7 +88,8 @@ public class PlayerItemsTests
         return bought;
     }
 
-    void HoldFire(int frames)
+    /// <summary>The trigger held for the frames (one pull by default), then released.</summary>
+    internal static void HoldFire(int frames = 1)
     {
         Input.SetKey(KeyCode.Mouse0, true);
         EngineLoop.RunFrames(frames);
@@ -225,12 +226,8 @@ public class PlayerItemsTests
     {
         var grenade = ZS_GlobalList.GetAllUsableItems()[0];
         BuyInShop(grenade);
-        var near = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        near.transform.position = player.transform.position + new Vector3(0, 0, 2);
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(near, 100, 1, 1f, 1f);
-        var far = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        far.transform.position = player.transform.position + new Vector3(0, 0, 30);
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(far, 100, 1, 1f, 1f);
+        var near = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0, 0, 2));
+        var far = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0, 0, 30));
 
         TestGame.Press(KeyCode.Alpha4);
         Assert.That(rifle.gameObject.activeSelf, Is.False, "the rifle put away for the throw");
@@ -255,12 +252,8 @@ public class PlayerItemsTests
     {
         var incendiary = ZS_GlobalList.GetAllUsableItems().First(item => item is ZS_AreaOfEffectItem);
         BuyInShop(incendiary);
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = player.transform.position + new Vector3(0, 0, 2);
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
-        var dog = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieSpecialBarkrex);
-        dog.transform.position = player.transform.position + new Vector3(0, 0, 3);
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(dog, 1000, 1, 1f, 1f);
+        var zombie = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0, 0, 2), 1000);
+        var dog = ZombiesTests.SpawnInSession(EZombieType.ZombieSpecialBarkrex, player.transform.position + new Vector3(0, 0, 3), 1000);
 
         TestGame.Press(KeyCode.Alpha4);
         // The fire stays where the bomb lands: the zombies, whose walk would take them to the player, are held in its area.

@@ -30,10 +30,7 @@ public class PlayerSessionTests
     /// <summary>A zombie spawned as the wave system spawns one, with the given health.</summary>
     static ZS_ZombieController SpawnZombie(Vector3 position, int health)
     {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
-        return zombie;
+        return ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, position, health);
     }
 
     /// <summary>The shop's armour bought with its key, its equipment tab and the armour's buy button, then the shop closed.</summary>

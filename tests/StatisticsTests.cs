@@ -90,10 +90,8 @@ public class StatisticsTests : ZS_IOnStatisticChangedForPlayer, PlatformIntegrat
         var player = TestGame.StartSession();
         TestGame.RunUntil(() => player.ItemSelection.GetCurrentWeapon() != null && player.ItemSelection.GetCurrentWeapon().gameObject.activeInHierarchy, "the rifle drawn");
         var rifle = player.ItemSelection.GetCurrentWeapon();
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
         Vector3 at = player.transform.position + new Vector3(0, 0, 8);
-        zombie.transform.position = at;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+        var zombie = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, at, 1000);
         GlobalCallbackSystem.RegisterCallback<ZS_IOnStatisticChangedForPlayer>(this);
         try
         {

@@ -37,10 +37,7 @@ public class SupportAbilityTests : ZS_IOnSupportAbilityQuantityChanged
 
     static ZS_ZombieController Zombie(Vector3 position)
     {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = position;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 100, 1, 1f, 1f);
-        return zombie;
+        return ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, position);
     }
 
     /// <summary>Abilities bought with the shop's buttons in the build phase, the shop closed again.</summary>

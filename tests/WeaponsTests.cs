@@ -82,19 +82,7 @@ public class WeaponsTests
     /// <summary>A zombie of the given health at the offset from the player.</summary>
     ZS_ZombieController Zombie(Vector3 offset, int health = 100)
     {
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = player.transform.position + offset;
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, health, 1, 1f, 1f);
-        return zombie;
-    }
-
-    /// <summary>One pull of the trigger: pressed for a frame, then released.</summary>
-    void Shoot(int frames = 1)
-    {
-        Input.SetKey(KeyCode.Mouse0, true);
-        EngineLoop.RunFrames(frames);
-        Input.SetKey(KeyCode.Mouse0, false);
-        EngineLoop.Step();
+        return ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + offset, health);
     }
 
     [Test]
@@ -102,7 +90,7 @@ public class WeaponsTests
     {
         ZS_WeaponBase shotgun = Buy("Shotgun", "Slot1");
         var zombies = new[] { -0.8f, 0f, 0.8f }.Select(x => Zombie(new Vector3(x, 0, 6), 1000)).ToArray();
-        Shoot();
+        PlayerItemsTests.HoldFire();
         Assert.That(zombies.Count(z => z.Health.Health < 1000f), Is.GreaterThan(1), "one shot's pellets spread");
         // They fall, not to end the player while it reloads.
         foreach (var zombie in zombies) zombie.Health.TakeDamage(null, 10000, ZS_Vector3.zero, EDamageType.Unknown);
@@ -110,7 +98,7 @@ public class WeaponsTests
         for (int i = 0; i < 5; i++)
         {
             EngineLoop.RunFrames(50);
-            Shoot();
+            PlayerItemsTests.HoldFire();
         }
         Assert.That(magazine.CurrentAmmo, Is.EqualTo(0));
         int stored = magazine.StoredAmmo;
@@ -144,7 +132,7 @@ public class WeaponsTests
     {
         Buy(name, "Slot1");
         ZS_ZombieController near = Zombie(new Vector3(0, 0, 30)), far = Zombie(new Vector3(0, 0, 60));
-        Shoot();
+        PlayerItemsTests.HoldFire();
         ZS_BulletOnContact shot = null;
         TestGame.RunUntil(() => (shot = Object.FindObjectsOfType<ZS_BulletOnContact>().FirstOrDefault(b => b.gameObject.activeInHierarchy)) != null, "the shot");
         TestGame.RunUntil(() => shot.GetComponent<Rigidbody>().velocity == Vector3.zero, "the shot landing");
@@ -168,7 +156,7 @@ public class WeaponsTests
     {
         Buy("Flamethrower", "Slot2");
         ZS_ZombieController front = Zombie(new Vector3(0, 0, 3), 1000), behind = Zombie(new Vector3(0, 0, -3), 1000);
-        Shoot(60);
+        PlayerItemsTests.HoldFire(60);
         Assert.That(front.Health.Health, Is.LessThan(1000f));
         Assert.That(behind.Health.Health, Is.EqualTo(1000f));
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
@@ -220,9 +208,7 @@ public class WeaponSkillTests
     public void ACriticalHitDoesMoreDamage()
     {
         var player = LearnAndPlay("Critical");
-        var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(EZombieType.ZombieWalking);
-        zombie.transform.position = player.transform.position + new Vector3(0, 0, 3);
-        ZS_ZombieManagerServer.Instance.OnZombieSpawned(zombie, 1000, 1, 1f, 1f);
+        var zombie = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0, 0, 3), 1000);
         // The rifle's hits, 25 each, one in ten of them critical at the skill's first level.
         var hits = new System.Collections.Generic.List<float>();
         Input.SetKey(KeyCode.Mouse0, true);

@@ -6,7 +6,7 @@ using UnityEngine;
 public class ZombiesTests
 {
     /// <summary>A zombie spawned as the wave system spawns one: from its type, at a position, handed to the zombie manager with the given base health.</summary>
-    static ZS_ZombieController SpawnInSession(EZombieType type, Vector3 position, int health = 100)
+    internal static ZS_ZombieController SpawnInSession(EZombieType type, Vector3 position, int health = 100)
     {
         var zombie = ZS_ZombieManagerServer.SpawnZombieFromType(type);
         zombie.transform.position = position;
