@@ -208,8 +208,12 @@ public abstract class ZS_AIMonoBehaviourManager<T> : ZS_MonoBehaviour, ZS_IAIMon
 
 	public void EnterLogic()
 	{
-		// Sets the idle state directly without exiting a previous one, since no state is active
-		// yet.
+		// A state still active from an earlier life (the AI switched off in it, as on a death) is
+		// exited before the idle state is set.
+		if (State(currentState).IsActive)
+		{
+			ExitState(currentState);
+		}
 		T idle = (currentState = GetIdleState);
 		EnterState(idle);
 	}

@@ -6,10 +6,13 @@ using UnityEngine;
 public class ZS_BulletOnContactSpitter : ZS_BulletOnContact
 {
     /// <summary>
-    /// Without physics properties or health the hit counts, so walls and props still stop the spit.
+    /// Without physics properties or health the hit counts, so walls and props still stop the spit;
+    /// a trigger without physics properties (an acid pool, a melee reach) is no hit.
     /// </summary>
     private bool ShouldDoCommon(Collider collider, ZS_PhysicsProperties physicalProperties)
     {
+        if (collider.isTrigger && physicalProperties == null)
+            return false;
         if (physicalProperties != null && physicalProperties.Health != null)
         {
             GameObject hitGo = physicalProperties.Health.TargetGameObject;

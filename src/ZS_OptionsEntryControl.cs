@@ -73,6 +73,8 @@ public class ZS_OptionsEntryControl : ZS_OptionsEntrySingle
         ControlsSettings.KeyCombo.Key multiCombo;
 
         multiCombo = new ControlsSettings.KeyCombo.Key();
+        // A rebound key can be rebound again: the options give a row only to a control with a changeable key.
+        multiCombo.changeable = true;
 
         // For each modifier the last side pressed wins; any other key becomes the main key, and
         // with several non-modifiers the last one wins.

@@ -230,7 +230,7 @@ public class BuildingsTests
     }
 
     [Test]
-    public void ABarrelIsRefusedWithoutItsPriceAndOnceBuiltExplodesOnZombiesNearItAndNotFarOff()
+    public void ABarrelIsRefusedWithoutItsPriceAndOnceBuiltAndShotExplodesOnZombiesNearItAndNotFarOff()
     {
         var local = ZS_ServerManagment.Instance.GetCurrentPlayer();
         ZS_GameManagerClient.Instance.CashRemove(local, ZS_GameManagerClient.Instance.CurrentPlayer.cash - new ZS_ResourceCash(100));
@@ -243,8 +243,14 @@ public class BuildingsTests
         Assert.That((int)ZS_GameManagerClient.Instance.CurrentPlayer.cash, Is.EqualTo(50));
         var near = SpawnZombie(new Vector3(22f, 0, 20.5f));
         var far = SpawnZombie(new Vector3(26f, 0, 20.5f));
-        Hold(2, near, far);
-        barrel.Health.TakeDamage(null, 50, ZS_Vector3.zero, EDamageType.Unknown, null, EAttackType.Buffered);
+        // Shot with the cursor on it once the camera is back on the player.
+        for (int i = 0; i < 90 && barrel != null; i++)
+        {
+            BuildModeTests.Aim(barrel.transform.position + new Vector3(0, 0.5f, 0));
+            Input.SetKey(KeyCode.Mouse0, i >= 30);
+            Hold(1, near, far);
+        }
+        Input.SetKey(KeyCode.Mouse0, false);
         Hold(2, near, far);
         Assert.That(barrel == null, Is.True, "blown up");
         Assert.That(near.Health.Health, Is.LessThan(100f), "1.5 m off is in its 4 m");

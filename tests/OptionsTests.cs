@@ -101,6 +101,10 @@ public class OptionsTests
         Assert.That(AlertManager.Instance.transform.Find("Body").GetComponent<Text>().text, Is.EqualTo("F9"));
         TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
         Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F9"));
+        // Its second key too: a control with both keys rebound keeps its row.
+        TestGame.Click(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Secondary").gameObject);
+        TestGame.Press(KeyCode.F10);
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
         TestGame.Click("OptionsGroup/Apply");
         Assert.That(Application.targetFrameRate, Is.EqualTo(240));
         Assert.That(Volume(SoundMixerContainer.Instance().MasterVolume, SoundType.MasterVolume), Is.EqualTo(-12.04f).Within(0.01f), "a quarter, in decibels");
@@ -117,6 +121,14 @@ public class OptionsTests
         Assert.That(options.gameSettings.targetFPS, Is.EqualTo(GameSettings.FPSTarget.Custom));
         Assert.That(options.gameSettings.customTargetFPS, Is.EqualTo(240));
         Assert.That((KeyCode)options.controlsSettings[ControlsSettings.ControlType.Reload].primary.key, Is.EqualTo(KeyCode.F9));
+        Assert.That((KeyCode)options.controlsSettings[ControlsSettings.ControlType.Reload].secondary.key, Is.EqualTo(KeyCode.F10));
+        TestGame.Click("MainMenuGroup/Options");
+        EngineLoop.RunFrames(30);
+        Category("Controls");
+        TestGame.Click(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary").gameObject);
+        TestGame.Press(KeyCode.F11);
+        TestGame.Click(AlertManager.Instance.transform.Find("Ok").gameObject);
+        Assert.That(Row("UI.OPTIONS.CONTROL.KEY_RELOAD").transform.Find("Primary/Text").GetComponent<Text>().text, Does.Contain("F11"), "the row there after the restart, taking a third key");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 

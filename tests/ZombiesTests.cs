@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
@@ -182,6 +183,15 @@ public class ZombiesTests
         float parentStart = bars[0].anchorMin.x;
         Assert.That(bars.Skip(1).Select(b => b.anchorMin.x - parentStart), Is.EqualTo(new[] { 0f, 1f / 3f, 2f / 3f }).Within(0.001f), "the parts share the parent's width");
         Assert.That(bars.Skip(1).Select(b => b.anchorMax.x - b.anchorMin.x), Is.All.EqualTo(1f / 3f).Within(0.001f));
+        // The body is put away as a walker's is; with its parts gone the next boss's death hides the panel.
+        var minis = Living(EZombieType.ZombieSpecialSoupex_Mini);
+        foreach (var mini in minis) mini.Health.Remove();
+        TestGame.RunUntil(() => !splitter.gameObject.activeSelf && minis.All(m => !m.gameObject.activeSelf), "the bodies back in the pool");
+        var boss = SpawnInSession(EZombieType.ZombieSpecialButcher, new Vector3(20f, 0f, 20f));
+        EngineLoop.RunFrames(2);
+        boss.Health.Remove();
+        EngineLoop.RunFrames(30);
+        Assert.That(BossPanel().gameObject.activeSelf, Is.False, "no boss left: the panel hides");
     }
 
     [Test]
@@ -236,6 +246,53 @@ public class ZombiesTests
         Assert.That(spitter.transform.position.z - player.transform.position.z, Is.InRange(-10f, -9.5f), "it stops at its range and spits instead of walking in");
         TestGame.RunUntil(() => health.Health < 100f, "the acid pool the spit leaves on the player");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
+    }
+
+    [Test]
+    public void SpitterKilledWhileItSpitsAndSpawnedAgainFromThePoolSpitsAgain()
+    {
+        var player = TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        Vector3 at = player.transform.position + new Vector3(0f, 0f, -10f);
+        var spitter = SpawnInSession(EZombieType.ZombieSpecialSpitter, at);
+        TestGame.RunUntil(() => Projectiles().Length > 0, "its spit");
+        spitter.Health.Remove();
+        TestGame.RunUntil(() => !spitter.gameObject.activeSelf && Projectiles().Length == 0, "its body back in the pool");
+        Assert.That(SpawnInSession(EZombieType.ZombieSpecialSpitter, at), Is.SameAs(spitter), "the same body again");
+        TestGame.RunUntil(() => Projectiles().Length > 0, "a spit in its next life");
+    }
+
+    [Test]
+    public void SpitterKeepsHittingAPlayerStandingStillThroughAZombieUntilAWallComesBetween()
+    {
+        var player = TestGame.StartSession();
+        BuildModeTests.ToBuildPhase();
+        EngineLoop.RunFrames(125);
+        Vector3 p = player.transform.position;
+        var walker = SpawnInSession(EZombieType.ZombieWalking, p + new Vector3(0f, 0f, -5f));
+        SpawnInSession(EZombieType.ZombieSpecialSpitter, p + new Vector3(0f, 0f, -10f));
+        // Where each spit bursts: the acid pool it leaves.
+        var bursts = new List<Vector3>();
+        var active = new HashSet<ZS_AcidEffect2>();
+        void Watch(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                walker.transform.position = p + new Vector3(0f, 0f, -5f);
+                EngineLoop.Step();
+                foreach (var pool in Object.FindObjectsOfType<ZS_AcidEffect2>().Where(a => a.gameObject.activeInHierarchy && active.Add(a))) bursts.Add(pool.transform.position - p);
+                active.RemoveWhere(a => !a.gameObject.activeInHierarchy);
+            }
+        }
+        Watch(360);
+        Assert.That(bursts.Count(b => Mathf.Abs(b.z) < 0.6f), Is.GreaterThanOrEqualTo(3), "spit after spit on the player: " + string.Join(", ", bursts));
+        bursts.Clear();
+        var wall = BuildWall(new Vector3(Mathf.Floor(p.x) + 0.5f, 0f, Mathf.Floor(p.z - 2f) + 0.5f));
+        // A spit already on its way as the wall went up lands first.
+        Watch(60);
+        bursts.Clear();
+        Watch(240);
+        Assert.That(bursts, Is.Not.Empty.And.All.Matches<Vector3>(b => b.z < wall.transform.position.z - p.z), "on the wall's near side: " + string.Join(", ", bursts));
     }
 
     /// <summary>A wall built as the player builds one in the build phase: the build mode's key, its icon, the mouse on the spot and the interact key.</summary>
