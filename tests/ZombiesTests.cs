@@ -286,7 +286,6 @@ public class ZombiesTests
         }
         Watch(360);
         Assert.That(bursts.Count(b => Mathf.Abs(b.z) < 0.6f), Is.GreaterThanOrEqualTo(3), "spit after spit on the player: " + string.Join(", ", bursts));
-        bursts.Clear();
         var wall = BuildWall(new Vector3(Mathf.Floor(p.x) + 0.5f, 0f, Mathf.Floor(p.z - 2f) + 0.5f));
         // A spit already on its way as the wall went up lands first.
         Watch(60);
