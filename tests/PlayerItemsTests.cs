@@ -208,6 +208,34 @@ public class PlayerItemsTests
         Assert.That(first.gameObject.activeSelf, Is.False);
     }
 
+    [Test]
+    public void TheRifleDrawnAgainAfterTenSwitchesSitsInTheHandAsAtFirstAndHitsAWalker()
+    {
+        ZS_WeaponBase other = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
+        Transform barrelEnd = rifle.transform.Find("BarrelEnd");
+        Vector3 first = barrelEnd.position - player.transform.position;
+        void Scroll(float delta)
+        {
+            Input.SetMouseScrollDelta(new Vector2(0f, delta));
+            EngineLoop.Step();
+            Input.SetMouseScrollDelta(Vector2.zero);
+        }
+        // The first and second slots' keys, next and previous, the wheel up and down: each draws the other weapon, then the rifle.
+        var draws = new System.Action[] { () => TestGame.Press(ControlsSettings.ControlType.EquipPrimary), () => TestGame.Press(ControlsSettings.ControlType.EquipSecondary),
+            () => TestGame.Press(KeyCode.Q), () => TestGame.Press(KeyCode.X), () => Scroll(1f), () => Scroll(-1f) };
+        for (int i = 0; i < 10; i++)
+        {
+            draws[i % draws.Length]();
+            TestGame.RunUntil(() => Drawn(i % 2 == 0 ? other : rifle), "draw " + (i + 1));
+        }
+        EngineLoop.RunFrames(30);
+        Assert.That(Vector3.Distance(barrelEnd.position - player.transform.position, first), Is.LessThan(0.1f), "the barrel end where it stood at the first draw");
+
+        var walker = ZombiesTests.SpawnInSession(EZombieType.ZombieWalking, player.transform.position + new Vector3(0, 0, 8));
+        HoldFire();
+        Assert.That(walker.Health.Health, Is.LessThan(100f), "the shot at the mouse hurts the walker");
+    }
+
     /// <summary>Where the thrown body comes to lie, ahead of the player on the floor, still unexploded.</summary>
     Vector3 Landed()
     {
