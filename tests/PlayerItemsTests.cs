@@ -214,15 +214,15 @@ public class PlayerItemsTests
         ZS_WeaponBase other = Weapon(ZS_ItemSelector.WeaponSlot.Slot_1);
         Transform barrelEnd = rifle.transform.Find("BarrelEnd");
         Vector3 first = barrelEnd.position - player.transform.position;
+        // The wheel's delta holds for one frame.
         void Scroll(float delta)
         {
             Input.SetMouseScrollDelta(new Vector2(0f, delta));
             EngineLoop.Step();
-            Input.SetMouseScrollDelta(Vector2.zero);
         }
         // The first and second slots' keys, next and previous, the wheel up and down: each draws the other weapon, then the rifle.
         var draws = new System.Action[] { () => TestGame.Press(ControlsSettings.ControlType.EquipPrimary), () => TestGame.Press(ControlsSettings.ControlType.EquipSecondary),
-            () => TestGame.Press(KeyCode.Q), () => TestGame.Press(KeyCode.X), () => Scroll(1f), () => Scroll(-1f) };
+            () => TestGame.Press(ControlsSettings.ControlType.NextWeapon), () => TestGame.Press(ControlsSettings.ControlType.PreviousWeapon), () => Scroll(1f), () => Scroll(-1f) };
         for (int i = 0; i < 10; i++)
         {
             draws[i % draws.Length]();
