@@ -29,9 +29,6 @@ public class AchievementManager : SimpleSingleton<AchievementManager>
      **************************************************/
     private static void LoadAchievements( ref Dictionary<EAchievementList, AchievementBase> achievementList )
     {
-        // Platform stats are reset each time the manager initialises.
-        PlatformIntegrationBase.Stats.ResetAllStats( );
-
         // Every AchievementBase asset must be under Resources/Achievements.
         var achievements = UnityEngine.Resources.LoadAll<AchievementBase>( @"Achievements/" );
 
