@@ -346,7 +346,7 @@ public class AuraAPI : PersistentSingleton< AuraAPI >, ZS_IOnGameOptionsChanged
             if (lastAppliedColor != c)
             {
                 lastAppliedColor = c;
-                var color32 = (Color32) Color.Lerp(defaultColor, c, lightIntensity);
+                var color32 = (Color32) c;
                 auraService.SetAllLightsToColor(color32.r, color32.g, color32.b, color32.a);
             }
         }
