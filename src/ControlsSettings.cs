@@ -283,12 +283,13 @@ public struct ControlsSettings
                 var two_primary_valid = combo_two.primary.Valid();
                 var two_secondary_valid = combo_two.secondary.Valid();
 
-                // Secondary against secondary is not tested, so two controls sharing only their
-                // secondary key are not reported.
+                // Every pairing of primary and secondary keys is tested, so two controls sharing
+                // any valid key are reported.
                 var targetCollides = false;
                 targetCollides |= (one_primary_valid && combo_one.primary.IsSame(combo_two.primary) && two_primary_valid);
                 targetCollides |= (one_primary_valid && combo_one.primary.IsSame(combo_two.secondary) && two_secondary_valid);
                 targetCollides |= (one_secondary_valid && combo_one.secondary.IsSame(combo_two.primary) && two_primary_valid);
+                targetCollides |= (one_secondary_valid && combo_one.secondary.IsSame(combo_two.secondary) && two_secondary_valid);
 
                 if (targetCollides)
                 {
