@@ -14,7 +14,7 @@ public abstract class ZS_Multithread : ZS_MonoBehaviour
     private bool threadRunning = false;
     private bool threadUse = false;
     private bool paused = false;
-    private bool stop = false;
+    private volatile bool stop = false;
     private Thread thread;
     private CustomSampler sampler;
 
@@ -57,6 +57,11 @@ public abstract class ZS_Multithread : ZS_MonoBehaviour
     protected void OnDisable()
     {
         threadUse = false;
+    }
+
+    protected void OnDestroy()
+    {
+        stop = true;
     }
 
     private object mutex = new object();
