@@ -201,10 +201,10 @@ public class NavMeshSourceTag : MonoBehaviour
     protected void OnEnable()
     {
         var navModifier = GetComponent<NavMeshModifier>();
-        // True when a modifier on this object either doesn't affect AgentTypeId or ignores it from
+        // False when a modifier on this object either doesn't affect AgentTypeId or ignores it from
         // the build; such objects add no sources.
-        registered = navModifier != null && (!navModifier.AffectsAgentType(AgentTypeId) || (navModifier.ignoreFromBuild && navModifier.AffectsAgentType(AgentTypeId)));
-        if (registered)
+        registered = !(navModifier != null && (!navModifier.AffectsAgentType(AgentTypeId) || (navModifier.ignoreFromBuild && navModifier.AffectsAgentType(AgentTypeId))));
+        if (!registered)
             return;
 
         // Modifier volumes come only from this object.
@@ -242,23 +242,22 @@ public class NavMeshSourceTag : MonoBehaviour
         var modifierVolumes = GetComponents<NavMeshModifierVolume>();
         if (modifierVolumes != null)
             foreach (var modifierVolume in modifierVolumes)
-                foreach (var source in sSources)
-                    if (source.Is(modifierVolume))
-                        break;
+                sSources.RemoveAll(source => source.Is(modifierVolume));
 
-        var meshfilters = GetComponentsInChildren<MeshFilter>();
+        var meshfilters = GetComponentsInChildren<MeshFilter>(true);
         if (meshfilters != null && meshfilters.Length > 0)
             foreach (var meshfilter in meshfilters)
-                foreach (var source in sSources)
-                    if (source.Is(meshfilter))
-                        break;
+                sSources.RemoveAll(source => source.Is(meshfilter));
 
-        var boxColliders = GetComponentsInChildren<BoxCollider>();
+        var boxColliders = GetComponentsInChildren<BoxCollider>(true);
         if (boxColliders != null && boxColliders.Length > 0)
             foreach (var boxCollider in boxColliders)
-                foreach (var source in sSources)
-                    if (source.Is(boxCollider))
-                        break;
+                sSources.RemoveAll(source => source.Is(boxCollider));
+
+        var meshColliders = GetComponentsInChildren<MeshCollider>(true);
+        if (meshColliders != null && meshColliders.Length > 0)
+            foreach (var meshCollider in meshColliders)
+                sSources.RemoveAll(source => source.Is(meshCollider));
     }
 
     /// <summary>
