@@ -70,13 +70,18 @@ public class ZS_AIBehaviourManager : ZS_MonoBehaviour
 
 	public void SwitchBehaviour(ZS_AIBehaviour targetBehaviour, ZS_AIBehaviour_Condition conditionCondition)
 	{
+        if (currentBehaviour == targetBehaviour)
+        {
+            return;
+        }
+
         if (currentBehaviour != null)
         {
             currentBehaviour.SetBehaviourEnabled(false);
         }
 
-        // Switching to the behaviour already current skips the condition hand-off and the
-        // re-enable, but it is still pushed again.
+        // Switching to the behaviour already current returns early above, so it is neither
+        // disabled nor pushed again.
         if (conditionCondition != null && currentBehaviour != targetBehaviour)
         {
             conditionCondition.UpdateTargetBehaviour(targetBehaviour);
@@ -94,7 +99,7 @@ public class ZS_AIBehaviourManager : ZS_MonoBehaviour
         }
 
         currentBehaviour = targetBehaviour;
-        // Every switch pushes, so the stack grows by one per switch and shrinks only through
+        // Every switch to a new behaviour pushes, so the stack grows by one per switch and shrinks only through
         // PopBehaviour.
         currentBehavioursTree.Add(currentBehaviour);
 	}
