@@ -214,6 +214,7 @@ public abstract class ZS_AIMonoBehaviourManager<T> : ZS_MonoBehaviour, ZS_IAIMon
 		{
 			ExitState(currentState);
 		}
+		OnEnterLogic();
 		T idle = (currentState = GetIdleState);
 		EnterState(idle);
 	}
