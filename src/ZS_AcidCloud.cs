@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 using Effects;
 
@@ -23,6 +24,8 @@ public class ZS_AcidCloud : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCallbackS
     private float                       creationTime;
     
     private ZS_ConnectedPlayerObject    player;
+
+    private List<Collider>              insideColliders = new List<Collider>();
 
     protected void Update()
     {
@@ -50,6 +53,13 @@ public class ZS_AcidCloud : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCallbackS
     public override void OnKill()
     {
         base.OnKill();
+
+        foreach (Collider inside in insideColliders.ToArray())
+        {
+            if (inside != null)
+                CollisionDetection_OnTriggerExit(damageCloud, inside);
+        }
+        insideColliders.Clear();
 
         damageCloud.callbackSystem_TriggerEnter.Unregister(this);
         damageCloud.callbackSystem_TriggerExit.Unregister(this);
@@ -81,6 +91,8 @@ public class ZS_AcidCloud : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCallbackS
 
         if (physics != null && physics.EffectsManager)
         {
+            insideColliders.Add(other);
+
             // add the effect
             if (physics.EffectsManager.CanAddEffect<ZS_AcidCloudDamage_Effect>())
             {
@@ -104,11 +116,16 @@ public class ZS_AcidCloud : ZS_PoolObject, ZS_IOnTriggerEnter3D, GlobalCallbackS
 
         if (physics != null && physics.EffectsManager)
         {
+            if (!insideColliders.Remove(other))
+                return;
+
             // decrease the ref count
             ZS_AcidCloudDamage_Effect effect = physics.EffectsManager.GetNonStackEffect<ZS_AcidCloudDamage_Effect>();
 
-            // A count reaching zero starts the fade rather than removing the effect at once.
-            --effect.RefCount;
+            // A count reaching zero starts the fade rather than removing the effect at once. A
+            // target switched off inside the cloud has lost its effects already.
+            if (effect != null)
+                --effect.RefCount;
         }
     }
 
