@@ -41,9 +41,9 @@ public class ZS_AmmoBoxStateEnableChildren : ZS_AmmoBoxState
       // Splits the range evenly across children, one threshold each.
       float step = (range.max - range.min) / transform.childCount;
       int c = 0;
-      // With min 0, max 1, 4 children: step 0.25 and thresholds 0, 0.25, 0.5, so the last child is
-      // never touched here.
-      for (float i = range.min; i < (range.max - step); i+=step)
+      // With min 0, max 1, 4 children: step 0.25 and thresholds 0, 0.25, 0.5, 0.75, one per
+      // child.
+      for (float i = range.min; c < transform.childCount; i+=step)
       {
          bool rangeMet = perc >= i && perc <= range.max;
          transform.GetChild(c++).gameObject.SetActive(rangeMet == stateWhenInRange);
