@@ -53,7 +53,7 @@ public class ZS_AnimationWeaponReceiver : ZS_MonoBehaviour
         // components are switched off and the solver target cleared.
         ZS_WeaponBase data = itemSelection.GetCurrentWeapon();
 
-        if (data != null)
+        if (data != null && data.helperBarrelEnd != null)
         {
             // if the wepaon does not have aiming then force the solvers weight to 0
             // otherwise update it, there is no need to worry about forced weppaon position
