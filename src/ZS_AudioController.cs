@@ -272,12 +272,21 @@ public class ZS_AudioController : ZS_MonoBehaviour, ZS_IDisableInterface, IOnExt
         {
             AudioSource.clip = clip;
         }
-        // A given volume starts the source silent and, if easing is on, fades it to that target. A
-        // negative volume keeps the current level.
+        // A given volume becomes the target; if easing is on, the source starts silent and fades to
+        // it. A negative volume keeps the current level.
         if (volume >= 0.0f)
         {
-            volumeParams.SetTarget(volumeSoundParamsInterface, volume);
             AudioSource.volume = 0.0f;
+            volumeParams.SetTarget(volumeSoundParamsInterface, volume);
+            if (volumeParams.shouldLerp)
+            {
+                volumeParams.lerping = true;
+                ListenToLateUpdate(true);
+            }
+            else
+            {
+                volumeSoundParamsInterface.Set(volume);
+            }
         }
         // While proximity has the source disabled, the play request is only remembered and started
         // when proximity is enabled again.
