@@ -50,7 +50,7 @@ public class ZS_BloodAndMeatManager : Singleton<ZS_BloodAndMeatManager>
    {
       // Overwrites the oldest entry once all slots are used.
       VectorAdd[currentIndex++] = vector;
-      currentIndex = ZS_Utilities.WrapNumber(currentIndex, 0, kMaxBloodSplats - 1);
+      currentIndex = ZS_Utilities.WrapNumber(currentIndex, 0, maxSplats);
       currentSize++;
    }
 
