@@ -22,6 +22,8 @@ public class ZS_BloodSplatDecal : ZS_PoolObject, ZS_IWorldDecalObject
 	{
 		base.OnRevive ();
 		enabling = true;
+		disabling = false;
+		onFinish = null;
 	}
 	protected void Update ()
 	{
