@@ -35,9 +35,9 @@ public class ZS_BloodSplatSpawner : ZS_MonoBehaviour
 				float initialScale = RandWrapper.Random (sizeVariationBase.min, sizeVariationBase.max);
 				go.transform.localScale = 
 					new Vector3 (
-						initialScale + RandWrapper.Random(sizeVariationBase.min, sizeVariationBase.max),
-						initialScale + RandWrapper.Random (sizeVariationBase.min, sizeVariationBase.max),
-						initialScale + RandWrapper.Random (sizeVariationBase.min, sizeVariationBase.max)
+						initialScale + RandWrapper.Random(sizeVariationDeviation.min, sizeVariationDeviation.max),
+						initialScale + RandWrapper.Random (sizeVariationDeviation.min, sizeVariationDeviation.max),
+						initialScale + RandWrapper.Random (sizeVariationDeviation.min, sizeVariationDeviation.max)
 					);
 				// Activated before force is added so the rigidbody takes the impulse.
 				go.gameObject.SetActive (true);
