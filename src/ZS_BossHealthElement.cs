@@ -113,7 +113,10 @@ public class ZS_BossHealthElementSingle : ZS_BossHealthElement, ZS_IOnChangeHeal
     {
         if ( boss != null )
         {
-            boss.Health.OnHealthChanged.Unregister( this );
+            if ( boss.Health != null )
+            {
+                boss.Health.OnHealthChanged.Unregister( this );
+            }
             boss.CharacterController.callback_OnCharacterDied.Unregister(this);
         }
 
@@ -284,10 +287,15 @@ public class ZS_BossHealthElementSplit : ZS_BossHealthElement
             for ( int i=count - 1; i >= 0; --i )
             {
                 HealthBarContainer container = elements[i];
-                // A part whose object is destroyed or inactive loses its slider, but its health
-                // and death callbacks stay registered.
+                // A part whose object is destroyed or inactive loses its slider, and a part that
+                // still exists also loses its health and death callbacks.
                 if ( container.zombie == null || !container.zombie.gameObject.activeSelf )
                 {
+                    if ( container.zombie != null )
+                    {
+                        container.zombie.Health.OnHealthChanged.Unregister(container);
+                        container.zombie.CharacterController.callback_OnCharacterDied.Unregister(container);
+                    }
                     elements.Remove(container);
                     Destroy( container.slider.gameObject );
                 }
