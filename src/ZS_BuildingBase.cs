@@ -236,6 +236,11 @@ public class ZS_BuildingBase : ZS_BuildingConstData, ZS_IOnChangeHealth, GlobalC
             if (ZS_BuildingManager.Instance == null)
             {
                 Debug.LogWarning("ZS_BuildingManager.Instance is null");
+                foreach (MeshRenderer meshRenderer in damageIndicatorObjects)
+                {
+                    meshRenderer.gameObject.SetActive(false);
+                }
+                return;
             }
 
             // One material instance per building, so changing its colour during a hit does not
@@ -719,6 +724,11 @@ public class ZS_BuildingBase : ZS_BuildingConstData, ZS_IOnChangeHealth, GlobalC
         // Start the secondary attack
         foreach (ZS_BuildingExplode buildingExploding in buildingExplodings)
         {
+            if (buildingExploding == null)
+            {
+                continue;
+            }
+
             Transform parent = buildingExploding.transform.parent;
             if (parent != null && parent.gameObject.activeInHierarchy)
             {
