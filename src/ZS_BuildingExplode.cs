@@ -100,11 +100,10 @@ public class ZS_BuildingExplode : ZS_MonoBehaviour, IOnExternalUpdate
         
         foreach(Rigidbody rigidBody in rigidbodies)
         {
-            // The vector points from the body toward the centre and is applied in the body's local
-            // space.
-            Vector3 dif = point - rigidBody.transform.position;
+            // The vector points from the centre toward the body and is applied in world space.
+            Vector3 dif = rigidBody.transform.position - point;
             Vector3 normal = dif.normalized;
-            rigidBody.AddRelativeForce(normal * force, ForceMode.Impulse);
+            rigidBody.AddForce(normal * force, ForceMode.Impulse);
         }
 
         // The array is reused when the child count is unchanged; it is indexed in parallel with
