@@ -83,19 +83,19 @@ public class ZS_BuildingGate : ZS_BuildingBase
 
     /// <summary>
     /// playSound doubles as the network flag: only sound-playing changes are sent. The host
-    /// broadcasts to everyone else, and a client forwards to the server from ChangeState.
+    /// broadcasts to everyone else, and a client forwards to the server.
     /// </summary>
     public void SetState(bool state, bool playSound = true)
     {
         ChangeState(state, playSound);
 
         PlatformIntegration_Matchmaking matchmaking = PlatformIntegrationBase.Matchmaking;
-        if (playSound && matchmaking.ShouldSendMessages && matchmaking.AreWeHost)
+        if (playSound && matchmaking.ShouldSendMessages)
         {
             var msg = ObjectPoolingSystem.GetInstance<BuildingGateOpenMessage>();
             msg.Set(state);
 
-            SendNetworkMessage(PlatformIntegration_Networking.ESendTo.EveryoneElse, msg, true, EMessageReliability.Reliable);
+            SendNetworkMessage(matchmaking.AreWeHost ? PlatformIntegration_Networking.ESendTo.EveryoneElse : PlatformIntegration_Networking.ESendTo.ServerOnly, msg, true, EMessageReliability.Reliable);
         }
     }
 
@@ -109,17 +109,6 @@ public class ZS_BuildingGate : ZS_BuildingBase
         else
         {
             Close(playSound);
-        }
-
-        PlatformIntegration_Matchmaking matchmaking = PlatformIntegrationBase.Matchmaking;
-        // When a client receives the host's broadcast, OnMessage calls this with playSound true,
-        // which sends the state back to the server; the host then rebroadcasts it through its own
-        // OnMessage call.
-        if (playSound && matchmaking.ShouldSendMessages && !matchmaking.AreWeHost)
-        {
-            var msg = ObjectPoolingSystem.GetInstance<BuildingGateOpenMessage>();
-            msg.Set(state);
-            SendNetworkMessage(PlatformIntegration_Networking.ESendTo.ServerOnly, msg, true, EMessageReliability.Reliable);
         }
     }
 
@@ -159,6 +148,15 @@ public class ZS_BuildingGate : ZS_BuildingBase
 
     private void OnMessage(BuildingGateOpenMessage message)
     {
-        ChangeState(message.IsOpen, true);
+        // The host applies a client's change and relays it to everyone else; a client applies the
+        // host's relay without sending it back.
+        if (PlatformIntegrationBase.Matchmaking.AreWeHost)
+        {
+            SetState(message.IsOpen, true);
+        }
+        else
+        {
+            ChangeState(message.IsOpen, true);
+        }
     }
 }
