@@ -112,7 +112,7 @@ public class ZS_BuildingLight : ZS_BuildingBase
 		StartCoroutine(FlickeringLogic());
 
         // The initial switch-on is local only and sends no message.
-        TurnOn(true);
+        TurnOn(true, true);
 	}
 	
 	
@@ -268,6 +268,7 @@ public class ZS_BuildingLight : ZS_BuildingBase
 		// Restarts the damage blink on every hit, so a running one never later restores global
 		// intensity over a new one.
 		if(damageFlicker != null) StopCoroutine(damageFlicker);
+		lightIntensityGlobal = 1.0f;
 		if(healthPerc < 1.0f)
 		{
 			damageFlicker = StartCoroutine(DamageFlickerLogic());
