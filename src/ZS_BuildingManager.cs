@@ -1823,6 +1823,8 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
         return true;
     }
 
+    private bool isRepairingAll;
+
     protected virtual void OnRepairBuilding(ZS_ConnectedPlayerObject player, ZS_BuildingBase building, ZS_ResourceCash cost, float perc)
     {
         // The repair and score happen only if the cash was actually removed.
@@ -1830,7 +1832,7 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
         {
             building.Repair(perc);
             var connectedPlayer = ZS_GameManagerClient.Instance.GetPlayer(player);
-            if (connectedPlayer != null)
+            if (connectedPlayer != null && !isRepairingAll)
             {
                 // Score is based on the smaller of the remaining cash and the cost, multiplied by
                 // the configured rate.
@@ -1947,7 +1949,15 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
         ZS_GameManagerClient.Instance.ScoreAdd(player, new ZS_Score(meter), EAttackType.Direct, false);
 
         // Repair and modify each building
-        OnRepairAllBuilding(player, reducedModifier);
+        isRepairingAll = true;
+        try
+        {
+            OnRepairAllBuilding(player, reducedModifier);
+        }
+        finally
+        {
+            isRepairingAll = false;
+        }
     }
 
     /// <summary>
