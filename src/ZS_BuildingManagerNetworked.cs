@@ -282,13 +282,13 @@ public class ZS_BuildingManagerNetworked : ZS_BuildingManager
         BuildBuilding(player, prefab, message.Position, message.Rotation, message.IsCorner, message.PrefabID, message.BuildingInstanceID, message.FloorIndex, (ZS_ResourceCash)message.Cost, false, message.WaveBuiltOn);
     }
 
-    private void OnMessage(RequestBuildBuildingMessage message)
+    private void OnMessage(PlayerIdentity sender, RequestBuildBuildingMessage message)
     {
         //Step 1:
         //get the connection information from the message
 
         ZS_ConnectedPlayerObject player = null;
-        ZS_ServerManagment.ConnectedPlayerInformation conPlayer = SingletonBase<ZS_ServerManagment>.Instance.GetConnectedPlayer(message.Player);
+        ZS_ServerManagment.ConnectedPlayerInformation conPlayer = SingletonBase<ZS_ServerManagment>.Instance.GetConnectedPlayer(sender);
         if (conPlayer != null)
         {
             player = conPlayer.player;
@@ -348,13 +348,13 @@ public class ZS_BuildingManagerNetworked : ZS_BuildingManager
         BuildBuildingSpecial(player, prefab, message.Rotation, message.From, message.To, message.PrefabID, message.BuildingInstanceID, message.FloorIndex, (ZS_ResourceCash)message.Cost, false, message.InstanceCount, message.WaveBuiltOn);
     }
 
-    private void OnMessage(RequestBuildBuildingSpecialMessage message)
+    private void OnMessage(PlayerIdentity sender, RequestBuildBuildingSpecialMessage message)
     {
         //Step 1:
         //get the connection information from the message
 
         ZS_ConnectedPlayerObject player = null;
-        var conPlayer = SingletonBase<ZS_ServerManagment>.Instance.GetConnectedPlayer(message.Player);
+        var conPlayer = SingletonBase<ZS_ServerManagment>.Instance.GetConnectedPlayer(sender);
         if (conPlayer != null)
         {
             player = conPlayer.player;
