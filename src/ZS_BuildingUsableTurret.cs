@@ -282,11 +282,11 @@ public class ZS_BuildingUsableTurret : ZS_BuildingTurret
         // Send the given events to the players, our targetLookAt will then be correctly set by having the trigger press applied to the local player
         if (player != null)
         {
-            this.Fire(sendingIdentity, player.CharacterControl.OwningPlayer, message.TriggerState);
+            this.Fire(sendingIdentity, player.CharacterControl.OwningPlayer, message.TriggerState, player.gameObject);
         }
         else
         {
-            this.Fire(sendingIdentity, null, message.TriggerState);
+            this.Fire(sendingIdentity, null, message.TriggerState, null);
         }
     }
 
