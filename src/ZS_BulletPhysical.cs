@@ -325,9 +325,11 @@ public class ZS_BulletPhysical : ZS_Bullet {
 	private
 	void
 	OnMessage(OnPhysicalBulletInitialiseMessage message) {
-		// Applies the sender's state; built-in gravity is left as set in Awake.
+		// Applies the sender's state; built-in gravity is turned off when custom gravity is used,
+		// otherwise it is left as set in Awake.
 		rigidbody.velocity = message.Velocity;
 		if (message.ShouldUseCustomGravity) {
+			EnableGravity(false);
 			EnableCustomGravity(message.CustomGravity);
 		}
 		else {
