@@ -23,13 +23,19 @@ public class ZS_CCTV_Controller : ZS_MonoBehaviour
 
 	[SerializeField] private int camCounter; 
 
+	private bool hasStarted;
+
 	protected void Start() {
 		// The start index can exceed the number of cameras; SwitchCam wraps it to 0.
 		camCounter = UnityEngine.Random.Range(0, 9);
+		hasStarted = true;
 		StartCoroutine(SwitchCam());
 	}
 
 	protected void OnEnable() {
+		if(hasStarted) {
+			StartCoroutine(SwitchCam());
+		}
 		ZS_IngameLightManager manager = SingletonBase<ZS_IngameLightManager>.Instance;
 		if(manager) {
 			manager.SetFlatColour();
