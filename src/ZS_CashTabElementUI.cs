@@ -214,9 +214,8 @@ public class ZS_CashTabElementUI : ZS_MonoBehaviour, ZS_IOnCashChanged, GlobalCa
 
     private void SetValue(int val)
     {
-        // Reads the player's name, so this needs a Player; Initialise sets it before its first
-        // call here.
-        if (currentValue != val)
+        // Reads the player's name, so this needs a Player; a row without one writes nothing.
+        if (currentValue != val && Player != null)
             cashElement.UpdateText(currentValue = val, Player.connectedPlayer.player.PlayerName);
     }
 
