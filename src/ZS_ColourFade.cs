@@ -58,6 +58,7 @@ public class ZS_ColourFade : ZS_MonoBehaviour
         if(instantanious)
         {
             targetImage.color = colour;
+            targetColour = colour;
         }
         else
         {
