@@ -94,7 +94,7 @@ public class ZS_CutMeshToHeight : ZS_MonoBehaviour
         if (GenerateMesh(ref testMesh, meshFilter.sharedMesh))
         {
             Gizmos.color = new Color(1, 0f, 0f, alpha);
-            Gizmos.DrawMesh(testMesh);
+            Gizmos.DrawMesh(testMesh, base.transform.position, base.transform.rotation, base.transform.lossyScale);
         }
     }
 
