@@ -235,6 +235,8 @@ public class ZS_DisplayNumbers : ZS_MonoBehaviour
 
     public void SetInfinity()
     {
+        Initialise();
+
         // Just the first digit is -2 (∞), all else is -3 ("").
         StackArray_10<int> newNumbers = default(StackArray_10<int>);
         newNumbers[0] = -2;
