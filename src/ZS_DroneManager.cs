@@ -162,7 +162,9 @@ public class ZS_DroneManager : ZS_MonoBehaviour, ZS_IOnPlayerBodyChanged, ZS_IOn
             return;
         }
 
-        // Any earlier drone reference is overwritten here without being destroyed.
+        // Any earlier drone is destroyed before the reference is replaced.
+        if (droneInstance != null)
+            Destroy(droneInstance.gameObject);
         droneInstance = GameObject.Instantiate(prefab, position, Quaternion.identity);
         var controller = droneInstance.DroneController;
         controller.Setup(prefabID, playerID, owner);
