@@ -318,7 +318,7 @@ public class ZS_ElevatorSystemLift : ZS_MonoBehaviour, ZS_IOnWaveStatusChanged, 
     private void EnableThisLift(bool enable)
     {
         interactible.enabled = false;
-        isEnabled = enabled;
+        isEnabled = enable;
         foreach (Renderer renderer in renderersResponsible)
         {
             renderer.enabled = enable;
