@@ -99,8 +99,8 @@ public class ZS_Environment : ZS_MonoBehaviour
 
     protected void Update()
     {
-        // The clock advances by fixedDeltaTime, not frame time, times timeMultiplayer per frame.
-        currentTime.second += UnityEngine.Time.fixedDeltaTime * timeMultiplayer;
+        // The clock advances by frame time times timeMultiplayer per frame.
+        currentTime.second += UnityEngine.Time.deltaTime * timeMultiplayer;
         WrapTime(ref currentTime);
         UpdateTime();
 
@@ -116,13 +116,13 @@ public class ZS_Environment : ZS_MonoBehaviour
         double currentTime = this.currentTime.currentTime;
 
         double advance = currentTime - startOfDayTime;
-        // Folds the time since start of day into 0..1, which spans 12 hours of sun arc.
-        while (advance > 1.0)
-            advance--;
+        // Folds the time since start of day into 0..2, which spans 24 hours of sun arc.
+        while (advance > 2.0)
+            advance -= 2.0;
         while (advance < 0.0)
-            advance++;
+            advance += 2.0;
 
-        // Maps that range onto -90 to 90 degrees of sun pitch.
+        // Maps that range onto -90 to 270 degrees of sun pitch.
         double sunRotateX = 180 * advance + -90;
 
         ZS_Vector3 rotation = sunTransform.localEulerAngles;
