@@ -513,6 +513,12 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
         GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerDied>(this);
         GlobalCallbackSystem.RegisterCallback<ZS_IOnWaveStatusChanged>(this);
 
+        if (gameStarted && ZS_ServerManagment.Instance != null)
+        {
+            ZS_ServerManagment.Instance.event_OnPlayerConnected.AddListener(OnPlayerConnected);
+            ZS_ServerManagment.Instance.event_OnPlayerDisconnected.AddListener(OnPlayerDisconnected);
+        }
+
         InputWrapper.CursorLockState = CursorLockMode.Confined;
     }
 
@@ -527,6 +533,12 @@ public class ZS_GameManagerClient : Singleton<ZS_GameManagerClient>, ZS_IOnPlaye
 
         GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
         GlobalCallbackSystem.UnregisterCallback<ZS_IOnWaveStatusChanged>(this);
+
+        if (ZS_ServerManagment.Instance != null)
+        {
+            ZS_ServerManagment.Instance.event_OnPlayerConnected.RemoveListener(OnPlayerConnected);
+            ZS_ServerManagment.Instance.event_OnPlayerDisconnected.RemoveListener(OnPlayerDisconnected);
+        }
 
         InputWrapper.CursorLockState = CursorLockMode.None;
     }
