@@ -214,10 +214,11 @@ public class ZS_GlobalStatsManager : PersistentSingleton<ZS_GlobalStatsManager>,
 		int currentDelta = UnityEngine.Mathf.FloorToInt((UnityEngine.Time.unscaledTime - startTime) / 60f);
 		if (currentDelta != lastDelta)
 		{
+			int minutesSinceLastReport = currentDelta - (int)lastDelta;
 			lastDelta = currentDelta;
-			// The minute count since this session started is set, not added, so it replaces the
-			// stored value on the platform.
-			SetStat(EStat.PlayTime, currentDelta);
+			// The minutes passed since the last report are added to the stored value on the
+			// platform.
+			IncrementStat(EStat.PlayTime, minutesSinceLastReport);
 		}
 	}
 
