@@ -18,7 +18,12 @@ public class ZS_HealthUICanvas : ZS_UIElementBase, ZS_IOnChangeHealth, ZS_IOnCha
 	protected void OnEnable()
 	{
 		// Simply grab once - save the extra 2 lookups for each frame.
-		ZS_Health health = ActivePlayer.Health;
+		ZS_PlayerControl player = ActivePlayer;
+		if(!player)
+		{
+			return;
+		}
+		ZS_Health health = player.Health;
 
 		// Register for health events.
 		health.OnHealthChanged.Register(this);
