@@ -261,14 +261,13 @@ public class ZS_HeightInformation : Singleton<ZS_HeightInformation>
 
             centre = (minPos + maxPos) * .5f;
             Vector3 size = maxPos - minPos;
-            // delta is the rounded world size trimmed to a multiple of precision, not a cell
-            // count, so it matches cells only when precision is 1. E.g. size 10.7 with precision 2
-            // gives 10.
-            delta = new Vector2Int(Mathf.RoundToInt(Mathf.Floor(size.x / precision) * precision), Mathf.RoundToInt(Mathf.Floor(size.z / precision) * precision));
+            // delta is the number of whole cells of precision that fit in the world size. E.g.
+            // size 10.7 with precision 2 gives 5.
+            delta = new Vector2Int(Mathf.FloorToInt(size.x / precision), Mathf.FloorToInt(size.z / precision));
 
             // The grid is recentred on the corners' midpoint, so cornerMinPosition can differ from
             // cornerMin.position.
-            Vector3 halfSize = new Vector3(delta.x * .5f, size.y * .5f, delta.y * .5f);
+            Vector3 halfSize = new Vector3(delta.x * precision * .5f, size.y * .5f, delta.y * precision * .5f);
 
             cornerMinPosition = centre - halfSize;
             cornerMaxPosition = centre + halfSize;
