@@ -174,12 +174,18 @@ public class ZS_HitReactionManager : Singleton<ZS_HitReactionManager>
         ReactionContainer.CaliberContainer container = reactions[(int)targetPhysicsProperties.SurfaceType].calibers[(int)caliber];
         var randIndex = UnityEngine.Random.Range(0, container.particlePrefabs.Length);
         var randAudioIndex = UnityEngine.Random.Range(0, container.soundPrefabs.Length);
-        ZS_PoolObject particles = ZS_GlobalPoolingSystem.SpawnPrefab(container.particlePrefabs[randIndex]);
-        particles.SetLife(10);
-        particles.transform.position = hitPosition;
-        particles.transform.rotation = Quaternion.LookRotation(hitNormal, Vector3.up);
-        ZS_PooledAudioSource sound = ZS_GlobalPoolingSystem.SpawnPrefab(container.soundPrefabs[randAudioIndex]);
-        sound.transform.position = hitPosition;
+        if (container.particlePrefabs.Length > 0)
+        {
+            ZS_PoolObject particles = ZS_GlobalPoolingSystem.SpawnPrefab(container.particlePrefabs[randIndex]);
+            particles.SetLife(10);
+            particles.transform.position = hitPosition;
+            particles.transform.rotation = Quaternion.LookRotation(hitNormal, Vector3.up);
+        }
+        if (container.soundPrefabs.Length > 0)
+        {
+            ZS_PooledAudioSource sound = ZS_GlobalPoolingSystem.SpawnPrefab(container.soundPrefabs[randAudioIndex]);
+            sound.transform.position = hitPosition;
+        }
     }
         
     /// <summary>
