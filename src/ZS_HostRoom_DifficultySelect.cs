@@ -76,9 +76,9 @@ public class ZS_HostRoom_DifficultySelect : ZS_UIElement, UnityEngine.EventSyste
 
     private void OnEvent_DifficultyChanged(ZS_HostRoomEvent_OnDifficultyChanged difficultyChanged)
     {
-        // This index is not clamped like the one at creation, so a difficulty past the end of the
-        // icon array throws here.
-        currentDifficultyIcon.sprite = difficultyIcons[(int)difficultyChanged.difficulty];
+        // This index is clamped like the one at creation, so a difficulty past the end of the
+        // icon array reuses the last icon.
+        currentDifficultyIcon.sprite = difficultyIcons[Mathf.Clamp((int)difficultyChanged.difficulty, 0, difficultyIcons.Length - 1)];
         currentDifficultyName.text = DifficultyToLoc(difficultyChanged.difficulty);
     }
 
