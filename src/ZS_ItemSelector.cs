@@ -132,8 +132,8 @@ public class ZS_ItemSelector : ZS_MonoBehaviour
             return;
         }
         
-        // A weapon whose mask has several bits is placed in every matching empty slot, one fresh
-        // instance per slot.
+        // A weapon whose mask has several bits is placed in every matching slot that is empty or
+        // holds a default weapon, one fresh instance per slot.
         var weaponMask = weapon.ItemMask;
         
         var weaponMasks = EnumHelper<WeaponMask>.GetValues();
@@ -144,7 +144,7 @@ public class ZS_ItemSelector : ZS_MonoBehaviour
 
             // Position i in the mask values is used as the slot index, so the WeaponMask and
             // WeaponSlot orders must agree.
-            if ((weaponMask & criteria) > 0 && weaponList[i] == null)
+            if ((weaponMask & criteria) > 0 && (weaponList[i] == null || weaponList[i].IsDefaultWeapon))
             {
                 //Can be placed there
                 WeaponSlot weaponSlot = GetWeaponSlot(criteria);
@@ -277,6 +277,7 @@ public class ZS_ItemSelector : ZS_MonoBehaviour
     {
         if (weaponEquipped == false)
         {
+            weaponEquipped = true;
             EquipWeaponIndex(currentWeaponIndex, true);
         }
     }
