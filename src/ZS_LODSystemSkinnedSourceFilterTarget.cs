@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The skinned renderer only supplies the renderer; the mesh is written to the MeshFilter.
 /// </summary>
-[RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
+[RequireComponent(typeof(MeshFilter), typeof(SkinnedMeshRenderer))]
 public class ZS_LODSystemSkinnedSourceFilterTarget : ZS_LODSystem<SkinnedMeshRenderer, MeshFilter> {
 	protected override Mesh GetOriginalMesh(MeshFilter thisMesh) {
 		return thisMesh.sharedMesh;
