@@ -28,7 +28,7 @@ public class ZS_OptionsEntrySingle : ZS_OptionsEntry, IPointerEnterHandler, IPoi
         if (imageTransition != null)
         imageTransition.SetTargetAlpha(0);
 
-        OnSelected(true);
+        OnSelected(false);
 
     }
 }
