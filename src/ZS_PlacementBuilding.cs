@@ -238,7 +238,7 @@ public class ZS_PlacementBuilding : ZS_Placement {
 				}
 				// Parallel walls (0 or 180 degrees apart) cannot form a corner; DeltaAngle returns
 				// -180 to 180, so -90 and 90 both pass.
-				if (delta == 0 || delta == 180) {
+				if (delta == 0 || delta == 180 || delta == -180) {
 					canTurnIntoCorner = false;
 					break;
 				}
