@@ -152,7 +152,7 @@ public class ZS_PlaneRun : ZS_MonoBehaviour
 		// The jet flies from startDistance behind the origin to endDistance beyond it, keeping the
 		// projector's own height; with speed 10 and 100 + 100 units the pass takes about 20
 		// seconds.
-		Vector3 forwardVector = target.localPosition.normalized;
+		Vector3 forwardVector = new Vector3(target.localPosition.x, 0f, target.localPosition.z).normalized;
 		Vector3 startPosition = forwardVector * -jetInfo.startDistance;
 		startPosition.y = jetInfo.jetProjector.transform.localPosition.y;
 		float distanceTraveled = 0f;
