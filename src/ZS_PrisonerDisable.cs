@@ -61,7 +61,7 @@ public class ZS_PrisonerDisable : ZS_MonoBehaviour, ZS_IOnTriggerEnter3D, Global
     {
 		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
 		if (disabledPlayer != null)
-			disabledPlayer.SetDisable(this, false, kDisablerType);
+			EndDisable(disabledPlayer);
 	}
 
 	protected void Update()
