@@ -53,6 +53,8 @@ public class ZS_ProEffectLightning : ZS_PoolObject
 
     private IEnumerator         DisableWithDelay()
     {
+        yield return null;
+
         foreach (Animator anim in lightningAnimators)
         {
             anim.SetBool("Enabled", false);
