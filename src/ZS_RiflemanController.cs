@@ -135,6 +135,7 @@ public class ZS_RiflemanController : ZS_CharacterControl, ZS_IOnTriggerEnter3D, 
                 // Firing stops before the swap so the trigger isn't left held on the dropped
                 // weapon.
                 this.FireLogicStop( );
+                this.previousFiring = false;
 
                 if( this.itemSelector.CanDropCurrentWeapon( ) )
                 {
