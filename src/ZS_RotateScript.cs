@@ -17,11 +17,10 @@ public class ZS_RotateScript : ZS_MonoBehaviour
 	// Methods
 	protected void Update ()
 	{
-		Vector3 _angles = transform.eulerAngles;
 		// Scaling by deltaTime keeps the speed frame-rate independent, e.g. rotateY 90 turns a
 		// quarter circle each second.
-		_angles += new Vector3 ( rotateX, rotateY, rotateZ ) * Time.deltaTime;
+		Vector3 _angles = new Vector3 ( rotateX, rotateY, rotateZ ) * Time.deltaTime;
 
-		transform.eulerAngles = _angles;
+		transform.Rotate ( _angles );
 	}
 }
