@@ -154,7 +154,15 @@ public class ZS_ShopSystemCharacterPreview : ZS_UIElement, IDragHandler
 			characterPreviewObject.gameObject.SetActive(false);
 		}
 		
-		// The reference is only dropped; the texture is not released here.
+		// The texture is detached from the camera and image, then destroyed, which releases it.
+		if (renderTexture != null)
+		{
+			if (targetCamera != null && targetCamera.targetTexture == renderTexture)
+				targetCamera.targetTexture = null;
+			if (characterPreview != null && characterPreview.texture == renderTexture)
+				characterPreview.texture = null;
+			UnityEngine.Object.Destroy(renderTexture);
+		}
 		renderTexture = null;
 	}
 
