@@ -89,6 +89,7 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
         float yInterval = 1f / gridHeight;
 
         ZS_SkillTreeGridElement newElement = Instantiate(elementPrefab, elementPrefab.transform.parent);
+        newElement.gameObject.SetActive(true);
         newElement.SetSkill(skill);
         newElement.name = string.Format("element_{0}_{1}", x, y);
 
@@ -140,6 +141,7 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
         if (IsOffsetValid(ref gridElement, x, y, 0, -1))
         {
             Image newLineDown = gridElement.lineDown = Instantiate(linePrefab, linePrefab.transform.parent);
+            newLineDown.gameObject.SetActive(true);
             // Sibling index 2 places lines early in the draw order, so the icons are drawn over
             // them.
             newLineDown.transform.SetSiblingIndex(2);
@@ -161,6 +163,7 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
         if (IsOffsetValid(ref gridElement, x, y, 0, 1))
         {
             Image newLineUp = gridElement.lineUp = Instantiate(linePrefab, linePrefab.transform.parent);
+            newLineUp.gameObject.SetActive(true);
             newLineUp.transform.SetSiblingIndex(2);
             newLineUp.name = string.Format("up_{0}_{1}", x, y);
 
@@ -178,6 +181,7 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
         if (IsOffsetValid(ref gridElement, x, y, -1, 0))
         {
             Image newLineLeft = gridElement.lineLeft = Instantiate(linePrefab, linePrefab.transform.parent);
+            newLineLeft.gameObject.SetActive(true);
             newLineLeft.transform.SetSiblingIndex(2);
             newLineLeft.name = string.Format("left_{0}_{1}", x, y);
 
@@ -195,6 +199,7 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
         if (IsOffsetValid(ref gridElement, x, y, 1, 0))
         {
             Image newLineRight = gridElement.lineRight = Instantiate(linePrefab, linePrefab.transform.parent);
+            newLineRight.gameObject.SetActive(true);
             newLineRight.transform.SetSiblingIndex(2);
             newLineRight.name = string.Format("right_{0}_{1}", x, y);
 
@@ -216,7 +221,9 @@ public class ZS_SkillTreeGridManager : ZS_UIElement
 
     private bool IsOffsetValid (ref GridElement grid, int x, int y, int xOffset, int yOffset)
     {
-        if (grid.lineDown != null)
+        Image existingLine = xOffset < 0 ? grid.lineLeft : xOffset > 0 ? grid.lineRight : yOffset < 0 ? grid.lineDown : grid.lineUp;
+
+        if (existingLine != null)
         {
             return false;
         }
