@@ -12,7 +12,7 @@ public class ZS_TrackMouseOverCollection : ZS_MonoBehaviour
 			// True if any tracked object reports the pointer over it.
 			foreach (ZS_TrackMouseOver collection in collections)
 			{
-				if (collection.MouseOver)
+				if (collection != null && collection.MouseOver)
 				{
 					return true;
 				}
