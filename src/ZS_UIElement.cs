@@ -194,7 +194,7 @@ public class ZS_UIElement : ZS_UIElementBase
         {
             foreach (var item in proxyChildElments)
             {
-                item.SetActiveAllChildren(enable);
+                if (item != null) item.SetActiveAllChildren(enable);
             }
         }
 	}
@@ -258,7 +258,7 @@ public class ZS_UIElement : ZS_UIElementBase
             {
                 foreach (var item in proxyChildElments)
                 {
-                    if (item.gameObject.activeInHierarchy || item.receiveEventsWhenDisabled)
+                    if (item != null && (item.gameObject.activeInHierarchy || item.receiveEventsWhenDisabled))
                     {
                         item.CallEventInternal_CallToChildren(uiEvent, depth + 1);
                     }
