@@ -92,8 +92,6 @@ public class ZS_UIUltiIndicator : ZS_UIElementBase, ZS_IOnInvincibilityModeChang
 
 	public void					EnableBlink(bool enable, Color colour)
 	{
-		isBlinkEnabled			= enable;
-
 		// Only enabling records a start time and colour, so a disable keeps the current colour
 		// while it fades.
 		if (enable)
@@ -101,6 +99,12 @@ public class ZS_UIUltiIndicator : ZS_UIElementBase, ZS_IOnInvincibilityModeChang
 			blinkTimeOn			= Time.time;
 			blinkColour			= colour;
 		}
+		else if (isBlinkEnabled)
+		{
+			blinkTimeOff		= Time.time;
+		}
+
+		isBlinkEnabled			= enable;
 
 		enabled					= true;
 	}
