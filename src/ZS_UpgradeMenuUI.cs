@@ -46,16 +46,18 @@ public class ZS_UpgradeMenuUI : ZS_UIElementBase, ZS_IOnBuildingSelected, ZS_IOn
     protected void OnEnable()
     {
         GlobalCallbackSystem.RegisterCallback((ZS_IOnBuildingSelected)this);
-        // Health changes are received through the active player's health registration. The
+        // Health changes are received through the selected building's health registration. The
         // building check in OnChangeHealth filters them down to the selected building.
-        ActivePlayer.Health.OnHealthChanged.Register(this);
+        if (currentBuilding != null)
+            currentBuilding.Health.OnHealthChanged.Register(this);
 
     }
 
     protected void OnDisable()
     {
         GlobalCallbackSystem.UnregisterCallback((ZS_IOnBuildingSelected)this);
-        ActivePlayer.Health.OnHealthChanged.Unregister(this);
+        if (currentBuilding != null)
+            currentBuilding.Health.OnHealthChanged.Unregister(this);
     }
 
     private void EnableUpgradeMenu(ZS_BuildingBase building)
@@ -89,6 +91,11 @@ public class ZS_UpgradeMenuUI : ZS_UIElementBase, ZS_IOnBuildingSelected, ZS_IOn
         {
             childObject.SetActive(false);
         }
+
+        if (currentBuilding != null)
+            currentBuilding.Health.OnHealthChanged.Unregister(this);
+        if (building != null)
+            building.Health.OnHealthChanged.Register(this);
 
         // Stored last, so a null selection clears the reference the health handler checks.
         currentBuilding = building;
