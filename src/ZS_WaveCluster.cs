@@ -67,7 +67,8 @@ public class ZS_WaveCluster : ZS_MonoBehaviour, ZS_IOnWaveStatusChanged
     void ZS_IOnWaveStatusChanged.OnWaveStatusChanged(int currentWave, int nextWave, EWaveState previousWaveStatus, EWaveState waveStatus)
     {
         //Reset
-        callAfter = null;
+        if (waveStatus != EWaveState.BuildPhase)
+            callAfter = null;
 
         switch (waveStatus)
         {
@@ -79,7 +80,7 @@ public class ZS_WaveCluster : ZS_MonoBehaviour, ZS_IOnWaveStatusChanged
             case EWaveState.BuildPhase:
                 // The first BuildPhase notification shows the wave-cleared group for 5 seconds,
                 // then switches to the wave timer. Repeated BuildPhase notifications are ignored.
-                if (!performedWaveClear)
+                if (!performedWaveClear && callAfter == null)
                 {
                     DisableAll();
                     Enable(true, EGroups.WaveCleared, EGroups.WaveText);
