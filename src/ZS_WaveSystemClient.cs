@@ -367,6 +367,10 @@ public class ZS_WaveSystemClient : Singleton<ZS_WaveSystemClient>
                 OnMessage(NetworkMessage.GetMessage<OnWaveEndMessage>(buffer));
                 break;
 
+            case EInstancedGameMessages.WaveSystem_SetWaveBeginAudioCollection:
+                OnMessage(NetworkMessage.GetMessage<SetWaveBeginAudioCollectionMessage>(buffer));
+                break;
+
             default:
                 throw new NotImplementedException(messageType.ToString());
         }
