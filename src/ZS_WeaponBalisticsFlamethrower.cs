@@ -213,6 +213,7 @@ public class ZS_WeaponBalisticsFlamethrower : ZS_WeaponBalistics, ZS_IOnTriggerE
             // Releasing fire drops every contact reference, so targets keep only the after-burn
             // once firing stops.
             flameContainer.ResetRefs();
+            affectedTargets.Clear();
 
             flameParticles.Stop(true, ParticleSystemStopBehavior.StopEmitting);
             // The box is shrunk as well as disabled so no leftover trigger volume stays at full
@@ -373,6 +374,7 @@ public class ZS_FlameContainer
     private ZS_ConnectedPlayerObject ownerPlayer;
     private ZS_DamageModifiers damageModifiers;
     private List<KeyValuePair<ZS_EffectsManager, ZS_FlameEffect>> flameEffects = new List<KeyValuePair<ZS_EffectsManager, ZS_FlameEffect>>();
+    private List<PlayerIdentity> flameOwners = new List<PlayerIdentity>();
     #endregion
     #region Functions
     public void Initialise(ZS_ConnectedPlayerObject player, float damage, GameObject owner, ZS_DamageModifiers damageModifiers)
@@ -456,6 +458,7 @@ public class ZS_FlameContainer
 
         KeyValuePair<ZS_EffectsManager, ZS_FlameEffect> keyValue = new KeyValuePair<ZS_EffectsManager, ZS_FlameEffect>(effectManager, flameEffect);
         flameEffects.Add(keyValue);
+        flameOwners.Add(owner);
     }
 
     public void CollisionDetection_OnTriggerExit(Collider other, PlayerIdentity owner)
@@ -477,22 +480,32 @@ public class ZS_FlameContainer
             KeyValuePair<ZS_EffectsManager, ZS_FlameEffect> keyValue = new KeyValuePair<ZS_EffectsManager, ZS_FlameEffect>(effectManager, flameEffect);
             // Exit only counts if this container entered the pair, so it does not release another
             // weapon's reference.
-            if (flameEffects.Contains(keyValue))
+            int index = flameEffects.IndexOf(keyValue);
+            if (index >= 0)
             {
                 flameEffect.Exit(owner);
-                flameEffects.Remove(keyValue);
+                flameEffects.RemoveAt(index);
+                flameOwners.RemoveAt(index);
             }
         }
     }
 
     public void ResetRefs()
     {
-        foreach (var pair in flameEffects)
+        for (int i = 0; i < flameEffects.Count; i++)
         {
+            var pair = flameEffects[i];
+            PlayerIdentity entered = flameOwners[i];
             // Decrement goes with the owner object, unlike Enter and Exit, which pass null.
             pair.Value.Decrement(owner, 1);
+            int index = pair.Value.damages.FindIndex(d => d.Key == entered);
+            if (index >= 0)
+            {
+                pair.Value.damages.RemoveAt(index);
+            }
         }
         flameEffects.Clear();
+        flameOwners.Clear();
     }
     #endregion
 
