@@ -66,7 +66,7 @@ public class ZS_WeaponMagazineIndividual : ZS_WeaponMagazine
         {
             if (StoredAmmo < loadPerTime)
             {
-                ammoToTake = StoredAmmo;
+                ammoToTake = Mathf.Min(StoredAmmo, amountToLoad);
             }
             else
             {
