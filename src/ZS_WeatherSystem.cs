@@ -73,6 +73,7 @@ public class ZS_WeatherSystem : Singleton<ZS_WeatherSystem>
 	}
 	public void SetTime_now (ZS_LevelTimeInformation.Time time)
 	{
+		StopAllCoroutines ();
 		UniStormSystem.RealWorldTime = EnableFeature.Disabled;
 		UniStormSystem.m_TimeFloat = time.GetTime ();
 	}
