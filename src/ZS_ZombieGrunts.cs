@@ -46,6 +46,10 @@ public class ZS_ZombieGrunts : ZS_MonoBehaviour, ZS_IOnCharacterDied, ZS_IDisabl
         // Pooled characters are re-enabled after dying, so the dead flag has to be reset here.
         characterIsDead = false;
 
+        // Restart the grunt chain, replacing any chain already pending.
+        CancelInvoke();
+        FinishedGrunt();
+
         // character control may be null if it's a ghost character.
         var characterControl = CharacterControl;
         if(characterControl != null)
@@ -63,8 +67,7 @@ public class ZS_ZombieGrunts : ZS_MonoBehaviour, ZS_IOnCharacterDied, ZS_IDisabl
             characterControl.callback_OnCharacterDied.Unregister(this);
         }
 
-        // Cancels any pending grunt, which also ends the chain; Awake does not run again on
-        // re-enable.
+        // Cancels any pending grunt, which also ends the chain; OnEnable starts it again.
         CancelInvoke();
     }
 
