@@ -307,7 +307,12 @@ public class ZS_ZombieManagerServer : Singleton<ZS_ZombieManagerServer>, ZS_IOnP
 
 			if (area2 <= rand && rand <= nextArea)
 			{
-				return spawnArea.GetPosition();
+				var position3 = spawnArea.GetPosition();
+				if (didGetNewAreas)
+				{
+					newAreas.OnExit();
+				}
+				return position3;
 			}
 
 			area2 = nextArea;
