@@ -155,7 +155,7 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 	private void IgnoreCollisions(ZS_ZombieController zombie, ZS_CollisionDetection3D collisionDetection)
 	{
 		// Skipped when either side is dead, so dead bodies keep their normal collisions.
-		if (zombie.Health.IsDead || base.CharacterControl.Health.IsDead)
+		if (collisionDetection == null || zombie.Health.IsDead || base.CharacterControl.Health.IsDead)
 		{
 			return;
 		}
