@@ -138,6 +138,7 @@ public class ZS_ZombieRangedAttackVomit : ZS_ZombieRangedAttack
     public static ZS_Vector3 GetFiringVector(ZS_Vector3 startPoint, ZS_Vector3 endPoint, float speed, float gravity, bool directFire)
     {
         ZS_Vector3 horiz = endPoint - startPoint;
+        horiz.y = 0f;
         horiz.Normalize();
 
         float angleInRad = CalculateProjectileFiringSolution((Vector3)startPoint, (Vector3)endPoint, speed, gravity, directFire);
@@ -165,11 +166,8 @@ public class ZS_ZombieRangedAttackVomit : ZS_ZombieRangedAttack
         Vector3 xzStartPoint = (Vector3)startPoint;
         Vector3 xzEndPoint = (Vector3)endPoint;
 
-        // Both heights are cleared before yDelta is taken, so yDelta is always 0 and the solution
-        // treats start and target as level.
-        xzStartPoint.y = xzEndPoint.y = 0f;
-
-        float yDelta = xzStartPoint.y - xzEndPoint.y;
+        // yDelta is the target height relative to the start, taken before both heights are cleared.
+        float yDelta = xzEndPoint.y - xzStartPoint.y;
 
         xzStartPoint.y = xzEndPoint.y = 0f;
 
