@@ -40,6 +40,12 @@ public class ZS_WeaponPreview : ZS_MonoBehaviour
         targetImage.texture = renderTexture;
     }
 
+    protected void OnDisable()
+    {
+        // Each enable makes a new texture, so this one is destroyed, which releases it.
+        Destroy(renderTexture);
+    }
+
     protected void Update()
     {
         Transform t = rotateCentre.transform;
