@@ -82,7 +82,8 @@ public class BuildModeTests
         var menu = Screen.Find("Build/UpgradeMenu/Panel");
         Assert.That(menu.gameObject.activeInHierarchy, Is.True, "the upgrade menu shows the building");
         Assert.That(menu.Find("Move").GetComponent<Button>().interactable || menu.Find("Rotate").GetComponent<Button>().interactable, Is.False, "its move and rotate buttons stay off, as their code sets");
-        second.Health.Unheal(50);
+        second.Health.TakeDamage(null, 50, ZS_Vector3.zero, EDamageType.Unknown);
+        Assert.That(Screen.Find("Build/UpgradeMenu/Health").GetComponent<Scrollbar>().size, Is.EqualTo(0.75f), "the menu's health bar follows the hit: 150 of the wall's 200");
         float cash = ZS_GameManagerClient.Instance.CurrentPlayer.cash;
         ShopSessionTests.Click(menu.Find("Repair"));
         Assert.That(second.Health.Health, Is.EqualTo(second.Health.MaxHealth));

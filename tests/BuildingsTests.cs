@@ -204,6 +204,7 @@ public class BuildingsTests
         EngineLoop.RunFrames(30);
         AimAndInteract(turret.transform.position + new Vector3(0, 0.75f, 0));
         Assert.That(turret.Player, Is.EqualTo(player), "seated");
+        Assert.That(player.ItemSelection.IsCurrentWeaponEquipped(), Is.False, "the weapon holstered on the turret");
         var zombie = SpawnZombie(turret.transform.position + new Vector3(0, 0, 8));
         for (int i = 0; i < 240 && !zombie.Health.IsDead; i++)
         {
@@ -216,6 +217,10 @@ public class BuildingsTests
         TestGame.Press(ControlsSettings.ControlType.Interact);
         Assert.That(turret.Player, Is.Null, "the interact key leaves it");
         Assert.That(player.IsOnTurret, Is.False);
+        Assert.That(player.ItemSelection.IsCurrentWeaponEquipped(), Is.True, "drawn again off it");
+        AimAndInteract(turret.transform.position + new Vector3(0, 0.75f, 0));
+        Assert.That(turret.Player, Is.EqualTo(player), "seated again");
+        Assert.That(player.ItemSelection.IsCurrentWeaponEquipped(), Is.False, "holstered the second time too");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 

@@ -156,9 +156,23 @@ public class WeaponsTests
     {
         Buy("Flamethrower", "Slot2");
         ZS_ZombieController front = Zombie(new Vector3(0, 0, 3), 1000), behind = Zombie(new Vector3(0, 0, -3), 1000);
-        PlayerItemsTests.HoldFire(60);
+        // The front zombie's loss over half a second of fire, once the flame is on it.
+        float Burn()
+        {
+            Input.SetKey(KeyCode.Mouse0, true);
+            EngineLoop.RunFrames(10);
+            float before = front.Health.Health;
+            EngineLoop.RunFrames(30);
+            Input.SetKey(KeyCode.Mouse0, false);
+            EngineLoop.Step();
+            return before - front.Health.Health;
+        }
+        float held = Burn();
         Assert.That(front.Health.Health, Is.LessThan(1000f));
         Assert.That(behind.Health.Health, Is.EqualTo(1000f));
+        // Tap-fired at it while it stays in the flame, the burn per second stays that of the one hold.
+        for (int i = 0; i < 3; i++) PlayerItemsTests.HoldFire(5);
+        Assert.That(Burn(), Is.EqualTo(held).Within(10).Percent, "no contact damage stacked by the taps");
         Assert.That(TestGame.Errors, Is.Empty, string.Join("\n", TestGame.Errors));
     }
 }

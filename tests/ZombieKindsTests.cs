@@ -135,6 +135,18 @@ public class ZombieKindsTests
     }
 
     [Test]
+    public void PrisonerKilledWhilePinningThePlayerAndSpawnedAgainFromThePoolPinsHimAgain()
+    {
+        var prisoner = Meet(EZombieType.ZombieSpecialPrisoner, new Vector3(0f, 0f, 4f), out var player);
+        TestGame.RunUntil(() => player.HasActiveDisabler(), "the pin");
+        prisoner.Health.Remove();
+        TestGame.RunUntil(() => !prisoner.gameObject.activeSelf, "its body back in the pool");
+        Assert.That(player.HasActiveDisabler(), Is.False, "its death lets him go");
+        Assert.That(ZombiesTests.SpawnInSession(EZombieType.ZombieSpecialPrisoner, player.transform.position + new Vector3(0f, 0f, 4f)), Is.SameAs(prisoner), "the same body again");
+        TestGame.RunUntil(() => player.HasActiveDisabler(), "the pin in its next life");
+    }
+
+    [Test]
     public void BarkrexOpensPortalsAndSummonsDogsThatAttack()
     {
         var barkrex = Meet(EZombieType.ZombieSpecialBarkrex, new Vector3(0f, 0f, 20f), out var player);
