@@ -783,55 +783,52 @@ public class ZS_IOnLevelIndexChangePendingHelper : GlobalCallbackSystem.Callback
 public class ZS_IOnPlayerEnterElevatorHelper : GlobalCallbackSystem.CallbackSystemHelperBase<ZS_IOnPlayerEnterElevator>
 {
     private ZS_PlayerControl player;
-    private ZS_ElevatorSystemLift list;
+    private ZS_ElevatorSystemLift lift;
 
-    /// <summary>
-    /// The lift parameter is named list. It holds a ZS_ElevatorSystemLift, not a collection.
-    /// </summary>
-    public static void Call(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    public static void Call(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         var instance = ObjectPoolingSystem.GetInstance<ZS_IOnPlayerEnterElevatorHelper>();
-        instance.Update(player, list);
+        instance.Update(player, lift);
         GlobalCallbackSystem.CallCallback(instance);
         instance.Release();
     }
 
-    public void Update(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    public void Update(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         this.player = player;
-        this.list = list;
+        this.lift = lift;
     }
 
     public override void Call(ZS_IOnPlayerEnterElevator callback)
     {
-        callback.OnPlayerEnterElevator(player, list);
+        callback.OnPlayerEnterElevator(player, lift);
     }
 }
 public class ZS_IOnPlayerExitElevatorHelper : GlobalCallbackSystem.CallbackSystemHelperBase<ZS_IOnPlayerExitElevator>
 {
     private ZS_PlayerControl player;
-    private ZS_ElevatorSystemLift list;
+    private ZS_ElevatorSystemLift lift;
 
     /// <summary>
     /// Mirrors the enter relay, with the same argument order of player then lift.
     /// </summary>
-    public static void Call(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    public static void Call(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         var instance = ObjectPoolingSystem.GetInstance<ZS_IOnPlayerExitElevatorHelper>();
-        instance.Update(player, list);
+        instance.Update(player, lift);
         GlobalCallbackSystem.CallCallback(instance);
         instance.Release();
     }
 
-    public void Update(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    public void Update(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         this.player = player;
-        this.list = list;
+        this.lift = lift;
     }
 
     public override void Call(ZS_IOnPlayerExitElevator callback)
     {
-        callback.OnPlayerExitElevator(player, list);
+        callback.OnPlayerExitElevator(player, lift);
     }
 }
 public class ZS_IOnBuildingRegisteredHelper : GlobalCallbackSystem.CallbackSystemHelperBase<ZS_IOnBuildingRegistered>

@@ -1270,7 +1270,7 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
 
     #region Elevators
 
-    void ZS_IOnPlayerEnterElevator.OnPlayerEnterElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    void ZS_IOnPlayerEnterElevator.OnPlayerEnterElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         if (player == null)
         {
@@ -1290,7 +1290,7 @@ public class ZS_BuildingManager : Singleton<ZS_BuildingManager>,
         }
     }
 
-    void ZS_IOnPlayerExitElevator.OnPlayerExitElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+    void ZS_IOnPlayerExitElevator.OnPlayerExitElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
     {
         if (player == null)
         {

@@ -107,18 +107,18 @@ public class ZS_BuildingManagerGrid : ZS_MonoBehaviour,
                 indicies.Clear();
 
                 // Min mesh range
-                float localMaxX = xOff;
-                float localMaxZ = zOff;
+                float localMinX = xOff;
+                float localMinZ = zOff;
 
                 // Max mesh range - clamp this inside the limits
-                float localMinX = Mathf.Min(maxX, localMaxX + kStep);
-                float localMinZ = Mathf.Min(maxZ, localMaxZ + kStep);
+                float localMaxX = Mathf.Min(maxX, localMinX + kStep);
+                float localMaxZ = Mathf.Min(maxZ, localMinZ + kStep);
 
                 // Cells advance one world unit at a time, and each chunk spans up to kStep + 1
                 // cells in each axis.
-                for (float x = localMaxX; x <= localMinX; ++x)
+                for (float x = localMinX; x <= localMaxX; ++x)
                 {
-                    for (float z = localMaxZ; z <= localMinZ; ++z)
+                    for (float z = localMinZ; z <= localMaxZ; ++z)
                     {
                         // Corners are read even for blocked cells; only cells that are not blocked
                         // add a quad.

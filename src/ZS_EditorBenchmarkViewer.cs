@@ -80,16 +80,16 @@ public class ZS_EditorBenchmarkViewer : ZS_MonoBehaviour
         {
             ZS_GameManagerClient.BenchmarkStats.FrameInfo frame = stats.stats.frames[i];
 
-            float percUp = UnityUtilities.CalculatePercentage(frame.time, minTime, maxTime, false);
-            float percRight = UnityUtilities.CalculatePercentage(frame.frameDelta, minTimeDelta, maxTimeDelta, false);
+            float percRight = UnityUtilities.CalculatePercentage(frame.time, minTime, maxTime, false);
+            float percUp = UnityUtilities.CalculatePercentage(frame.frameDelta, minTimeDelta, maxTimeDelta, false);
 
             // GetWorldCorners fills bottom-left, top-left, top-right, bottom-right, so lerping 0→3
-            // and 1→2 by percUp moves along the bottom and top edges: time runs left to right.
-            Vector3 top = corners[0] * (1.0f - percUp) + corners[3] * percUp;
-            Vector3 bottom = corners[1] * (1.0f - percUp) + corners[2] * percUp;
-            // percRight then blends from the bottom edge to the top edge, so frameDelta is the
-            // vertical axis despite the variable names.
-            Vector3 pos = top * (1.0f - percRight) + bottom * percRight;
+            // and 1→2 by percRight moves along the bottom and top edges: time runs left to right.
+            Vector3 bottom = corners[0] * (1.0f - percRight) + corners[3] * percRight;
+            Vector3 top = corners[1] * (1.0f - percRight) + corners[2] * percRight;
+            // percUp then blends from the bottom edge to the top edge, so frameDelta is the
+            // vertical axis.
+            Vector3 pos = bottom * (1.0f - percUp) + top * percUp;
 
             lineRenderer.SetPosition(i, pos);
         }

@@ -261,7 +261,7 @@ public interface ZS_IOnItemEquippedChanged : GlobalCallbackInterface
 public interface ZS_IOnPlayerEnterElevator : GlobalCallbackInterface
 {
 	void OnPlayerEnterElevator(ZS_PlayerControl player,
-		ZS_ElevatorSystemLift list);
+		ZS_ElevatorSystemLift lift);
 }
 
 /// <summary>

@@ -86,17 +86,15 @@ public class ZS_HeightInformation : Singleton<ZS_HeightInformation>
                 Vector3 rawMinPos = cornerMin.position;
                 Vector3 rawMaxPos = cornerMax.position;
 
-                // Despite the names, minPos is the box centre and maxPos its size, as DrawWireCube
-                // expects.
-                Vector3 minPos = (rawMinPos + rawMaxPos) * .5f;
-                Vector3 maxPos = rawMaxPos - rawMinPos;
+                Vector3 boxCentre = (rawMinPos + rawMaxPos) * .5f;
+                Vector3 boxSize = rawMaxPos - rawMinPos;
 
-                Vector3 rawPrecMaxPos = new Vector3(Mathf.Floor(maxPos.x / precIter) * precIter, maxPos.y, Mathf.Floor(maxPos.z / precIter) * precIter);
+                Vector3 precBoxSize = new Vector3(Mathf.Floor(boxSize.x / precIter) * precIter, boxSize.y, Mathf.Floor(boxSize.z / precIter) * precIter);
 
                 Gizmos.color = Color.red;
-                Gizmos.DrawWireCube(minPos, rawPrecMaxPos);
+                Gizmos.DrawWireCube(boxCentre, precBoxSize);
                 Gizmos.color = Color.blue;
-                Gizmos.DrawWireCube(minPos, maxPos);
+                Gizmos.DrawWireCube(boxCentre, boxSize);
             }
 
             if (IsSet)

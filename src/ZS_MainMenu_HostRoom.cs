@@ -32,7 +32,7 @@ public class ZS_MainMenu_HostRoom : ZS_MainMenuPanel
         ListenForEvent<ZS_HostRoomEvent_ReadyButtonPressed>(OnReadyButtonPressed);
         ListenForEvent<ZS_HostRoomEvent_RequestCharacterChange>(OnRequestCharacterChange);
         ListenForEvent<ZS_HostRoomEvent_RequestDifficultyChanged>(OnRequestDifficultyChanged);
-        ListenForEvent<ZS_HostRoomEvent_RequestInvitePlayer>(OnRequestAddingBot);
+        ListenForEvent<ZS_HostRoomEvent_RequestInvitePlayer>(OnRequestInvitePlayer);
         ListenForEvent<ZS_HostRoomEvent_RequestStartGame>(OnRequestStartGame);
     }
 
@@ -182,9 +182,9 @@ public class ZS_MainMenu_HostRoom : ZS_MainMenuPanel
     }
 
     /// <summary>
-    /// Despite the name, this opens the platform's friend-invite dialog.
+    /// Opens the platform's friend-invite dialog.
     /// </summary>
-    private void OnRequestAddingBot(ZS_HostRoomEvent_RequestInvitePlayer arg0)
+    private void OnRequestInvitePlayer(ZS_HostRoomEvent_RequestInvitePlayer invitePlayer)
     {
         PlatformIntegrationBase.Matchmaking.ExternalInviteFriend();
     }

@@ -375,7 +375,7 @@ public class ZS_NewInputSystemRequesterPlayer : ZS_NewInputSystemRequester, ZS_I
 	/// <summary>
 	/// Events for players other than the controlled one are ignored.
 	/// </summary>
-	void ZS_IOnPlayerEnterElevator.OnPlayerEnterElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+	void ZS_IOnPlayerEnterElevator.OnPlayerEnterElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
 	{
 		if (currentPlayer == player)
 		{
@@ -384,7 +384,7 @@ public class ZS_NewInputSystemRequesterPlayer : ZS_NewInputSystemRequester, ZS_I
 		}
 	}
 
-	void ZS_IOnPlayerExitElevator.OnPlayerExitElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift list)
+	void ZS_IOnPlayerExitElevator.OnPlayerExitElevator(ZS_PlayerControl player, ZS_ElevatorSystemLift lift)
 	{
 		if (currentPlayer == player)
 		{

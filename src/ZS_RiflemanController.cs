@@ -46,16 +46,14 @@ public class ZS_RiflemanController : ZS_CharacterControl, ZS_IOnTriggerEnter3D, 
         ZS_CharacterControl[] zombies = ZS_CharacterManager.GetCharacters( ZS_EFaction.Zombie );
 
         ZS_CharacterControl closestZombie = null;
-        float currentShortestSqrDistance = float.MaxValue;
+        float currentShortestDistance = float.MaxValue;
         foreach( ZS_CharacterControl zombie in zombies )
         {
-            // This is a plain distance, not a squared one, despite the names; only the comparison
-            // uses it.
-            float sqrMag = ( zombie.transform.position - this.transform.position ).magnitude;
-            if( sqrMag < currentShortestSqrDistance )
+            float distance = ( zombie.transform.position - this.transform.position ).magnitude;
+            if( distance < currentShortestDistance )
             {
                 closestZombie = zombie;
-                currentShortestSqrDistance = sqrMag;
+                currentShortestDistance = distance;
             }
         }
 

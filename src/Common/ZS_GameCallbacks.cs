@@ -88,7 +88,7 @@ public interface ZS_IOnPlayerStateChangeTurret : GlobalCallbackInterface
 public interface ZS_IOnPlayerExitElevator : GlobalCallbackInterface
 {
 	void OnPlayerExitElevator(ZS_PlayerControl player,
-		ZS_ElevatorSystemLift list);
+		ZS_ElevatorSystemLift lift);
 }
 
 public interface ZS_IOnSwitchSpectator : GlobalCallbackInterface
