@@ -54,7 +54,7 @@ public class PlayerCameraObject
 		this.originalParent = originalParent;
 	}
 
-	public void LockCamera(Transform t, float transition = 0.5f)
+	public void LockCamera(Transform t, float transition = kDefaultTransitionSpeed)
 	{
 		if (IsLocked)
 		{
@@ -124,7 +124,7 @@ public class PlayerCameraObject
 		}
 	}
 
-	private void SetCameraTo(Transform t, float transition = 0.5f)
+	private void SetCameraTo(Transform t, float transition = kDefaultTransitionSpeed)
 	{
 		if (cameraTransform == null)
 		{
@@ -142,7 +142,7 @@ public class PlayerCameraObject
 		}
 	}
 
-	private IEnumerator SmoothTransition(Transform to, float transition = 0.5f)
+	private IEnumerator SmoothTransition(Transform to, float transition = kDefaultTransitionSpeed)
 	{
 		if (transition > 0f)
 		{
@@ -157,16 +157,16 @@ public class PlayerCameraObject
 			while (smoothTransitionPerc < 1f)
 			{
 				yield return null;
-				float num = Time.deltaTime;
+				float frameTime = Time.deltaTime;
 				// Falls back to unscaled time so the transition still finishes while time is
 				// paused.
-				if (num <= 0f)
+				if (frameTime <= 0f)
 				{
-					num = Time.unscaledDeltaTime;
+					frameTime = Time.unscaledDeltaTime;
 				}
-				smoothTransitionPerc += num / transition;
-				float num2 = Mathf.Clamp(playerCam.TranslationCurve.Evaluate(smoothTransitionPerc), 0f, 1f);
-				Vector3 position = Vector3.Lerp(smoothTransitionStartPosition, to.position, num2);
+				smoothTransitionPerc += frameTime / transition;
+				float t = Mathf.Clamp(playerCam.TranslationCurve.Evaluate(smoothTransitionPerc), 0f, 1f);
+				Vector3 position = Vector3.Lerp(smoothTransitionStartPosition, to.position, t);
 				cameraTransform.transform.position = position;
 				// The angle curve runs 10% ahead, so rotation can settle before translation ends.
 				float t2 = Mathf.Clamp(playerCam.AngleCurve.Evaluate(smoothTransitionPerc * 1.1f), 0f, 1f);

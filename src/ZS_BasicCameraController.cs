@@ -166,7 +166,7 @@ public class ZS_BasicCameraController : ZS_MonoBehaviour
 		}
 	}
 
-	public void LockCamera(float transitionSpeed = 0.5f)
+	public void LockCamera(float transitionSpeed = PlayerCameraObject.kDefaultTransitionSpeed)
 	{
 		// The camera lock is fetched lazily from the player camera singleton on first use and then
 		// reused.

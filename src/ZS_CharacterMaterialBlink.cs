@@ -34,19 +34,19 @@ public class ZS_CharacterMaterialBlink : ZS_MonoBehaviour, ZS_IOnPlayerBodyChang
 			base.enabled = false;
 			return;
 		}
-		float num = Time.time - this.blinkTimeOn;
-		float num2;
+		float timeElapsedOn = Time.time - this.blinkTimeOn;
+		float lerpValue;
 		if (this.isBlinkEnabled)
 		{
 			// Fade-in weight from 0 to 1 across the first 0.5 seconds after enabling.
-			num2 = UnityUtilities.CalculatePercentage(num, 0f, 0.5f, true);
+			lerpValue = UnityUtilities.CalculatePercentage(timeElapsedOn, 0f, kEnableTime, true);
 		}
 		else
 		{
 			// Fade-out weight from 1 to 0 across 0.5 seconds after disabling; at 0 the component
 			// turns itself off.
-			num2 = 1f - UnityUtilities.CalculatePercentage(Time.time - this.blinkTimeOff, 0f, 0.5f, true);
-			if (num2 <= 0f)
+			lerpValue = 1f - UnityUtilities.CalculatePercentage(Time.time - this.blinkTimeOff, 0f, kEnableTime, true);
+			if (lerpValue <= 0f)
 			{
 				base.enabled = false;
 			}
@@ -54,8 +54,8 @@ public class ZS_CharacterMaterialBlink : ZS_MonoBehaviour, ZS_IOnPlayerBodyChang
 		if (base.enabled)
 		{
 			// Sine pulse mapped to 0..1 with about 1.57 seconds per cycle (2π × 0.25).
-			float t = (Mathf.Sin(num / ZS_CharacterMaterialBlink.kBlinkSpeed) + 1f) * 0.5f;
-			Color b = Color.Lerp(Color.black, this.blinkColour, t * num2);
+			float t = (Mathf.Sin(timeElapsedOn / ZS_CharacterMaterialBlink.kBlinkSpeed) + 1f) * 0.5f;
+			Color b = Color.Lerp(Color.black, this.blinkColour, t * lerpValue);
 			foreach (ZS_CharacterMaterialBlink.RendererContainer rendererContainer in this.rendererContainers)
 			{
 				// Swapped to the instanced material on each frame so a body change mid-blink still

@@ -985,7 +985,7 @@ public class ZS_DamageManager : Singleton<ZS_DamageManager>
 					parser.Serialize( ref half, "Damage" );
 					Damage = Mathf.HalfToFloat( half );
 				}
-				parser.Serialize( ref TargetHealthPerc, 0, 1, 16, "TargetHealthPerc", ERoundingMethod.kRandom );
+				parser.Serialize( ref TargetHealthPerc, 0, 1, DamageObjectBufferedClientMessage.kHealthValSize, "TargetHealthPerc", ERoundingMethod.kRandom );
 
 				parser.Serialize( ref ArmourAffected, "ArmourAffected" );
 

@@ -19,7 +19,7 @@ public class ZS_InventoryElementUI : ZS_MonoBehaviour
 		if (this.lerping)
 		{
 			// Fraction of the 0.1 second fade; for example, 0.05 s after the start gives 0.5.
-			float num = (Time.time - this.lerpStartTime) / 0.1f;
+			float num = (Time.time - this.lerpStartTime) / lerpTime;
 			num = Mathf.Clamp(num, 0f, 1f);
 			this.iconImage.color = Color.Lerp(this.startingColour, this.targetColour, num);
 			if (num >= 1f)

@@ -15,7 +15,7 @@ public class ZS_NewInputSystemAimingHelper : ZS_MonoBehaviour
 	ZS_UICrosshair2 crosshair;
 
     const int kMaxRaycasts = 100;
-    RaycastHit[] mouseRaycastHits = new RaycastHit[100];
+    RaycastHit[] mouseRaycastHits = new RaycastHit[kMaxRaycasts];
 	WorldCollisionContainer worldCollisionContainer;
     List<WorldCollisionContainer.WorldCollision> bufferList = new List<WorldCollisionContainer.WorldCollision>();
 

@@ -418,10 +418,10 @@ public class ZS_OptionsMenu : ZS_MainMenuPanel, ZS_IOnPauseGame
 		for (int i = 0; i < resolutions.Length; i++)
 		{
 			Resolution resolution = resolutions[i];
-			float num = (float)resolution.width / (float)resolution.height;
+			float aspectRatio = (float)resolution.width / resolution.height;
 			// Aspect ratio is width/height, so 1 allows square screens and 3.5555556 (32/9) allows
 			// super-ultrawide; narrower portrait modes and anything wider are never listed.
-			if (!(num < 1f) && !(num > 3.5555556f))
+			if (!(aspectRatio < kMinAspectRatio) && !(aspectRatio > kMaxAspectRatio))
 			{
 				string text = $"{resolution.width}x{resolution.height}";
 				// Several modes share a size and differ only in refresh rate; keying on the "WxH"
