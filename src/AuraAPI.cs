@@ -138,7 +138,7 @@ public class AuraAPI : PersistentSingleton< AuraAPI >, ZS_IOnGameOptionsChanged
         {
             if (sCurrentEffects[(int) effect] != null)
             {
-                (((IEffect)sCurrentEffects[(int) effect]) as EffectStartEnd).finished = true;
+                (sCurrentEffects[(int) effect] as EffectStartEnd).finished = true;
             }
         }
     }

@@ -16,15 +16,13 @@ public struct CompressedVector2
 	{
 		get
 		{
-			return new ZS_Vector2((float)(int)x / multiply, (float)(int)y / multiply);
+			return new ZS_Vector2(x / multiply, y / multiply);
 		}
 		set
 		{
-			ZS_Vector2 zS_Vector = value * multiply;
-			int num = Mathf.RoundToInt(zS_Vector.x);
-			int num2 = Mathf.RoundToInt(zS_Vector.y);
-			x = (short)num;
-			y = (short)num2;
+			ZS_Vector2 scaled = value * multiply;
+			x = (short)Mathf.RoundToInt(scaled.x);
+			y = (short)Mathf.RoundToInt(scaled.y);
 		}
 	}
 

@@ -40,7 +40,7 @@ public class ZS_BuildingLight : ZS_BuildingBase
 	{
 		public bool IsOn;
 
-		public BuildingLightOnMessage() : base((EInstancedGameMessages)EInstancedGameMessages.BuildingLightOn)
+		public BuildingLightOnMessage() : base(EInstancedGameMessages.BuildingLightOn)
 		{
 		}
 

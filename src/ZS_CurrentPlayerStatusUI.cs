@@ -30,7 +30,7 @@ public class ZS_CurrentPlayerStatusUI: ZS_UIElement, PlatformIntegration.IPlatfo
     protected override void OnActivate()
     {
         base.OnActivate();
-        GlobalCallbackSystem.CallbackSystemHelperBase<PlatformIntegration.IPlatformIntegration_OnPlayersOnline>.Register(this as PlatformIntegration.IPlatformIntegration_OnPlayersOnline);
+        GlobalCallbackSystem.CallbackSystemHelperBase<PlatformIntegration.IPlatformIntegration_OnPlayersOnline>.Register(this);
         // Stops any poll left over from an earlier activation so only one loop runs.
         StopAllCoroutines();
         // Resetting to -1 makes the first count reported after activation always redraw, even if
@@ -42,7 +42,7 @@ public class ZS_CurrentPlayerStatusUI: ZS_UIElement, PlatformIntegration.IPlatfo
     protected override void OnDeactivate()
     {
         base.OnDeactivate();
-        GlobalCallbackSystem.CallbackSystemHelperBase<PlatformIntegration.IPlatformIntegration_OnPlayersOnline>.Unregister(this as PlatformIntegration.IPlatformIntegration_OnPlayersOnline);
+        GlobalCallbackSystem.CallbackSystemHelperBase<PlatformIntegration.IPlatformIntegration_OnPlayersOnline>.Unregister(this);
     }
 
     IEnumerator UpdatePlayerCount()

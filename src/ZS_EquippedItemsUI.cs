@@ -35,13 +35,13 @@ public class ZS_EquippedItemsUI : ZS_UIElementBase, ZS_IOnItemEquippedChanged
 	// Register to the item slot changed event.
 	protected void OnEnable()
 	{
-		GlobalCallbackSystem.RegisterCallback<ZS_IOnItemEquippedChanged>(this as ZS_IOnItemEquippedChanged);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnItemEquippedChanged>(this);
 	}
 
 	// When we are removed we should unregister our callback.
 	protected void OnDisable()
 	{
-		GlobalCallbackSystem.UnregisterCallback<ZS_IOnItemEquippedChanged>(this as ZS_IOnItemEquippedChanged);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnItemEquippedChanged>(this);
 	}
 
 	// On item changed simply activate one and deactivate the other.

@@ -702,7 +702,7 @@ public partial class ZS_GameManagerServer : ZS_GameManagerClient, ZS_IOnGameOver
 				var gainedXp = subtractedValue.Value * originalXP;
 				
 				// Grab the external xp multiplier; for things like events / xp gain events
-				gainedXp *= (float) (DatabaseValue<DatabaseScriptableValueFloat, float>) externalXpMultiplier;
+				gainedXp *= (float) externalXpMultiplier;
 				
 				xpToGain += gainedXp;
 				XPGained(player, gainedXp);

@@ -27,16 +27,16 @@ public class ZS_HUDManager : Singleton<ZS_HUDManager>, ZS_IOnPlayerDied, ZS_IOnE
 	protected override void OnEnable()
 	{
 		base.OnEnable();
-		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerDied>(this as ZS_IOnPlayerDied);
-		GlobalCallbackSystem.RegisterCallback<ZS_IOnEnableHUD>(this as ZS_IOnEnableHUD);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerDied>(this);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnEnableHUD>(this);
 	}
 
 	// Unregister all events.
 	protected override void OnDisable()
 	{
 		base.OnDisable();
-		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this as ZS_IOnPlayerDied);
-		GlobalCallbackSystem.UnregisterCallback<ZS_IOnEnableHUD>(this as ZS_IOnEnableHUD);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnEnableHUD>(this);
 		// Dropping the player here means a death reported while disabled is not matched to a stale
 		// player.
 		currentPlayerControl = null;

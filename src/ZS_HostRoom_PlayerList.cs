@@ -35,7 +35,7 @@ public class ZS_HostRoom_PlayerList : ZS_UIElement
 
         for (int i = 1; i < playersToGenerate; ++i)
         {
-            ZS_HostRoom_Player player = (ZS_HostRoom_Player)Instantiate(playerPrefab, playerPrefab.transform.parent);
+            ZS_HostRoom_Player player = Instantiate(playerPrefab, playerPrefab.transform.parent);
             playerList.Add(player);
         }
 

@@ -27,13 +27,13 @@ public class ZS_KillCounter : ZS_MonoBehaviour, ZS_IOnZombieDied
 	// Register for events.
 	protected void OnEnable()
 	{
-		GlobalCallbackSystem.RegisterCallback<ZS_IOnZombieDied>(this as ZS_IOnZombieDied);
+		GlobalCallbackSystem.RegisterCallback<ZS_IOnZombieDied>(this);
 	}
 
 	// Release our event.
 	protected void OnDisable()
 	{
-		GlobalCallbackSystem.UnregisterCallback<ZS_IOnZombieDied>(this as ZS_IOnZombieDied);
+		GlobalCallbackSystem.UnregisterCallback<ZS_IOnZombieDied>(this);
 	}
 
 	// Update the label text.

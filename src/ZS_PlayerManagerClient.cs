@@ -259,7 +259,7 @@ public partial class ZS_PlayerManagerClient : Singleton<ZS_PlayerManagerClient>,
         base.OnEnable();
         // Registered on enable and removed on disable, so callbacks never reach a disabled
         // manager.
-        GlobalCallbackSystem.RegisterCallback<ZS_ISpawnDeadPlayers>((ZS_ISpawnDeadPlayers)this);
+        GlobalCallbackSystem.RegisterCallback<ZS_ISpawnDeadPlayers>(this);
         GlobalCallbackSystem.RegisterCallback<ZS_IOnPlayerConnectionChanged>(this);
         // Late subscribers to player spawns receive every already-registered player through
         // OnPlayerSpawnedInitialState.
@@ -269,7 +269,7 @@ public partial class ZS_PlayerManagerClient : Singleton<ZS_PlayerManagerClient>,
     protected override void OnDisable()
     {
         base.OnDisable();
-        GlobalCallbackSystem.UnregisterCallback<ZS_ISpawnDeadPlayers>((ZS_ISpawnDeadPlayers)this);
+        GlobalCallbackSystem.UnregisterCallback<ZS_ISpawnDeadPlayers>(this);
         GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerConnectionChanged>(this);
         GlobalCallbackSystem.RemoveInitialState<ZS_IOnPlayerSpawned>(OnPlayerSpawnedInitialState);
     }

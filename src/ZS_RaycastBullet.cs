@@ -151,7 +151,7 @@ ZS_RaycastBullet : ZS_Bullet {
         }
         for (int i = 0; i < numHits; i++) {
             RaycastHit raycastHit = raycastCache.hits[i];
-            if ((rootTransform == (Transform)null) || (raycastHit.transform.IsChildOf(rootTransform) == false)) {
+            if ((rootTransform == null) || (raycastHit.transform.IsChildOf(rootTransform) == false)) {
                 if (raycastHit.collider.isTrigger == false) {
                     ZS_PhysicsProperties physicalProperties = raycastHit.collider.GetComponent<ZS_PhysicsProperties>();
                     if (physicalProperties == null) {

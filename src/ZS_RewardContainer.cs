@@ -14,13 +14,13 @@ ZS_RewardContainer : SharedScriptableObject {
         public ZS_Score Score {
             get {
                 // Reads the database value again each time the property is called.
-                return(new ZS_Score((float)(DatabaseValue<DatabaseScriptableValueFloat, float>)this.scoreValue));
+                return(new ZS_Score((float)this.scoreValue));
             }
         }
 
         public ZS_ResourceCash Cash {
             get {
-                return(new ZS_ResourceCash((float)(DatabaseValue<DatabaseScriptableValueFloat, float>)this.cashValue));
+                return(new ZS_ResourceCash((float)this.cashValue));
             }
         }
 

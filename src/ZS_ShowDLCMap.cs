@@ -32,7 +32,7 @@ public class ZS_ShowDLCMap : ZS_MonoBehaviour
 
     protected void Start()
     {
-        targetImage.sprite = (Sprite)level.previewImage;
+        targetImage.sprite = level.previewImage;
         levelName.text = (string)level.levelDisplayName;
         pointerEnter.Callback.AddListener(OnPointerEnter);
         pointerExit.Callback.AddListener(OnPointerExit);

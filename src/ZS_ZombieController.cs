@@ -190,7 +190,7 @@ public class ZS_ZombieController : ZS_PoolObject, ZS_IOnCharacterDied, ZS_IOnCha
         // optimise the existing hierarchy.
         if(bodyToCreate != null)
         {
-            CharacterController.CreateBody((ZS_PlayerBodyInfo)bodyToCreate);
+            CharacterController.CreateBody(bodyToCreate);
             bodyToCreate = null;
         }
         else

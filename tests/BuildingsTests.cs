@@ -61,7 +61,7 @@ public class BuildingsTests
     /// <summary>An ammo box built in the player's reach, the camera back on the player.</summary>
     ZS_BuildingBase BuildAmmoBoxByThePlayer()
     {
-        var box = Build("AmmoBoxPlacement", (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f));
+        var box = Build("AmmoBoxPlacement", player.transform.position + new Vector3(1.5f, 0, 1f));
         EngineLoop.RunFrames(30);
         return box;
     }
@@ -171,7 +171,7 @@ public class BuildingsTests
     {
         // A magazine fired off at the ground ahead and the reload key: the reserve is a magazine short.
         var rifle = player.ItemSelection.GetCurrentWeapon();
-        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, 6));
+        BuildModeTests.Aim(player.transform.position + new Vector3(0, 0, 6));
         Input.SetKey(KeyCode.Mouse0, true);
         TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
         Input.SetKey(KeyCode.Mouse0, false);
@@ -189,7 +189,7 @@ public class BuildingsTests
     [Test]
     public void AHealingStationHealsAHurtPlayerNearIt()
     {
-        Build("HealingStationPlacement", (Vector3)player.transform.position + new Vector3(2f, 0, 0));
+        Build("HealingStationPlacement", player.transform.position + new Vector3(2f, 0, 0));
         player.Health.Unheal(50);
         float hurt = player.Health.Health;
         EngineLoop.RunFrames(60);
@@ -200,7 +200,7 @@ public class BuildingsTests
     [Test]
     public void APlayerEntersAMannedTurretWithTheInteractKeyAimsItKillsAZombieAndLeaves()
     {
-        var turret = (ZS_BuildingUsableTurret)Build("MannedTurretPlacement", (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f));
+        var turret = (ZS_BuildingUsableTurret)Build("MannedTurretPlacement", player.transform.position + new Vector3(1.5f, 0, 1f));
         EngineLoop.RunFrames(30);
         AimAndInteract(turret.transform.position + new Vector3(0, 0.75f, 0));
         Assert.That(turret.Player, Is.EqualTo(player), "seated");

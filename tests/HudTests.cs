@@ -244,7 +244,7 @@ public class HudTests
         BuildModeTests.ToBuildPhase();
         EngineLoop.RunFrames(125);
         var rifle = player.ItemSelection.GetCurrentWeapon();
-        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, 6));
+        BuildModeTests.Aim(player.transform.position + new Vector3(0, 0, 6));
         Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), true);
         TestGame.RunUntil(() => rifle.Magazine.CurrentAmmo == 0, "the magazine fired off");
         Input.SetKey(Key(ControlsSettings.ControlType.UsePrimary), false);
@@ -253,7 +253,7 @@ public class HudTests
         TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         BuildModeTests.ClickIcon(Resources.Load<ZS_Placement>("Buildings/AmmoBoxPlacement"));
         EngineLoop.RunFrames(30);
-        Vector3 spot = (Vector3)player.transform.position + new Vector3(1.5f, 0, 1f);
+        Vector3 spot = player.transform.position + new Vector3(1.5f, 0, 1f);
         BuildModeTests.ClickAt(spot);
         TestGame.Press(ControlsSettings.ControlType.ToggleBuildMode);
         EngineLoop.RunFrames(30);
@@ -270,7 +270,7 @@ public class HudTests
         Assert.That(Rows(), Is.EqualTo(new[] { "Press " + Key(ControlsSettings.ControlType.Interact) + " to use" }), "one row with the interact key");
         Assert.That(prompt.transform.Find("Icon").GetComponent<Image>().enabled, Is.EqualTo(box.GetPreviewSprite != null), "the icon shows only with a sprite");
 
-        BuildModeTests.Aim((Vector3)player.transform.position + new Vector3(0, 0, -6));
+        BuildModeTests.Aim(player.transform.position + new Vector3(0, 0, -6));
         EngineLoop.RunFrames(30);
         Assert.That(fade.Alpha, Is.EqualTo(0f), "and out as the aim leaves");
         BuildModeTests.Aim(box.transform.position + new Vector3(0, 0.5f, 0));
