@@ -21,13 +21,10 @@ public struct CompressedVector3
 		}
 		set
 		{
-			ZS_Vector3 zS_Vector = value * multiply;
-			int num = Mathf.RoundToInt(zS_Vector.x);
-			int num2 = Mathf.RoundToInt(zS_Vector.y);
-			int num3 = Mathf.RoundToInt(zS_Vector.z);
-			x = (short)num;
-			y = (short)num2;
-			z = (short)num3;
+			ZS_Vector3 scaled = value * multiply;
+			x = (short)Mathf.RoundToInt(scaled.x);
+			y = (short)Mathf.RoundToInt(scaled.y);
+			z = (short)Mathf.RoundToInt(scaled.z);
 		}
 	}
 

@@ -54,8 +54,8 @@ public class ZS_CollisionDetection2D : ZS_MonoBehaviour
     /// Recording needs both enter and exit events, so both containers are forced on together; temp
     /// only carries the chained value.
     /// </summary>
-    public bool RecordActiveTriggers { get { return recordActiveTriggers; } set { bool temp; callbackSystem_TriggerEnter.ForceOn = temp = callbackSystem_TriggerExit.ForceOn = recordActiveTriggers = value; } }
-    public bool RecordActiveCollisions { get { return recordActiveCollisions; } set { bool temp; callbackSystem_CollisionEnter.ForceOn = temp = callbackSystem_CollisionExit.ForceOn = recordActiveCollisions = value; } }
+    public bool RecordActiveTriggers { get { return recordActiveTriggers; } set { callbackSystem_TriggerEnter.ForceOn = callbackSystem_TriggerExit.ForceOn = recordActiveTriggers = value; } }
+    public bool RecordActiveCollisions { get { return recordActiveCollisions; } set { callbackSystem_CollisionEnter.ForceOn = callbackSystem_CollisionExit.ForceOn = recordActiveCollisions = value; } }
 
     private ZS_CollisionDetection2D()
     {

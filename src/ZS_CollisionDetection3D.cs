@@ -177,8 +177,8 @@ public class ZS_CollisionDetection3D : ZS_MonoBehaviour
     public CollisionDetectionContainer_CollisionStay3D callbackSystem_CollisionStay = default;
     public CollisionDetectionContainer_CollisionExit3D callbackSystem_CollisionExit = default;
 
-    public bool RecordActiveTriggers { get { return recordActiveTriggers; } set { bool temp; callbackSystem_TriggerEnter.ForceOn = temp = callbackSystem_TriggerExit.ForceOn = recordActiveTriggers = value; } }
-    public bool RecordActiveCollisions { get { return recordActiveCollisions; } set { bool temp; callbackSystem_CollisionEnter.ForceOn = temp = callbackSystem_CollisionExit.ForceOn = recordActiveCollisions = value; } }
+    public bool RecordActiveTriggers { get { return recordActiveTriggers; } set { callbackSystem_TriggerEnter.ForceOn = callbackSystem_TriggerExit.ForceOn = recordActiveTriggers = value; } }
+    public bool RecordActiveCollisions { get { return recordActiveCollisions; } set { callbackSystem_CollisionEnter.ForceOn = callbackSystem_CollisionExit.ForceOn = recordActiveCollisions = value; } }
 
     protected new void Awake()
     {

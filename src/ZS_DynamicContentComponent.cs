@@ -45,7 +45,6 @@ public abstract class ZS_DynamicContentComponent : ZS_MonoBehaviour
 		}
 
 		if ( recuringCheck ) {
-			float _currentTime = Time.time;
 			if ( nextUpdate >= Time.time ) {
 				UpdateContent ();
 			}

@@ -122,7 +122,7 @@ public class ZS_GlobalInitialiser : Singleton<ZS_GlobalInitialiser>
 		if (initialisePlatformIntegration)
 		{
 			// Reading Instance is enough to create the platform integration.
-			PlatformIntegration instance = PlatformIntegration.Instance;
+			_ = PlatformIntegration.Instance;
 		}
 		if (initialiseLocalisationSystem)
 		{

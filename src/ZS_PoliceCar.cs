@@ -44,7 +44,6 @@ public class ZS_PoliceCar : ZS_MonoBehaviour {
 		}
 
 		Gizmos.color = Color.blue;
-		var rigidbody = GetComponent<Rigidbody>();
 		Gizmos.DrawLine(currentpos, currentpos + (initialSpeedDirection.normalized * initialSpeed));
 	}
 

@@ -107,24 +107,20 @@ public class ZS_WorldDecalManager : Singleton<ZS_WorldDecalManager>, ZS_IOnGraph
 	protected override void OnAwake()
 	{
 		base.OnAwake();
-		ZS_BloodSplatDecal[] array = redBlood.decalPrefab;
-		foreach (ZS_BloodSplatDecal prefab in array)
+		foreach (ZS_BloodSplatDecal prefab in redBlood.decalPrefab)
 		{
 			// Prewarms pools at startup: 50 per red prefab and 10 per green prefab.
 			ZS_GlobalPoolingSystem.EnsurePrefabs(prefab, 50);
 		}
-		ZS_BloodSplatProjector[] array2 = redBlood.splatPrefabs;
-		foreach (ZS_BloodSplatProjector prefab2 in array2)
+		foreach (ZS_BloodSplatProjector prefab2 in redBlood.splatPrefabs)
 		{
 			ZS_GlobalPoolingSystem.EnsurePrefabs(prefab2, 50);
 		}
-		ZS_BloodSplatDecal[] array3 = greenBlood.decalPrefab;
-		foreach (ZS_BloodSplatDecal prefab3 in array3)
+		foreach (ZS_BloodSplatDecal prefab3 in greenBlood.decalPrefab)
 		{
 			ZS_GlobalPoolingSystem.EnsurePrefabs(prefab3, 10);
 		}
-		ZS_BloodSplatProjector[] array4 = greenBlood.splatPrefabs;
-		foreach (ZS_BloodSplatProjector prefab4 in array4)
+		foreach (ZS_BloodSplatProjector prefab4 in greenBlood.splatPrefabs)
 		{
 			ZS_GlobalPoolingSystem.EnsurePrefabs(prefab4, 10);
 		}
