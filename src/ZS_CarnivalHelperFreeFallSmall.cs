@@ -39,39 +39,39 @@ public class ZS_CarnivalHelperFreeFallSmall : ZS_CarnivalHelper
 		base.OnUpdate();
 		// Phase boundaries: with bottom 2, rising 3, top 1, fall 0.5 the cycle is 6.5s and t=5.2
 		// lies in the top phase.
-		float num = timeBottom;
-		float num2 = num + timeRising;
-		float num3 = num2 + timeTop;
-		float num4 = num3 + timeFall;
-		float num5 = Time.time % num4;
+		float bottomEnd = timeBottom;
+		float risingEnd = bottomEnd + timeRising;
+		float topEnd = risingEnd + timeTop;
+		float cycleLength = topEnd + timeFall;
+		float t = Time.time % cycleLength;
 		// The cycle time wraps back toward zero once per cycle, so a drop below the previous value
 		// marks a new cycle; the float.MaxValue start makes the first frame play too.
-		if (lastT > num5)
+		if (lastT > t)
 		{
 			audioSource.Play();
 		}
-		lastT = num5;
-		float num6;
-		if (num5 < num)
+		lastT = t;
+		float height;
+		if (t < bottomEnd)
 		{
-			num6 = minHeight;
+			height = minHeight;
 		}
-		else if (num5 < num2)
+		else if (t < risingEnd)
 		{
-			float percent = UnityUtilities.CalculatePercentage(num5, num, num2);
-			num6 = UnityUtilities.ApplyPercentage(percent, minHeight, maxHeight);
+			float risePercent = UnityUtilities.CalculatePercentage(t, bottomEnd, risingEnd);
+			height = UnityUtilities.ApplyPercentage(risePercent, minHeight, maxHeight);
 		}
-		else if (num5 < num3)
+		else if (t < topEnd)
 		{
-			num6 = maxHeight;
+			height = maxHeight;
 		}
 		else
 		{
-			float percent2 = UnityUtilities.CalculatePercentage(num5, num3, num4);
-			num6 = UnityUtilities.ApplyPercentage(percent2, maxHeight, minHeight);
+			float fallPercent = UnityUtilities.CalculatePercentage(t, topEnd, cycleLength);
+			height = UnityUtilities.ApplyPercentage(fallPercent, maxHeight, minHeight);
 		}
 		Vector3 localPosition = parent.localPosition;
-		localPosition.y = num6;
+		localPosition.y = height;
 		parent.localPosition = localPosition;
 	}
 }

@@ -37,15 +37,15 @@ public class ZS_CarnivalHelperRotatingThing : ZS_CarnivalHelper
 		base.OnUpdate();
 		// The swing cycle is four travel units long; crossing 1 and 3 plays the sound once per
 		// half swing.
-		float num = Time.time / travelTime % 4f;
-		if ((lastT < 1f && num > 1f) || (lastT < 3f && num > 3f))
+		float t = Time.time / travelTime % 4f;
+		if ((lastT < 1f && t > 1f) || (lastT < 3f && t > 3f))
 		{
 			audioSource.Play();
 		}
-		lastT = num;
-		float num2 = angleCurve.Evaluate(num);
+		lastT = t;
+		float curveValue = angleCurve.Evaluate(t);
 		// Second half of the cycle mirrors the curve to swing the other way.
-		float x = ((!(num < 2f)) ? ((0f - num2) * maxAngle) : (num2 * maxAngle));
+		float x = ((!(t < 2f)) ? ((0f - curveValue) * maxAngle) : (curveValue * maxAngle));
 		Vector3 localEulerAngles = parent.localEulerAngles;
 		localEulerAngles.x = x;
 		parent.localEulerAngles = localEulerAngles;

@@ -29,15 +29,15 @@ public class ZS_CarnivalHelperShipAttraction : ZS_CarnivalHelper
 	{
 		base.OnUpdate();
 		// Four travel units per full swing; sound plays on crossing 1 and 3, once each way.
-		float num = Time.time / travelTime % 4f;
-		if ((lastT < 1f && num > 1f) || (lastT < 3f && num > 3f))
+		float t = Time.time / travelTime % 4f;
+		if ((lastT < 1f && t > 1f) || (lastT < 3f && t > 3f))
 		{
 			audioSource.Play();
 		}
-		lastT = num;
-		float num2 = angleCurve.Evaluate(num);
+		lastT = t;
+		float curveValue = angleCurve.Evaluate(t);
 		// From 2 onward the curve value is negated so the ship swings to the opposite side.
-		float x = ((!(num < 2f)) ? ((0f - num2) * maxAngle) : (num2 * maxAngle));
+		float x = ((!(t < 2f)) ? ((0f - curveValue) * maxAngle) : (curveValue * maxAngle));
 		Vector3 localEulerAngles = parent.localEulerAngles;
 		localEulerAngles.x = x;
 		parent.localEulerAngles = localEulerAngles;

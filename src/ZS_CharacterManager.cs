@@ -64,7 +64,7 @@ public class ZS_CharacterManager : Singleton<ZS_CharacterManager>
 	public static ZS_CharacterControl GetClosestCharacter(ZS_EFaction faction, ZS_Vector3 position, bool allowDead = false)
 	{
 		ZS_CharacterControl result = null;
-		float num = float.MaxValue;
+		float closestSqrDistance = float.MaxValue;
 		ZS_CharacterManager instance = ZS_CharacterManager.Instance;
 		if (instance != null)
 		{
@@ -78,10 +78,10 @@ public class ZS_CharacterManager : Singleton<ZS_CharacterManager>
 					{
 						// Squared distance is enough for comparison and avoids a square root.
 						float sqrMagnitude = (character.transform.position - position).sqrMagnitude;
-						if (sqrMagnitude < num)
+						if (sqrMagnitude < closestSqrDistance)
 						{
 							result = character;
-							num = sqrMagnitude;
+							closestSqrDistance = sqrMagnitude;
 						}
 					}
 				}

@@ -42,10 +42,10 @@ public class ZS_CreatePooledObject : ZS_MonoBehaviour
 		// Unity's bool conversion is false once the instance has been destroyed.
 		if ((bool)instance)
 		{
-			Transform transform = instance.transform;
-			Transform transform2 = base.transform;
-			transform.position = transform2.position;
-			transform.rotation = transform2.rotation;
+			Transform instanceTransform = instance.transform;
+			Transform selfTransform = base.transform;
+			instanceTransform.position = selfTransform.position;
+			instanceTransform.rotation = selfTransform.rotation;
 		}
 	}
 }

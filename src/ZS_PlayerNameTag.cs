@@ -60,18 +60,18 @@ public class ZS_PlayerNameTag : ZS_MonoBehaviour, IOnAvatarLoaded, GlobalCallbac
 	private void Centre()
 	{
 		base.transform.localPosition = new Vector3(0f, this.height, 0f);
-		Transform transform = this.preview.transform;
-		Transform transform2 = this.playerNameRenderer.transform;
-		Bounds bounds = this.playerNameRenderer.bounds;
-		Bounds bounds2 = this.preview.bounds;
-		float x = bounds.size.x;
-		float x2 = bounds2.size.x;
+		Transform previewTransform = this.preview.transform;
+		Transform nameTransform = this.playerNameRenderer.transform;
+		Bounds nameBounds = this.playerNameRenderer.bounds;
+		Bounds previewBounds = this.preview.bounds;
+		float nameWidth = nameBounds.size.x;
+		float previewWidth = previewBounds.size.x;
 		// Half the total width of avatar, gap and text. Example: text 2, avatar 1, gap 0.1 gives
 		// 1.55, avatar centre at -1.05, text starting at -0.45.
-		float num = (x + x2 + this.gap) * 0.5f;
-		transform.localPosition = new Vector3(-num + x2 * 0.5f, 0f, 0f);
+		float halfWidth = (nameWidth + previewWidth + this.gap) * 0.5f;
+		previewTransform.localPosition = new Vector3(-halfWidth + previewWidth * 0.5f, 0f, 0f);
 		// Text is placed by its left edge, so this assumes a left-anchored TextMesh.
-		transform2.localPosition = new Vector3(-num + x2 + this.gap, 0f, 0f);
+		nameTransform.localPosition = new Vector3(-halfWidth + previewWidth + this.gap, 0f, 0f);
 	}
 
 	private void EnableAll(bool shouldEnable)

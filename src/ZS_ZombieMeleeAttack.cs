@@ -377,7 +377,7 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 	public ZS_PhysicsProperties GetClosestTarget()
     {
 		ZS_PhysicsProperties result = null;
-		float num = float.MaxValue;
+		float closestDistance = float.MaxValue;
 		ZS_EFaction faction = this.Faction.Faction;
 		foreach (System.Collections.Generic.KeyValuePair<Collider, ZS_PhysicsProperties> keyValuePair in this.ActiveTargets)
 		{
@@ -387,9 +387,9 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 				if (!(value == null) && !(value.Faction == null) && ZS_FactionManager.Attitude(faction, value.Faction.Faction) == ZS_EFactionAttitude.Hostile)
 				{
 					float magnitude = (base.transform.position - value.transform.position).magnitude;
-					if (magnitude < num)
+					if (magnitude < closestDistance)
 					{
-						num = magnitude;
+						closestDistance = magnitude;
 						result = value;
 					}
 				}
@@ -433,7 +433,7 @@ public class ZS_ZombieMeleeAttack : ZS_ZombieAttack, ZS_IOnTriggerEnter3D, Globa
 		{
 			get
 			{
-				return (int)this.index;
+				return this.index;
 			}
 			set
 			{
