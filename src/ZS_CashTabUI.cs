@@ -100,8 +100,6 @@ public class ZS_CashTabUI : ZS_MonoBehaviour, ZS_IOnPlayerConnectionChanged, Glo
                             ZS_CashTabElementUI playerScore = otherPlayers[i];
 
                             ZS_GameManagerClient.ConnectedPlayer playerInGroup = playerScore.Player;
-                            // Player stays set after a slot is hidden, so a reconnecting player
-                            // may match the old slot and move on to the next.
                             if (playerInGroup == player)
                             {
                                 DebugWrapper.LogException(string.Format("Trying to add multiple players of {0}", player), DebugWrapper.ErrorSeverity.Low);

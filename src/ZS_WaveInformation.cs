@@ -42,8 +42,8 @@ public class ZS_WaveInformation{
 			list.Clear();
 			foreach(EZombieType type in l){
 				bool found	= false;
-				foreach(EZombieType valid in zombieTypes){
-					if(type == valid){
+				foreach(EZombieType removed in zombieTypes){
+					if(type == removed){
 						found	= true;
 						break;
 					}
