@@ -6,14 +6,12 @@ using UnityEngine.UI;
 /// </summary>
 public class ZS_InventoryElementUI : ZS_MonoBehaviour
 {
-	// Token: 0x06000232 RID: 562 RVA: 0x0000C170 File Offset: 0x0000A370
 	protected void Awake()
 	{
 		// Starts a fade to the unfocused colour from whatever colour the image has in the scene.
 		this.SetFocus(false);
 	}
 
-	// Token: 0x06000233 RID: 563 RVA: 0x0000C194 File Offset: 0x0000A394
 	protected void LateUpdate()
 	{
 		if (this.lerping)
@@ -29,7 +27,6 @@ public class ZS_InventoryElementUI : ZS_MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000234 RID: 564 RVA: 0x0000C1FC File Offset: 0x0000A3FC
 	public void AssignItem(ZS_Holdableitem item)
 	{
 		this.assignedItem = item;
@@ -46,7 +43,6 @@ public class ZS_InventoryElementUI : ZS_MonoBehaviour
 		}
 	}
 
-	// Token: 0x06000235 RID: 565 RVA: 0x0000C250 File Offset: 0x0000A450
 	public void SetFocus(bool setFocus)
 	{
 		// The fade starts from the current colour, so a focus change in mid-fade continues
@@ -57,7 +53,6 @@ public class ZS_InventoryElementUI : ZS_MonoBehaviour
 		this.lerping = true;
 	}
 
-	// Token: 0x06000236 RID: 566 RVA: 0x0000C298 File Offset: 0x0000A498
 	public void SetIndex(int v)
 	{
 		if (this.indexElement != null)
@@ -67,37 +62,27 @@ public class ZS_InventoryElementUI : ZS_MonoBehaviour
 		}
 	}
 
-	// Token: 0x04000255 RID: 597
 	[SerializeField]
 	private Image iconImage;
 
-	// Token: 0x04000256 RID: 598
 	[SerializeField]
 	private Text indexElement;
 
-	// Token: 0x04000257 RID: 599
 	[SerializeField]
 	private Color focusColour = Color.white;
 
-	// Token: 0x04000258 RID: 600
 	[SerializeField]
 	private Color notFocusedColour = Color.grey;
 
-	// Token: 0x04000259 RID: 601
 	private Color startingColour;
 
-	// Token: 0x0400025A RID: 602
 	private Color targetColour;
 
-	// Token: 0x0400025B RID: 603
 	private const float lerpTime = 0.1f;
 
-	// Token: 0x0400025C RID: 604
 	private float lerpStartTime;
 
-	// Token: 0x0400025D RID: 605
 	private bool lerping;
 
-	// Token: 0x0400025E RID: 606
 	private ZS_Holdableitem assignedItem;
 }

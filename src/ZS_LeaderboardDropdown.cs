@@ -9,22 +9,16 @@ using UnityEngine.UI;
 /// </summary>
 public abstract class ZS_LeaderboardDropdown : ZS_UIElement, IPointerClickHandler, IEventSystemHandler
 {
-	// Token: 0x04000B98 RID: 2968
 	[SerializeField]
 	private RectTransform dropdownWindow;
-	// Token: 0x04000B99 RID: 2969
 	[SerializeField]
 	private ZS_LeaderboardDropdownEntry entryPrefab;
-	// Token: 0x04000B9A RID: 2970
 	[SerializeField]
 	private Text currentEntryText;
-	// Token: 0x04000B9B RID: 2971
 	[SerializeField]
 	private ImageTransition buttons;
-	// Token: 0x04000B9C RID: 2972
 	[SerializeField]
 	private ZS_TrackMouseOverCollection collection;
-	// Token: 0x04000B9D RID: 2973
 	private List<ZS_LeaderboardDropdown.Entry> entries = new List<ZS_LeaderboardDropdown.Entry>();
 	private ZS_LeaderboardDropdown.EntryOptions[] entryOptions;
 

@@ -6,33 +6,22 @@ using UnityEngine.UI;
 /// </summary>
 public class ZS_LeaderboardEntry : ZS_UIElement
 {
-	// Token: 0x04000B7A RID: 2938
 	[SerializeField]
 	private Text rankElement;
-	// Token: 0x04000B7B RID: 2939
 	[SerializeField]
 	private Text nameElement;
-	// Token: 0x04000B7C RID: 2940
 	[SerializeField]
 	private Text waveReachedElement;
-	// Token: 0x04000B7D RID: 2941
 	[SerializeField]
 	private Text classElement;
-	// Token: 0x04000B7E RID: 2942
 	[SerializeField]
 	private Text killsElement;
-	// Token: 0x04000B7F RID: 2943
 	[SerializeField]
 	private Image trophy;
-	// Token: 0x04000B80 RID: 2944
 	private int rankValue;
-	// Token: 0x04000B81 RID: 2945
 	private string nameValue;
-	// Token: 0x04000B82 RID: 2946
 	private int waveReachedValue;
-	// Token: 0x04000B83 RID: 2947
 	private int classValue;
-	// Token: 0x04000B84 RID: 2948
 	private int killsValue;
 
 	public void Set(int rankValue, string nameValue, int waveReachedValue, int classValue, int killsValue, Sprite trophy)
