@@ -699,7 +699,7 @@ public class ZS_AIMonoBehaviourAutoSentryManager
         float zombieDeg = ZS_Utilities.CalculateAngleDeg(zombieDelta.XZ);
 
         // too wide!?
-        if (Mathf.Abs(Mathf.DeltaAngle(angle, zombieDeg)) > radius) return false;
+        if (radius > 0f && Mathf.Abs(Mathf.DeltaAngle(angle, zombieDeg)) > radius) return false;
 
         // do we hit something?
         int hits = Physics.RaycastNonAlloc(position, zombieDelta, preallocArray, zombieMag, ZS_GameUtilities.GetLayerPhysical());

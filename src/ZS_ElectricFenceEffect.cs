@@ -279,11 +279,11 @@ public class ZS_ElectricFenceEffect : ZS_MonoBehaviour,
    {
       if (isActive)
       {
-         UpdateState(EState.Off);
+         UpdateState(EState.OnIdle);
       }
       else
       {
-         UpdateState(EState.OnIdle);
+         UpdateState(EState.Off);
       }
    }
 

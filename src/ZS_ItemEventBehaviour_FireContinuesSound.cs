@@ -223,7 +223,7 @@ public class ZS_ItemEventBehaviour_FireContinuesSound : ZS_ItemEventBehaviour_Fi
                         var percentageDone = audioSource.time / audioSource.clip.length;
 
                         PlayAudio(startClip, false, startClip.length * (1.0f - percentageDone));
-                        SwitchStatesInFuture(tailClip.length - audioSource.time, SoundState.PlayingMid);
+                        SwitchStatesInFuture(startClip.length - audioSource.time, SoundState.PlayingMid);
                         break;
 
                     default:

@@ -941,8 +941,9 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
     }
 
     /// <summary>
-    /// Asks every owner to cancel. The loop only ends if OnPlayerDisableCancel eventually removes
-    /// that owner through SetDisable; otherwise it spins forever on references[0].
+    /// Asks every owner to cancel, and removes a disable with no owner (a berserker throw) itself.
+    /// The loop only ends if OnPlayerDisableCancel eventually removes that owner through
+    /// SetDisable; otherwise it spins forever on references[0].
     /// </summary>
     public void ResetDisables()
     {
@@ -952,7 +953,11 @@ public class ZS_PlayerControl : ZS_MonoBehaviour, ZS_IDisable, ZS_EffectsManager
             {
                 while (this.disableTracker[i].references.Count > 0)
                 {
-                    this.disableTracker[i].references[0].OnPlayerDisableCancel(this);
+                    var owner = this.disableTracker[i].references[0];
+                    if (owner != null)
+                        owner.OnPlayerDisableCancel(this);
+                    else
+                        this.SetDisable(null, false, this.disableTracker[i].disableType);
                 }
             }
         }

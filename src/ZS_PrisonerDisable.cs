@@ -59,6 +59,8 @@ public class ZS_PrisonerDisable : ZS_MonoBehaviour, ZS_IOnTriggerEnter3D, Global
 
 	protected void OnDisable()
     {
+		disableDetection.callbackSystem_TriggerEnter.Unregister(this);
+		disableDetection.callbackSystem_TriggerExit.Unregister(this);
 		GlobalCallbackSystem.UnregisterCallback<ZS_IOnPlayerDied>(this);
 		if (disabledPlayer != null)
 			EndDisable(disabledPlayer);
